@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CommonLib
+{
+    public class ImageDownloader
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Messages;
+using TMPro;
+
+public class PlayerViewGame : BasePlayerView {
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Messages;
+using TMPro;
+public class PlayerViewNonGame : BasePlayerView {
+}

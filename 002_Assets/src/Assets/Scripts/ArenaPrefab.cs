@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ArenaPrefab : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using CommonLib;
+
+public class NewFileMenuPopup : BasePopup
+{
+	private const int POPUP_HEIGHT = 56;
+	private const int INCREMENT = 90;
+
+	[SerializeField]
+	private GameObject newFolderButton, newPGNButton, newCourseQuestionButton, courseFolderIcon;
+	private CommonUtils.GenericCallback onNewFolderCallback;
+
+	public override void SlidePopup(int slidePlace)
+	{
+		int buttonCount = 3;
+		newFolderButton.SetActive(true);
+		newPGNButton.SetActive(true);
+		newCourseQuestionButton.SetActive(true);
+		popupSize.y = POPUP_HEIGHT + buttonCount * INCREMENT;
+		updateView();
+		base.SlidePopup(slidePlace);
+	}
+
+	public void SetData(bool isCourse, CommonUtils.GenericCallback onNewFolderCallback)
+	{
+		this.onNewFolderCallback = onNewFolderCallback;
+		courseFolderIcon.SetActive(isCourse);
+	}
+
+	public void OnNewFolderButton()
+	{
+		AudioObject.Instance.PlayButtonClick();
+		hidePopup();
+		onNewFolderCallback?.Invoke();
+	}
+	public void OnNewPGNButton()
+	{
+		AudioObject.Instance.PlayButtonClick();
+		hidePopup();
+		BaseController.Instance.OnUploadPGNClick(true, true);
+	}
+	public void OnNewCourseButton()
+	{
+		AudioObject.Instance.PlayButtonClick();
+		hidePopup();
+		BaseController.Instance.OpenCourseQuestionCreator(null);
+	}
+}

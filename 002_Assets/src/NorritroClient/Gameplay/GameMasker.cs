@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using static Scene0Controller;
+
+public class GameMasker : MonoBehaviour {
+	[SerializeField] private Button backToLobbyButton;
+
+	public void HideBackToLobby () {
+		backToLobbyButton.gameObject.SetActive(false);
+	}
+
+	public void OnBackToLobbyClicked () {
+		SwitchScene(SceneType.LOBBY_SCENE);
+	}
+}

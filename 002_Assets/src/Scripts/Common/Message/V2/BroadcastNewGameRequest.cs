@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Messages
+{
+    public class BroadCastNewGameRequest : BaseMessage
+    {
+        public long templateId { get; set; }
+        public List<long> groupIds { get; set; }
+        public BroadCastNewGameRequest() : base(-1, 1, "", MessageIDConstants.BROADCASTNEWGAMEREQUEST)
+        {
+        }
+    }
+}
