@@ -12,7 +12,7 @@ namespace CommonLib
         private string heartbeatRequest = "";
         private bool[] pingList;
         private bool responseReceived = false;
-        private Timer heartbeatTimer = null;
+        private System.Timers.Timer heartbeatTimer = null;
 
         private HeartbeatHandler()
         {
@@ -24,7 +24,7 @@ namespace CommonLib
             // then increase a timeout error counter; if e.g. two pings sent in sequence don't send answer, 
             // then the connection is considered lost.
 
-            heartbeatTimer = new Timer();
+            heartbeatTimer = new System.Timers.Timer();
             heartbeatTimer.Elapsed += delegate (object sender, ElapsedEventArgs e) { setPingList(); responseReceived = false; checkConnection(); };
             heartbeatTimer.Stop();
         }

@@ -241,19 +241,19 @@ namespace CommonLib
                     byte[] receiveBuf1 = new byte[minFrames];
 
                     //Receiving minFrames
-                    socket.Receive(receiveBuf1);
-                    int minFrameSize = receiveBuf1.Length;
+                    int minFrameSize = socket.Receive(receiveBuf1);
+                    if (minFrameSize == 0) {
+                        // The peer closed the connection
+                        throw new SocketException((int)SocketError.ConnectionReset);
+                    }
                     int remainingFrame = socket.Available;
                     byte[] receiveBuff = new byte[minFrameSize + remainingFrame];
+                    System.Buffer.BlockCopy(receiveBuf1, 0, receiveBuff, 0, minFrameSize);
                     if (remainingFrame > 0) {
                         byte[] receiveBuf2 = new byte[remainingFrame];
                         //received remaining frames
                         socket.Receive(receiveBuf2);
-                        System.Buffer.BlockCopy(receiveBuf1, 0, receiveBuff, 0, minFrameSize);
                         System.Buffer.BlockCopy(receiveBuf2, 0, receiveBuff, minFrameSize, remainingFrame);
-                    }
-                    else {
-                        receiveBuff = receiveBuf1;
                     }
 
                     receivedDataChunk(CommonUtils.byteArrayToString(receiveBuff));
