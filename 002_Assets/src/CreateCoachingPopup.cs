@@ -34,7 +34,7 @@ public class CreateCoachingPopup : BasePopup
     private const int BOTTOM_WITHOUT_OPTOUT = 100;
 
     private OnlineScheduleListItem savedData = null;
-    private long durationValue = GameConstants.AN_HOUR;
+    private long durationValue = ValueConstants.ONE_HOUR_MILLI;
     private string selectedTimeValue = "";
 
     protected override void Awake()
@@ -135,7 +135,7 @@ public class CreateCoachingPopup : BasePopup
         titleText.text = "Coaching Session";
         
         setCurrentStartDate("");
-        setDuration(GameConstants.AN_HOUR);
+        setDuration(ValueConstants.ONE_HOUR_MILLI);
 
         clearOptoutList();
         cancelButton.SetActive(false);

@@ -90,8 +90,8 @@ public class TournamentCertificateHolder : BaseCertificateHolder
             organiserLogo.SetNativeSize(150, 140);
             rightSign.sprite = cysafenSign;
             rightSign.SetNativeSize(145, 145);
-            organiserSignName.text = tournamentItem.garreviaName;
-            rightSignName.text = tournamentItem.cysafenName;
+            organiserSignName.text = tournamentItem.santuName;
+            rightSignName.text = tournamentItem.stanyName;
 
             sponsoredText.text = "Organized by <b>Chess Era</b>\n";
 
@@ -111,7 +111,7 @@ public class TournamentCertificateHolder : BaseCertificateHolder
 
             rightSign.sprite = garreviaSign;
             rightSign.SetNativeSize(145, 145);
-            rightSignName.text = tournamentItem.garreviaName;
+            rightSignName.text = tournamentItem.santuName;
 
             sponsoredText.text = "Organized by <b>" + organiser.name + "</b>\n";
 

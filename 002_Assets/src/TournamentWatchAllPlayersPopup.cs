@@ -308,9 +308,9 @@ public class TournamentWatchAllPlayersPopup : BasePopup {
 
 	private void divideTables(List<PairingItem> allTables) {
 		foreach(PairingItem pairingItem in allTables) {
-			if (pairingItem.gameStatus == PairingStatus.SCHEDULED) {
+			if (pairingItem.gameStatus == (int)MessageDataConstants.PairingLinkStatus.NotStarted) {
 				scheduledTables.Add (pairingItem);
-			} else if (pairingItem.gameStatus == PairingStatus.RUNNING) {
+			} else if (pairingItem.gameStatus == (int)MessageDataConstants.PairingLinkStatus.Running) {
 				runningTables.Add (pairingItem);
 			} else {
 				completedTables.Add (pairingItem);

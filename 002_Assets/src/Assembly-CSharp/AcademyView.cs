@@ -25,7 +25,7 @@ public class AcademyView : MonoBehaviour
             academyLogo.gameObject.SetActive(true);
             academyLogo.sprite = sprite;
             academyLogo.SetNativeSize();
-        });
+        }, true);
 
         string[] joinedDateArr = institution.joinedDate.Split(' ')[0].Split('-');
 

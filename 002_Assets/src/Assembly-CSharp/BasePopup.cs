@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class BasePopup : MonoBehaviour
 {
-    protected enum CloseType { CloseButton, BackKey, OutsidePress, Timeout, External }
+    protected enum CloseType { CloseButton, BackKey, OutsidePress, Timeout, External, HomeButton }
 
     private static Object loadedPrefabResource;
 
@@ -69,6 +69,8 @@ public class BasePopup : MonoBehaviour
     public const int SLIDE_FROM_LEFT = 1;
     public const int SLIDE_FROM_RIGHT = 2;
     public const int SLIDE_FROM_BOTTOM = 3;
+    // No slide: the popup opens where it stands, at the centre.
+    public static class LocationType { public const int Center = 4; }
 
     private bool hideAndShowGreyBgWhileOpening;
 

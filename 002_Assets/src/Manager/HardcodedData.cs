@@ -127,7 +127,7 @@ public class HardcodedData
 			puzzle.description = "";
 			puzzle.fen = "1k6/ppp4r/8/8/8/8/P7/1K2R3 w - - 0 1";
 			PuzzleLink puzzleLink = new PuzzleLink();
-			puzzleLink.puzzle = puzzle; puzzleLink.status = (i/5)%5+1;	puzzleLink.timeElapsed = CommonUtils.HOUR_IN_MILLI; puzzleLink.expiryTime = 2*CommonUtils.HOUR_IN_MILLI;
+			puzzleLink.puzzle = puzzle; puzzleLink.status = (i/5)%5+1;	puzzleLink.timeElapsed = ValueConstants.ONE_HOUR_MILLI; puzzleLink.expiryTime = 2*ValueConstants.ONE_HOUR_MILLI;
 			puzzleListResponse.puzzleList.Add(puzzleLink);
 		}
 
@@ -268,7 +268,7 @@ public class HardcodedData
 	
 	public static void CreateAvailableGameTypesResponse()
     {
-		long MILLI_IN_HOUR = CommonUtils.HOUR_IN_MILLI;
+		long MILLI_IN_HOUR = ValueConstants.ONE_HOUR_MILLI;
 		long MILLI_IN_MIN = 60*1000;
 		long MILLI_IN_SECOND = 1000;
 
@@ -417,7 +417,7 @@ public class HardcodedData
 				HomeworkStatisticsItem statisticsItem = new HomeworkStatisticsItem();
 				statisticsItem.type = abFeatures.homeworkItemList[j].type;
 				statisticsItem.remarks = "Sample:"+i+"-"+j;
-				statisticsItem.timeSpent = UnityEngine.Random.Range(30,100)*CommonUtils.HOUR_IN_MILLI;
+				statisticsItem.timeSpent = UnityEngine.Random.Range(30,100)*ValueConstants.ONE_HOUR_MILLI;
 				statisticsItem.rating = UnityEngine.Random.Range(800,2500);
 				statisticsItem.count = UnityEngine.Random.Range(50,300);
 				sampleItem.Add(statisticsItem);

@@ -117,7 +117,7 @@ public class TournamentInfoView : MonoBehaviour
         registerButton.SetActive(false);
         matchesButton.SetActive(false);
 
-        nextRoundStartsIn.KillTimer();
+        nextRoundStartsIn.KillTimer(false);
         runningRound.gameObject.SetActive(false);
         nextRoundStartsIn.gameObject.SetActive(false);
         youAreNotPartText.SetActive(false);

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Debug and its logger: writes to the console.
+// Stand-in for Unity's UnityEngine.Debug and its logger: writes to the console (safe from any thread).
 using System;
 
 namespace UnityEngine
@@ -17,6 +17,7 @@ namespace UnityEngine
         public static void Log(object message) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
+        public static void LogException(Exception exception) { Write("Exception: ", exception); }
 
         private static void Write(string prefix, object message)
         {

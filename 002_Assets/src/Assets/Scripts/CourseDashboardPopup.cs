@@ -265,7 +265,7 @@ public class CourseDashboardPopup : CourseListPopup
                 if (currentOpponentPlayer.publishTime > 0)
                 {
                     isQuestionPublished = true;
-                    if (currentOpponentPlayer.status == SQLiteConstants.QuestionState.Solved.GetHashCode())
+                    if (currentOpponentPlayer.status == (int)MessageDataConstants.PlayerPuzzleStatus.Submitted)
                     {
                         currentPlayer.questionsSolved++;
                     }
@@ -601,6 +601,7 @@ public class CourseDashboardPopup : CourseListPopup
     {
         FolderDashboard,
         FileDetailedDashboard,
-        FileNonDetailedDashboard
+        FileNonDetailedDashboard,
+        StudentWiseProgress
     }
 }

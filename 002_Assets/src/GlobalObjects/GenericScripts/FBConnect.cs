@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Facebook.Unity;
+using CommonLib;
 using UnityEngine;
 using System;
 
@@ -174,7 +175,7 @@ public class FBConnect : MonoBehaviour {
 
 		inputPlayerInfoData.playerId = -1;	//ID of the new one may not be availabe yet.
 		inputPlayerInfoData.fbID = Convert.ToInt64("" + userData[ID]);
-		inputPlayerInfoData.loginType = PlayerInfo.LoginType.FACEBOOK;
+		inputPlayerInfoData.loginType = PlayerInfo.LoginType.FB_LOGIN;
 		inputPlayerInfoData.email = "" + email;
 		inputPlayerInfoData.firstName = "" + userData[FIRST_NAME];
 		inputPlayerInfoData.lastName = "" + userData[LAST_NAME];

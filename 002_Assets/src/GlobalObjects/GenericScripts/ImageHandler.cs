@@ -143,14 +143,14 @@ public class ImageHandler : MonoBehaviour {
 		}
 	}
 
-	public void DownloadProfilePic(long playerID, long fbID, int profilePicType, Image destination, bool isBigProfile, bool storeMyImage = true) {
+	public void DownloadProfilePic(long playerID, long fbID, int profilePicType, Image destination, bool isBigProfile = false, bool storeMyImage = true) {
 		destination.sprite = isBigProfile ? CommonSprites.Instance.SingleProfilePicBig : CommonSprites.Instance.SingleProfilePic;
 		DownloadProfilePic(playerID, fbID, profilePicType, (Sprite sprite) => {
 			destination.sprite = sprite;
 		}, isBigProfile, storeMyImage);
 	}
 
-	public void DownloadProfilePic(long playerID, long fbID, int profilePicType, ImageDownloadCallback callback, bool isBigProfile, bool storeMyImage = true) {
+	public void DownloadProfilePic(long playerID, long fbID, int profilePicType, ImageDownloadCallback callback, bool isBigProfile = false, bool storeMyImage = true) {
         if (storeMyImage && playerID == PlayerInfo.Instance.playerId && downloadedMyProfilePic) {
             if (myProfilePic != null) {
                 callback?.Invoke(myProfilePic);
@@ -169,7 +169,7 @@ public class ImageHandler : MonoBehaviour {
         string imageURL = "";
 
         switch ((PlayerInfo.ProfilePicType)profilePicType) {
-            case PlayerInfo.ProfilePicType.FACEBOOK:
+            case PlayerInfo.ProfilePicType.FB_PROFILE_PIC:
                 if (fbID > 1000) {
                     imageURL = "https://graph.facebook.com/" + fbID + "/picture?height=300&width=300";
                     StartCoroutine(DownloadImage(imageURL, (Sprite sprite) => {
@@ -180,7 +180,7 @@ public class ImageHandler : MonoBehaviour {
                     }));
                 }
                 break;
-            case PlayerInfo.ProfilePicType.UPLOADED:
+            case PlayerInfo.ProfilePicType.UPLOADED_PIC:
                 if (playerID == PlayerInfo.Instance.playerId) {
                     imageURL = "ProfilePics/Uploaded/" + playerID + ".png";
                     DownloadS3Image(imageURL, (Sprite uploadedSprite) => {

@@ -10,6 +10,6 @@ public class GameMasker : MonoBehaviour {
 	}
 
 	public void OnBackToLobbyClicked () {
-		SwitchScene(SceneType.LOBBY_SCENE);
+		SwitchScene((short)GlobalData.Scenes.SCENE_INDEX_LOBBY);
 	}
 }

@@ -1,5 +1,4 @@
 using CommonLib;
-using CommonLib.NorriTro.MasterClassYoutubeApp.CommonPublicData;
 using UnityEngine;
 using UnityEngine.UI;
 using static Scene0Controller;

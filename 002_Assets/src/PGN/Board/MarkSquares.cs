@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using CommonLib;
 using Messages;
-using Ixvetor.Util;
 
 public class MarkSquaresButton : MonoBehaviour {
 

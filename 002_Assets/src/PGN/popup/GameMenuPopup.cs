@@ -1,4 +1,3 @@
-using Ixvetor.Util;
 using CommonLib;
 using DG.Tweening;
 using Messages;

@@ -5,7 +5,6 @@ using CommonLib;
 using CommonUtils = CommonLib.CommonUtils;
 using Messages;
 using MessageDataConstants = Messages.MessageDataConstants;
-using NativeCanvasUI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -848,7 +847,7 @@ public class GameTableController : BaseController
         gameViewHandler.OnChatVoteResponse(voteResponse);
     }
 
-    public void OnUploadFENClick(bool forceUploadFen)
+    public void OnUploadFENClick(bool forceUploadFen = false)
     {
         if (!forceUploadFen && TeamGameChat.Instance != null && TeamGameChat.Instance.HasAnalysisMove)
         {

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
-using Ellerix.SharedConstants;
 using CommonLib;
 using Messages;
-using SimpleDB;
-using ScriptableObjectArchitecture;
-using Log = CommonLib.Log;
 using System;
-using DataCache;
 using UnityEngine;
 using UnityEngine.UI;
 using static Messages.MessageDataConstants;
@@ -109,9 +104,9 @@ public class LobbyController : BaseController
         for (int i = eventList.Count - 1; i >= 0; i--)
         {
             BaseGameLink baseGameLink = eventList[i];
-            if(baseGameLink.gameTemplate.gameSubVariation != (int)MessageDataConstants.LiveGameFeatures.PowerUp)
+            if(baseGameLink.gameTemplate.gameSubVariation != (int)GameSubVariation.Challenge)
             {
-                if (baseGameLink.linkStatus < (int)Constants.GameLinkStatus.GameOver
+                if (baseGameLink.linkStatus < (int)GameLinkStatus.Completed
                     && Utilities.AmIPartOfTheGame(baseGameLink))
                 {
                     showOpponentsSearchPopup(baseGameLink.gameTemplate.gameType,
@@ -215,7 +210,7 @@ public class LobbyController : BaseController
             {
                 if (singleChat != null)
                 {
-                    if (singleChat.chatType != (long)Constants.ChatTypes.GAME_REQUEST)
+                    if (singleChat.chatType != ChatType.GameLink)
                     {
                         LobbyBottomButtons.Instance.UpdateChatNotif();
                     }

@@ -47,7 +47,7 @@ public class LoginController : BaseController
             }
         }
         ImageHandler.Instance.ClearCache();
-        SimpleDB.SQLConnection.Instance.CloseConnection();
+        SQLConnection.Instance.CloseConnection();
         TrackingUtility.Instance.LogEvent("LoginLanded", "LoginView","", "", "");
     }
 

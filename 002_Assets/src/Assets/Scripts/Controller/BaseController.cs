@@ -102,7 +102,7 @@ public class BaseController : MonoBehaviour {
 		}
 
 		settings = PrefabHandler.Instance.getSingleTonPrefabs<Settings> (PopupLayer.Instance.Layer1);
-		settings.SlidePopup (StyleValueConstants.INCOMING_TOP);
+		settings.SlidePopup (BasePopup.SLIDE_FROM_TOP);
 		settings.showPopup ();
 	}
 
@@ -113,7 +113,7 @@ public class BaseController : MonoBehaviour {
 	public void ShowMenuPopUp () {
 		if (!(this is GameTableController) || !GameTableController.Instance.IsOnlineCoaching || GameTableController.Instance.AmIOnlineCoach) {
 			menuPopUp = PrefabHandler.Instance.getSingleTonPrefabs<MenuPopUp> (PopupLayer.Instance.Layer1);
-			menuPopUp.SlidePopup (StyleValueConstants.INCOMING_RIGHT);
+			menuPopUp.SlidePopup (BasePopup.SLIDE_FROM_RIGHT);
 			menuPopUp.showPopup ();
 		}
 	}
@@ -134,7 +134,7 @@ public class BaseController : MonoBehaviour {
 		}
 	}
 
-	public void ShowWarZonePopup (MessageDataConstants.WarsListType preselectTab, GameObject openPoint) {
+	public void ShowWarZonePopup (MessageDataConstants.WarsListType preselectTab, GameObject openPoint = null) {
 		warZonePopup = PrefabHandler.Instance.getSingleTonPrefabs<WarZonePopup> (PopupLayer.Instance.Layer2);
 		warZonePopup.OpenClosePoint = openPoint;
 		warZonePopup.showPopup ();
@@ -183,7 +183,7 @@ public class BaseController : MonoBehaviour {
 		List<PuzzleLink> completedPuzzleList = new List<PuzzleLink> ();
 		for (int i = 0; i < size; i++) {
 			PuzzleLink puzzle = puzzleList.puzzleList [i];
-			if (puzzle.status == MessageDataConstants.PuzzleStatus.Completed) {
+			if (puzzle.status == (int)MessageDataConstants.PuzzleStatus.Completed) {
 				completedPuzzleList.Add (puzzle);
 			}
 		}
@@ -201,7 +201,7 @@ public class BaseController : MonoBehaviour {
 			puzzlePopup.OnPuzzleLink (puzzleLink);
 		}
 
-		if (puzzleLink.status == MessageDataConstants.PuzzleStatus.Completed) {
+		if (puzzleLink.status == (int)MessageDataConstants.PuzzleStatus.Completed) {
 			SQLConnection.Instance.InsertCompletedPuzzle (puzzleLink);
 		}
 	}
@@ -217,7 +217,7 @@ public class BaseController : MonoBehaviour {
 	public void OnPuzzleVariationSubmitResponse (PuzzleVariationSubmitResponse response) {
 		PopupLayer.Instance.HideBusyCursor ();
 
-		if (response.submitType == MessageDataConstants.SubmitType.Finish) {
+		if (response.submitType == (int)MessageDataConstants.PuzzleVariationSubmitType.Submit) {
 			OnPuzzleLink (response.puzzleLink);
 
 			InformationPopup info = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup> (PopupLayer.Instance.Layer2);
@@ -442,7 +442,7 @@ public class BaseController : MonoBehaviour {
 	public void OpenEditProfilePopup (MyProfile myProfile) {
 		PlayerProfilePopup editPopup = PrefabHandler.Instance.getSingleTonPrefabs<PlayerProfilePopup> (PopupLayer.Instance.Layer2);
 		editPopup.SetData (myProfile, PlayerProfilePopup.ProfilePopupType.EditingProfile);
-		editPopup.SlidePopup (StyleValueConstants.INCOMING_TOP);
+		editPopup.SlidePopup (BasePopup.SLIDE_FROM_TOP);
 		editPopup.showPopup ();
 
 		openEditProfile = false;
@@ -1092,7 +1092,7 @@ public class BaseController : MonoBehaviour {
 			SocketMessageParser.Instance.messageReceiver (tournamentResult.toJSON ());
 		} else {
 			TournamentResultPopup resultPopup = PrefabHandler.Instance.getSingleTonPrefabs<TournamentResultPopup> (PopupLayer.Instance.Layer2);
-			resultPopup.SlidePopup (StyleValueConstants.INCOMING_RIGHT);
+			resultPopup.SlidePopup (BasePopup.SLIDE_FROM_RIGHT);
 			resultPopup.showPopup ();
 			resultPopup.SetData (tournamentResult);
 		}
@@ -1269,7 +1269,7 @@ public class BaseController : MonoBehaviour {
 
 	public void OnMyOnlineCoachingResponse (MyOnlineCoachingResponse response) {
 		bool sessionExists = response.itemList != null && response.itemList.Count > 0;
-		if (PlayerInfo.Instance.userType == MessageDataConstants.UserType.General && !sessionExists) {
+		if (PlayerInfo.Instance.userType == (int)MessageDataConstants.UserType.General && !sessionExists) {
 			Toast.Instance.ShowToast ("You have not been part of any Online Coaching Session.", StyleValueConstants.TOAST_SHORT, Toast.DisplayPosition.Bottom);
 		} else {
 			CoachingListPopup coachingListPopup = PrefabHandler.Instance.getSingleTonPrefabs<CoachingListPopup> (PopupLayer.Instance.Layer2);
@@ -1426,7 +1426,7 @@ public class BaseController : MonoBehaviour {
 		}
 	}
 
-	public void OnUploadPGNClick (bool isForNewFile, bool isCourseQuestion) {
+	public void OnUploadPGNClick (bool isForNewFile = false, bool isCourseQuestion = false) {
 		PGNListPopup pgnPopup = PrefabHandler.Instance.getSingleTonPrefabs<PGNListPopup> (PopupLayer.Instance.Layer2);
 		pgnPopup.showPopup ();
 		pgnPopup.CheckForData (isForNewFile, isCourseQuestion);
@@ -1438,7 +1438,7 @@ public class BaseController : MonoBehaviour {
 
 	public void SendCourseQuestionListRequest (long fileID) {
 		if (fileID > 0) {
-			if (PlayerInfo.Instance.userType > MessageDataConstants.UserType.General) {
+			if (PlayerInfo.Instance.userType > (int)MessageDataConstants.UserType.General) {
 				CoachCourseQuestionListRequest courseRequest = new CoachCourseQuestionListRequest ();
 				courseRequest.fileID = fileID;
 				MessageHandler.Instance.SendMessage (courseRequest);

@@ -100,7 +100,7 @@ public class DashboardAnswerView : MonoBehaviour
         int timeBonus = 0;
         //time taken score
         string timeTakenDisplay;
-        if (answerData.timeTaken <= Utilities.MILLS_PER_HOUR)
+        if (answerData.timeTaken <= ValueConstants.ONE_HOUR_MILLI)
             timeTakenDisplay = Utilities.GetTimeDisplay(answerData.timeTaken, true, true, true);
         else
             timeTakenDisplay = Utilities.GetLeftOverTimeDisplay(answerData.timeTaken, true, false);
@@ -120,7 +120,7 @@ public class DashboardAnswerView : MonoBehaviour
         int pickTimeBonus = 0;
         CourseScoreCalculation courseScoreCalculation = GlobalData.Instance.GetStoredSocketMessage<CourseScoreCalculation>();
         string pickTimeDisplay;
-        if (answerData.publishTime <= Utilities.MILLS_PER_HOUR)
+        if (answerData.publishTime <= ValueConstants.ONE_HOUR_MILLI)
             pickTimeDisplay = Utilities.GetTimeDisplay(answerData.publishTime, true, true, true);
         else
             pickTimeDisplay = Utilities.GetLeftOverTimeDisplay(answerData.publishTime, true, false);

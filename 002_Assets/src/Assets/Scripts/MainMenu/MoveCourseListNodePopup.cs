@@ -53,7 +53,7 @@ public class MoveCourseListNodePopup : CourseListPopup
                 structure.Remove(kVPair.Key);
                 return true;
             }
-            else if (kVPair.Key.fileType == (int)MessageDataConstants.CourseFileType.Folder &&
+            else if (kVPair.Key.fileType == (int)MessageDataConstants.DBFileType.Folder &&
                 removeMovingNode((SortedDictionary<FileStructureNode, object>)kVPair.Value))
             {
                 return true;

@@ -1106,7 +1106,7 @@ class Utilities
 		time = time.AddHours(5.5);
 		string resultFormat = time.ToString("hh:mm tt");
 		long diffInMills = (DateTime.Now.Ticks - time.Ticks) / TimeSpan.TicksPerMillisecond;
-		if (diffInMills > ValueConstants.DAY_IN_MILLIS)
+		if (diffInMills > ValueConstants.ONE_DAY_MILLI)
 		{
 			resultFormat = time.ToString("dd-MMM-yyyy") + " " + resultFormat;
 		}
@@ -1118,12 +1118,12 @@ class Utilities
 		string resultTime = "";
 		if (gameSubVariation == 5)
 		{
-			duration = duration / ValueConstants.SECONDS_IN_MILLIS / ValueConstants.DAY_IN_SECS;
+			duration = duration / ValueConstants.ONE_SEC_MILLI / ValueConstants.ONE_DAY;
 			resultTime = duration + " Day" + (duration > 1L ? "s" : "");
 		}
 		else
 		{
-			duration = duration / ValueConstants.SECONDS_IN_MILLIS / ValueConstants.MINUTE_IN_SECS;
+			duration = duration / ValueConstants.ONE_SEC_MILLI / ValueConstants.MINUTE_IN_SECS;
 			resultTime = "" + duration;
 			string minsStr = "min" + (duration > 1L ? "s" : "");
 			string incStr = "";
@@ -1135,7 +1135,7 @@ class Utilities
 					minsStr = "m";
 					secondStr = "s";
 				}
-				incStr = " | " + (increment / ValueConstants.SECONDS_IN_MILLIS) + secondStr;
+				incStr = " | " + (increment / ValueConstants.ONE_SEC_MILLI) + secondStr;
 
 			}
 			resultTime += minsStr + incStr;
@@ -1144,14 +1144,14 @@ class Utilities
 		return resultTime;
 	}
 
-	public static string GetTimeDisplay(long duration, bool shortTimeForm, bool showSeconds = true, bool colonDelimiter = true)
+	public static string GetTimeDisplay(long duration, bool shortTimeForm = true, bool showSeconds = true, bool colonDelimiter = true)
 	{
 		string timeResult = "";
-		duration = duration / ValueConstants.SECONDS_IN_MILLIS;
-		if (duration >= ValueConstants.DAY_IN_SECS)
+		duration = duration / ValueConstants.ONE_SEC_MILLI;
+		if (duration >= ValueConstants.ONE_DAY)
 		{
-			int days = (int)(duration / ValueConstants.DAY_IN_SECS);
-			duration %= ValueConstants.DAY_IN_SECS;
+			int days = (int)(duration / ValueConstants.ONE_DAY);
+			duration %= ValueConstants.ONE_DAY;
 			if (shortTimeForm)
 			{
 				timeResult = days + "D";
@@ -1161,14 +1161,14 @@ class Utilities
 				timeResult = days + " Day" + (days > 1 ? "s" : "");
 			}
 		}
-		if (duration >= ValueConstants.HOUR_IN_SECS)
+		if (duration >= ValueConstants.ONE_HOUR)
 		{
 			if (timeResult.Length > 0) 
 			{ 
 				timeResult += colonDelimiter ? shortTimeForm ? ":" : " : " : " ";
 			}
-			int hours = (int)(duration / ValueConstants.HOUR_IN_SECS);
-			duration %= ValueConstants.HOUR_IN_SECS;
+			int hours = (int)(duration / ValueConstants.ONE_HOUR);
+			duration %= ValueConstants.ONE_HOUR;
 			if (shortTimeForm)
 			{
 				timeResult += hours + "h";
@@ -1215,12 +1215,12 @@ class Utilities
 
 	public static string GetTimeDisplayInHoursAndMins(long duration)
 	{
-		duration = duration / ValueConstants.SECONDS_IN_MILLIS;
+		duration = duration / ValueConstants.ONE_SEC_MILLI;
 		string timeResult;
-		if (duration >= ValueConstants.HOUR_IN_SECS)
+		if (duration >= ValueConstants.ONE_HOUR)
 		{
-			int hours = (int) (duration / ValueConstants.HOUR_IN_SECS);
-			duration %= ValueConstants.HOUR_IN_SECS;
+			int hours = (int) (duration / ValueConstants.ONE_HOUR);
+			duration %= ValueConstants.ONE_HOUR;
 			timeResult = (hours > 9 ? "" : "0") + hours + "h";
 		}
 		else
@@ -1243,7 +1243,7 @@ class Utilities
 	public static string GetTimeDisplayInMinsAndSecs(long duration)
 	{
 		string timeResult = "";
-		duration = duration / ValueConstants.SECONDS_IN_MILLIS;
+		duration = duration / ValueConstants.ONE_SEC_MILLI;
 		if (duration >= ValueConstants.MINUTE_IN_SECS)
 		{
 			int mins = (int)(duration / ValueConstants.MINUTE_IN_SECS);
@@ -1302,18 +1302,18 @@ class Utilities
 		return (DateTime.Now.Ticks - localTimeTicks) / TimeSpan.TicksPerMillisecond;
 	}
 
-	public static string GetLeftOverTimeDisplay(long countdownTimeInMilli, bool showFullCountdown, bool hideZero = false)
+	public static string GetLeftOverTimeDisplay(long countdownTimeInMilli, bool showFullCountdown = true, bool hideZero = false)
 	{
 		string timeText;
-		long secondsLeft = (countdownTimeInMilli/ ValueConstants.SECONDS_IN_MILLIS);
+		long secondsLeft = (countdownTimeInMilli/ ValueConstants.ONE_SEC_MILLI);
 		if (secondsLeft <= 0)
 		{
 			timeText = hideZero ? "00:00" : "00:00:00";
 		}
 		else if (showFullCountdown || secondsLeft <= 10800L)
 		{
-			int hours = (int)(secondsLeft / ValueConstants.HOUR_IN_SECS);
-			int remainingSecondsLeft = (int)(secondsLeft % ValueConstants.HOUR_IN_SECS);
+			int hours = (int)(secondsLeft / ValueConstants.ONE_HOUR);
+			int remainingSecondsLeft = (int)(secondsLeft % ValueConstants.ONE_HOUR);
 			int min = remainingSecondsLeft / ValueConstants.MINUTE_IN_SECS;
 			int second = remainingSecondsLeft % ValueConstants.MINUTE_IN_SECS;
 
@@ -1322,10 +1322,10 @@ class Utilities
 			string strSeconds = string.Concat((second < 10 ? "0" : ""), (second));
 			timeText = (((hours == 0) && hideZero ? "" : strHours + ":") + strMins + ":" + strSeconds);
 		}
-		else if (secondsLeft <= ValueConstants.DAY_IN_SECS)//24h window to display hours left
+		else if (secondsLeft <= ValueConstants.ONE_DAY)//24h window to display hours left
 		{
-			int hours = (int)(secondsLeft / ValueConstants.HOUR_IN_SECS);
-			if ((secondsLeft / ((float)ValueConstants.HOUR_IN_SECS)) > hours)
+			int hours = (int)(secondsLeft / ValueConstants.ONE_HOUR);
+			if ((secondsLeft / ((float)ValueConstants.ONE_HOUR)) > hours)
 			{
 				hours++;
 			}
@@ -1333,8 +1333,8 @@ class Utilities
 		}
 		else
 		{
-			int days = (int) (secondsLeft / ValueConstants.DAY_IN_SECS);
-			if ((secondsLeft / ((float) ValueConstants.DAY_IN_SECS)) > days)
+			int days = (int) (secondsLeft / ValueConstants.ONE_DAY);
+			if ((secondsLeft / ((float) ValueConstants.ONE_DAY)) > days)
 			{
 				days++;
 			}

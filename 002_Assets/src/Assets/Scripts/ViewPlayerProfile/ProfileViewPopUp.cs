@@ -220,7 +220,7 @@ public class ProfileViewPopUp : BasePopup {
                     xPosition += singleWidth;
                 }
 
-                categoryButtonList[0].SelectButton();
+                categoryButtonList[0].SelectButton(false);
             }
         }
 
@@ -229,7 +229,7 @@ public class ProfileViewPopUp : BasePopup {
 
     public void OnTournamentResultUpdate(TournamentResultUpdate resultUpdate) {
         foreach (TournamentPairing tp in tournamentGamesList) {
-            tp.OnResultUpdate(resultUpdate);
+            tp.OnResultUpdate(resultUpdate, "");
         }
     }
 
@@ -336,7 +336,7 @@ public class ProfileViewPopUp : BasePopup {
 		    volumeBar.SetVolume(volume);
         }
 
-		ImageHandler.Instance.DownloadProfilePic(playerID, fbId, profilePicType, profilePicture, addBackgroundToPic: true, setNativeSize: true);
+		ImageHandler.Instance.DownloadProfilePic(playerID, fbId, profilePicType, profilePicture, true);
 	}
 
     /// <summary>
@@ -497,7 +497,7 @@ public class ProfileViewPopUp : BasePopup {
             } else {
                 Dictionary<string, object> param = new Dictionary<string, object>();
                 param.Add("ChatGroupID", chatGroup.groupId);
-                Scene0Controller.SwitchScene(PopupType.Chat, param);
+                Scene0Controller.SwitchScene((short)GlobalData.Scenes.SCENE_INDEX_CHAT, param);
             }
 
             hidePopup();
@@ -520,7 +520,7 @@ public class ProfileViewPopUp : BasePopup {
         player.rating = rating;
         player.fbId = fbID;
         player.profilePicType = profilePicType;
-        BaseController.Instance.ShowCreateWarPopup(player: player);
+        BaseController.Instance.ShowCreateWarPopup(preselectOpponent: player);
     }
 
     void bottomBarButtonSelect(object button) {

@@ -27,7 +27,7 @@ public class CoachingViewPopup : BasePopup
     private Toggle Attending;
 
     private OnlineScheduleListItem savedData = null;
-    private long durationValue = GameConstants.AN_HOUR;
+    private long durationValue = ValueConstants.ONE_HOUR_MILLI;
 
     private const int BOTTOM_WITH_OPTOUT = 300;
     private const int BOTTOM_WITHOUT_OPTOUT = 100;
@@ -67,7 +67,7 @@ public class CoachingViewPopup : BasePopup
         titleText.text = "";
 
         setCurrentStartDate("");
-        setDuration(GameConstants.AN_HOUR);
+        setDuration(ValueConstants.ONE_HOUR_MILLI);
 
         clearOptoutList();
     }

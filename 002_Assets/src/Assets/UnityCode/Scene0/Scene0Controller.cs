@@ -1,7 +1,5 @@
-using Byn.Net;
 
 using CommonLib;
-using CommonLib.Network;
 using DG.Tweening;
 using Messages;
 using System;
@@ -10,14 +8,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.XR;
 using static CommonLib.CommonUtils;
 using static CommonLib.PlayerInfo;
 using VoxelBusters.NativePlugins;
 using UnityEngine.Networking;
-using VoxelBusters.CoreLibrary;
-using VoxelBusters.ReplayKit;
-using VoxelBusters.ReplayKit.NativePlugins;
 
 public class Scene0Controller : MonoBehaviour
 {
@@ -186,7 +180,7 @@ public class Scene0Controller : MonoBehaviour
                 playerInfo.mobile1 = value;
             }
             playerInfo.password = GlobalData.Instance.GetConfigValue("p");
-            playerInfo.loginType = LoginType.EMAIL_PASSWORD;
+            playerInfo.loginType = LoginType.EMAIL_LOGIN;
             loggedIn = true;
 
             GlobalData.Instance.RemoveConfigValue("u");
@@ -379,7 +373,7 @@ public class Scene0Controller : MonoBehaviour
             for (int index = gameRequestList.Count - 1; index >= 0; index--)
             {
                 BaseGameLink gameLink = gameRequestList[index];
-                if (gameLink.gameTemplate.gameSubVariation != (int)GameVariation.SPECTATE && gameLink.linkStatus < LinkStatus.COUNT_WON)
+                if (gameLink.gameTemplate.gameSubVariation != (int)MessageDataConstants.GameSubVariation.Challenge && gameLink.linkStatus < (int)MessageDataConstants.GameLinkStatus.Completed)
                 {
                     if (gameLink.teamAPlayers[0].playerId == PlayerInfo.Instance.playerId)
                     {

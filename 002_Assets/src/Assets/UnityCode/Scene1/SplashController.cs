@@ -59,7 +59,7 @@ public class SplashController : BaseController
 
         string identifier = "";
 
-        if (CommonLib.PlayerInfo.Instance.loginType == CommonLib.PlayerInfo.LoginType.EMAIL_PASSWORD)
+        if (CommonLib.PlayerInfo.Instance.loginType == CommonLib.PlayerInfo.LoginType.EMAIL_LOGIN)
         {
             if (CommonLib.PlayerInfo.Instance.email.Length > 0)
             {
@@ -85,17 +85,17 @@ public class SplashController : BaseController
 
             switch (CommonLib.PlayerInfo.Instance.loginType)
             {
-                case PlayerInfo.LoginType.FORM_FILL:
+                case PlayerInfo.LoginType.LOGGED_OUT:
                     {
                         Scene0Controller.SwitchScene((short)GlobalData.Scenes.SCENE_INDEX_LOGIN);
                     }
                     break;
-                case PlayerInfo.LoginType.EMAIL_PASSWORD:
+                case PlayerInfo.LoginType.EMAIL_LOGIN:
                     {
                         LoginHandler.Instance.StartLogin(false);
                     }
                     break;
-                case PlayerInfo.LoginType.FACEBOOK:
+                case PlayerInfo.LoginType.FB_LOGIN:
                     {
                         FBConnect.Instance.LoginWithFB("public_profile,email");
                     }

@@ -24,9 +24,9 @@ public class StudentQuestionRow : MonoBehaviour
     void Awake()
     {
         timeTakenValue.ShowFullCountDown = true;
-        timeTakenValue.Threshold = 4L * ValueConstants.MILLIS_PER_DAY; //4 days = 96 hours
+        timeTakenValue.Threshold = 4L * ValueConstants.ONE_DAY_MILLI; //4 days = 96 hours
         assignedValue.ShowFullCountDown = true;
-        assignedValue.Threshold = 4L * ValueConstants.MILLIS_PER_DAY; //4 days = 96 hours
+        assignedValue.Threshold = 4L * ValueConstants.ONE_DAY_MILLI; //4 days = 96 hours
     }
     
     public void SetData(CourseQuestionListItem listItem)

@@ -6,6 +6,7 @@ using Messages;
 using System.Collections.Generic;
 using System;
 
+namespace Messages {
 public class SocketMessageParser : MonoBehaviour {
     private static SocketMessageParser instance;
 
@@ -793,4 +794,5 @@ public class SocketMessageParser : MonoBehaviour {
     private void showLog (string message) {
         Debug.Log (CLASSNAME + " : " + message);
     }
+}
 }

@@ -33,7 +33,7 @@ public class PuzzleLinkPrefab : MonoBehaviour
     private PlayerViewNonGame puzzleOwner;
     private PuzzleLink puzzleLinkMessage;
     private bool isAnimating;
-    public void SetPuzzleLink(PuzzleLink puzzleLinkMessage, bool animateShrink)
+    public void SetPuzzleLink(PuzzleLink puzzleLinkMessage, bool animateShrink = false)
     {
         this.puzzleLinkMessage = puzzleLinkMessage;
         panelSize = GetComponent<RectTransform>().sizeDelta;

@@ -375,7 +375,7 @@ public class BaseGameViewHandler
                 PGNLinkData pgnLinkData = new PGNLinkData();
                 pgnLinkData.CreatePGNLinkData(GameTableController.Instance.GameType, GlobalData.Instance.GetStoredSocketMessage<BoardSetup>(), tournamentGameInfo,
                                               GlobalData.Instance.GetStoredSocketMessage<PlayerList>(), gameEndMessage, Board.Instance.MoveList, gameEndMessage.moveTimeList,
-                                              GameTableController.Instance.IsOnlineCoaching ? PGNLinkData.NodeVisitState.NotVisited : PGNLinkData.NodeVisitState.Visited);
+                                              GameTableController.Instance.IsOnlineCoaching ? PGNLinkData.NodeVisitState.NotVisited : PGNLinkData.NodeVisitState.VisitedForCoaches);
                 GameData.Instance.CurrentPGN = pgnLinkData;
             }
             GameTableController.Instance.OnPGNData(GameData.Instance.CurrentPGN);

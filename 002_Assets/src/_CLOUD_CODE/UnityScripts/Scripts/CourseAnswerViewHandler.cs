@@ -33,7 +33,7 @@ public class CourseAnswerViewHandler : BaseGameViewHandler
         }
         Board.Instance.EnableMarkSquaresButton = false;
         Board.Instance.RotateBoard = question.rotateBoard;
-        Board.Instance.ShowTimeElapsed(question.questionItem.mySolution.timeTaken);
+        Board.Instance.ShowTimeElapsed(question.questionItem.mySolution.timeTaken, 0, 0);
 
         if (question.questionItem.type != (int)CourseQuestionType.Analysis)
         {
@@ -149,7 +149,7 @@ public class CourseAnswerViewHandler : BaseGameViewHandler
     {
         if (question.questionItem.type == (int)CourseQuestionType.IdentifyBoardAfterMoves)
         {
-            Board.Instance.ValidateMoveResponse(moveResponse.bestMove, true);
+            Board.Instance.ValidateMoveResponse(moveResponse.bestMove, true, true);
         }
 
         if (window is PuzzleAnswerWindow)

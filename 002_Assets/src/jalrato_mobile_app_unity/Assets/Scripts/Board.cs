@@ -14,6 +14,12 @@ using DG.Tweening;
  */
 public class Board : MonoBehaviour
 {
+    public enum FenIndex
+    {
+        BOARD,
+        COLOR
+    }
+
     protected static Board instance;
     private const int PUZZLE_CREATOR_Y_POS = -360;
 
@@ -734,7 +740,7 @@ public class Board : MonoBehaviour
         }
     }
 
-    public string SetupInitialBoard(string initialFen, bool amIWhite, long gameTime, bool clearBoard = true, bool sendFenSetup = false)
+    public string SetupInitialBoard(string initialFen, bool amIWhite, long gameTime = 0, bool clearBoard = true, bool sendFenSetup = false)
     {
         string[] splitStr = initialFen.Split(ValueConstants.SPACE_SPLIT_OPTION, System.StringSplitOptions.RemoveEmptyEntries);
         if (splitStr.Length > 0)
@@ -1424,7 +1430,7 @@ public class Board : MonoBehaviour
             solvedPlayer = solvePlayer;
             puzzleSolveStatus.text = "";
             //if question is of type video then dont have puzzle score
-            if (questionType != MessageDataConstants.CourseQuestionType.NO_PUZZLE && questionType != MessageDataConstants.CourseQuestionType.Video)
+            if (questionType != MessageDataConstants.CourseQuestionType.None && questionType != MessageDataConstants.CourseQuestionType.Video)
             {
                 puzzleSolveStatus.text = "Score = " + solvedPlayer.myScore + "\n";
             }

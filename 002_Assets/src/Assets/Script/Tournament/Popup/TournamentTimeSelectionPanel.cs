@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Models;
 using UnityEngine.EventSystems;
 using CommonLib;
 using System.Collections.Generic;
@@ -158,7 +157,7 @@ public class TournamentTimeSelectionPanel : MonoBehaviour {
                         long duration = gameTime.durationList[k];
                         long increment = gameTime.incrementList[k];
                         string stringTemp = "";
-                        if (currentGameSubVariation == Constants.SubVariation.DAILY) {
+                        if (currentGameSubVariation == (int)Messages.MessageDataConstants.GameSubVariation.DailyChess) {
                             duration = duration / 1000 / 86400;
                             stringTemp = duration + " Day" + (duration > 1 ? "s" : "");
                             dailyTimeList.Add(stringTemp);
@@ -239,9 +238,9 @@ public class TournamentTimeSelectionPanel : MonoBehaviour {
         int gameTimeListCount = gameTimeList.Count;
         for (int i = 0; i < gameSubVariationListCount; i++) {
             int currentGameSubVariation = gameSubVariationList[i];
-            if (isDailyChess && currentGameSubVariation != Constants.SubVariation.DAILY) {
+            if (isDailyChess && currentGameSubVariation != (int)Messages.MessageDataConstants.GameSubVariation.DailyChess) {
                 continue;
-            } else if (!isDailyChess && currentGameSubVariation == Constants.SubVariation.DAILY) {
+            } else if (!isDailyChess && currentGameSubVariation == (int)Messages.MessageDataConstants.GameSubVariation.DailyChess) {
                 continue;
             }
             for (int j = 0; j < gameTimeListCount; j++) {
@@ -285,7 +284,7 @@ public class TournamentTimeSelectionPanel : MonoBehaviour {
         } else if (selectedDuration < 86400000) {
             selectedSubVariation = 4;
         } else {
-            selectedSubVariation = Constants.SubVariation.DAILY;
+            selectedSubVariation = (int)Messages.MessageDataConstants.GameSubVariation.DailyChess;
         }
 
         if (onTimeChangeCallback != null) {

@@ -51,7 +51,7 @@ public class ParticipantsPanel : MonoBehaviour {
         List<long> playersWhoCompletedCourse = null;
         if (selectedBatch != null) {
             playersWhoCompletedCourse = new List<long>();
-            List<BasePlayer> members = selectedBatch.membersList;
+            List<PlayerChat> members = selectedBatch.membersList;
             foreach (BasePlayer student in members) {
                 playersWhoCompletedCourse.Add(student.playerId);
             }

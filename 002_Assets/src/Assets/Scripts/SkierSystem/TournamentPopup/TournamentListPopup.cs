@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Messages;
-using RTLTMPro;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -13,6 +13,15 @@ public class GlobalData
 
     private static readonly GlobalData instance;
 
+    public enum Scenes
+    {
+        SCENE_INDEX_PRELOAD = 0,
+        SCENE_INDEX_SPLASH = 1,
+        SCENE_INDEX_LOGIN = 2,
+        SCENE_INDEX_LOBBY = 3,
+        SCENE_INDEX_CHAT = 4,
+    }
+
     private GlobalData()
     {
         currentConfig = new Dictionary<string, string>();

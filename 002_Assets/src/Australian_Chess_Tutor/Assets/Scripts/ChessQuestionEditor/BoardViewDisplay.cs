@@ -1,5 +1,6 @@
 using CommonLib;
 using DG.Tweening;
+using Messages;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,5 @@
 using CommonLib;
+using Messages;
 using System.Collections.Generic;
 using UnityEngine;
 

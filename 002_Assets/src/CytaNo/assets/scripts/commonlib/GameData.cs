@@ -70,7 +70,7 @@ public class GameData {
 		int count = puzzleLinkList.Count;
 		for (int i = 0; i < count; i++)
 		{
-			if (puzzleLinkList[i].status == (int)PuzzleStatus.POSTED && puzzleLinkList[i].puzzle.owner.playerId != PlayerInfo.Instance.playerId)
+			if (puzzleLinkList[i].status == (int)Messages.MessageDataConstants.PuzzleStatus.Open && puzzleLinkList[i].puzzle.owner.playerId != PlayerInfo.Instance.playerId)
 			{
 				result++;
 			}

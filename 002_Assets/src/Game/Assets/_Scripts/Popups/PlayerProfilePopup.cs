@@ -820,7 +820,7 @@ public class PlayerProfilePopup : BasePopup {
 	{
 		if (uploadedPic != null)
 		{
-			ImageHandler.Instance.UploadImage(uploadedPic, myOldProfile.playerId);
+			ImageHandler.Instance.UploadImage(uploadedPic, myOldProfile.playerId, false);
 			InformationPopup informationPopup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer2);
 			informationPopup.SetMessage("Photo Validation", "Your photo will be validated and will be visible to all within 24hrs.", "Okay");
 			informationPopup.showPopup();

@@ -1,4 +1,3 @@
-using ChessForFriends.GameBoard;
 using CommonLib;
 using UnityEngine;
 using UnityEngine.UI;

@@ -50,7 +50,7 @@ public class CoachingPlayerView : BasePlayerView
                     coachingID = GameTableController.Instance.CoachingID,
                     raisedHandUser = PlayerID,
                     raiseStatus = false
-                });
+                }, false);
             }
 
             if (transform.localScale.x > 1)

@@ -1,3 +1,4 @@
+using CommonLib;
 using UnityEngine;
 using UnityEngine.UI;
 using Messages;

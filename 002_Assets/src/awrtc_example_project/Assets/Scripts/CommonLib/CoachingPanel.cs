@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Messages;
 using CommonLib;
 using DG.Tweening;
-using CommonLib.Navigation;
 public class CoachingPanel : MonoBehaviour
 {
     [SerializeField]
@@ -305,7 +304,7 @@ public class CoachingPanel : MonoBehaviour
 
         MessageHandler.Instance.SendMessage(raiseHandReq);
 
-        GameTableController.Instance.OnRaiseHand(raiseHandReq);
+        GameTableController.Instance.OnRaiseHand(raiseHandReq, false);
     }
 
     public void OnRaiseHandRequest(int count)
@@ -337,7 +336,7 @@ public class CoachingPanel : MonoBehaviour
     public void OnUploadClick()
     {
         AudioObject.Instance.PlayButtonClick();
-        GameTableController.Instance.ShowUploadGamesMenuPopup();
+        GameTableController.Instance.ShowUploadGamesMenuPopup(true);
     }
 
     public void OnAssignClick()

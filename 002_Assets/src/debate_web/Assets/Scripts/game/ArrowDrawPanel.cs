@@ -247,7 +247,7 @@ public class ArrowDrawPanel : MonoBehaviour
         {
             DeleteArrowPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<DeleteArrowPopup>(PopupLayer.Instance.Layer2);
             popup.SetData(arrows);
-            popup.SlidePopup(PopupUI.PopupPosition.Bottom);
+            popup.SlidePopup(BasePopup.SLIDE_FROM_BOTTOM);
             popup.showPopup();
         }
         else

@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 using UnityEngine.Networking;
 using UnityEngine;
 using UnityEngine.UI;
-using VacuumShaders.ResizePro;
 using DG.Tweening;
 
 public class ImageCropper : BasePopup

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using CommonLib;
-using DanielLochner.Assets.SimpleScrollSnap;
 using Messages;
 using UnityEngine;
 using UnityEngine.UI;
@@ -129,7 +128,7 @@ public class PairingPopup : BasePopup
 				}
 			}
 
-			tournamentPairing.RefreshView(category);
+			tournamentPairing.RefreshView(category, "");
 		});
 		popup.showPopup();
 	}

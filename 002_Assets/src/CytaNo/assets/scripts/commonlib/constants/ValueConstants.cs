@@ -11,6 +11,7 @@ class ValueConstants
 	public const long ONE_MIN_MILLI = ONE_MIN * ONE_SEC_MILLI;
 	public const long ONE_HOUR_MILLI = ONE_HOUR * ONE_SEC_MILLI;
 	public const long ONE_DAY_MILLI = ONE_DAY * ONE_SEC_MILLI;
+	public const int MINUTE_IN_SECS = (int)ONE_MIN;
 
 	public const int EVTEFEN_ORGANISER_ID = 0;
 	public const int GLOBAL_INSTITUTION_ID = 0;
@@ -30,6 +31,7 @@ class ValueConstants
 
 	public const string WHITE_TEXT = "White";
 	public const string BLACK_TEXT = "Black";
+	public const string WHITE_COLOR = "w";
 	
 	public static readonly List<string> GAME_VARIATIONS_LIST = new List<string>() { STANDARD_GAME, CHESS_960 };
 

@@ -1,5 +1,6 @@
 using Messages;
 using System.Collections.Generic;
+using CommonLib;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -127,7 +127,7 @@ public class SQLConnection : MonoBehaviour {
             return null;
         }
 
-        string subQuery = "(SELECT * FROM CompletedGamesTable WHERE InstitutionId IN (" + GlobalData.Instance.CurrentInstitutionID + ", "+SQLiteConstants.DEFAULT_INSTITUTIONID+") ORDER BY completedTime DESC LIMIT 30)";
+        string subQuery = "(SELECT * FROM CompletedGamesTable WHERE InstitutionId IN (" + GlobalData.Instance.CurrentInstitutionID + ", "+ValueConstants.GLOBAL_INSTITUTION_ID+") ORDER BY completedTime DESC LIMIT 30)";
 
         string query = "SELECT message FROM " + subQuery + " ORDER BY completedTime ASC;";
 
@@ -171,7 +171,7 @@ public class SQLConnection : MonoBehaviour {
             }
         }
 
-        int institutionId = chatGroup.isSingleUser ? SQLiteConstants.DEFAULT_INSTITUTIONID : chatGroup.institutionId;
+        int institutionId = chatGroup.isSingleUser ? ValueConstants.GLOBAL_INSTITUTION_ID : chatGroup.institutionId;
 
         ChatGroupsTable groupMessageTable = new ChatGroupsTable () {
             id = chatGroup.groupId,
@@ -215,7 +215,7 @@ public class SQLConnection : MonoBehaviour {
         if (institutionId > 0) {
             query += "id="+GlobalData.Instance.CurrentInstitution.defaultGroupId;
         }
-        else if (institutionId == SQLiteConstants.DEFAULT_INSTITUTIONID){
+        else if (institutionId == ValueConstants.GLOBAL_INSTITUTION_ID){
             query += "RecepientId > 0 ";
         }
 
@@ -259,12 +259,12 @@ public class SQLConnection : MonoBehaviour {
         }
         string query = "SELECT message FROM ChatGroupsTable";
         bool whereFound = false;
-        if (userGroupType != SQLiteConstants.UserGroupType.All) {
+        if (userGroupType != SQLiteConstants.UserGroupType.AllGroups) {
             query += " WHERE RecepientId" + ((userGroupType == SQLiteConstants.UserGroupType.OnlySingleUserGroup) ? ">" : "<=") + " 0 ";
             whereFound = true;
         }
         if (institutionId > -1) {
-            query += (whereFound ? " AND " : " WHERE ") + "InstitutionId IN (" + institutionId + "," + SQLiteConstants.DEFAULT_INSTITUTIONID + ");";
+            query += (whereFound ? " AND " : " WHERE ") + "InstitutionId IN (" + institutionId + "," + ValueConstants.GLOBAL_INSTITUTION_ID + ");";
         } else {
             query += ";";
         }
@@ -363,7 +363,7 @@ public class SQLConnection : MonoBehaviour {
             List<long> addedIDsList = new List<long> ();
             
             for(int i =0;i < size;i++) {
-                if(singleChats[i].chatType != SQLiteConstants.SINGLE_CHAT_TYPE_WAR) {
+                if(singleChats[i].chatType != MessageDataConstants.ChatType.GameLink) {
                     queryBuilt = true;
                     trackQuery += singleChats[i].chatId +",";
                 }
@@ -378,12 +378,12 @@ public class SQLConnection : MonoBehaviour {
             }
             List<SingleChatsTable> insertedList = new List<SingleChatsTable>();
             for(int i =0;i < size;i++) {
-                if(singleChats[i].chatType == SQLiteConstants.SINGLE_CHAT_TYPE_WAR) {
+                if(singleChats[i].chatType == MessageDataConstants.ChatType.GameLink) {
                     gameLinkChats.Add(singleChats[i]);
                 } else {
                     if (!addedIDsList.Contains(singleChats[i].chatId)) {
                         string messageValue = Convert.ToBase64String(Encoding.UTF8.GetBytes(singleChats[i].toJSON()));
-                        int hasRead = (singleChats[i].chatType == SQLiteConstants.SINGLE_CHAT_TYPE_WAR || ((BaseController.Instance is ChatController) && ChatController.Instance.CurrentChatGroup != null && ChatController.Instance.CurrentChatGroup.groupId == singleChats[i].groupId)) ? 1 : 0;
+                        int hasRead = (singleChats[i].chatType == MessageDataConstants.ChatType.GameLink || ((BaseController.Instance is ChatController) && ChatController.Instance.CurrentChatGroup != null && ChatController.Instance.CurrentChatGroup.groupId == singleChats[i].groupId)) ? 1 : 0;
                         insertedList.Add (new SingleChatsTable () {
                             id = singleChats[i].chatId,
                                 GroupID = singleChats[i].groupId,
@@ -415,7 +415,7 @@ public class SQLConnection : MonoBehaviour {
         if (connection == null) {
             return;
         }
-        if (singleChat.chatType == SQLiteConstants.SINGLE_CHAT_TYPE_WAR) {
+        if (singleChat.chatType == MessageDataConstants.ChatType.GameLink) {
             if(singleChat.gameLink != null) {
             if(singleChat.gameLink.runningBoardId == 38162) Debug.Log("Printing "+singleChat.toJSON());
                     if(singleChat.gameLink.linkStatus >=4) {
@@ -434,7 +434,7 @@ public class SQLConnection : MonoBehaviour {
 
         try {
             string messageValue = Convert.ToBase64String (Encoding.UTF8.GetBytes (singleChat.toJSON ()));
-            int hasRead = (singleChat.chatType == SQLiteConstants.SINGLE_CHAT_TYPE_WAR || ((BaseController.Instance is ChatController) && ChatController.Instance.CurrentChatGroup != null && ChatController.Instance.CurrentChatGroup.groupId == singleChat.groupId)) ? 1 : 0;
+            int hasRead = (singleChat.chatType == MessageDataConstants.ChatType.GameLink || ((BaseController.Instance is ChatController) && ChatController.Instance.CurrentChatGroup != null && ChatController.Instance.CurrentChatGroup.groupId == singleChat.groupId)) ? 1 : 0;
             connection.InsertOrReplace (new SingleChatsTable () {
                 id = singleChat.chatId,
                     GroupID = singleChat.groupId,
@@ -514,7 +514,7 @@ public class SQLConnection : MonoBehaviour {
         if (connection == null) {
             return 0;
         }
-        string query = "SELECT HasRead FROM SingleChatsTable WHERE HasRead=0  AND InstitutionId IN (" + GlobalData.Instance.CurrentInstitutionID + ", " + SQLiteConstants.DEFAULT_INSTITUTIONID + ")";
+        string query = "SELECT HasRead FROM SingleChatsTable WHERE HasRead=0  AND InstitutionId IN (" + GlobalData.Instance.CurrentInstitutionID + ", " + ValueConstants.GLOBAL_INSTITUTION_ID + ")";
         if (groupId > 0) {
             query += " AND GroupID=" + groupId;
         }
@@ -566,7 +566,7 @@ public class SQLConnection : MonoBehaviour {
         try {
             foreach (SingleChatsTable messageTable in messageTableList) {
                 SingleChat singleChat = SocketMessageParser.GetMessage<SingleChat> (Encoding.UTF8.GetString (Convert.FromBase64String (messageTable.message)));
-                if(singleChat.chatType != SQLiteConstants.SINGLE_CHAT_TYPE_WAR || (singleChat.gameLink != null && singleChat.gameLink.linkStatus < 4)) {
+                if(singleChat.chatType != MessageDataConstants.ChatType.GameLink || (singleChat.gameLink != null && singleChat.gameLink.linkStatus < 4)) {
                     chatList.Insert (0, singleChat);
                 }
             }
@@ -583,7 +583,7 @@ public class SQLConnection : MonoBehaviour {
         if (connection == null) {
             return returnValue;
         }
-        string query = "SELECT message FROM SingleChatsTable WHERE ChatType="+SQLiteConstants.SINGLE_CHAT_TYPE_WAR+";";
+        string query = "SELECT message FROM SingleChatsTable WHERE ChatType="+MessageDataConstants.ChatType.GameLink+";";
         
         List<SingleChatsTable> messageTableList = connection.Query<SingleChatsTable> (query);
         try {
@@ -608,7 +608,7 @@ public class SQLConnection : MonoBehaviour {
         if (connection == null) {
             return chatList;
         }
-        string query = "SELECT message FROM SingleChatsTable WHERE ChatType="+SQLiteConstants.SINGLE_CHAT_TYPE_WAR+" AND InstitutionId IN ("+GlobalData.Instance.CurrentInstitutionID+","+ SQLiteConstants.DEFAULT_INSTITUTIONID + ");";
+        string query = "SELECT message FROM SingleChatsTable WHERE ChatType="+MessageDataConstants.ChatType.GameLink+" AND InstitutionId IN ("+GlobalData.Instance.CurrentInstitutionID+","+ ValueConstants.GLOBAL_INSTITUTION_ID + ");";
         
         List<SingleChatsTable> messageTableList = connection.Query<SingleChatsTable> (query);
         try {
@@ -633,7 +633,7 @@ public class SQLConnection : MonoBehaviour {
         if (connection == null) {
             return chatList;
         }
-        string query = "SELECT message FROM SingleChatsTable WHERE ChatType="+SQLiteConstants.SINGLE_CHAT_TYPE_WAR+" AND InstitutionId IN ("+GlobalData.Instance.CurrentInstitutionID+","+ SQLiteConstants.DEFAULT_INSTITUTIONID + ");";
+        string query = "SELECT message FROM SingleChatsTable WHERE ChatType="+MessageDataConstants.ChatType.GameLink+" AND InstitutionId IN ("+GlobalData.Instance.CurrentInstitutionID+","+ ValueConstants.GLOBAL_INSTITUTION_ID + ");";
         
         List<SingleChatsTable> messageTableList = connection.Query<SingleChatsTable> (query);
         try {

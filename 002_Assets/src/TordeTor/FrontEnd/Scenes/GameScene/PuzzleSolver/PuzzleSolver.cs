@@ -7,6 +7,11 @@ using UnityEngine.UI;
 
 public class PuzzleSolver : MonoBehaviour
 {
+    public enum PuzzleMode
+    {
+        CoursePuzzle = 2
+    }
+
     private static PuzzleSolver instance;
 
     [SerializeField] private RectTransform myTransform;

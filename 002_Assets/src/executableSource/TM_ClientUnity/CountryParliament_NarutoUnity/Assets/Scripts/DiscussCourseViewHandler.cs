@@ -27,8 +27,8 @@ public class DiscussCourseViewHandler : TeamGameViewHandler
             if (courseResponse.question.sharedBatches.Contains(chatGroup.groupId))
                 assignedChatGroupList.Add(chatGroup);
         }
-        bool isDiscussCourseChat = courseResponse.question.questionItem.type == (int)DiscussCourseQuestionType.RECORD_CHAT_AUDIO;
-        bool isTheoryCourse = courseResponse.question.questionItem.type == (int)DiscussCourseQuestionType.THEORY;
+        bool isDiscussCourseChat = courseResponse.question.questionItem.type == (int)MessageDataConstants.CourseQuestionType.Video;
+        bool isTheoryCourse = courseResponse.question.questionItem.type == (int)MessageDataConstants.CourseQuestionType.Theory;
         if (!isDiscussCourseChat)
         {
             base.CreateOtherPeripherals();
@@ -114,7 +114,7 @@ public class DiscussCourseViewHandler : TeamGameViewHandler
             }
         }
         
-        if (courseResponse.question.questionItem.type == (int)DiscussCourseQuestionType.RECORD_CHAT_AUDIO)//Chat section type
+        if (courseResponse.question.questionItem.type == (int)MessageDataConstants.CourseQuestionType.Video)//Chat section type
         {
             GameTableController.Instance.SetSingleFullScreenBG();
             Board.Instance.SetBoardPosition(0,0);
@@ -129,14 +129,14 @@ public class DiscussCourseViewHandler : TeamGameViewHandler
             }
             Board.Instance.EnableMarkSquaresButton = false;
             Board.Instance.RotateBoard = question.rotateBoard;
-            Board.Instance.AlwaysDisableBoard = question.questionItem.type < (int)DiscussCourseQuestionType.SOLVE_ONLINE_PROMOTED;
+            Board.Instance.AlwaysDisableBoard = question.questionItem.type < (int)MessageDataConstants.CourseQuestionType.MoveSingleSide;
             Board.Instance.DisabledBoardAlpha(0);
             Scene0Controller.Instance.CallAfterDelay(0.1f, () => {
                 Board.Instance.IsBoardSquareSelection = false;
                 Board.Instance.SelectSquares(question.courseSelectedSquare);
                 Board.Instance.DrawArrows(question.arrowList);
             });
-            if (courseResponse.question.questionItem.type == (int)DiscussCourseQuestionType.IDENTIFY_CHESSMEN)
+            if (courseResponse.question.questionItem.type == (int)MessageDataConstants.CourseQuestionType.IdentifyChessmen)
             {
                 Board.Instance.SetIdentifyChessmen(courseResponse.question.answerList[0].moveNotations);
             }
@@ -211,7 +211,7 @@ public class DiscussCourseViewHandler : TeamGameViewHandler
     public override void ShowPuzzleParticipantsPopup()
     {
         PuzzleParticipantsPopup participantsPopup = PrefabHandler.Instance.getSingleTonPrefabs<PuzzleParticipantsPopup>(PopupLayer.Instance.Layer2);
-        participantsPopup.SlidePopup();
+        participantsPopup.SlidePopup(BasePopup.SLIDE_FROM_BOTTOM);
         participantsPopup.showPopup();
         participantsPopup.SetData(courseResponse.participants, puzzleRatingCalculation, (MessageDataConstants.CourseQuestionType)courseResponse.question.questionItem.type, selectedBatch, assignedChatGroupList, onBatchChange);
     }

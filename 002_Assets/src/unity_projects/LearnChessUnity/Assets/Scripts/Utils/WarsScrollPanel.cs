@@ -166,17 +166,17 @@ public class WarsScrollPanel : MonoBehaviour
 
                     if (warList[i].SetGameLink(gameLink) || warsListType != MessageDataConstants.WarsListType.WarRequests)
                     {
-                        warList[i].ExpandMe();
+                        warList[i].ExpandMe(true);
                         warList[i].transform.SetAsFirstSibling();
                     }
                     else
                     {
-                        warList[i].ShrinkMe();
+                        warList[i].ShrinkMe(true);
                     }
                 }
                 else
                 {
-                    warList[i].ShrinkMe();
+                    warList[i].ShrinkMe(true);
                 }
 
                 foundMatch = true;
@@ -388,7 +388,7 @@ public class WarsScrollPanel : MonoBehaviour
 
     private bool canShowLink(BaseGameLink gameLink)
     {
-        if(gameLink.linkStatus > (int)GameLinkStatus.Completed){
+        if(gameLink.linkStatus > (int)MessageDataConstants.GameLinkStatus.Completed){
             return false;
         }
         bool isShowable = false;
@@ -420,16 +420,16 @@ public class WarsScrollPanel : MonoBehaviour
         switch (warsListType)
         {
             case MessageDataConstants.WarsListType.MyRunningWars:
-                isShowable = (isCreatedByMe && (gameLink.linkStatus == (int)GameLinkStatus.Running || gameLink.linkStatus == (int)GameLinkStatus.Paused));
+                isShowable = (isCreatedByMe && (gameLink.linkStatus == (int)MessageDataConstants.GameLinkStatus.RegClosed || gameLink.linkStatus == (int)MessageDataConstants.GameLinkStatus.GameStarted));
                 break;
             case MessageDataConstants.WarsListType.MyWarsHistory:
-                isShowable = (isCreatedByMe && gameLink.linkStatus == (int)GameLinkStatus.Completed);
+                isShowable = (isCreatedByMe && gameLink.linkStatus == (int)MessageDataConstants.GameLinkStatus.Completed);
                 break;
             case MessageDataConstants.WarsListType.OtherRunningWars:
-                isShowable = (!isCreatedByMe && (gameLink.linkStatus == (int)GameLinkStatus.Running || gameLink.linkStatus == (int)GameLinkStatus.Paused));
+                isShowable = (!isCreatedByMe && (gameLink.linkStatus == (int)MessageDataConstants.GameLinkStatus.RegClosed || gameLink.linkStatus == (int)MessageDataConstants.GameLinkStatus.GameStarted));
                 break;
             case MessageDataConstants.WarsListType.WarRequests:
-                isShowable = gameLink.linkStatus < (int)GameLinkStatus.Paused;
+                isShowable = gameLink.linkStatus < (int)MessageDataConstants.GameLinkStatus.GameStarted;
                 break;
             case MessageDataConstants.WarsListType.UploadedWars:
                 isShowable = true;

@@ -16,7 +16,7 @@ public class CoachingListPopup : BasePopup
 	{
 		base.Awake();
 		emptyListHolder.SetActive(false);
-		if(PlayerInfo.Instance.userType == UserTypes.BasicPlayer)
+		if(PlayerInfo.Instance.userType == (int)MessageDataConstants.UserType.General)
 		{
 			createSessionButton.SetActive(false);
 			listHolderTransform.offsetMax = Vector2.zero;
@@ -110,7 +110,7 @@ public class CoachingListPopup : BasePopup
 		else
 		{
 			emptyListHolder.SetActive(true);
-			if(PlayerInfo.Instance.userType > UserTypes.BasicPlayer)
+			if(PlayerInfo.Instance.userType > (int)MessageDataConstants.UserType.General)
 			{
 				arrow.gameObject.SetActive(true);
 				emptyMessage.text = "You have not created any Online Coaching Session.\n\nTry creating a session.";

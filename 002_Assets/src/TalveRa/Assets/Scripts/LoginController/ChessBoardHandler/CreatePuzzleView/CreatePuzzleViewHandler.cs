@@ -122,12 +122,12 @@ public class CreatePuzzleViewHandler : BasePuzzleViewHandler
     
     public override void RecordMove(List<string[]> recordList)
     {
-        puzzleSolver.RecordMove(recordList);
+        puzzleSolver.RecordMove(recordList, false);
     }
 
     public override void AutoStopMovePlay()
     {
-        puzzleSolver.StopAllOtherVariations();
+        puzzleSolver.StopAllOtherVariations(null);
     }
 
     public override void OnTopRightMenuClick()

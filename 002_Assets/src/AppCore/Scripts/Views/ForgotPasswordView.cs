@@ -1,0 +1,50 @@
+using Messages;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Forgot Password screen of the Login scene: asks a temporary password for an Email Address.
+/// Created by LoginController, which switches it with LoginView and RegistrationView.
+/// </summary>
+public class ForgotPasswordView : MonoBehaviour
+{
+    [SerializeField]
+    private InputField email;
+
+    #region Button Clicks
+
+    /// <summary>
+    /// Raised when the Submit button is clicked: validates the email and sends the forgot password request.
+    /// </summary>
+    public void OnSubmitButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        // generally error starts with "Error"
+        string emailResult = Utilities.ValidateEmail(email.text);
+        if (emailResult.Length == 0 || emailResult.StartsWith("Error"))
+        {
+            InformationPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer1);
+            popup.ShowCloseButton = false;
+            popup.SetMessage(UserMessageConstants.ERROR, UserMessageConstants.INVALID_EMAIL, "Okay");
+            popup.SetCallback(popup.hidePopup, null);
+            popup.showPopup();
+            return;
+        }
+        email.text = emailResult;
+        // sending the request
+        ForgotPasswordRequest request = new ForgotPasswordRequest();
+        request.email = emailResult;
+        MessageHandler.Instance.SendMessage(request);
+    }
+
+    /// <summary>
+    /// Raised when the Back button is clicked: back to the login screen.
+    /// </summary>
+    public void OnBackButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        LoginController.Instance.ShowLoginView();
+    }
+
+    #endregion Button Clicks
+}

@@ -1,0 +1,102 @@
+using CommonLib;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Login screen of the Login scene: the user's Email Address or Mobile Number and password.
+/// Created by LoginController, which switches it with RegistrationView and ForgotPasswordView.
+/// </summary>
+public class LoginView : MonoBehaviour
+{
+    // email address or mobile number
+    [SerializeField]
+    private InputField loginId;
+    [SerializeField]
+    private InputField password;
+
+    #region Button Clicks
+
+    /// <summary>
+    /// Raised when the Login button is clicked: validates the fields and starts the login.
+    /// </summary>
+    public void OnLoginButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        string error = "";
+        // trimming the mobile number, generally error starts with "Error"
+        string loginIdResult = Utilities.ValidateLoginId(loginId.text);
+        if (loginIdResult.Length == 0)
+        {
+            error = UserMessageConstants.INVALID_EMAIL_MOBILE;
+        }
+        else if (loginIdResult.StartsWith("Error"))
+        {
+            error = loginIdResult.Substring("Error".Length);
+        }
+        else if (password.text.Length < ValueConstants.MINIMUM_PASSWORD_LENGTH)
+        {
+            error = UserMessageConstants.IMPROPER_PASSWORD;
+        }
+        if (error.Length > 0)
+        {
+            showError(UserMessageConstants.LOGIN_ERROR, error);
+            return;
+        }
+        // storing the login details
+        PlayerInfo playerInfo = PlayerInfo.Instance;
+        playerInfo.ClearData();
+        if (loginIdResult.Contains("@"))
+        {
+            playerInfo.email = loginIdResult;
+        }
+        else
+        {
+            playerInfo.mobile1 = loginIdResult;
+        }
+        playerInfo.password = password.text;
+        playerInfo.loginType = PlayerInfo.LoginType.EMAIL_LOGIN;
+        // starting the login
+        LoginHandler.Instance.StartLogin(true);
+    }
+
+    /// <summary>
+    /// Raised when the Register button is clicked.
+    /// </summary>
+    public void OnRegisterButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        LoginController.Instance.ShowRegistrationView();
+    }
+
+    /// <summary>
+    /// Raised when the Forgot Password button is clicked.
+    /// </summary>
+    public void OnForgotPasswordButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        LoginController.Instance.ShowForgotPasswordView();
+    }
+
+    /// <summary>
+    /// Raised when the Facebook button is clicked.
+    /// </summary>
+    public void OnFacebookButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        FBConnect.Instance.LoginWithFB("public_profile,email");
+    }
+
+    #endregion Button Clicks
+
+    /// <summary>
+    /// Shows the error in an information popup.
+    /// </summary>
+    private void showError(string header, string message)
+    {
+        InformationPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer1);
+        popup.ShowCloseButton = false;
+        popup.SetMessage(header, message, "Okay");
+        popup.SetCallback(popup.hidePopup, null);
+        popup.showPopup();
+    }
+}

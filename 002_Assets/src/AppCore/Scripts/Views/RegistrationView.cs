@@ -1,0 +1,94 @@
+using CommonLib;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Registration screen of the Login scene: a new account with an Email Address or Mobile Number and a password.
+/// Created by LoginController, which switches it with LoginView and ForgotPasswordView.
+/// </summary>
+public class RegistrationView : MonoBehaviour
+{
+    // email address or mobile number
+    [SerializeField]
+    private InputField loginId;
+    [SerializeField]
+    private InputField password;
+    [SerializeField]
+    private InputField confirmPassword;
+
+    #region Button Clicks
+
+    /// <summary>
+    /// Raised when the Register button is clicked: validates the fields and sends the registration.
+    /// </summary>
+    public void OnRegisterButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        string error = "";
+        // trimming the mobile number, generally error starts with "Error"
+        string loginIdResult = Utilities.ValidateLoginId(loginId.text);
+        if (loginIdResult.Length == 0)
+        {
+            error = UserMessageConstants.INVALID_EMAIL_MOBILE;
+        }
+        else if (loginIdResult.StartsWith("Error"))
+        {
+            error = loginIdResult.Substring("Error".Length);
+        }
+        else if (password.text.Length < ValueConstants.MINIMUM_PASSWORD_LENGTH)
+        {
+            error = UserMessageConstants.MINIMUM_PASSWORD_LENGTH_ERROR;
+        }
+        else if (!Utilities.ValidatePassword(password.text))
+        {
+            error = UserMessageConstants.PASSWORD_RULES;
+        }
+        else if (!password.text.Equals(confirmPassword.text))
+        {
+            error = UserMessageConstants.PASSWORD_MISMATCH;
+        }
+        if (error.Length > 0)
+        {
+            showError(UserMessageConstants.REGISTRATION_ERROR, error);
+            return;
+        }
+        // storing the registration details
+        PlayerInfo playerInfo = PlayerInfo.Instance;
+        playerInfo.ClearData();
+        if (loginIdResult.Contains("@"))
+        {
+            playerInfo.email = loginIdResult;
+        }
+        else
+        {
+            playerInfo.mobile1 = loginIdResult;
+        }
+        playerInfo.password = password.text;
+        playerInfo.loginType = PlayerInfo.LoginType.REGISTER;
+        // sending the registration (a login request that is not a login)
+        LoginHandler.Instance.StartLogin(true);
+    }
+
+    /// <summary>
+    /// Raised when the Login button is clicked: back to the login screen.
+    /// </summary>
+    public void OnLoginButton()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        LoginController.Instance.ShowLoginView();
+    }
+
+    #endregion Button Clicks
+
+    /// <summary>
+    /// Shows the error in an information popup.
+    /// </summary>
+    private void showError(string header, string message)
+    {
+        InformationPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer1);
+        popup.ShowCloseButton = false;
+        popup.SetMessage(header, message, "Okay");
+        popup.SetCallback(popup.hidePopup, null);
+        popup.showPopup();
+    }
+}

@@ -1,0 +1,3 @@
+public class StringConstants {
+	public const string BUTTON_OKAY = "Okay";
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Progress bar of the CustomVideoPlayer's video.
+/// </summary>
+public class VideoPlayerProgress : MonoBehaviour
+{
+}

@@ -1,0 +1,232 @@
+// Stand-in for the WebRTC Video Chat asset's call API (Byn.Awrtc: ICall, MediaConfig, NetworkConfig, the call events):
+// a device and network stand-in whose local video gives blank frames of a set size, and which never reaches a remote peer.
+using System;
+using System.Collections.Generic;
+
+namespace Byn.Awrtc
+{
+    public enum CallEventType
+    {
+        Invalid = 0,
+        WaitForIncomingCall = 1,
+        CallAccepted = 2,
+        CallEnded = 3,
+        FrameUpdate = 4,
+        Message = 5,
+        ConnectionFailed = 6,
+        ListeningFailed = 7,
+        ConfigurationComplete = 8,
+        ConfigurationFailed = 9,
+    }
+
+    public class CallEventArgs : EventArgs
+    {
+        public CallEventArgs(CallEventType type)
+        {
+            Type = type;
+        }
+
+        public CallEventType Type { get; private set; }
+    }
+
+    public class CallAcceptedEventArgs : CallEventArgs
+    {
+        public CallAcceptedEventArgs(ConnectionId connectionId) : base(CallEventType.CallAccepted)
+        {
+            ConnectionId = connectionId;
+        }
+
+        public ConnectionId ConnectionId { get; private set; }
+    }
+
+    public class CallEndedEventArgs : CallEventArgs
+    {
+        public CallEndedEventArgs(ConnectionId connectionId) : base(CallEventType.CallEnded)
+        {
+            ConnectionId = connectionId;
+        }
+
+        public ConnectionId ConnectionId { get; private set; }
+    }
+
+    public class ErrorEventArgs : CallEventArgs
+    {
+        public ErrorEventArgs(CallEventType type, string errorMessage) : base(type)
+        {
+            ErrorMessage = errorMessage;
+        }
+
+        public string ErrorMessage { get; private set; }
+    }
+
+    public class FrameUpdateEventArgs : CallEventArgs
+    {
+        public FrameUpdateEventArgs(ConnectionId connectionId, IFrame frame) : base(CallEventType.FrameUpdate)
+        {
+            ConnectionId = connectionId;
+            Frame = frame;
+        }
+
+        public ConnectionId ConnectionId { get; private set; }
+        public IFrame Frame { get; private set; }
+        public FramePixelFormat Format { get { return Frame.Format; } }
+        /// <summary>False for the local camera's frames; there is no remote peer here.</summary>
+        public bool IsRemote { get { return ConnectionId != ConnectionId.INVALID; } }
+    }
+
+    public delegate void CallEventHandler(object sender, CallEventArgs args);
+
+    public class MediaConfig
+    {
+        public bool Audio = true;
+        public bool Video = true;
+        public string VideoDeviceName = "";
+        public int? IdealWidth;
+        public int? IdealHeight;
+        public int? IdealFrameRate;
+        public FramePixelFormat Format = FramePixelFormat.ABGR;
+    }
+
+    public class IceServer
+    {
+        public IceServer(string url, string username = null, string credential = null)
+        {
+            Urls = new List<string> { url };
+            Username = username;
+            Credential = credential;
+        }
+
+        public List<string> Urls { get; private set; }
+        public string Username { get; private set; }
+        public string Credential { get; private set; }
+    }
+
+    public class NetworkConfig
+    {
+        public List<IceServer> IceServers = new List<IceServer>();
+        public string SignalingUrl;
+        public bool IsConference;
+    }
+
+    public interface ICall : IDisposable
+    {
+        event CallEventHandler CallEvent;
+        void Configure(MediaConfig config);
+        void Listen(string address);
+        void Call(string address);
+        void Update();
+        void SetMute(bool mute);
+        bool IsMute();
+        void SetVolume(double volume, ConnectionId remoteUserId);
+    }
+
+    /// <summary>
+    /// Events come out of <see cref="Update"/>, as the asset's do: after Configure, ConfigurationComplete and then a blank
+    /// local frame each Update while video is on; Listen waits for a caller who never comes; Call fails to connect.
+    /// </summary>
+    public class StandInCall : ICall
+    {
+        /// <summary>The local frame's size when the configuration asks for none.</summary>
+        public const int DefaultWidth = 640;
+        public const int DefaultHeight = 480;
+
+        private readonly Queue<CallEventArgs> pending = new Queue<CallEventArgs>();
+        private MediaConfig mediaConfig;
+        private BufferedFrame localFrame;
+        private bool mute;
+        private bool disposed;
+
+        public event CallEventHandler CallEvent;
+
+        public void Configure(MediaConfig config)
+        {
+            CheckNotDisposed();
+            mediaConfig = config;
+            localFrame = null;
+            if (config.Video)
+            {
+                int width = config.IdealWidth ?? DefaultWidth;
+                int height = config.IdealHeight ?? DefaultHeight;
+                localFrame = new BufferedFrame(BlankPixels(width, height), width, height, FramePixelFormat.ABGR, 0);
+            }
+            pending.Enqueue(new CallEventArgs(CallEventType.ConfigurationComplete));
+        }
+
+        public void Listen(string address)
+        {
+            CheckNotDisposed();
+            pending.Enqueue(new CallEventArgs(CallEventType.WaitForIncomingCall));
+        }
+
+        public void Call(string address)
+        {
+            CheckNotDisposed();
+            pending.Enqueue(new ErrorEventArgs(CallEventType.ConnectionFailed, "No remote peer at " + address));
+        }
+
+        public void Update()
+        {
+            if (disposed)
+            {
+                return;
+            }
+            while (pending.Count > 0)
+            {
+                Raise(pending.Dequeue());
+            }
+            if (localFrame != null)
+            {
+                Raise(new FrameUpdateEventArgs(ConnectionId.INVALID, localFrame));
+            }
+        }
+
+        public void SetMute(bool mute)
+        {
+            this.mute = mute;
+        }
+
+        public bool IsMute()
+        {
+            return mute;
+        }
+
+        public void SetVolume(double volume, ConnectionId remoteUserId)
+        {
+        }
+
+        public void Dispose()
+        {
+            disposed = true;
+            pending.Clear();
+            localFrame = null;
+        }
+
+        private void Raise(CallEventArgs args)
+        {
+            CallEventHandler handler = CallEvent;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+        }
+
+        private void CheckNotDisposed()
+        {
+            if (disposed)
+            {
+                throw new ObjectDisposedException(GetType().Name);
+            }
+        }
+
+        /// <summary>Opaque black, 4 bytes a pixel.</summary>
+        private static byte[] BlankPixels(int width, int height)
+        {
+            byte[] pixels = new byte[width * height * 4];
+            for (int i = 3; i < pixels.Length; i += 4)
+            {
+                pixels[i] = 255;
+            }
+            return pixels;
+        }
+    }
+}

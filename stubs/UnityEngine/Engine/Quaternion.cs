@@ -1,0 +1,107 @@
+// Stand-in for Unity's UnityEngine.Quaternion: rotations with Unity's Euler order (Z, then X, then Y).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Quaternion : IEquatable<Quaternion>
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        {
+            Vector3 n = axis.normalized;
+            double half = angle * Mathf.Deg2Rad * 0.5;
+            float s = (float)Math.Sin(half);
+            return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
+        }
+
+        public static Quaternion Euler(float x, float y, float z)
+        {
+            return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+        }
+
+        public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
+
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                float m12 = 2f * (y * z - w * x);
+                float ex, ey, ez;
+                if (Math.Abs(m12) < 0.99999f)
+                {
+                    ex = (float)Math.Asin(-m12);
+                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
+                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+                }
+                else
+                {
+                    ex = m12 < 0 ? Mathf.PI / 2f : -Mathf.PI / 2f;
+                    ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
+                    ez = 0f;
+                }
+                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
+            }
+            set { this = Euler(value); }
+        }
+
+        private static float Wrap(float degrees)
+        {
+            degrees = degrees % 360f + 0f;
+            if (degrees < 0f) degrees += 360f;
+            if (degrees >= 359.9999f) degrees = 0f;
+            return degrees;
+        }
+
+        public static Quaternion Inverse(Quaternion q)
+        {
+            float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
+            if (n == 0f) return identity;
+            return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
+        }
+
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Min(Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1f);
+            return dot > 0.999999f ? 0f : (float)(Math.Acos(dot) * 2.0 * Mathf.Rad2Deg);
+        }
+
+        public static Quaternion operator *(Quaternion a, Quaternion b)
+        {
+            return new Quaternion(
+                a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+                a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+                a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+                a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+        }
+
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            float x2 = q.x * 2f, y2 = q.y * 2f, z2 = q.z * 2f;
+            float xx = q.x * x2, yy = q.y * y2, zz = q.z * z2;
+            float xy = q.x * y2, xz = q.x * z2, yz = q.y * z2;
+            float wx = q.w * x2, wy = q.w * y2, wz = q.w * z2;
+            return new Vector3(
+                (1f - (yy + zz)) * v.x + (xy - wz) * v.y + (xz + wy) * v.z,
+                (xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
+                (xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
+        }
+
+        public static bool operator ==(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 0.999999f; }
+        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
+
+        public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
+        public override bool Equals(object other) { return other is Quaternion q && Equals(q); }
+        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
+        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w); }
+    }
+}
