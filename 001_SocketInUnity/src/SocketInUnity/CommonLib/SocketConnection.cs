@@ -51,7 +51,11 @@ namespace CommonLib
                 SocketAsyncEventArgs asyncArgs = new SocketAsyncEventArgs();
                 asyncArgs.RemoteEndPoint = new IPEndPoint(ipAddress, SocketUtils.Port);
                 asyncArgs.Completed += socketConnectComplete;
-				socket.ConnectAsync(asyncArgs);
+				if (!socket.ConnectAsync(asyncArgs))
+				{
+					// Completed at once: no Completed event is raised
+					socketConnectComplete(socket, asyncArgs);
+				}
             }
             catch (SocketException e)
             {

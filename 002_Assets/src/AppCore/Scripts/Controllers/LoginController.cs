@@ -72,6 +72,11 @@ public class LoginController : BaseController
     {
         ViewUtils.SlidePanels(panelList, forgotPasswordView.transform);
     }
+
+    public void OnForgotPasswordResponse(ForgotPasswordResponse response)
+    {
+        forgotPasswordView.OnForgotPasswordResponse(response);
+    }
     public override void OnBackButtonClicked()
     {
         if (registrationView.gameObject.activeSelf || forgotPasswordView.gameObject.activeSelf)

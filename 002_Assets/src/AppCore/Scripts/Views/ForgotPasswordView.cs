@@ -47,4 +47,20 @@ public class ForgotPasswordView : MonoBehaviour
     }
 
     #endregion Button Clicks
+
+    /// <summary>
+    /// Shows the server's answer: the temporary password was sent, or the email does not exist.
+    /// </summary>
+    public void OnForgotPasswordResponse(ForgotPasswordResponse response)
+    {
+        string message = response.success ? UserMessageConstants.FORGOT_PASSWORD_SUCCESS : UserMessageConstants.FORGOT_PASSWORD_ERROR;
+        InformationPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer1);
+        popup.SetMessage(response.success ? "" : UserMessageConstants.ERROR, message.Replace("<0>", email.text), "Okay");
+        popup.SetCallback(popup.hidePopup, null);
+        popup.showPopup();
+        if (response.success)
+        {
+            LoginController.Instance.ShowLoginView();
+        }
+    }
 }

@@ -112,6 +112,7 @@ public class LoginHandler {
 
         PlayerInfo playerInfo = PlayerInfo.Instance;
         playerInfo.playerId = response.playerId;
+        SQLConnection.Instance.OpenConnection (response.playerId);
         playerInfo.name = response.name;
         playerInfo.userType = response.userType;
         playerInfo.fbID = response.fbID;

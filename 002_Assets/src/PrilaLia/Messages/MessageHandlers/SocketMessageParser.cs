@@ -208,6 +208,10 @@ public class SocketMessageParser : MonoBehaviour {
         BaseController baseController = BaseController.Instance;
 
         switch (messageId) {
+            case 900002:
+                LoginController.Instance.OnForgotPasswordResponse (GetMessage<ForgotPasswordResponse> (payload));
+                break;
+
             case 1400001:
                 baseController.GameStartMessage (GetMessage<GameStart> (payload));
                 break;

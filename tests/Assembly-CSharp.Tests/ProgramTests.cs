@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using CommonLib;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AssemblyCSharp.Tests
+{
+    /// <summary>The game server stand-in, started once for the program's jobs: a process on 127.0.0.1.</summary>
+    public sealed class GameServerFixture : IDisposable
+    {
+        public readonly int Port;
+        public readonly Process Server;
+        public readonly ConcurrentQueue<string> Received = new ConcurrentQueue<string>();
+
+        public GameServerFixture()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string dll = typeof(GameServer.Program).Assembly.Location;
+            ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+            start.ArgumentList.Add(dll);
+            start.ArgumentList.Add(Port.ToString());
+            start.ArgumentList.Add(Path.Combine(Path.GetDirectoryName(dll), "data.json"));
+            Server = Process.Start(start);
+            Server.OutputDataReceived += (sender, e) => { if (e.Data != null) Received.Enqueue(e.Data); };
+            Server.BeginOutputReadLine();
+            Assert.True(TestSetup.WaitFor(() => !Received.IsEmpty, 20000), "the game server stand-in did not start");
+        }
+
+        public void Dispose()
+        {
+            Server.Kill();
+        }
+    }
+
+    /// <summary>The jobs, run from the program's start: the Host's scene list, the stand-in's frames, the server stand-in.</summary>
+    public class ProgramTests : IClassFixture<GameServerFixture>
+    {
+        private readonly GameServerFixture server;
+
+        public ProgramTests(GameServerFixture server)
+        {
+            this.server = server;
+        }
+
+        /// <summary>Starts the program anew, as a new process would: scene 0 with the launch data.</summary>
+        private void Start(string launchData = "")
+        {
+            SocketConnection.Instance.closeSocket();
+            StandIn.Reset();
+            PlayerPrefs.Reload();
+            PlayerInfo.Instance.ClearData();
+            GlobalData.Instance.SessionID = "na";
+            GlobalData.Instance.SetURLQuery("server=127.0.0.1&port=" + server.Port + launchData);
+            Host.Scenes.Register();
+            SceneManager.LoadScene(0);
+        }
+
+        private static bool RunUntil(Func<bool> done, int seconds = 15)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                StandIn.RunFrame();
+                Thread.Sleep(2);
+            }
+            return true;
+        }
+
+        private static void Do(string command)
+        {
+            Host.Program.Run(command, TextWriter.Null);
+        }
+
+        private static bool Shows(string text)
+        {
+            return Host.Program.Show().Contains(text);
+        }
+
+        private static bool InLobby()
+        {
+            return Object.FindObjectOfType<LobbyController>() != null && Object.FindObjectOfType<LobbyBottomButtons>() != null;
+        }
+
+        private void LogIn(string loginId, string password)
+        {
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null));
+            Do("type LoginView.loginId " + loginId);
+            Do("type LoginView.password " + password);
+            Do("click LoginView.OnLoginButton");
+        }
+
+        [Fact]
+        public void FirstStartShowsSplashThenLoginView()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start();
+            Assert.True(RunUntil(() => Object.FindObjectOfType<SplashController>() != null));
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null));
+            Assert.True(Object.FindObjectOfType<LoginController>() != null);
+            Assert.Null(Object.FindObjectOfType<RegistrationView>());
+            Assert.Contains("LoginView(Clone)", Host.Program.Show());
+        }
+
+        [Fact]
+        public void LoginOpensLobbySavesUserAndNextStartLogsInByItself()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start();
+            LogIn("alice@example.com", "alice123");
+            Assert.True(RunUntil(InLobby));
+            Assert.Equal(1, PlayerInfo.Instance.playerId);
+            Assert.Equal("Alice Coach", PlayerInfo.Instance.name);
+            Assert.Contains("alice@example.com", LocalStorageUtils.getStringValue("loggedInUser"));
+            // the message carries the player's id and session to the server
+            Assert.True(TestSetup.WaitFor(() => server.Received.ToArray().Length > 0 && Array.Exists(server.Received.ToArray(),
+                line => line.StartsWith("<- ") && line.Contains("\"playerId\":1,") && line.Contains("\"sessionId\":\"" + GlobalData.Instance.SessionID + "\""))));
+
+            Start();
+            Assert.True(RunUntil(InLobby));
+            Assert.Equal(1, PlayerInfo.Instance.playerId);
+            Assert.Null(Object.FindObjectOfType<LoginView>());
+        }
+
+        [Fact]
+        public void WrongPasswordShowsServersAnswerAndStaysLoggedOut()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start();
+            LogIn("bob@example.com", "wrongpass");
+            Assert.True(RunUntil(() => Shows("Incorrect Email Address or Password.")));
+            Assert.Equal(0, PlayerInfo.Instance.playerId);
+            Assert.False(LocalStorageUtils.hasEntry("loggedInUser"));
+            Assert.True(Object.FindObjectOfType<LoginView>() != null);
+        }
+
+        [Fact]
+        public void EmptyEmailShowsViewsMessageAndSendsNothing()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start();
+            LogIn("", "alice123");
+            Assert.True(RunUntil(() => Shows(UserMessageConstants.INVALID_EMAIL_MOBILE)));
+            Assert.False(SocketConnection.Instance.IsConnected);
+            Assert.False(LoginHandler.Instance.IsLoginRunning);
+        }
+
+        [Fact]
+        public void RegisterNewUserAndAskForForgottenPasswordShowServersAnswers()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start();
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null));
+            Do("click LoginView.OnForgotPasswordButton");
+            Do("type ForgotPasswordView.email carol@example.com");
+            Do("click ForgotPasswordView.OnSubmitButton");
+            Assert.True(RunUntil(() => Shows("A temporary password has been sent to\n'carol@example.com'")));
+            Do("click InformationPopup.hidePopup");
+
+            string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            Do("click LoginView.OnRegisterButton");
+            Do("type RegistrationView.loginId " + email);
+            Do("type RegistrationView.password secret12");
+            Do("type RegistrationView.confirmPassword secret12");
+            Do("click RegistrationView.OnRegisterButton");
+            Assert.True(RunUntil(InLobby));
+            Assert.Equal(email, PlayerInfo.Instance.email);
+            Assert.True(PlayerInfo.Instance.playerId > 3);
+        }
+
+        [Fact]
+        public void LaunchDataLogsInAtOnce()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&u=bob@example.com&p=bob12345");
+            Assert.True(RunUntil(InLobby));
+            Assert.Equal(2, PlayerInfo.Instance.playerId);
+            Assert.False(GlobalData.Instance.HasConfigValue("u"));
+        }
+
+        [Fact]
+        public void EscapeLeavesRegistrationViewAndAsksToLeaveLobby()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start();
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null));
+            Do("click LoginView.OnRegisterButton");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<RegistrationView>() != null && Object.FindObjectOfType<LoginView>() == null));
+            Do("key Escape");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null && Object.FindObjectOfType<RegistrationView>() == null));
+
+            Start("&u=carol@example.com&p=carol123");
+            Assert.True(RunUntil(InLobby));
+            Do("key Escape");
+            Assert.True(RunUntil(() => Shows("Exit Game")));
+            Assert.True(Object.FindObjectOfType<ConfirmationPopup>() != null);
+        }
+
+        [Fact]
+        public void UnansweredHeartbeatBringsConnectionDown()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(InLobby));
+            Process.Start("kill", "-STOP " + server.Server.Id).WaitForExit();
+            try
+            {
+                Assert.True(RunUntil(() => !SocketConnection.Instance.IsConnected, 30));
+            }
+            finally
+            {
+                Process.Start("kill", "-CONT " + server.Server.Id).WaitForExit();
+            }
+        }
+    }
+}
