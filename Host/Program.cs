@@ -21,6 +21,13 @@ namespace Host
     {
         public static void Main(string[] args)
         {
+            // The S3 bucket can't be had here: its local replacement, unless a setting points the client elsewhere.
+            if (Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3") == null)
+            {
+                LocalS3.LocalS3Server s3 = new LocalS3.LocalS3Server(Path.Combine(Application.persistentDataPath, "S3"), 0);
+                s3.Start();
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", s3.Endpoint);
+            }
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 

@@ -48,6 +48,7 @@ namespace Host
             Child<CommonSprites>(root);
             Child<AudioObject>(root);
             Child<DisconnectionView>(root);
+            Child<UnityEngine.EventSystems.EventSystem>(root);
         }
 
         private static void Controller<T>(string name) where T : Component

@@ -126,6 +126,8 @@ namespace AssemblyCSharp.Tests
             Assert.Equal(1, PlayerInfo.Instance.playerId);
             Assert.Equal("Alice Coach", PlayerInfo.Instance.name);
             Assert.Contains("alice@example.com", LocalStorageUtils.getStringValue("loggedInUser"));
+            Do("click MenuBar.OnMenuButtonClick");
+            Assert.True(RunUntil(() => Shows("profileText [Text: \"Alice Coach\"]")));
             // the message carries the player's id and session to the server
             Assert.True(TestSetup.WaitFor(() => server.Received.ToArray().Length > 0 && Array.Exists(server.Received.ToArray(),
                 line => line.StartsWith("<- ") && line.Contains("\"playerId\":1,") && line.Contains("\"sessionId\":\"" + GlobalData.Instance.SessionID + "\""))));
