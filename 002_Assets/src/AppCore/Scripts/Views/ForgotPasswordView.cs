@@ -23,11 +23,7 @@ public class ForgotPasswordView : MonoBehaviour
         string emailResult = Utilities.ValidateEmail(email.text);
         if (emailResult.Length == 0 || emailResult.StartsWith("Error"))
         {
-            InformationPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer1);
-            popup.ShowCloseButton = false;
-            popup.SetMessage(UserMessageConstants.ERROR, UserMessageConstants.INVALID_EMAIL, "Okay");
-            popup.SetCallback(popup.hidePopup, null);
-            popup.showPopup();
+            LoginView.ShowError(UserMessageConstants.ERROR, UserMessageConstants.INVALID_EMAIL);
             return;
         }
         email.text = emailResult;

@@ -39,24 +39,10 @@ public class LoginView : MonoBehaviour
         }
         if (error.Length > 0)
         {
-            showError(UserMessageConstants.LOGIN_ERROR, error);
+            ShowError(UserMessageConstants.LOGIN_ERROR, error);
             return;
         }
-        // storing the login details
-        PlayerInfo playerInfo = PlayerInfo.Instance;
-        playerInfo.ClearData();
-        if (loginIdResult.Contains("@"))
-        {
-            playerInfo.email = loginIdResult;
-        }
-        else
-        {
-            playerInfo.mobile1 = loginIdResult;
-        }
-        playerInfo.password = password.text;
-        playerInfo.loginType = PlayerInfo.LoginType.EMAIL_LOGIN;
-        // starting the login
-        LoginHandler.Instance.StartLogin(true);
+        StartLogin(loginIdResult, password.text, PlayerInfo.LoginType.EMAIL_LOGIN);
     }
 
     /// <summary>
@@ -89,9 +75,29 @@ public class LoginView : MonoBehaviour
     #endregion Button Clicks
 
     /// <summary>
+    /// Stores the login details in PlayerInfo and starts the login (or, for REGISTER, the registration).
+    /// </summary>
+    public static void StartLogin(string loginIdResult, string password, PlayerInfo.LoginType loginType)
+    {
+        PlayerInfo playerInfo = PlayerInfo.Instance;
+        playerInfo.ClearData();
+        if (loginIdResult.Contains("@"))
+        {
+            playerInfo.email = loginIdResult;
+        }
+        else
+        {
+            playerInfo.mobile1 = loginIdResult;
+        }
+        playerInfo.password = password;
+        playerInfo.loginType = loginType;
+        LoginHandler.Instance.StartLogin(true);
+    }
+
+    /// <summary>
     /// Shows the error in an information popup.
     /// </summary>
-    private void showError(string header, string message)
+    public static void ShowError(string header, string message)
     {
         InformationPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer1);
         popup.ShowCloseButton = false;

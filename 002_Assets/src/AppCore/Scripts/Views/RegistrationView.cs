@@ -49,24 +49,11 @@ public class RegistrationView : MonoBehaviour
         }
         if (error.Length > 0)
         {
-            showError(UserMessageConstants.REGISTRATION_ERROR, error);
+            LoginView.ShowError(UserMessageConstants.REGISTRATION_ERROR, error);
             return;
         }
-        // storing the registration details
-        PlayerInfo playerInfo = PlayerInfo.Instance;
-        playerInfo.ClearData();
-        if (loginIdResult.Contains("@"))
-        {
-            playerInfo.email = loginIdResult;
-        }
-        else
-        {
-            playerInfo.mobile1 = loginIdResult;
-        }
-        playerInfo.password = password.text;
-        playerInfo.loginType = PlayerInfo.LoginType.REGISTER;
         // sending the registration (a login request that is not a login)
-        LoginHandler.Instance.StartLogin(true);
+        LoginView.StartLogin(loginIdResult, password.text, PlayerInfo.LoginType.REGISTER);
     }
 
     /// <summary>
@@ -79,16 +66,4 @@ public class RegistrationView : MonoBehaviour
     }
 
     #endregion Button Clicks
-
-    /// <summary>
-    /// Shows the error in an information popup.
-    /// </summary>
-    private void showError(string header, string message)
-    {
-        InformationPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer1);
-        popup.ShowCloseButton = false;
-        popup.SetMessage(header, message, "Okay");
-        popup.SetCallback(popup.hidePopup, null);
-        popup.showPopup();
-    }
 }
