@@ -16,6 +16,7 @@ namespace Host
 
         public static void Register()
         {
+            Prefabs.Register();
             StandIn.BuildScenes = new List<Action>
             {
                 BuildPreload,

@@ -14,7 +14,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    public class Program
+    public partial class Program
     {
         private const string DELIMITER = "&&&&";
 
@@ -46,6 +46,13 @@ namespace GameServer
             int port = args.Length > 0 ? int.Parse(args[0]) : 8443;
             string dataFile = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "data.json");
             data = JObject.Parse(File.ReadAllText(dataFile));
+            foreach (Dictionary<int, Handler> area in new[] { lobbyHandlers, chatHandlers, gameHandlers, puzzleHandlers, courseHandlers, tournamentHandlers, coachingHandlers })
+            {
+                foreach (KeyValuePair<int, Handler> handler in area)
+                {
+                    handlers[handler.Key] = handler.Value;
+                }
+            }
 
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
@@ -370,6 +377,15 @@ namespace GameServer
             onlineUsers["onlineUserList"] = new JArray(connections.Keys);
             responses.Add(onlineUsers);
 
+            // what the real server pushes at login, area by area
+            responses.AddRange(LobbyAtLogin(connection, player, response));
+            responses.AddRange(ChatAtLogin(connection, player, response));
+            responses.AddRange(GameAtLogin(connection, player, response));
+            responses.AddRange(PuzzleAtLogin(connection, player, response));
+            responses.AddRange(CourseAtLogin(connection, player, response));
+            responses.AddRange(TournamentAtLogin(connection, player, response));
+            responses.AddRange(CoachingAtLogin(connection, player, response));
+
             JObject game = ((JArray)data["games"]).Cast<JObject>()
                 .FirstOrDefault(g => ((JArray)g["players"]).Any(p => (long)p == playerId));
             JObject gameInfo = NewMessage(1100011, response);
@@ -425,6 +441,9 @@ namespace GameServer
                 ["fbId"] = fbId,
             };
             players.Add(player);
+            // a new player is a member of the institution's default chat group
+            int defaultGroupId = (int)((JArray)data["institutions"])[0]["defaultGroupId"];
+            ((JArray)((JArray)data["chatGroups"]).Cast<JObject>().First(g => (int)g["groupId"] == defaultGroupId)["members"]).Add(playerId);
             return player;
         }
 
@@ -474,6 +493,18 @@ namespace GameServer
                 }
             }
             return copy.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        // a message to another logged in player, as the real server relays it; nothing when the player is offline
+        private static void SendTo(long playerId, JObject message)
+        {
+            Connection connection;
+            if (connections.TryGetValue(playerId, out connection))
+            {
+                JObject copy = (JObject)message.DeepClone();
+                copy["playerId"] = playerId;
+                connection.Send(copy);
+            }
         }
 
         private static List<JObject> One(JObject message)

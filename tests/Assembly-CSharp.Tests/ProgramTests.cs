@@ -43,65 +43,11 @@ namespace AssemblyCSharp.Tests
         }
     }
 
-    /// <summary>The jobs, run from the program's start: the Host's scene list, the stand-in's frames, the server stand-in.</summary>
-    public class ProgramTests : IClassFixture<GameServerFixture>
+    /// <summary>The login jobs, run from the program's start: the Host's scene list, the stand-in's frames, the server stand-in.</summary>
+    public class ProgramTests : JobTests
     {
-        private readonly GameServerFixture server;
-
-        public ProgramTests(GameServerFixture server)
+        public ProgramTests(GameServerFixture server) : base(server)
         {
-            this.server = server;
-        }
-
-        /// <summary>Starts the program anew, as a new process would: scene 0 with the launch data.</summary>
-        private void Start(string launchData = "")
-        {
-            SocketConnection.Instance.closeSocket();
-            StandIn.Reset();
-            PlayerPrefs.Reload();
-            PlayerInfo.Instance.ClearData();
-            GlobalData.Instance.SessionID = "na";
-            GlobalData.Instance.SetURLQuery("server=127.0.0.1&port=" + server.Port + launchData);
-            Host.Scenes.Register();
-            SceneManager.LoadScene(0);
-        }
-
-        private static bool RunUntil(Func<bool> done, int seconds = 15)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!done())
-            {
-                if (DateTime.Now > end)
-                {
-                    return false;
-                }
-                StandIn.RunFrame();
-                Thread.Sleep(2);
-            }
-            return true;
-        }
-
-        private static void Do(string command)
-        {
-            Host.Program.Run(command, TextWriter.Null);
-        }
-
-        private static bool Shows(string text)
-        {
-            return Host.Program.Show().Contains(text);
-        }
-
-        private static bool InLobby()
-        {
-            return Object.FindObjectOfType<LobbyController>() != null && Object.FindObjectOfType<LobbyBottomButtons>() != null;
-        }
-
-        private void LogIn(string loginId, string password)
-        {
-            Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null));
-            Do("type LoginView.loginId " + loginId);
-            Do("type LoginView.password " + password);
-            Do("click LoginView.OnLoginButton");
         }
 
         [Fact]
@@ -129,7 +75,7 @@ namespace AssemblyCSharp.Tests
             Do("click MenuBar.OnMenuButtonClick");
             Assert.True(RunUntil(() => Shows("profileText [Text: \"Alice Coach\"]")));
             // the message carries the player's id and session to the server
-            Assert.True(TestSetup.WaitFor(() => server.Received.ToArray().Length > 0 && Array.Exists(server.Received.ToArray(),
+            Assert.True(TestSetup.WaitFor(() => Server.Received.ToArray().Length > 0 && Array.Exists(Server.Received.ToArray(),
                 line => line.StartsWith("<- ") && line.Contains("\"playerId\":1,") && line.Contains("\"sessionId\":\"" + GlobalData.Instance.SessionID + "\""))));
 
             Start();
@@ -218,14 +164,14 @@ namespace AssemblyCSharp.Tests
             TestSetup.UseFreshDataFolder();
             Start("&u=alice@example.com&p=alice123");
             Assert.True(RunUntil(InLobby));
-            Process.Start("kill", "-STOP " + server.Server.Id).WaitForExit();
+            Process.Start("kill", "-STOP " + Server.Server.Id).WaitForExit();
             try
             {
                 Assert.True(RunUntil(() => !SocketConnection.Instance.IsConnected, 30));
             }
             finally
             {
-                Process.Start("kill", "-CONT " + server.Server.Id).WaitForExit();
+                Process.Start("kill", "-CONT " + Server.Server.Id).WaitForExit();
             }
         }
     }

@@ -425,6 +425,13 @@ namespace UnityEngine
                         f.SetValue(c, Activator.CreateInstance(ft));
                     }
                 }
+                List<Type> types = new List<Type>();
+                for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) types.Insert(0, t);
+                foreach (Type t in types)
+                {
+                    Action<Component> data;
+                    if (StandIn.PrefabData.TryGetValue(t, out data)) data(c);
+                }
             }
             finally
             {

@@ -14,6 +14,13 @@ namespace UnityEngine
         /// <summary>The build list: index i builds the root objects of scene i.</summary>
         public static List<Action> BuildScenes = new List<Action>();
 
+        /// <summary>What the scene and prefab files hold beyond blank references, by component type: run on each new component
+        /// of a blank object (its base types' data first) once its references are filled, before its Awake.</summary>
+        public static Dictionary<Type, Action<Component>> PrefabData = new Dictionary<Type, Action<Component>>();
+
+        /// <summary>A new blank object (as a prefab's or scene's child): its components get their references filled.</summary>
+        public static GameObject NewBlankObject(string name) { return new GameObject(name, true); }
+
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested;
 
