@@ -391,7 +391,8 @@ namespace GameServer
             JObject gameInfo = NewMessage(1100011, response);
             gameInfo["boardId"] = game != null ? game["boardId"] : 0;
             gameInfo["coachingID"] = 0;
-            responses.Add(gameInfo);
+            // the client drops other messages until CurrentGameInfo has ended its login: what the areas push comes after it
+            responses.Insert(responses.IndexOf(onlineUsers) + 1, gameInfo);
 
             return responses;
         }

@@ -1,0 +1,57 @@
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace AssemblyCSharp.Tests
+{
+    /// <summary>The puzzle and PGN jobs, run from the program's start with the game server stand-in.</summary>
+    public class PuzzleTests : JobTests, System.IDisposable
+    {
+        public PuzzleTests(GameServerFixture server) : base(server)
+        {
+        }
+
+        // the puzzles the client holds in memory go with the process, as a new start of the program has none
+        public void Dispose()
+        {
+            GameData.Instance.PuzzleLinkList = new System.Collections.Generic.List<Messages.PuzzleLink>();
+        }
+
+        // a puzzle as the puzzle creator posts it
+        private static JObject NewPuzzle(long groupId)
+        {
+            return new JObject
+            {
+                ["messageId"] = 1300012,
+                ["puzzle"] = new JObject { ["institutionId"] = 1, ["difficulty"] = 2, ["isWhiteToPlay"] = true, ["result"] = 2, ["moveCount"] = 1, ["description"] = "",
+                    ["fen"] = "6k1/5ppp/8/8/8/8/8/R5K1 w - - 0 1",
+                    ["actualSolutions"] = new JArray(new JObject { ["moveNames"] = "a1a8", ["moveNotations"] = "Ra8#", ["variationName"] = "" }) },
+                ["selectedGroupIds"] = new JArray(groupId),
+                ["selectedPlayerIds"] = new JArray(),
+            };
+        }
+
+        [Fact]
+        public void ListShowsOwnPuzzlesAndAPostedPuzzleArrivesAsRequestWithBadge()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(InLobby));
+            Do("click LobbyBottomButtons.OnPuzzleButtonClick");
+            Assert.True(RunUntil(() => Shows("puzzleNumberText [Text: \"Puzzle : 1\"]") && Shows("solveButtonText [Text: \"Discuss\"]")));
+
+            Start("&u=carol@example.com&p=carol123");
+            Assert.True(RunUntil(InLobby));
+            using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                alice.Send(NewPuzzle(1));
+                long puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+                // the request opens the puzzle popup on its tab, with its badge
+                Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId) && Shows("puzzleRequestsNotifText [Text: \"1\"]")));
+                Assert.True(Shows("solveButtonText [Text: \"Solve\"]"));
+                Assert.True(Shows("puzzleNotifText [Text: \"1\"]"));
+            }
+        }
+    }
+}
