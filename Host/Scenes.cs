@@ -47,6 +47,7 @@ namespace Host
             Child<Toast>(root);
             Child<ShortcutsLayer>(root);
             Child<CommonSprites>(root);
+            Child<PawnSprites>(root);
             Child<AudioObject>(root);
             Child<DisconnectionView>(root);
             Child<UnityEngine.EventSystems.EventSystem>(root);

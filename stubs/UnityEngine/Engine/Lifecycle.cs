@@ -277,14 +277,22 @@ namespace UnityEngine
 
         // ---- the frame's calls ----
 
+        /// <summary>Start of every live behaviour not started yet, those that the Starts create included (Unity's delayed start,
+        /// run before each Update pass, so an object made in this frame is started before its first Update or LateUpdate).</summary>
         internal static void RunStarts()
         {
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+            bool started = true;
+            while (started)
             {
-                if (!mb.m_Destroyed && !mb.m_Started && mb.m_Awoken && mb.m_OnEnableCalled && mb.m_GameObject.m_Live)
+                started = false;
+                foreach (MonoBehaviour mb in s_Behaviours.ToArray())
                 {
-                    mb.m_Started = true;
-                    Call(mb, "Start");
+                    if (!mb.m_Destroyed && !mb.m_Started && mb.m_Awoken && mb.m_OnEnableCalled && mb.m_GameObject.m_Live)
+                    {
+                        mb.m_Started = true;
+                        started = true;
+                        Call(mb, "Start");
+                    }
                 }
             }
         }

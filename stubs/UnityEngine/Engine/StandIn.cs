@@ -40,14 +40,16 @@ namespace UnityEngine
         /// <summary>Holds the key down for the next frame: GetKeyDown and GetKey are true during it, GetKeyUp the frame after.</summary>
         public static void PressKey(KeyCode key) { Input.Press(key); }
 
-        /// <summary>Runs one frame: Start, FixedUpdate steps, Update, coroutines, FrameUpdate, LateUpdate, end-of-frame coroutines, destroys, scene loads; then advances Time.</summary>
+        /// <summary>Runs one frame: Start, posted actions, FixedUpdate steps, Update, coroutines, FrameUpdate, LateUpdate, end-of-frame
+        /// coroutines, destroys, scene loads; then advances Time. Objects made during the frame are started before the next Update pass.</summary>
         public static void RunFrame()
         {
             Input.BeginFrame();
+            Lifecycle.RunStarts();
             Action posted;
             while (s_Posted.TryDequeue(out posted)) posted();
             Lifecycle.RunStarts();
-            Time.RunFixedSteps(() => Lifecycle.RunUpdates("FixedUpdate"));
+            Time.RunFixedSteps(() => { Lifecycle.RunUpdates("FixedUpdate"); Lifecycle.RunStarts(); });
             Lifecycle.RunUpdates("Update");
             Coroutines.RunFrame();
             Action frameUpdate = FrameUpdate;
@@ -56,6 +58,7 @@ namespace UnityEngine
                 try { frameUpdate(); }
                 catch (Exception e) { Debug.LogException(e); }
             }
+            Lifecycle.RunStarts();
             Lifecycle.RunUpdates("LateUpdate");
             Coroutines.RunEndOfFrame();
             RunDestroys();
