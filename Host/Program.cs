@@ -89,6 +89,12 @@ namespace Host
                     case "type":
                         Type(parts[1], parts.Length > 2 ? parts[2] : "");
                         break;
+                    case "tick":
+                        Tick(parts[1]);
+                        break;
+                    case "scroll":
+                        Scroll(parts[1], (Vector2)Convert(parts[2], typeof(Vector2)));
+                        break;
                     case "key":
                         StandIn.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1]));
                         break;
@@ -149,28 +155,51 @@ namespace Host
             if (component is TMPro.TMP_InputField tmpInputField) return tmpInputField.text;
             if (component is UnityEngine.UI.Text text) return text.text;
             if (component is TMPro.TMP_Text tmpText) return tmpText.text;
+            if (component is UnityEngine.UI.Image image && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name)) return image.sprite.name;
             return null;
         }
 
-        /// <summary>Calls the public method on the active component of that type, as a button wired to it would.</summary>
+        /// <summary>Calls the public method on the named component or object, as a button wired to it would.</summary>
         private static void Click(string target, string argument)
         {
-            string[] names = target.Split('.');
-            Component component = Find(names[0]);
-            MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-                .First(m => m.Name == names[1] && m.GetParameters().Length == (argument == null ? 0 : 1));
-            object[] parameters = argument == null ? new object[0]
-                : new[] { Convert(argument, method.GetParameters()[0].ParameterType) };
-            method.Invoke(component, parameters);
+            int dot = target.LastIndexOf('.');
+            string name = target.Substring(dot + 1);
+            int given = argument == null ? 0 : 1;
+            Func<MethodInfo, bool> fits = m => m.Name == name && m.GetParameters().Length >= given
+                && m.GetParameters().Skip(given).All(p => p.IsOptional);
+            Component component = Find(target.Substring(0, dot), c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Any(fits));
+            Exception failed = null;
+            foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(fits))
+            {
+                object[] values = method.GetParameters().Select(p => p.DefaultValue).ToArray();
+                try
+                {
+                    if (given == 1) values[0] = Convert(argument, method.GetParameters()[0].ParameterType);
+                }
+                catch (Exception e)
+                {
+                    failed = e;
+                    continue;
+                }
+                method.Invoke(component, values);
+                return;
+            }
+            throw failed ?? new MissingMethodException(component.GetType().Name, name);
         }
 
-        /// <summary>Puts the text into the input field that the component's serialized field holds, firing its events.</summary>
+        /// <summary>Puts the text into the input field that the component's serialized field holds (or that holds the field's
+        /// Text), firing its events.</summary>
         private static void Type(string target, string text)
         {
-            string[] names = target.Split('.');
-            Component component = Find(names[0]);
-            FieldInfo field = component.GetType().GetField(names[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            object input = field.GetValue(component);
+            int dot = target.LastIndexOf('.');
+            string name = target.Substring(dot + 1);
+            Component component = Find(target.Substring(0, dot), c => FieldOf(c, name) != null);
+            object input = FieldOf(component, name).GetValue(component);
+            if (input is UnityEngine.UI.Text label)
+            {
+                input = Nodes().SelectMany(n => n.GetComponents<UnityEngine.UI.InputField>()).FirstOrDefault(f => f.textComponent == label)
+                    ?? throw new ArgumentException("no input field holds " + name);
+            }
             if (input is UnityEngine.UI.InputField inputField)
             {
                 inputField.text = text;
@@ -184,24 +213,76 @@ namespace Host
             }
         }
 
-        private static Component Find(string typeName)
+        /// <summary>Taps the toggle of the named object (or the first in it), as a user does.</summary>
+        private static void Tick(string target)
         {
-            foreach (GameObject root in StandIn.RootObjects)
+            UnityEngine.UI.Toggle toggle = Find(target, c => c.GetComponentInChildren<UnityEngine.UI.Toggle>() != null).GetComponentInChildren<UnityEngine.UI.Toggle>();
+            toggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+        }
+
+        /// <summary>Drags the content of the named object's scroll view (or the first in it) by the offset, as a user does.</summary>
+        private static void Scroll(string target, Vector2 offset)
+        {
+            UnityEngine.UI.ScrollRect scrollRect = Find(target, c => c.GetComponentInChildren<UnityEngine.UI.ScrollRect>() != null).GetComponentInChildren<UnityEngine.UI.ScrollRect>();
+            scrollRect.content.localPosition += (Vector3)offset;
+        }
+
+        private static FieldInfo FieldOf(Component component, string name)
+        {
+            return component.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        }
+
+        /// <summary>The active objects in show's order.</summary>
+        private static IEnumerable<Transform> Nodes()
+        {
+            return StandIn.RootObjects.SelectMany(root => root.GetComponentsInChildren<Transform>()).Where(n => n.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>The component that the target names: a component type, or an object by its name or the end of its path
+        /// ("a/b/c") with the component that fits; "[i]" picks the i-th (from 0) in show's order where they repeat.</summary>
+        private static Component Find(string target, Func<Component, bool> fits)
+        {
+            int index = 0;
+            if (target.EndsWith("]"))
             {
-                foreach (Component component in root.GetComponentsInChildren<Component>())
+                int bracket = target.LastIndexOf('[');
+                index = int.Parse(target.Substring(bracket + 1, target.Length - bracket - 2));
+                target = target.Substring(0, bracket);
+            }
+            List<Component> found = new List<Component>();
+            foreach (Transform node in Nodes())
+            {
+                Component[] components = node.GetComponents<Component>();
+                Component byType = components.FirstOrDefault(c => c.GetType().Name == target);
+                string path = node.name;
+                for (Transform parent = node.parent; parent != null; parent = parent.parent)
                 {
-                    if (component.GetType().Name == typeName && component.gameObject.activeInHierarchy)
-                    {
-                        return component;
-                    }
+                    path = parent.name + "/" + path;
+                }
+                if (byType == null && (path == target || path.EndsWith("/" + target)))
+                {
+                    byType = components.FirstOrDefault(fits);
+                }
+                if (byType != null)
+                {
+                    found.Add(byType);
                 }
             }
-            throw new ArgumentException("no active " + typeName);
+            if (index >= found.Count)
+            {
+                throw new ArgumentException("no active " + target + (index > 0 ? "[" + index + "]" : ""));
+            }
+            return found[index];
         }
 
         private static object Convert(string value, System.Type type)
         {
-            return type.IsEnum ? Enum.Parse(type, value) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            if (type == typeof(Vector2))
+            {
+                float[] xy = value.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                return new Vector2(xy[0], xy[1]);
+            }
+            return type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
     }
 }
