@@ -53,5 +53,62 @@ namespace AssemblyCSharp.Tests
                 Assert.True(Shows("puzzleNotifText [Text: \"1\"]"));
             }
         }
+
+        // the request's Solve (or Discuss) button in the puzzle popup
+        private static void ClickPuzzle(long puzzleId)
+        {
+            foreach (PuzzleLinkPrefab link in Object.FindObjectsOfType<PuzzleLinkPrefab>())
+            {
+                if (link.PuzzleID == puzzleId)
+                {
+                    link.OnButtonClick();
+                }
+            }
+        }
+
+        [Fact]
+        public void SolvedPuzzleIsCheckedMoveByMoveSubmittedAndKeptWhenCompleted()
+        {
+            TestSetup.UseFreshDataFolder();
+            long puzzleId;
+            using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                alice.Send(NewPuzzle(2));
+                puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+                Start("&u=bob@example.com&p=bob12345");
+                Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
+                ClickPuzzle(puzzleId);
+                Assert.True(RunUntil(() => Object.FindObjectOfType<PuzzleSolver>() != null && Object.FindObjectsOfType<SinglePawn>().Length == 6));
+
+                // pieces in FEN order: k p p p R K; a wrong king move, then the rook's mate
+                Do("click SinglePawn(Clone)[5].MouseDown");
+                Do("click Square(Clone)[7].PointerClick");
+                Assert.True(RunUntil(() => Shows("invalidAnswer")));
+                Do("click PuzzleVariationPanel.OnRemoveClick");
+                Do("click ConfirmationPopup.OnYesClick");
+                Do("click SinglePawn(Clone)[4].MouseDown");
+                Do("click Square(Clone)[56].PointerClick");
+                Assert.True(RunUntil(() => Shows("validAnswer") && !Shows("invalidAnswer")));
+                Do("click PuzzleVariationPanel.OnSaveClick");
+                Do("click PuzzleSolver.OnSubmitClick");
+                Assert.True(RunUntil(() => Shows("Your solutions submitted successfully.")));
+                Do("click InformationPopup.OnButtonClick");
+                // the discussion: the submitted variation, and the score with one wrong attempt (20 - 4 + the time bonus)
+                Assert.True(RunUntil(() => Object.FindObjectOfType<TeamGameChat>() != null && Shows("Score = 36")));
+                Assert.True(Shows("whiteMoves [Text: \"1. Ra8#"));
+
+                alice.Send(new JObject { ["messageId"] = 1300024, ["puzzleId"] = puzzleId });
+                Assert.True(RunUntil(() => Shows("has ended this discussion.")));
+                Do("click InformationPopup.OnButtonClick");
+                Assert.True(RunUntil(InLobby));
+            }
+
+            // the completed puzzle comes from the player's database: the server lists it no more
+            Start("&u=bob@example.com&p=bob12345");
+            Assert.True(RunUntil(InLobby));
+            Do("click LobbyBottomButtons.OnPuzzleButtonClick");
+            Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
+            Assert.Contains(SQLConnection.Instance.GetCompletedPuzzles(), link => link.puzzle.puzzleId == puzzleId && link.status == 5);
+        }
     }
 }
