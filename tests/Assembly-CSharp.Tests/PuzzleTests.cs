@@ -110,5 +110,50 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
             Assert.Contains(SQLConnection.Instance.GetCompletedPuzzles(), link => link.puzzle.puzzleId == puzzleId && link.status == 5);
         }
+
+        [Fact]
+        public void DiscussionShowsSubmissionsRelaysChatListsParticipantsAndOwnerEndsIt()
+        {
+            TestSetup.UseFreshDataFolder();
+            long puzzleId;
+            using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                alice.Send(NewPuzzle(2));
+                puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+            }
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                bob.Send(new JObject { ["messageId"] = 1300008, ["puzzleId"] = puzzleId });
+                bob.WaitFor(1300009);
+                System.Threading.Thread.Sleep(50); // the table lists only who took time to solve
+                bob.Send(new JObject { ["messageId"] = 1300010, ["puzzleId"] = puzzleId, ["submitType"] = 2,
+                    ["solutions"] = new JArray(new JObject { ["moveNames"] = "a1a8", ["moveNotations"] = "Ra8#", ["variationName"] = "V-1" }) });
+                bob.Send(new JObject { ["messageId"] = 1300016, ["puzzleId"] = puzzleId });
+                bob.WaitFor(1300017);
+
+                Start("&u=alice@example.com&p=alice123");
+                Assert.True(RunUntil(InLobby));
+                Do("click LobbyBottomButtons.OnPuzzleButtonClick");
+                Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
+                ClickPuzzle(puzzleId);
+                Assert.True(RunUntil(() => Object.FindObjectOfType<TeamGameChat>() != null && Shows("whiteMoves [Text: \"1. Ra8#")));
+
+                Do("type TextEnter.chatInput Nice mate!");
+                Do("click TextEnter.OnSendButtonClick");
+                Assert.Equal("Alice Coach", (string)bob.WaitFor(1300019, m => (string)m["chatMessage"] == "Nice mate!")["chatOwner"]["name"]);
+                bob.Send(new JObject { ["messageId"] = 1300021, ["puzzleId"] = puzzleId, ["chatMessage"] = "Thanks coach", ["replyChatId"] = 0 });
+                Assert.True(RunUntil(() => Shows("message [Text: \"Thanks coach\"]")));
+
+                Do("click ParticipantsButton.OnClick");
+                Assert.True(RunUntil(() => Shows("playerName [Text: \"Bob Student\"]") && Shows("totalScore [Text: \"40\"]")));
+
+                Do("click GameMenuButton.OnGameMenuClick");
+                Do("click GameMenuPopup.OnEndDiscussion");
+                Do("click ConfirmationPopup.OnYesClick");
+                bob.WaitFor(1300025);
+                bob.WaitFor(1300003, m => (long)m["puzzle"]["puzzleId"] == puzzleId && (int)m["status"] == 5);
+                Assert.True(RunUntil(InLobby));
+            }
+        }
     }
 }

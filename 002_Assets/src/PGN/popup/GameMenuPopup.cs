@@ -31,6 +31,10 @@ public class GameMenuPopup : BasePopup {
 			iAmBack.SetActive(false);
 			onVacation.SetActive(false);
 			chatWithOpponents.SetActive(false);
+			if (GameTableController.Instance.IsPuzzleDiscussion && GameTableController.Instance.PuzzleQuestion.owner.playerId == PlayerInfo.Instance.playerId) {
+				tempHeight++;
+				endDiscussion.SetActive(true);
+			}
 		} else {
 			flipBoard.SetActive(false);
 
