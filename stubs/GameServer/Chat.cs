@@ -9,9 +9,14 @@ namespace GameServer
     {
         private static readonly Dictionary<int, Handler> chatHandlers = new Dictionary<int, Handler>()
         {
+            { 1200007, OnRequestChatGroup },
+            { 1200017, OnInitiateSingleChat },
         };
 
-        // pushed to the player at login, before CurrentGameInfo ends the client's login
+        // the messages of the player's groups that a login brings: the last ones of each group
+        private const int RECENT_CHATS = 20;
+
+        // pushed to the player at login, once CurrentGameInfo has ended the client's login
         private static List<JObject> ChatAtLogin(Connection connection, JObject player, JObject login)
         {
             long playerId = (long)player["playerId"];
@@ -19,7 +24,64 @@ namespace GameServer
             groupList["chatGroupList"] = new JArray(((JArray)data["chatGroups"]).Cast<JObject>()
                 .Where(g => ((JArray)g["members"]).Any(m => (long)m == playerId))
                 .Select(g => ChatGroupMessage(g, login)));
-            return One(groupList);
+            JObject chatList = NewMessage(1200003, login);
+            chatList["chatList"] = new JArray(ChatGroups().Where(g => Members(g).Contains(playerId))
+                .SelectMany(g => Chats().Where(c => (long)c["groupId"] == (long)g["groupId"]).TakeLast(RECENT_CHATS))
+                .Select(c => SingleChatMessage(c, login)));
+            return new List<JObject> { groupList, chatList };
+        }
+
+        // RequestChatGroup (1200007): the group as it is now (a player who left it finds himself no longer in it)
+        private static List<JObject> OnRequestChatGroup(Connection connection, JObject request)
+        {
+            JObject group = ChatGroups().FirstOrDefault(g => (long)g["groupId"] == (long)request["groupId"]);
+            return group != null ? One(ChatGroupMessage(group, request)) : new List<JObject>();
+        }
+
+        // InitiateSingleChat (1200017): the one-to-one group of the two players, made on the first request
+        private static List<JObject> OnInitiateSingleChat(Connection connection, JObject request)
+        {
+            long playerId = connection.PlayerId;
+            long recepientId = (long)request["recepientId"];
+            JObject group = ChatGroups().FirstOrDefault(g => (bool)g["isSingleUser"]
+                && Members(g).Contains(playerId) && Members(g).Contains(recepientId));
+            if (group == null)
+            {
+                group = NewChatGroup((int)request["institutionId"], "", true, playerId);
+                ((JArray)group["members"]).Add(recepientId);
+            }
+            return One(ChatGroupMessage(group, request));
+        }
+
+        private static IEnumerable<JObject> Chats()
+        {
+            return ((JArray)data["chats"]).Cast<JObject>();
+        }
+
+        private static IEnumerable<JObject> ChatGroups()
+        {
+            return ((JArray)data["chatGroups"]).Cast<JObject>();
+        }
+
+        private static List<long> Members(JObject group)
+        {
+            return ((JArray)group["members"]).Select(m => (long)m).ToList();
+        }
+
+        // a new group kept while the server runs, with its first member as its admin (none in a one-to-one group)
+        private static JObject NewChatGroup(int institutionId, string groupName, bool isSingleUser, long playerId)
+        {
+            JObject group = new JObject
+            {
+                ["groupId"] = ChatGroups().Select(g => (long)g["groupId"]).DefaultIfEmpty(0).Max() + 1,
+                ["institutionId"] = institutionId,
+                ["groupName"] = groupName,
+                ["isSingleUser"] = isSingleUser,
+                ["members"] = new JArray(playerId),
+                ["adminList"] = isSingleUser ? new JArray() : new JArray(playerId),
+            };
+            ((JArray)data["chatGroups"]).Add(group);
+            return group;
         }
 
         // ChatGroup (1200005): the group with its members as PlayerChat, coaches marked
@@ -34,6 +96,16 @@ namespace GameServer
             message["groupImage"] = group["groupImage"] ?? "";
             message["membersList"] = new JArray(((JArray)group["members"]).Select(m => FindPlayerById((long)m))
                 .Where(p => p != null).Select(p => PlayerChatMessage(p, request)));
+            return message;
+        }
+
+        // SingleChat (1200001): a stored message with its owner as PlayerChat
+        private static JObject SingleChatMessage(JObject chat, JObject request)
+        {
+            JObject message = NewMessage(1200001, request);
+            message.Merge(chat);
+            message.Remove("ownerId");
+            message["chatOwner"] = PlayerChatMessage(FindPlayerById((long)chat["ownerId"]), request);
             return message;
         }
 

@@ -531,7 +531,7 @@ public class SQLConnection : MonoBehaviour {
             return chatList;
         }
 
-        string query = " SELECT message FROM " +
+        string query = " SELECT message, MAX(UpdateTime) FROM " +
             " ( SELECT * FROM SingleChatsTable ORDER BY UpdateTime ) as new_Table GROUP BY GroupID ORDER BY UpdateTime DESC ;";
 
         List<SingleChatsTable> messageTableList = connection.Query<SingleChatsTable> (query);
