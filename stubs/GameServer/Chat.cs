@@ -1,4 +1,5 @@
 // Game server stand-in (not rebuilt), chat groups and their messages: answers computed from the requests and data.json.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -9,6 +10,7 @@ namespace GameServer
     {
         private static readonly Dictionary<int, Handler> chatHandlers = new Dictionary<int, Handler>()
         {
+            { 1200002, OnSendChat },
             { 1200007, OnRequestChatGroup },
             { 1200017, OnInitiateSingleChat },
         };
@@ -29,6 +31,43 @@ namespace GameServer
                 .SelectMany(g => Chats().Where(c => (long)c["groupId"] == (long)g["groupId"]).TakeLast(RECENT_CHATS))
                 .Select(c => SingleChatMessage(c, login)));
             return new List<JObject> { groupList, chatList };
+        }
+
+        // SendChat (1200002): a member's message, to every member of the group
+        private static List<JObject> OnSendChat(Connection connection, JObject request)
+        {
+            JObject group = ChatGroups().FirstOrDefault(g => (long)g["groupId"] == (long)request["groupId"]);
+            if (group != null && Members(group).Contains(connection.PlayerId) && ((string)request["message"] ?? "").Length > 0)
+            {
+                PostChat(group, connection.PlayerId, 1, (string)request["message"]);
+            }
+            return new List<JObject>();
+        }
+
+        // stores a message of the group (chatType as MessageDataConstants.SingleChatType; a game link with type 9)
+        // and relays it as SingleChat (1200001) to every member online, the sender included
+        private static JObject PostChat(JObject group, long ownerId, int chatType, string message, JObject gameLink = null)
+        {
+            JObject chat = new JObject
+            {
+                ["chatId"] = Chats().Select(c => (long)c["chatId"]).DefaultIfEmpty(0).Max() + 1,
+                ["groupId"] = group["groupId"],
+                ["ownerId"] = ownerId,
+                ["chatType"] = chatType,
+                ["message"] = message,
+                ["sentTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+            };
+            if (gameLink != null)
+            {
+                chat["gameLink"] = gameLink;
+            }
+            ((JArray)data["chats"]).Add(chat);
+            JObject singleChat = SingleChatMessage(chat, new JObject());
+            foreach (long member in Members(group))
+            {
+                SendTo(member, singleChat);
+            }
+            return chat;
         }
 
         // RequestChatGroup (1200007): the group as it is now (a player who left it finds himself no longer in it)

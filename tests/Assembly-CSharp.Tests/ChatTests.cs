@@ -1,4 +1,7 @@
+using System;
+using System.Linq;
 using Messages;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace AssemblyCSharp.Tests
@@ -24,6 +27,47 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => InLobby() && !Shows("chatNotifText [Text: \"\"]")));
             Do("click LobbyBottomButtons.OnChatButtonClick");
             Assert.True(RunUntil(() => Open() != null));
+        }
+
+        /// <summary>The lines that Show gives for the chat list's row of that group.</summary>
+        private static string Row(string groupName)
+        {
+            string[] lines = Host.Program.Show().Split('\n');
+            int name = Array.FindIndex(lines, l => l.Contains("groupNameText [Text: \"" + groupName + "\"]") && l.StartsWith("          "));
+            return name < 0 ? "" : string.Join("\n", lines.Skip(name).TakeWhile(l => l.StartsWith("          ")));
+        }
+
+        [Fact]
+        public void ChatListShowsEachGroupsLastMessageAndUnreadCount()
+        {
+            OpenChat("&u=alice@example.com&p=alice123");
+            string academy = Row("ChessEra Academy");
+            Assert.Contains("lastChatText [Text: \"Carol Student: Hello everyone\"]", academy);
+            Assert.Contains("totalUnredMessagesText [Text: \"2\"]", academy);
+            Assert.Contains("lastChatText [Text: \"", Row("Batch A"));
+        }
+
+        [Fact]
+        public void MessageSentInAGroupReachesTheOtherMember()
+        {
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                // Bob's message makes Batch A the latest group, the one the chat opens on
+                bob.Send(new JObject { ["messageId"] = 1200002, ["groupId"] = 2, ["message"] = "Morning coach" });
+                bob.WaitFor(1200001, m => (string)m["message"] == "Morning coach");
+                OpenChat("&u=alice@example.com&p=alice123");
+                Assert.Equal(2, Open().groupId);
+
+                Do("click SingleChatListWindow.OnSendChatButtonClick");
+                Do("type SingleChatListWindow.chatInput See you at six");
+                Do("click SingleChatListWindow.OnSendChatButtonClick");
+                JObject chat = bob.WaitFor(1200001, m => (string)m["message"] == "See you at six");
+                Assert.Equal(1, (long)chat["chatOwner"]["playerId"]);
+                Assert.DoesNotContain(Server.Received.ToArray(), l => l.StartsWith("<- ") && l.Contains("\"message\":\"\""));
+
+                bob.Send(new JObject { ["messageId"] = 1200002, ["groupId"] = 2, ["message"] = "Fine" });
+                Assert.True(RunUntil(() => Shows("messageText [Text: \"Fine\"]")));
+            }
         }
 
         [Fact]
