@@ -88,6 +88,8 @@ namespace GameServer
             {
                 group = NewChatGroup((int)request["institutionId"], "", true, playerId);
                 ((JArray)group["members"]).Add(recepientId);
+                // the other player has the group before its first message
+                SendTo(recepientId, ChatGroupMessage(group, request));
             }
             return One(ChatGroupMessage(group, request));
         }

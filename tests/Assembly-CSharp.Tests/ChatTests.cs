@@ -71,15 +71,26 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void MessagingAGroupMemberOpensTheOneToOneChat()
+        public void OneToOneChatWithAGroupMemberSendsAndReceives()
         {
-            OpenChat("&u=alice@example.com&p=alice123");
-            Do("click ChatHeaderSingleChat.OnGroupInfoClicked");
-            Do("click ChatGroupMemberInfo.ClickedOnMember");
-            Assert.True(RunUntil(() => Shows("userName [Text: \"Bob Student\"]")));
-            Do("click ChatUserMenuPopup.OnMessageUser");
-            Assert.True(RunUntil(() => Open() != null && Open().isSingleUser));
-            Assert.Contains("groupNameText [Text: \"Bob Student\"]", Host.Program.Show());
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                OpenChat("&u=alice@example.com&p=alice123");
+                Do("click ChatHeaderSingleChat.OnGroupInfoClicked");
+                Do("click ChatGroupMemberInfo.ClickedOnMember");
+                Assert.True(RunUntil(() => Shows("userName [Text: \"Bob Student\"]")));
+                Do("click ChatUserMenuPopup.OnMessageUser");
+                Assert.True(RunUntil(() => Open() != null && Open().isSingleUser));
+                Assert.Contains("groupNameText [Text: \"Bob Student\"]", Host.Program.Show());
+
+                long groupId = Open().groupId;
+                Assert.True((bool)bob.WaitFor(1200005, m => (long)m["groupId"] == groupId)["isSingleUser"]);
+                Do("type SingleChatListWindow.chatInput Hi Bob");
+                Do("click SingleChatListWindow.OnSendChatButtonClick");
+                bob.WaitFor(1200001, m => (long)m["groupId"] == groupId && (string)m["message"] == "Hi Bob");
+                bob.Send(new JObject { ["messageId"] = 1200002, ["groupId"] = groupId, ["message"] = "Hi coach" });
+                Assert.True(RunUntil(() => Shows("messageText [Text: \"Hi coach\"]")));
+            }
         }
     }
 }
