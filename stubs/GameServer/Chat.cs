@@ -12,7 +12,13 @@ namespace GameServer
         {
             { 1200002, OnSendChat },
             { 1200007, OnRequestChatGroup },
+            { 1200012, OnAddUserToGroup },
+            { 1200013, OnMakeUserAdmin },
+            { 1200014, OnRemoveUserAdmin },
+            { 1200015, OnExitGroup },
+            { 1200016, OnRemoveUserFromGroup },
             { 1200017, OnInitiateSingleChat },
+            { 1200018, OnCreateGroup },
         };
 
         // the messages of the player's groups that a login brings: the last ones of each group
@@ -92,6 +98,118 @@ namespace GameServer
                 SendTo(recepientId, ChatGroupMessage(group, request));
             }
             return One(ChatGroupMessage(group, request));
+        }
+
+        // CreateGroup (1200018): a new group with its creator as member and admin
+        private static List<JObject> OnCreateGroup(Connection connection, JObject request)
+        {
+            JObject group = NewChatGroup((int)request["institutionId"], (string)request["groupName"], false, connection.PlayerId);
+            group["groupImage"] = request["groupImage"];
+            SendTo(connection.PlayerId, ChatGroupMessage(group, request));
+            PostChat(group, connection.PlayerId, 7, Name(connection.PlayerId) + " created the group '" + group["groupName"] + "'");
+            return new List<JObject>();
+        }
+
+        // AddUserToGroup (1200012): an admin adds players; the updated group to its members
+        private static List<JObject> OnAddUserToGroup(Connection connection, JObject request)
+        {
+            JObject group = AdminGroup(connection, request);
+            List<long> added = ((JArray)request["userIdList"]).Select(u => (long)u).Where(u => group != null && FindPlayerById(u) != null && !Members(group).Contains(u)).ToList();
+            if (added.Count > 0)
+            {
+                foreach (long userId in added)
+                {
+                    ((JArray)group["members"]).Add(userId);
+                }
+                ChangeGroup(group, connection.PlayerId, 2, Name(connection.PlayerId) + " added " + string.Join(", ", added.Select(Name)), request);
+            }
+            return new List<JObject>();
+        }
+
+        // MakeUserAdmin (1200013) and RemoveUserAdmin (1200014): an admin changes a member's rights
+        private static List<JObject> OnMakeUserAdmin(Connection connection, JObject request)
+        {
+            return SetAdmin(connection, request, true);
+        }
+
+        private static List<JObject> OnRemoveUserAdmin(Connection connection, JObject request)
+        {
+            return SetAdmin(connection, request, false);
+        }
+
+        private static List<JObject> SetAdmin(Connection connection, JObject request, bool admin)
+        {
+            JObject group = AdminGroup(connection, request);
+            long userId = (long)request["userId"];
+            if (group != null && Members(group).Contains(userId))
+            {
+                JArray admins = (JArray)group["adminList"];
+                admins.Where(a => (long)a == userId).ToList().ForEach(a => a.Remove());
+                if (admin)
+                {
+                    admins.Add(userId);
+                }
+                ChangeGroup(group, 0, 0, null, request);
+            }
+            return new List<JObject>();
+        }
+
+        // ExitGroup (1200015): the player leaves the group
+        private static List<JObject> OnExitGroup(Connection connection, JObject request)
+        {
+            JObject group = ChatGroups().FirstOrDefault(g => (long)g["groupId"] == (long)request["groupId"]);
+            if (group != null && Members(group).Contains(connection.PlayerId))
+            {
+                RemoveMember(group, connection.PlayerId, 4, Name(connection.PlayerId) + " left", request);
+            }
+            return new List<JObject>();
+        }
+
+        // RemoveUserFromGroup (1200016): an admin removes a member
+        private static List<JObject> OnRemoveUserFromGroup(Connection connection, JObject request)
+        {
+            JObject group = AdminGroup(connection, request);
+            long userId = (long)request["userId"];
+            if (group != null && Members(group).Contains(userId))
+            {
+                RemoveMember(group, userId, 3, Name(connection.PlayerId) + " removed " + Name(userId), request);
+            }
+            return new List<JObject>();
+        }
+
+        // the member is out: the group without him to him (his client drops it) and to the members left
+        private static void RemoveMember(JObject group, long userId, int chatType, string message, JObject request)
+        {
+            ((JArray)group["members"]).Where(m => (long)m == userId).ToList().ForEach(m => m.Remove());
+            ((JArray)group["adminList"]).Where(a => (long)a == userId).ToList().ForEach(a => a.Remove());
+            SendTo(userId, ChatGroupMessage(group, request));
+            ChangeGroup(group, userId, chatType, message, request);
+        }
+
+        // the changed group to its members, after the message that tells them of the change (none for rights)
+        private static void ChangeGroup(JObject group, long ownerId, int chatType, string message, JObject request)
+        {
+            if (message != null)
+            {
+                PostChat(group, ownerId, chatType, message);
+            }
+            JObject changed = ChatGroupMessage(group, request);
+            foreach (long member in Members(group))
+            {
+                SendTo(member, changed);
+            }
+        }
+
+        // the group of the request if the player is one of its admins
+        private static JObject AdminGroup(Connection connection, JObject request)
+        {
+            return ChatGroups().FirstOrDefault(g => (long)g["groupId"] == (long)request["groupId"]
+                && ((JArray)g["adminList"]).Any(a => (long)a == connection.PlayerId));
+        }
+
+        private static string Name(long playerId)
+        {
+            return (string)FindPlayerById(playerId)["name"];
         }
 
         private static IEnumerable<JObject> Chats()

@@ -92,5 +92,32 @@ namespace AssemblyCSharp.Tests
                 Assert.True(RunUntil(() => Shows("messageText [Text: \"Hi coach\"]")));
             }
         }
+
+        [Fact]
+        public void CoachCreatesAGroupAndAddsParticipants()
+        {
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                OpenChat("&u=alice@example.com&p=alice123");
+                Do("click ChatHeaderGroups.OnMenuButtonClicked");
+                Do("click ChatMenuPopup.OnNewGroup");
+                Do("type CreateGroupPopup.groupName Tiny");
+                Do("click CreateGroupPopup.OnCreateClick");
+                Assert.True(RunUntil(() => Shows("headerText [Text: \"Invalid Group Name\"]")));
+                Do("click InformationPopup.hidePopup");
+                Do("type CreateGroupPopup.groupName Endgame Club");
+                Do("click CreateGroupPopup.OnCreateClick");
+
+                // the new group has its creator only: the chat asks for participants
+                Assert.True(RunUntil(() => Open() != null && Open().groupName == "Endgame Club" && Shows("groupName [Text: \"Bob Student\"]")));
+                Do("click AddParticipantsPopup.OnAddButtonClick");
+                Assert.True(RunUntil(() => Shows("Please select one or more members to add")));
+                Do("click InformationPopup.hidePopup");
+                Do("click GroupSelectionRow.OnRowClick");
+                Do("click AddParticipantsPopup.OnAddButtonClick");
+                Assert.True(RunUntil(() => Row("Endgame Club").Contains("lastChatText [Text: \"Alice Coach added Bob Student\"]")));
+                bob.WaitFor(1200005, m => (string)m["groupName"] == "Endgame Club" && m["membersList"].Any(p => (long)p["playerId"] == 2));
+            }
+        }
     }
 }
