@@ -119,5 +119,38 @@ namespace AssemblyCSharp.Tests
                 bob.WaitFor(1200005, m => (string)m["groupName"] == "Endgame Club" && m["membersList"].Any(p => (long)p["playerId"] == 2));
             }
         }
+
+        [Fact]
+        public void AdminMakesAMemberAdminRemovesAnotherAndExitsTheGroup()
+        {
+            long groupId;
+            using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                alice.Send(new JObject { ["messageId"] = 1200018, ["institutionId"] = 1, ["groupName"] = "Study Circle" });
+                groupId = (long)alice.WaitFor(1200005, m => (string)m["groupName"] == "Study Circle")["groupId"];
+                alice.Send(new JObject { ["messageId"] = 1200012, ["groupId"] = groupId, ["userIdList"] = new JArray(2, 3) });
+                alice.WaitFor(1200005, m => (long)m["groupId"] == groupId && m["membersList"].Count() == 3);
+            }
+            OpenChat("&u=alice@example.com&p=alice123");
+            Assert.Equal(groupId, Open().groupId);
+            Do("click ChatHeaderSingleChat.OnGroupInfoClicked");
+            Assert.True(RunUntil(() => Shows("totalMembersText [Text: \"(3 Participants)\"]") && Shows("memberName [Text: \"Carol Student\"]")));
+
+            Do("click memberInfo(Clone)[0].ClickedOnMember");
+            Do("click ChatUserMenuPopup.OnAdminHandler");
+            Do("click ConfirmationPopup.OnYesClick");
+            Assert.True(RunUntil(() => Open().adminList.Contains(2)));
+
+            Do("click memberInfo(Clone)[1].ClickedOnMember");
+            Do("click ChatUserMenuPopup.OnRemoveUser");
+            Assert.True(RunUntil(() => Shows("Remove 'Carol Student' from 'Study Circle'?")));
+            Do("click ConfirmationPopup.OnYesClick");
+            Assert.True(RunUntil(() => Open().membersList.Count == 2 && Shows("totalMembersText [Text: \"(2 Participants)\"]")));
+
+            Do("click ChatGroupInfoView.OnExitGroupClicked");
+            Assert.True(RunUntil(() => Shows("Exit from 'Study Circle'?")));
+            Do("click ConfirmationPopup.OnYesClick");
+            Assert.True(RunUntil(() => Row("Study Circle") == "" && Open() != null && Open().groupId != groupId));
+        }
     }
 }
