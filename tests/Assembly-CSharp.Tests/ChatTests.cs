@@ -152,5 +152,27 @@ namespace AssemblyCSharp.Tests
             Do("click ConfirmationPopup.OnYesClick");
             Assert.True(RunUntil(() => Row("Study Circle") == "" && Open() != null && Open().groupId != groupId));
         }
+
+        [Fact]
+        public void AfterARestartTheListAndMessagesComeFromThePlayersDatabase()
+        {
+            OpenChat("&u=alice@example.com&p=alice123");
+            string groupName = Open().groupName;
+            Do("type SingleChatListWindow.chatInput Kept for later");
+            Do("click SingleChatListWindow.OnSendChatButtonClick");
+            Assert.True(RunUntil(() => Row(groupName).Contains("Alice Coach: Kept for later")));
+
+            // the saved player logs in by himself; the login's chats, known already, are handled in the lobby (a
+            // second of frames) and the chat scene builds its list from the database
+            Func<int> chatLists = () => Server.Received.Count(l => l.StartsWith("-> ") && l.Contains("\"messageId\":1200003"));
+            int before = chatLists();
+            Start();
+            Assert.True(RunUntil(() => InLobby() && chatLists() > before));
+            RunUntil(() => false, 1);
+            Do("click LobbyBottomButtons.OnChatButtonClick");
+            Assert.True(RunUntil(() => Open() != null));
+            Assert.Contains("lastChatText [Text: \"Alice Coach: Kept for later\"]", Row(groupName));
+            Assert.Contains("messageText [Text: \"Kept for later\"]", Host.Program.Show());
+        }
     }
 }
