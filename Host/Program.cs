@@ -282,6 +282,10 @@ namespace Host
                 float[] xy = value.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                 return new Vector2(xy[0], xy[1]);
             }
+            if (type.IsClass && type != typeof(string) && type != typeof(object))
+            {
+                return Newtonsoft.Json.JsonConvert.DeserializeObject(value, type);
+            }
             return type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.ScrollRect: keeps its content and normalized scroll positions (1 is the top,
-// 0 the bottom, as in Unity), firing onValueChanged with both when one changes. Nothing scrolls by itself, so
-// StopMovement only drops the velocity.
+// 0 the bottom, as in Unity), firing onValueChanged with both when one changes, or (in LateUpdate, as Unity) when its
+// content has moved. Nothing scrolls by itself, so StopMovement only drops the velocity.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -14,6 +14,7 @@ namespace UnityEngine.UI
         private Vector2 m_NormalizedPosition = new Vector2(0f, 1f);
         private Vector2 m_Velocity;
         private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        private Vector3 m_PrevPosition;
 
         public RectTransform content
         {
@@ -37,6 +38,16 @@ namespace UnityEngine.UI
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
+        }
+
+        protected virtual void LateUpdate()
+        {
+            if (m_Content == null || m_Content.localPosition == m_PrevPosition)
+            {
+                return;
+            }
+            m_PrevPosition = m_Content.localPosition;
+            m_OnValueChanged.Invoke(m_NormalizedPosition);
         }
 
         public virtual void StopMovement()
