@@ -305,11 +305,11 @@ namespace GameServer
                 return 0;
             }
             int right = ((JArray)solver["variations"]).Count(v => (bool)v["isValid"]);
-            int score = right * (int)rating["correctVariation"] - ((JArray)solver["wrongAttempts"]).Count * (int)rating["wrontAttempt"];
+            int score = right * (int)rating["correctVariation"] + ((JArray)solver["wrongAttempts"]).Count * (int)rating["wrontAttempt"];
             List<long> times = ((JArray)rating["timeList"]).Select(t => (long)t).ToList();
             List<int> bonuses = ((JArray)rating["timeBonusList"]).Select(b => (int)b).ToList();
-            // the first time limit the solver was within; the last bonus is for an unsolved puzzle
-            int index = right == 0 ? -1 : times.Take(times.Count - 1).ToList().FindIndex(t => (long)solver["timeTaken"] < t);
+            // the first time limit the solver was within (as the score popup reads it); the last bonus is for an unsolved puzzle
+            int index = right == 0 ? -1 : times.Take(times.Count - 1).ToList().FindIndex(t => (long)solver["timeTaken"] <= t);
             return score + bonuses[index < 0 ? bonuses.Count - 1 : index];
         }
 

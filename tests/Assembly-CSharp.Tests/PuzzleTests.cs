@@ -208,5 +208,43 @@ namespace AssemblyCSharp.Tests
                 Assert.True(RunUntil(InLobby));
             }
         }
+
+        [Fact]
+        public void ScorePopupsShowTheSolversScoreAndTheRatingTable()
+        {
+            TestSetup.UseFreshDataFolder();
+            long puzzleId;
+            using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                alice.Send(NewPuzzle(2));
+                puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+            }
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                bob.Send(new JObject { ["messageId"] = 1300008, ["puzzleId"] = puzzleId });
+                bob.WaitFor(1300009);
+                bob.Send(new JObject { ["messageId"] = 1300026, ["puzzleId"] = puzzleId, ["puzzleVariation"] = new JObject { ["moveNames"] = "g1h1", ["moveNotations"] = "Kh1" } });
+                Assert.False((bool)bob.WaitFor(1300028)["isValid"]);
+                System.Threading.Thread.Sleep(50);
+                bob.Send(new JObject { ["messageId"] = 1300010, ["puzzleId"] = puzzleId, ["submitType"] = 2,
+                    ["solutions"] = new JArray(new JObject { ["moveNames"] = "a1a8", ["moveNotations"] = "Ra8#", ["variationName"] = "V-1" }) });
+                bob.WaitFor(1300011);
+            }
+
+            Start("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(InLobby));
+            Do("click LobbyBottomButtons.OnPuzzleButtonClick");
+            Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
+            ClickPuzzle(puzzleId);
+            Assert.True(RunUntil(() => Object.FindObjectOfType<ParticipantsButton>() != null));
+            Do("click ParticipantsButton.OnClick");
+            Assert.True(RunUntil(() => Shows("playerName [Text: \"Bob Student\"]")));
+            Do("click PuzzleParticipantRow.OnPlayerRowClick");
+            // one valid variation (20), one wrong attempt (-4), solved within the first time limit (+20)
+            Assert.True(RunUntil(() => Shows("totalScore [Text: \"20 - 4 + 20 = 36\"]")));
+            Do("click ScoreCalculationDetailsPopup.OnMoreClick");
+            Assert.True(RunUntil(() => Shows("detailsHeader [Text: \"Hard Difficulty\"]")));
+            Assert.True(Shows("timeValues [Text: \"+ 20\n+ 10\n- 10\"]"));
+        }
     }
 }
