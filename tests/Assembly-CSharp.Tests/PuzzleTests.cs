@@ -246,5 +246,28 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("detailsHeader [Text: \"Hard Difficulty\"]")));
             Assert.True(Shows("timeValues [Text: \"+ 20\n+ 10\n- 10\"]"));
         }
+
+        [Fact]
+        public void SystemPuzzleUploadReachesTheAdminModuleOfTheLaunchData()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&u=alice@example.com&p=alice123&adminServer=http://127.0.0.1:" + (Server.Port + 1));
+            Assert.True(RunUntil(InLobby));
+            Do("click LobbyBottomButtons.OnPuzzleButtonClick");
+            Do("click PuzzlePopup.OnCreatePuzzleClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<UploadGamesMenuPopup>() != null && Object.FindObjectOfType<PuzzleCreator>() != null));
+            Do("click UploadGamesMenuPopup.OnUploadFENClick");
+            Do("type FenUploadPopup.inputField 7k/8/6K1/8/8/8/8/R7 w - - 0 1");
+            Do("click FenUploadPopup.OnUpdateClick");
+            Assert.True(RunUntil(() => Object.FindObjectsOfType<SinglePawn>().Length == 9));
+            Do("click PuzzleCreator.OnSolveClick");
+            Assert.True(RunUntil(() => Object.FindObjectsOfType<SinglePawn>().Length == 3 && Shows("systemPuzzleButton")));
+            Do("click SinglePawn(Clone)[2].MouseDown");
+            Do("click Square(Clone)[56].PointerClick");
+            Do("click PuzzleVariationPanel.OnSaveClick");
+            Do("click PuzzleSolver.OnSystemPuzzleClick");
+            Assert.True(RunUntil(() => Shows("Puzzle uploaded successfully.")));
+            Assert.Contains(Server.Received, line => line.StartsWith("<- HTTP /admin-module/savePuzzle") && line.Contains("\"fen\":\"7k/8/6K1/8/8/8/8/R7 w") && line.Contains("a1a8"));
+        }
     }
 }
