@@ -269,5 +269,38 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("Puzzle uploaded successfully.")));
             Assert.Contains(Server.Received, line => line.StartsWith("<- HTTP /admin-module/savePuzzle") && line.Contains("\"fen\":\"7k/8/6K1/8/8/8/8/R7 w") && line.Contains("a1a8"));
         }
+
+        [Fact]
+        public void PgnFileOfTheDialogSettingListsItsGamesAndOpensOneWithItsVariations()
+        {
+            TestSetup.UseFreshDataFolder();
+            string pgn = System.IO.Path.Combine(Application.persistentDataPath, "games.pgn");
+            System.IO.File.WriteAllText(pgn, "[Event \"Club Championship\"]\n[White \"Alice Coach\"]\n[Black \"Bob Student\"]\n[Result \"1-0\"]\n\n"
+                + "1. e4 e5 2. Nf3 {Developing} Nc6 (2... d6 3. d4) 3. Bc4 1-0\n\n"
+                + "[Event \"Back rank drills\"]\n[Result \"1-0\"]\n[SetUp \"1\"]\n[FEN \"7k/8/6K1/8/8/8/8/R7 w - - 0 1\"]\n\n"
+                + "1. Ra8# {at once} (1. Rb1 Kg8 2. Rb8#) 1-0\n");
+            UtilsLayer.DialogPath = pgn;
+            try
+            {
+                Start("&u=alice@example.com&p=alice123");
+                Assert.True(RunUntil(InLobby));
+                Do("click LobbyBottomButtons.OnPuzzleButtonClick");
+                Do("click PuzzlePopup.OnCreatePuzzleClick");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<UploadGamesMenuPopup>() != null && Object.FindObjectOfType<PuzzleCreator>() != null));
+                Do("click UploadGamesMenuPopup.OnUploadPGNClick");
+                Assert.True(RunUntil(() => Shows("eventName [Text: \"Club Championship\"]") && Shows("eventDate [Text: \"Mate in 2 Moves\"]")));
+
+                Do("click PGNLinkPrefab(Clone)[1].OnCompletedGameClick");
+                Assert.True(RunUntil(() => Shows("variationName [Text: \"V-2\"]") && Object.FindObjectsOfType<SinglePawn>().Length == 3));
+                Assert.True(Shows("whiteNotationText [Text: \"1. Ra8#"));
+                // the variation played move by move on the board
+                Do("click PuzzleVariationPanel(Clone)[0].OnPlayClick true");
+                Assert.True(RunUntil(() => Board.Instance.GetCurrentBoardFENString().StartsWith("1R4k1/8/6K1/")));
+            }
+            finally
+            {
+                UtilsLayer.DialogPath = null;
+            }
+        }
     }
 }
