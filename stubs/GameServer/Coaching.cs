@@ -1,4 +1,5 @@
 // Game server stand-in (not rebuilt), online coaching: sessions, and the coaching table relayed to its members: answers computed from the requests and data.json.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -9,12 +10,283 @@ namespace GameServer
     {
         private static readonly Dictionary<int, Handler> coachingHandlers = new Dictionary<int, Handler>()
         {
+            { 1800002, OnMyOnlineCoachingRequest },
+            { 1800004, OnCreateCoachingSessionRequest },
+            { 1800006, OnUpdateCoachingRequest },
+            { 1800008, OnDeleteCoachingRequest },
+            { 1800012, OnPlayerCoachingJoin },
+            { 1800014, OnCoachingTable }, { 1800015, OnCoachingTable }, { 1800016, OnCoachingTable }, { 1800017, OnCoachingTable },
+            { 1800018, OnCoachingTable }, { 1800019, OnCoachingTable }, { 1800021, OnCoachingTable }, { 1800022, OnCoachingTable },
+            { 1800023, OnCoachingTable }, { 1800024, OnCoachingTable }, { 1800025, OnCoachingTable }, { 1800026, OnCoachingTable },
+            { 1800027, OnCoachingTable }, { 1800028, OnCoachingTable }, { 1800029, OnCoachingTable }, { 1800048, OnCoachingTable },
+            { 1800049, OnCoachingTable }, { 1800053, OnCoachingTable }, { 1800054, OnCoachingTable }, { 1800055, OnCoachingTable },
+            { 1800056, OnCoachingTable }, { 1800057, OnCoachingTable }, { 1800058, OnCoachingTable },
         };
+
+        private const string START_FEN = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
+        private const string JAVA_DATE = "yyyy-MM-dd HH:mm:ss.0";
+
+        // the running sessions: coachingID -> what the coaching table holds while it runs (members who joined, board, media, chat)
+        private static readonly Dictionary<long, JObject> coachingTables = new Dictionary<long, JObject>();
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
         private static List<JObject> CoachingAtLogin(Connection connection, JObject player, JObject login)
         {
             return new List<JObject>();
+        }
+
+        // the running session that the player had joined, taken back in at login (CurrentGameInfo.coachingID)
+        private static long RunningCoachingOf(long playerId)
+        {
+            return coachingTables.Where(t => ((JArray)t.Value["members"]).Any(m => (long)m == playerId)).Select(t => t.Key).FirstOrDefault();
+        }
+
+        private static IEnumerable<JObject> CoachingSessions()
+        {
+            return ((JArray)data["coachingSessions"]).Cast<JObject>();
+        }
+
+        private static JObject FindCoachingSession(long coachingID)
+        {
+            return CoachingSessions().FirstOrDefault(s => (long)s["coachingID"] == coachingID);
+        }
+
+        private static bool IsCoachingMember(JObject session, long playerId)
+        {
+            return ((JArray)session["coachList"]).Any(p => (long)p == playerId) || ((JArray)session["invitedPlayers"]).Any(p => (long)p == playerId);
+        }
+
+        // OnlineScheduleListItem (1800001), with the time left to its start
+        private static JObject CoachingItem(JObject session, JObject request)
+        {
+            JObject item = NewMessage(1800001, request);
+            item.Merge(session);
+            DateTime start;
+            item["timeInMilli"] = DateTime.TryParseExact((string)session["scheduledTime"], JAVA_DATE, null, System.Globalization.DateTimeStyles.None, out start)
+                ? Math.Max(0, (long)(start - DateTime.Now).TotalMilliseconds) : 0;
+            return item;
+        }
+
+        // the message to each member of the session (but the sender, unless asked), as the sender sent it
+        private static void SendToCoachingMembers(JObject session, JObject message, long sender, bool includeSender)
+        {
+            foreach (long member in ((JArray)session["coachList"]).Concat((JArray)session["invitedPlayers"]).Select(p => (long)p).Distinct())
+            {
+                Connection connection;
+                if ((includeSender || member != sender) && connections.TryGetValue(member, out connection))
+                {
+                    connection.Send(message);
+                }
+            }
+        }
+
+        private static List<JObject> OnMyOnlineCoachingRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject response = NewMessage(1800003, request);
+            response["itemList"] = new JArray(CoachingSessions().Where(s => IsCoachingMember(s, playerId)).Select(s => CoachingItem(s, request)));
+            return One(response);
+        }
+
+        private static List<JObject> OnCreateCoachingSessionRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JArray coachList = (JArray)request["coachList"];
+            // the creator coaches the session too
+            if (!coachList.Any(p => (long)p == playerId))
+            {
+                coachList.Insert(0, playerId);
+            }
+            string scheduledTime = (string)request["scheduledTime"];
+            JObject session = new JObject
+            {
+                ["coachingID"] = CoachingSessions().Select(s => (long)s["coachingID"]).DefaultIfEmpty(0).Max() + 1,
+                ["topic"] = request["topic"],
+                ["scheduledTime"] = string.IsNullOrEmpty(scheduledTime) ? DateTime.Now.ToString(JAVA_DATE) : scheduledTime,
+                ["status"] = 0,
+                ["invitedPlayers"] = request["invitedPlayers"],
+                ["optOutPlayers"] = new JArray(),
+                ["coachList"] = coachList,
+                ["timeTaken"] = 0,
+                ["timeDuration"] = request["timeDuration"],
+            };
+            ((JArray)data["coachingSessions"]).Add(session);
+
+            JObject response = NewMessage(1800005, request);
+            response["coachingItem"] = CoachingItem(session, request);
+            SendToCoachingMembers(session, response, playerId, false);
+            return One(response);
+        }
+
+        private static List<JObject> OnUpdateCoachingRequest(Connection connection, JObject request)
+        {
+            JObject item = (JObject)request["coachingItem"];
+            JObject session = FindCoachingSession((long)item["coachingID"]);
+            if (session == null || !((JArray)session["coachList"]).Any(p => (long)p == (long)request["playerId"]))
+            {
+                return new List<JObject>();
+            }
+            foreach (string field in new[] { "topic", "scheduledTime", "invitedPlayers", "coachList", "timeDuration" })
+            {
+                session[field] = item[field];
+            }
+            if (string.IsNullOrEmpty((string)session["scheduledTime"]))
+            {
+                session["scheduledTime"] = DateTime.Now.ToString(JAVA_DATE);
+            }
+            JObject response = NewMessage(1800007, request);
+            response["coachingItem"] = CoachingItem(session, request);
+            SendToCoachingMembers(session, response, (long)request["playerId"], false);
+            return One(response);
+        }
+
+        private static List<JObject> OnDeleteCoachingRequest(Connection connection, JObject request)
+        {
+            JObject session = FindCoachingSession((long)request["coachingID"]);
+            if (session == null || !((JArray)session["coachList"]).Any(p => (long)p == (long)request["playerId"]))
+            {
+                return new List<JObject>();
+            }
+            session.Remove();
+            JObject response = NewMessage(1800009, request);
+            response["coachingID"] = request["coachingID"];
+            SendToCoachingMembers(session, response, (long)request["playerId"], false);
+            return One(response);
+        }
+
+        // a member joins: the first join starts the session; a member who had joined before (a new login) is taken back in
+        private static List<JObject> OnPlayerCoachingJoin(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject session = FindCoachingSession((long)request["coachingID"]);
+            if (session == null || !IsCoachingMember(session, playerId) || (int)session["status"] != 0)
+            {
+                return new List<JObject>();
+            }
+            long coachingID = (long)session["coachingID"];
+            JObject table;
+            if (!coachingTables.TryGetValue(coachingID, out table))
+            {
+                table = new JObject
+                {
+                    ["members"] = new JArray(),
+                    ["startTime"] = DateTime.Now,
+                    ["boardState"] = new JObject
+                    {
+                        ["coachingID"] = coachingID,
+                        ["controllingCoachID"] = ((JArray)session["coachList"]).First(),
+                        ["fen"] = START_FEN,
+                        ["topic"] = session["topic"],
+                        ["coachPgnSoFar"] = "",
+                        ["studentPgnSoFar"] = "",
+                        ["selectedLink"] = "",
+                        ["arrowsList"] = new JArray(),
+                        ["isWhiteAtTheBottom"] = true,
+                        ["selectedSquare"] = null,
+                    },
+                    ["isLive"] = false,
+                    ["muteMembers"] = false,
+                    ["switchOffMembersVideo"] = false,
+                    ["unmutedPlayers"] = new JArray(),
+                    ["mutedCoaches"] = new JArray(),
+                    ["videoOffCoaches"] = new JArray(),
+                    ["raisedHandList"] = new JArray(),
+                    ["chatList"] = new JArray(),
+                };
+                coachingTables[coachingID] = table;
+            }
+
+            JObject boardState = NewMessage(1800058, request);
+            boardState.Merge(table["boardState"]);
+            JArray members = (JArray)table["members"];
+            if (members.Any(m => (long)m == playerId))
+            {
+                JObject reconnection = NewMessage(1800059, request);
+                reconnection["coachingItem"] = CoachingItem(session, request);
+                reconnection["boardState"] = boardState;
+                foreach (string field in new[] { "isLive", "muteMembers", "switchOffMembersVideo", "unmutedPlayers", "mutedCoaches", "videoOffCoaches", "raisedHandList", "chatList" })
+                {
+                    reconnection[field] = table[field];
+                }
+                reconnection["peepSelectedUserId"] = 0;
+                reconnection["usersPeepingMySession"] = new JArray();
+                return One(reconnection);
+            }
+            members.Add(playerId);
+            JObject start = NewMessage(1800013, request);
+            start["coachingItem"] = CoachingItem(session, request);
+            start["boardState"] = boardState;
+            return One(start);
+        }
+
+        // an action on the coaching table: kept in the table's state and passed on to the others in the session as it happens
+        private static List<JObject> OnCoachingTable(Connection connection, JObject request)
+        {
+            int messageId = (int)request["messageId"];
+            long playerId = (long)request["playerId"];
+            long coachingID = (long?)(request["coachingID"] ?? request["coachindID"] ?? request["sourceID"]) ?? 0;
+            JObject session = FindCoachingSession(coachingID);
+            JObject table;
+            if (session == null || !coachingTables.TryGetValue(coachingID, out table) || !IsCoachingMember(session, playerId))
+            {
+                return new List<JObject>();
+            }
+            JObject board = (JObject)table["boardState"];
+            switch (messageId)
+            {
+                case 1800014: board["fen"] = request["fen"]; board["coachPgnSoFar"] = ""; board["selectedLink"] = ""; break;
+                case 1800017: board["selectedLink"] = request["selectedLink"]; break;
+                case 1800021: board["studentPgnSoFar"] = request["pgn"]; break;
+                case 1800022: ((JArray)board["arrowsList"]).Add(request["arrow"]); break;
+                case 1800023:
+                    foreach (JToken arrow in ((JArray)board["arrowsList"]).Where(a => request["squareNameList"].Any(s => (string)s == (string)a["squareNames"])).ToList())
+                    {
+                        arrow.Remove();
+                    }
+                    break;
+                case 1800024: board["isWhiteAtTheBottom"] = request["whiteAtTheBottom"]; break;
+                case 1800025: board["selectedSquare"] = request.DeepClone(); break;
+                case 1800026: table["muteMembers"] = request["mute"]; ((JArray)table["unmutedPlayers"]).Clear(); break;
+                case 1800027: table["switchOffMembersVideo"] = request["isVideoOff"]; break;
+                case 1800028: SetMember(table, "unmutedPlayers", (long)request["selectedPlayerId"], !(bool)request["mute"]); break;
+                case 1800029: SetMember(table, "raisedHandList", (long)request["raisedHandUser"], (bool)request["raiseStatus"]); break;
+                case 1800053: board["controllingCoachID"] = request["controllingCoachID"]; break;
+                case 1800054: table["isLive"] = request["isLive"]; break;
+                case 1800055: board["topic"] = request["topic"]; break;
+                case 1800056: SetMember(table, "mutedCoaches", (long)request["coachID"], (bool)request["mute"]); break;
+                case 1800057: SetMember(table, "videoOffCoaches", (long)request["coachID"], (bool)request["isVideoOff"]); break;
+                case 1800058:
+                    foreach (JProperty field in request.Properties().Where(p => board[p.Name] != null))
+                    {
+                        board[field.Name] = field.Value;
+                    }
+                    break;
+                case 1800048:
+                    // the chat goes to all, the sender too, with its id
+                    request["chatId"] = ((JArray)table["chatList"]).Count + 1;
+                    ((JArray)table["chatList"]).Add(request);
+                    SendToCoachingMembers(session, request, playerId, true);
+                    return new List<JObject>();
+                case 1800049:
+                    // the end goes to all; the session is completed
+                    session["status"] = 1;
+                    session["timeTaken"] = (long)(DateTime.Now - (DateTime)table["startTime"]).TotalMilliseconds;
+                    coachingTables.Remove(coachingID);
+                    SendToCoachingMembers(session, request, playerId, true);
+                    return new List<JObject>();
+            }
+            SendToCoachingMembers(session, request, playerId, false);
+            return new List<JObject>();
+        }
+
+        private static void SetMember(JObject table, string list, long playerId, bool isIn)
+        {
+            JArray players = (JArray)table[list];
+            players.Where(p => (long)p == playerId).ToList().ForEach(p => p.Remove());
+            if (isIn)
+            {
+                players.Add(playerId);
+            }
         }
     }
 }

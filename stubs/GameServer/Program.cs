@@ -379,7 +379,6 @@ namespace GameServer
 
             // what the real server pushes at login, area by area
             responses.AddRange(LobbyAtLogin(connection, player, response));
-            responses.AddRange(ChatAtLogin(connection, player, response));
             responses.AddRange(GameAtLogin(connection, player, response));
             responses.AddRange(PuzzleAtLogin(connection, player, response));
             responses.AddRange(CourseAtLogin(connection, player, response));
@@ -390,8 +389,10 @@ namespace GameServer
                 .FirstOrDefault(g => ((JArray)g["players"]).Any(p => (long)p == playerId));
             JObject gameInfo = NewMessage(1100011, response);
             gameInfo["boardId"] = game != null ? game["boardId"] : 0;
-            gameInfo["coachingID"] = 0;
+            gameInfo["coachingID"] = RunningCoachingOf(playerId);
             responses.Add(gameInfo);
+            // the chat groups after CurrentGameInfo: the client drops them while its login runs
+            responses.AddRange(ChatAtLogin(connection, player, response));
 
             return responses;
         }
