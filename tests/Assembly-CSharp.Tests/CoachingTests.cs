@@ -16,7 +16,7 @@ namespace AssemblyCSharp.Tests
         {
             TestSetup.UseFreshDataFolder();
             Start("&u=" + email + "&p=" + password);
-            Assert.True(RunUntil(InLobby));
+            Until(InLobby);
         }
 
         [Fact]
@@ -24,17 +24,72 @@ namespace AssemblyCSharp.Tests
         {
             StartAs("alice@example.com", "alice123");
             Do("click LobbyController.RequestMyOnlineCoachingList");
-            Assert.True(RunUntil(() => Shows("title [Text: \"Opening Principles\"]")));
+            Until(() => Shows("title [Text: \"Opening Principles\"]"));
 
             // a coach with no session: the popup's message and the create popup; a student with none: a toast
             StartAs("dave@example.com", "dave1234");
             Do("click LobbyController.RequestMyOnlineCoachingList");
-            Assert.True(RunUntil(() => Shows("You have not created any Online Coaching Session.") && Object.FindObjectOfType<CreateCoachingPopup>() != null));
+            Until(() => Shows("You have not created any Online Coaching Session.") && Object.FindObjectOfType<CreateCoachingPopup>() != null);
 
             StartAs("carol@example.com", "carol123");
             Do("click LobbyController.RequestMyOnlineCoachingList");
-            Assert.True(RunUntil(() => Shows("You have not been part of any Online Coaching Session.")));
+            Until(() => Shows("You have not been part of any Online Coaching Session."));
             Assert.Null(Object.FindObjectOfType<CoachingListPopup>());
+        }
+
+        [Fact]
+        public void CoachCreatesEditsAndDeletesSession()
+        {
+            StartAs("alice@example.com", "alice123");
+            Do("click LobbyController.RequestMyOnlineCoachingList");
+            Until(() => Object.FindObjectOfType<CoachingListPopup>() != null);
+            Do("click CoachingListPopup.OnCreateCoachingClick");
+            Until(() => Shows("nameText [Text: \"Dave Coach\"]") && Shows("Batch A (1 Members)"));
+
+            Do("type CreateCoachingPopup.titleText ");
+            Do("click CreateCoachingPopup.OnSaveSessionClicked");
+            Until(() => Shows("Please enter the title of the Session."));
+            Do("click InformationPopup.hidePopup");
+            Do("type CreateCoachingPopup.titleText Endgame Basics");
+            Do("click CreateCoachingPopup.OnSaveSessionClicked");
+            Until(() => Shows("Please select at least one Coach for the Session."));
+            Do("click InformationPopup.hidePopup");
+
+            // the other coach, the batch's student, next year's date and one and a half hours
+            CoachingSelectingUserView[] players = Object.FindObjectsOfType<CoachingSelectingUserView>();
+            Array.ForEach(players, p => p.OnSelect());
+            Do("click CreateCoachingPopup.OnStartsDateClick");
+            Select("dateSelectionPrefab", "05", "Jun", (DateTime.Now.Year + 1).ToString());
+            Select("timeSelectionPrefab", "10", "30", "AM");
+            Do("click DateSelectionPanel.OnOkayClick");
+            Do("click CreateCoachingPopup.OnDurationClick");
+            Select("timeSelectionPrefab", "01", "30", "");
+            Do("click DateSelectionPanel.OnOkayClick");
+            Until(() => Shows("durationText [Text: \"1 hr : 30 mins\"]"));
+            Do("click CreateCoachingPopup.OnSaveSessionClicked");
+            Until(() => Shows("title [Text: \"Endgame Basics\"]"));
+
+            // the edit shows the saved values; delete asks first
+            Array.Find(Object.FindObjectsOfType<CoachingItem>(), i => i.CoachingData.topic == "Endgame Basics").OnClick();
+            Until(() => Shows("startsDateText [Text: \"05 Jun, " + (DateTime.Now.Year + 1) + " 10:30 AM\"]")
+                && Shows("saveButtonText [Text: \"Save Session\"]") && Shows("titleText [InputField: \"Endgame Basics\"]"));
+            Assert.All(Object.FindObjectsOfType<CoachingSelectingUserView>(), p => Assert.True(p.IsSelected));
+            Do("click CreateCoachingPopup.OnCancelSessionClicked");
+            Until(() => Shows("Are you sure you want to Cancel the Session of Endgame Basics?"));
+            Do("click ConfirmationPopup.OnYesClick");
+            Until(() => !Shows("Endgame Basics"));
+        }
+
+        private static void Until(Func<bool> done)
+        {
+            Assert.True(RunUntil(done), Host.Program.Show());
+        }
+
+        // picks the values on the date selection's scrollers, as the user scrolls them
+        private static void Select(string scrollers, params string[] values)
+        {
+            ThreeRangeSelectionPrefab range = Array.Find(Object.FindObjectsOfType<ThreeRangeSelectionPrefab>(), r => r.name == scrollers);
+            range.SetSelection(values[0], values[1], values[2]);
         }
     }
 }
