@@ -25,6 +25,8 @@ namespace GameServer
 
         private const string START_FEN = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
         private const string JAVA_DATE = "yyyy-MM-dd HH:mm:ss.0";
+        // a PGN as the client sends it, LZMA-compressed in the SDK helper's layout (5 property bytes, the length, the data): the empty one
+        private static readonly string EMPTY_PGN = Convert.ToBase64String(new byte[] { 0x5D, 0, 0, 0x10, 0, 0, 0, 0, 0, 0, 0, 0, 0 });
 
         // the running sessions: coachingID -> what the coaching table holds while it runs (members who joined, board, media, chat)
         private static readonly Dictionary<long, JObject> coachingTables = new Dictionary<long, JObject>();
@@ -177,8 +179,8 @@ namespace GameServer
                         ["controllingCoachID"] = ((JArray)session["coachList"]).First(),
                         ["fen"] = START_FEN,
                         ["topic"] = session["topic"],
-                        ["coachPgnSoFar"] = "",
-                        ["studentPgnSoFar"] = "",
+                        ["coachPgnSoFar"] = EMPTY_PGN,
+                        ["studentPgnSoFar"] = EMPTY_PGN,
                         ["selectedLink"] = "",
                         ["arrowsList"] = new JArray(),
                         ["isWhiteAtTheBottom"] = true,
@@ -234,7 +236,7 @@ namespace GameServer
             JObject board = (JObject)table["boardState"];
             switch (messageId)
             {
-                case 1800014: board["fen"] = request["fen"]; board["coachPgnSoFar"] = ""; board["selectedLink"] = ""; break;
+                case 1800014: board["fen"] = request["fen"]; board["coachPgnSoFar"] = EMPTY_PGN; board["selectedLink"] = ""; break;
                 case 1800017: board["selectedLink"] = request["selectedLink"]; break;
                 case 1800021: board["studentPgnSoFar"] = request["pgn"]; break;
                 case 1800022: ((JArray)board["arrowsList"]).Add(request["arrow"]); break;

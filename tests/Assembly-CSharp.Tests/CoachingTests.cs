@@ -80,6 +80,41 @@ namespace AssemblyCSharp.Tests
             Until(() => !Shows("Endgame Basics"));
         }
 
+        [Fact]
+        public void CoachStartsStudentJoinsAndIsTakenBackInAtLogin()
+        {
+            using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                long coachingID = StartSession(coach);
+                StartAs("bob@example.com", "bob12345");
+                Do("click LobbyController.SendPlayerCoachingJoin " + coachingID);
+                Until(() => AtTable(coachingID)
+                    && Shows("playerName [Text: \"Alice Coach\"]") && Shows("liveText [Text: \"OFFLINE\"]"));
+
+                // a new login during the session takes the student back to the table
+                Start("&u=bob@example.com&p=bob12345");
+                Until(() => AtTable(coachingID)
+                    && Shows("playerName [Text: \"Alice Coach\"]"));
+                coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = coachingID, ["coachID"] = coach.PlayerId });
+            }
+        }
+
+        // the coach creates a session that starts now for Bob, and joins it
+        private static long StartSession(SocketPlayer coach)
+        {
+            coach.Send(new JObject { ["messageId"] = 1800004, ["topic"] = "Live Session", ["scheduledTime"] = "", ["timeDuration"] = 3600000,
+                ["invitedPlayers"] = new JArray(2), ["coachList"] = new JArray() });
+            long coachingID = (long)coach.WaitFor(1800005)["coachingItem"]["coachingID"];
+            coach.Send(new JObject { ["messageId"] = 1800012, ["coachingID"] = coachingID });
+            coach.WaitFor(1800013, m => (long)m["coachingItem"]["coachingID"] == coachingID);
+            return coachingID;
+        }
+
+        private static bool AtTable(long coachingID)
+        {
+            return BaseController.Instance is GameTableController table && table.CoachingID == coachingID;
+        }
+
         private static void Until(Func<bool> done)
         {
             Assert.True(RunUntil(done), Host.Program.Show());
