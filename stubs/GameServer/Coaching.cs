@@ -15,7 +15,7 @@ namespace GameServer
             { 1800006, OnUpdateCoachingRequest },
             { 1800008, OnDeleteCoachingRequest },
             { 1800012, OnPlayerCoachingJoin },
-            { 1800014, OnCoachingTable }, { 1800015, OnCoachingTable }, { 1800016, OnCoachingTable }, { 1800017, OnCoachingTable },
+            { 1800014, OnCoachingTable }, { 1800020, OnCoachingTable }, { 1800015, OnCoachingTable }, { 1800016, OnCoachingTable }, { 1800017, OnCoachingTable },
             { 1800018, OnCoachingTable }, { 1800019, OnCoachingTable }, { 1800021, OnCoachingTable }, { 1800022, OnCoachingTable },
             { 1800023, OnCoachingTable }, { 1800024, OnCoachingTable }, { 1800025, OnCoachingTable }, { 1800026, OnCoachingTable },
             { 1800027, OnCoachingTable }, { 1800028, OnCoachingTable }, { 1800029, OnCoachingTable }, { 1800048, OnCoachingTable },
@@ -238,6 +238,7 @@ namespace GameServer
             {
                 case 1800014: board["fen"] = request["fen"]; board["coachPgnSoFar"] = EMPTY_PGN; board["selectedLink"] = ""; break;
                 case 1800017: board["selectedLink"] = request["selectedLink"]; break;
+                case 1800020: board["coachPgnSoFar"] = request["pgn"]; return new List<JObject>();
                 case 1800021: board["studentPgnSoFar"] = request["pgn"]; break;
                 case 1800022: ((JArray)board["arrowsList"]).Add(request["arrow"]); break;
                 case 1800023:

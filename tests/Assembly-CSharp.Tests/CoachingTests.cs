@@ -99,6 +99,51 @@ namespace AssemblyCSharp.Tests
             }
         }
 
+        [Fact]
+        public void CoachingTableShowsCoachsActionsToStudentAndStudentsToCoach()
+        {
+            using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                long id = StartSession(coach);
+                StartAs("bob@example.com", "bob12345");
+                Do("click LobbyController.SendPlayerCoachingJoin " + id);
+                Until(() => AtTable(id) && Shows("liveText [Text: \"OFFLINE\"]"));
+                RunUntil(() => false, 1); // the table sets up its board
+
+                // as the coach's table sends them
+                string start = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
+                string e4 = "rnbqkbnr/pppppppp/8/8/4P3/8/PPPP1PPP/RNBQKBNR w KQkq - 0 1 e4 e2e4 ";
+                coach.Send(new JObject { ["messageId"] = 1800055, ["coachingID"] = id, ["topic"] = "Rook Endgames" });
+                coach.Send(new JObject { ["messageId"] = 1800054, ["coachindID"] = id, ["isLive"] = true });
+                coach.Send(new JObject { ["messageId"] = 1800015, ["coachingID"] = id, ["selectedLink"] = start, ["nextMove"] = e4 + "-", ["updateStudents"] = true });
+                coach.Send(new JObject { ["messageId"] = 1800018, ["coachingID"] = id, ["selectedLink"] = e4 + "-", ["notationAnnotation"] = "!" });
+                coach.Send(new JObject { ["messageId"] = 1800019, ["coachingID"] = id, ["selectedLink"] = e4 + "!", ["text"] = "Controls the centre" });
+                coach.Send(new JObject { ["messageId"] = 1800022, ["coachingID"] = id, ["arrow"] = new JObject { ["squareNames"] = "d2d4", ["arrowColor"] = "Green" } });
+                coach.Send(new JObject { ["messageId"] = 1800025, ["coachingID"] = id, ["squareNameList"] = new JArray("d5"), ["markColorList"] = new JArray("Red") });
+                coach.Send(new JObject { ["messageId"] = 1800024, ["coachingID"] = id, ["whiteAtTheBottom"] = false });
+                coach.Send(new JObject { ["messageId"] = 1800026, ["coachingID"] = id, ["mute"] = true });
+                coach.Send(new JObject { ["messageId"] = 1800048, ["sourceID"] = id, ["chatType"] = 2, ["chatMessage"] = "Welcome Bob",
+                    ["chatOwner"] = new JObject { ["playerId"] = 1, ["name"] = "Alice Coach", ["coachingID"] = id } });
+                Until(() => Shows("puzzleQuestionText [Text: \"Rook Endgames\"]") && Shows("liveText [Text: \"LIVE\"]") && Shows("1. e4 !")
+                    && Shows("Controls the centre") && Shows("message [Text: \"Welcome Bob\"]") && Shows("muteIcon") && !Board.Instance.WhiteAtTheBottom
+                    && Board.Instance.GetAllArrows<Messages.CoachingArrow>().Exists(a => a.squareNames == "d2d4") && Board.Instance.GetSquareByName("d5").IsSquareSelected);
+                coach.Send(new JObject { ["messageId"] = 1800014, ["coachingID"] = id, ["fen"] = "8/8/8/4k3/8/8/4K3/4R3 w - - 0 1" });
+                Until(() => Shows("[Image: \"whiteRook\"]") && !Shows("[Image: \"whitePawn\"]"));
+
+                // the student raises a hand and chats; the coach ends the session
+                Do("click CoachingPanel.OnRaiseHandClick");
+                Do("click ConfirmationPopup.OnYesClick");
+                Do("type TextEnter.chatInput I have a question");
+                Do("click TextEnter.OnSendButtonClick");
+                coach.WaitFor(1800029, m => (bool)m["raiseStatus"] && (long)m["raisedHandUser"] == 2);
+                coach.WaitFor(1800048, m => (string)m["chatMessage"] == "I have a question");
+                coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = id, ["coachID"] = coach.PlayerId });
+                Until(() => Shows("Alice Coach has ended the coaching session."));
+                Do("click InformationPopup.OnButtonClick");
+                Until(() => InLobby() && Object.FindObjectOfType<CoachingListPopup>() != null);
+            }
+        }
+
         // the coach creates a session that starts now for Bob, and joins it
         private static long StartSession(SocketPlayer coach)
         {
