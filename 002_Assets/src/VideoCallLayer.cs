@@ -168,6 +168,18 @@ public class VideoCallLayer : MonoBehaviour
         cleanupCall();
         NetworkConfig networkConfig = new NetworkConfig();
         networkConfig.IsConference = true;
+        // the signalling server and the ICE servers (comma-separated) come from the launch data
+        if (GlobalData.Instance.HasConfigValue("signaling"))
+        {
+            networkConfig.SignalingUrl = GlobalData.Instance.GetConfigValue("signaling");
+        }
+        if (GlobalData.Instance.HasConfigValue("iceServers"))
+        {
+            foreach (string url in GlobalData.Instance.GetConfigValue("iceServers").Split(','))
+            {
+                networkConfig.IceServers.Add(new IceServer(url));
+            }
+        }
         call = UnityCallFactory.Instance.Create(networkConfig);
         call.CallEvent += onCallEvent;
         call.Configure(mediaConfig);

@@ -1,6 +1,11 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using Byn.Awrtc;
+using Byn.Awrtc.Unity;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using UnityEngine;
 using Object = UnityEngine.Object;
 
 namespace AssemblyCSharp.Tests
@@ -142,6 +147,56 @@ namespace AssemblyCSharp.Tests
                 Do("click InformationPopup.OnButtonClick");
                 Until(() => InLobby() && Object.FindObjectOfType<CoachingListPopup>() != null);
             }
+        }
+
+        [Fact]
+        public void VideoCallShowsMembersToEachOtherAndCoachsVideoOffAndMute()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string signaling = "ws://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/coaching";
+            probe.Stop();
+            using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            {
+                long id = StartSession(coach);
+                TestSetup.UseFreshDataFolder();
+                Start("&u=bob@example.com&p=bob12345&signaling=" + signaling);
+                Until(InLobby);
+
+                // the coach's call, as the coach's video call layer joins it with its camera
+                ICall coachCall = UnityCallFactory.Instance.Create(new NetworkConfig { SignalingUrl = signaling, IsConference = true });
+                bool studentJoined = false;
+                coachCall.CallEvent += (sender, e) => studentJoined |= e.Type == CallEventType.CallAccepted;
+                coachCall.Configure(new MediaConfig { Video = true, IdealWidth = 320, IdealHeight = 240 });
+                coachCall.Update();
+                coachCall.Listen("Coaching-" + id);
+                Do("click LobbyController.SendPlayerCoachingJoin " + id);
+                Func<CoachingPlayerView> coachView = () => Array.Find(Object.FindObjectsOfType<CoachingPlayerView>(), v => v.PlayerID == 1);
+                // the coach's video from the call, in the coach's view
+                Func<bool, VideoCallHolder> coachVideo = all => coachView() == null ? null
+                    : Array.Find(coachView().VideoHolder.GetComponentsInChildren<VideoCallHolder>(all), h => h.name == "videoCallHolder(Clone)");
+                Until(() => { coachCall.Update(); return studentJoined && coachVideo(false)?.GetVideoTexture?.width == 320; });
+
+                coach.Send(new JObject { ["messageId"] = 1800057, ["coachingID"] = id, ["coachID"] = 1, ["isVideoOff"] = true });
+                coach.Send(new JObject { ["messageId"] = 1800056, ["coachingID"] = id, ["coachID"] = 1, ["mute"] = true });
+                Until(() => coachVideo(false) == null && Shows("coach\n            videoOffIcon") && ((GameObject)Get(coachView(), "muteIcon")).activeSelf);
+                coachCall.Dispose();
+                Until(() => coachVideo(true) == null);
+                coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = id, ["coachID"] = coach.PlayerId });
+            }
+        }
+
+        private static object Get(object target, string field)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo info = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    return info.GetValue(target);
+                }
+            }
+            return null;
         }
 
         // the coach creates a session that starts now for Bob, and joins it

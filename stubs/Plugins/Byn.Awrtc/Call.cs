@@ -1,5 +1,7 @@
 // Stand-in for the WebRTC Video Chat asset's call API (Byn.Awrtc: ICall, MediaConfig, NetworkConfig, the call events):
-// a device and network stand-in whose local video gives blank frames of a set size, and which never reaches a remote peer.
+// a device and network stand-in whose local video gives blank frames of a set size; with a signalling url, calls to the
+// same address on this machine reach each other through the local signalling (Signaling.cs), each getting the others'
+// connections and blank frames of their size (no media is sent); without one there is no remote peer.
 using System;
 using System.Collections.Generic;
 
@@ -70,7 +72,7 @@ namespace Byn.Awrtc
         public ConnectionId ConnectionId { get; private set; }
         public IFrame Frame { get; private set; }
         public FramePixelFormat Format { get { return Frame.Format; } }
-        /// <summary>False for the local camera's frames; there is no remote peer here.</summary>
+        /// <summary>False for the local camera's frames.</summary>
         public bool IsRemote { get { return ConnectionId != ConnectionId.INVALID; } }
     }
 
@@ -122,10 +124,23 @@ namespace Byn.Awrtc
 
     /// <summary>
     /// Events come out of <see cref="Update"/>, as the asset's do: after Configure, ConfigurationComplete and then a blank
-    /// local frame each Update while video is on; Listen waits for a caller who never comes; Call fails to connect.
+    /// local frame each Update while video is on. Without a signalling url, Listen waits for a caller who never comes and
+    /// Call fails to connect; with one, both join the address: CallAccepted for each other member, then its blank frames
+    /// each Update while its video is on, and CallEnded when it leaves.
     /// </summary>
     public class StandInCall : ICall
     {
+        private readonly NetworkConfig networkConfig;
+        private System.Net.Sockets.TcpClient signaling;
+        private readonly System.Collections.Concurrent.ConcurrentQueue<string> signals = new System.Collections.Concurrent.ConcurrentQueue<string>();
+        // the other members' blank frames (null without video), by connection
+        private readonly Dictionary<ConnectionId, BufferedFrame> remotes = new Dictionary<ConnectionId, BufferedFrame>();
+
+        public StandInCall(NetworkConfig networkConfig = null)
+        {
+            this.networkConfig = networkConfig;
+        }
+
         /// <summary>The local frame's size when the configuration asks for none.</summary>
         public const int DefaultWidth = 640;
         public const int DefaultHeight = 480;
@@ -155,13 +170,36 @@ namespace Byn.Awrtc
         public void Listen(string address)
         {
             CheckNotDisposed();
+            if (JoinSignaling(address))
+            {
+                return;
+            }
             pending.Enqueue(new CallEventArgs(CallEventType.WaitForIncomingCall));
         }
 
         public void Call(string address)
         {
             CheckNotDisposed();
+            if (JoinSignaling(address))
+            {
+                return;
+            }
             pending.Enqueue(new ErrorEventArgs(CallEventType.ConnectionFailed, "No remote peer at " + address));
+        }
+
+        // joins the address at the signalling url, if the network configuration names one
+        private bool JoinSignaling(string address)
+        {
+            if (networkConfig == null || string.IsNullOrEmpty(networkConfig.SignalingUrl))
+            {
+                return false;
+            }
+            if (signaling == null)
+            {
+                signaling = LocalSignaling.Join(networkConfig.SignalingUrl, address, localFrame != null ? localFrame.Width : 0, localFrame != null ? localFrame.Height : 0, signals);
+            }
+            pending.Enqueue(new CallEventArgs(CallEventType.WaitForIncomingCall));
+            return true;
         }
 
         public void Update()
@@ -170,6 +208,22 @@ namespace Byn.Awrtc
             {
                 return;
             }
+            string signal;
+            while (signals.TryDequeue(out signal))
+            {
+                string[] parts = signal.Split(' ');
+                ConnectionId connectionId = new ConnectionId(short.Parse(parts[1]));
+                if (parts[0] == "peer")
+                {
+                    int width = int.Parse(parts[2]), height = int.Parse(parts[3]);
+                    remotes[connectionId] = width > 0 ? new BufferedFrame(BlankPixels(width, height), width, height, FramePixelFormat.ABGR, 0) : null;
+                    pending.Enqueue(new CallAcceptedEventArgs(connectionId));
+                }
+                else if (remotes.Remove(connectionId))
+                {
+                    pending.Enqueue(new CallEndedEventArgs(connectionId));
+                }
+            }
             while (pending.Count > 0)
             {
                 Raise(pending.Dequeue());
@@ -177,6 +231,13 @@ namespace Byn.Awrtc
             if (localFrame != null)
             {
                 Raise(new FrameUpdateEventArgs(ConnectionId.INVALID, localFrame));
+            }
+            foreach (KeyValuePair<ConnectionId, BufferedFrame> remote in new List<KeyValuePair<ConnectionId, BufferedFrame>>(remotes))
+            {
+                if (remote.Value != null && !disposed)
+                {
+                    Raise(new FrameUpdateEventArgs(remote.Key, remote.Value));
+                }
             }
         }
 
@@ -199,6 +260,12 @@ namespace Byn.Awrtc
             disposed = true;
             pending.Clear();
             localFrame = null;
+            remotes.Clear();
+            if (signaling != null)
+            {
+                signaling.Close();
+                signaling = null;
+            }
         }
 
         private void Raise(CallEventArgs args)

@@ -1,4 +1,4 @@
-// Stand-in for the WebRTC Video Chat asset's Unity side (Byn.Awrtc.Unity: UnityCallFactory, UnityMediaHelper): one stand-in camera, no network.
+// Stand-in for the WebRTC Video Chat asset's Unity side (Byn.Awrtc.Unity: UnityCallFactory, UnityMediaHelper): one stand-in camera; calls meet through the local signalling.
 using System;
 using UnityEngine;
 
@@ -24,7 +24,7 @@ namespace Byn.Awrtc.Unity
 
         public ICall Create(NetworkConfig config = null)
         {
-            return new StandInCall();
+            return new StandInCall(config);
         }
 
         public string[] GetVideoDevices()
