@@ -186,6 +186,52 @@ namespace AssemblyCSharp.Tests
             }
         }
 
+        [Fact]
+        public void VideoPlaysPausesAndEndsThenWishingVideoThenThankYouVideo()
+        {
+            Environment.SetEnvironmentVariable("UNITY_VIDEO_LENGTH", "3");
+            try
+            {
+                using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+                {
+                    long id = StartSession(coach);
+                    StartAs("bob@example.com", "bob12345");
+                    Do("click LobbyController.SendPlayerCoachingJoin " + id);
+                    Until(() => AtTable(id));
+                    RunUntil(() => false, 1); // the table sets up its board
+
+                    // a video question's YouTube address, as the board shows it
+                    Do("click Board.SetVideoHolder https://www.youtube.com/watch?v=YB32XYVBvao");
+                    Until(() => Shows("videoTotalTime [Text: \"00:03\"]") && Shows("videoTimeDisplay [Text: \"00:01\"]"));
+                    Do("click CustomVideoPlayer.OnPlayButton");
+                    UnityEngine.Video.VideoPlayer player = Object.FindObjectOfType<UnityEngine.Video.VideoPlayer>();
+                    double paused = player.time;
+                    RunUntil(() => false, 1);
+                    Assert.Equal(paused, player.time);
+                    Do("click CustomVideoPlayer.OnPlayButton");
+                    Until(() => !player.isPlaying && player.time == 3 && Shows("videoTimeDisplay [Text: \"00:03\"]"));
+                    coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = id, ["coachID"] = coach.PlayerId });
+                    Until(() => Shows("ended the coaching session."));
+                    Do("click InformationPopup.OnButtonClick");
+                    Until(InLobby);
+                }
+
+                // the tournament lobby's wishing video, then its thank-you video
+                WishingVideoPopup wishing = PrefabHandler.Instance.getSingleTonPrefabs<WishingVideoPopup>(PopupLayer.Instance.Layer2);
+                wishing.IsCysafenBDay = true;
+                wishing.showPopup();
+                Until(() => Shows("videoTimeDisplay [Text: \"00:01\"]"));
+                Until(() => Shows("wishCysafenButton") && !Shows("customVideo"));
+                Do("click WishingVideoPopup.PlayThankYouVideo");
+                Until(() => Shows("videoHolder"));
+                Until(() => Object.FindObjectOfType<WishingVideoPopup>() == null);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_VIDEO_LENGTH", null);
+            }
+        }
+
         private static object Get(object target, string field)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
