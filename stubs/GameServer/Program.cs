@@ -377,22 +377,21 @@ namespace GameServer
             onlineUsers["onlineUserList"] = new JArray(connections.Keys);
             responses.Add(onlineUsers);
 
-            // what the real server pushes at login, area by area
-            responses.AddRange(LobbyAtLogin(connection, player, response));
-            responses.AddRange(GameAtLogin(connection, player, response));
-            responses.AddRange(PuzzleAtLogin(connection, player, response));
-            responses.AddRange(CourseAtLogin(connection, player, response));
-            responses.AddRange(TournamentAtLogin(connection, player, response));
-            responses.AddRange(CoachingAtLogin(connection, player, response));
-
             JObject game = ((JArray)data["games"]).Cast<JObject>()
                 .FirstOrDefault(g => ((JArray)g["players"]).Any(p => (long)p == playerId));
             JObject gameInfo = NewMessage(1100011, response);
             gameInfo["boardId"] = game != null ? game["boardId"] : 0;
             gameInfo["coachingID"] = RunningCoachingOf(playerId);
             responses.Add(gameInfo);
-            // the chat groups after CurrentGameInfo: the client drops them while its login runs
+
+            // what the real server pushes at login, area by area (after CurrentGameInfo: the client drops them while its login runs)
+            responses.AddRange(LobbyAtLogin(connection, player, response));
             responses.AddRange(ChatAtLogin(connection, player, response));
+            responses.AddRange(GameAtLogin(connection, player, response));
+            responses.AddRange(PuzzleAtLogin(connection, player, response));
+            responses.AddRange(CourseAtLogin(connection, player, response));
+            responses.AddRange(TournamentAtLogin(connection, player, response));
+            responses.AddRange(CoachingAtLogin(connection, player, response));
 
             return responses;
         }
