@@ -245,6 +245,25 @@ namespace AssemblyCSharp.Tests
             return null;
         }
 
+        [Fact]
+        public void UninvitedPlayerCannotJoinSessionNorSeeItsTable()
+        {
+            using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            using (SocketPlayer carol = new SocketPlayer(Server.Port, "carol@example.com", "carol123"))
+            {
+                long id = StartSession(coach);
+                StartAs("bob@example.com", "bob12345");
+                Do("click LobbyController.SendPlayerCoachingJoin " + id);
+                Until(() => AtTable(id));
+                RunUntil(() => false, 1); // the table sets up its board
+                carol.Send(new JObject { ["messageId"] = 1800012, ["coachingID"] = id });
+                coach.Send(new JObject { ["messageId"] = 1800055, ["coachingID"] = id, ["topic"] = "Members only" });
+                Until(() => Shows("puzzleQuestionText [Text: \"Members only\"]"));
+                Assert.DoesNotContain(carol.Received, m => (int)m["messageId"] == 1800013 || (int)m["messageId"] == 1800055);
+                coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = id, ["coachID"] = coach.PlayerId });
+            }
+        }
+
         // the coach creates a session that starts now for Bob, and joins it
         private static long StartSession(SocketPlayer coach)
         {
