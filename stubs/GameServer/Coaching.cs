@@ -15,8 +15,8 @@ namespace GameServer
             { 1800006, OnUpdateCoachingRequest },
             { 1800008, OnDeleteCoachingRequest },
             { 1800012, OnPlayerCoachingJoin },
-            { 1800014, OnCoachingTable }, { 1800020, OnCoachingTable }, { 1800015, OnCoachingTable }, { 1800016, OnCoachingTable }, { 1800017, OnCoachingTable },
-            { 1800018, OnCoachingTable }, { 1800019, OnCoachingTable }, { 1800021, OnCoachingTable }, { 1800022, OnCoachingTable },
+            { 1800014, OnCoachingTable }, { 1800015, OnCoachingTable }, { 1800016, OnCoachingTable }, { 1800017, OnCoachingTable },
+            { 1800018, OnCoachingTable }, { 1800019, OnCoachingTable }, { 1800020, OnCoachingTable }, { 1800021, OnCoachingTable }, { 1800022, OnCoachingTable },
             { 1800023, OnCoachingTable }, { 1800024, OnCoachingTable }, { 1800025, OnCoachingTable }, { 1800026, OnCoachingTable },
             { 1800027, OnCoachingTable }, { 1800028, OnCoachingTable }, { 1800029, OnCoachingTable }, { 1800048, OnCoachingTable },
             { 1800049, OnCoachingTable }, { 1800053, OnCoachingTable }, { 1800054, OnCoachingTable }, { 1800055, OnCoachingTable },
@@ -53,9 +53,24 @@ namespace GameServer
             return CoachingSessions().FirstOrDefault(s => (long)s["coachingID"] == coachingID);
         }
 
+        private static bool IsCoach(JObject session, long playerId)
+        {
+            return ((JArray)session["coachList"]).Any(p => (long)p == playerId);
+        }
+
+        // the coaches a coach picked, with that coach (the popup offers only the others)
+        private static JArray WithCoach(JArray coachList, long playerId)
+        {
+            if (!coachList.Any(p => (long)p == playerId))
+            {
+                coachList.Insert(0, playerId);
+            }
+            return coachList;
+        }
+
         private static bool IsCoachingMember(JObject session, long playerId)
         {
-            return ((JArray)session["coachList"]).Any(p => (long)p == playerId) || ((JArray)session["invitedPlayers"]).Any(p => (long)p == playerId);
+            return CoachingMembers(session).Contains(playerId);
         }
 
         // OnlineScheduleListItem (1800001), with the time left to its start
@@ -69,10 +84,16 @@ namespace GameServer
             return item;
         }
 
-        // the message to each member of the session (but the sender, unless asked), as the sender sent it
-        private static void SendToCoachingMembers(JObject session, JObject message, long sender, bool includeSender)
+        // the session's coaches and invited players
+        private static IEnumerable<long> CoachingMembers(JObject session)
         {
-            foreach (long member in ((JArray)session["coachList"]).Concat((JArray)session["invitedPlayers"]).Select(p => (long)p).Distinct())
+            return ((JArray)session["coachList"]).Concat((JArray)session["invitedPlayers"]).Select(p => (long)p).Distinct();
+        }
+
+        // the message to each of the members (but the sender, unless asked), as the sender sent it
+        private static void SendToCoachingMembers(IEnumerable<long> members, JObject message, long sender, bool includeSender)
+        {
+            foreach (long member in members)
             {
                 Connection connection;
                 if ((includeSender || member != sender) && connections.TryGetValue(member, out connection))
@@ -93,12 +114,7 @@ namespace GameServer
         private static List<JObject> OnCreateCoachingSessionRequest(Connection connection, JObject request)
         {
             long playerId = (long)request["playerId"];
-            JArray coachList = (JArray)request["coachList"];
-            // the creator coaches the session too
-            if (!coachList.Any(p => (long)p == playerId))
-            {
-                coachList.Insert(0, playerId);
-            }
+            JArray coachList = WithCoach((JArray)request["coachList"], playerId);
             string scheduledTime = (string)request["scheduledTime"];
             JObject session = new JObject
             {
@@ -116,7 +132,7 @@ namespace GameServer
 
             JObject response = NewMessage(1800005, request);
             response["coachingItem"] = CoachingItem(session, request);
-            SendToCoachingMembers(session, response, playerId, false);
+            SendToCoachingMembers(CoachingMembers(session), response, playerId, false);
             return One(response);
         }
 
@@ -124,35 +140,36 @@ namespace GameServer
         {
             JObject item = (JObject)request["coachingItem"];
             JObject session = FindCoachingSession((long)item["coachingID"]);
-            if (session == null || !((JArray)session["coachList"]).Any(p => (long)p == (long)request["playerId"]))
+            if (session == null || !IsCoach(session, (long)request["playerId"]))
             {
                 return new List<JObject>();
             }
-            foreach (string field in new[] { "topic", "scheduledTime", "invitedPlayers", "coachList", "timeDuration" })
+            foreach (string field in new[] { "topic", "scheduledTime", "invitedPlayers", "timeDuration" })
             {
                 session[field] = item[field];
             }
+            session["coachList"] = WithCoach((JArray)item["coachList"], (long)request["playerId"]);
             if (string.IsNullOrEmpty((string)session["scheduledTime"]))
             {
                 session["scheduledTime"] = DateTime.Now.ToString(JAVA_DATE);
             }
             JObject response = NewMessage(1800007, request);
             response["coachingItem"] = CoachingItem(session, request);
-            SendToCoachingMembers(session, response, (long)request["playerId"], false);
+            SendToCoachingMembers(CoachingMembers(session), response, (long)request["playerId"], false);
             return One(response);
         }
 
         private static List<JObject> OnDeleteCoachingRequest(Connection connection, JObject request)
         {
             JObject session = FindCoachingSession((long)request["coachingID"]);
-            if (session == null || !((JArray)session["coachList"]).Any(p => (long)p == (long)request["playerId"]))
+            if (session == null || !IsCoach(session, (long)request["playerId"]))
             {
                 return new List<JObject>();
             }
             session.Remove();
             JObject response = NewMessage(1800009, request);
             response["coachingID"] = request["coachingID"];
-            SendToCoachingMembers(session, response, (long)request["playerId"], false);
+            SendToCoachingMembers(CoachingMembers(session), response, (long)request["playerId"], false);
             return One(response);
         }
 
@@ -221,7 +238,7 @@ namespace GameServer
             return One(start);
         }
 
-        // an action on the coaching table: kept in the table's state and passed on to the others in the session as it happens
+        // an action on the coaching table: kept in the table's state and passed on to the others at the table as it happens
         private static List<JObject> OnCoachingTable(Connection connection, JObject request)
         {
             int messageId = (int)request["messageId"];
@@ -268,17 +285,17 @@ namespace GameServer
                     // the chat goes to all, the sender too, with its id
                     request["chatId"] = ((JArray)table["chatList"]).Count + 1;
                     ((JArray)table["chatList"]).Add(request);
-                    SendToCoachingMembers(session, request, playerId, true);
+                    SendToCoachingMembers(table["members"].Select(m => (long)m), request, playerId, true);
                     return new List<JObject>();
                 case 1800049:
                     // the end goes to all; the session is completed
                     session["status"] = 1;
                     session["timeTaken"] = (long)(DateTime.Now - (DateTime)table["startTime"]).TotalMilliseconds;
                     coachingTables.Remove(coachingID);
-                    SendToCoachingMembers(session, request, playerId, true);
+                    SendToCoachingMembers(table["members"].Select(m => (long)m), request, playerId, true);
                     return new List<JObject>();
             }
-            SendToCoachingMembers(session, request, playerId, false);
+            SendToCoachingMembers(table["members"].Select(m => (long)m), request, playerId, false);
             return new List<JObject>();
         }
 

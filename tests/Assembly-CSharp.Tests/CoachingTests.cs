@@ -74,15 +74,23 @@ namespace AssemblyCSharp.Tests
             Do("click CreateCoachingPopup.OnSaveSessionClicked");
             Until(() => Shows("title [Text: \"Endgame Basics\"]"));
 
-            // the edit shows the saved values; delete asks first
+            // the edit shows the saved values
             Array.Find(Object.FindObjectsOfType<CoachingItem>(), i => i.CoachingData.topic == "Endgame Basics").OnClick();
             Until(() => Shows("startsDateText [Text: \"05 Jun, " + (DateTime.Now.Year + 1) + " 10:30 AM\"]")
                 && Shows("saveButtonText [Text: \"Save Session\"]") && Shows("titleText [InputField: \"Endgame Basics\"]"));
             Assert.All(Object.FindObjectsOfType<CoachingSelectingUserView>(), p => Assert.True(p.IsSelected));
+            Do("type CreateCoachingPopup.titleText Endgame Mastery");
+            Do("click CreateCoachingPopup.OnSaveSessionClicked");
+            Until(() => Shows("title [Text: \"Endgame Mastery\"]") && Object.FindObjectOfType<CreateCoachingPopup>() == null);
+
+            // still the creator's to edit; delete asks first
+            RunUntil(() => false, 1);
+            Array.Find(Object.FindObjectsOfType<CoachingItem>(), i => i.CoachingData.topic == "Endgame Mastery").OnClick();
+            Until(() => Shows("saveButtonText [Text: \"Save Session\"]"));
             Do("click CreateCoachingPopup.OnCancelSessionClicked");
-            Until(() => Shows("Are you sure you want to Cancel the Session of Endgame Basics?"));
+            Until(() => Shows("Are you sure you want to Cancel the Session of Endgame Mastery?"));
             Do("click ConfirmationPopup.OnYesClick");
-            Until(() => !Shows("Endgame Basics"));
+            Until(() => !Shows("Endgame Mastery"));
         }
 
         [Fact]
