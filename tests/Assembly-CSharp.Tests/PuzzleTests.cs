@@ -302,5 +302,42 @@ namespace AssemblyCSharp.Tests
                 UtilsLayer.DialogPath = null;
             }
         }
+
+        [Fact]
+        public void CoachSteppingThroughPgnGameSeesItsCommentAndVariationAndAnnotatesAMove()
+        {
+            TestSetup.UseFreshDataFolder();
+            string pgn = System.IO.Path.Combine(Application.persistentDataPath, "game.pgn");
+            System.IO.File.WriteAllText(pgn, "[Event \"Club Championship\"]\n[White \"Alice Coach\"]\n[Black \"Bob Student\"]\n[Result \"1-0\"]\n\n"
+                + "1. e4 e5 2. Nf3 {Developing the knight} Nc6 (2... d6 3. d4) 3. Bc4 1-0\n");
+            UtilsLayer.DialogPath = pgn;
+            try
+            {
+                // the coach at the table of data.json's session 1 uploads the PGN file
+                Start("&u=alice@example.com&p=alice123");
+                Assert.True(RunUntil(InLobby));
+                Do("click LobbyController.SendPlayerCoachingJoin 1");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<CoachingPanel>() != null));
+                RunUntil(() => false, 1);
+                Do("click CoachingPanel.OnUploadClick");
+                Do("click UploadGamesMenuPopup.OnUploadPGNClick");
+                Assert.True(RunUntil(() => Shows("eventName [Text: \"Club Championship\"]")));
+                Do("click PGNLinkPrefab.OnCompletedGameClick");
+                Assert.True(RunUntil(() => Shows("Developing the knight") && Shows("2... d6")));
+
+                for (int i = 0; i < 3; i++)
+                {
+                    Do("click PGNHolder.OnRightArrowClick");
+                }
+                Assert.True(RunUntil(() => Board.Instance.GetCurrentBoardFENString().StartsWith("rnbqkbnr/pppp1ppp/8/4p3/4P3/5N2/PPPP1PPP/RNBQKB1R")));
+                Do("click PGNHolder.OnAnnotationClick");
+                Do("click nagView(Clone)[0].OnClick");
+                Assert.True(RunUntil(() => Shows("2. Nf3 !")));
+            }
+            finally
+            {
+                UtilsLayer.DialogPath = null;
+            }
+        }
     }
 }
