@@ -36,7 +36,15 @@ namespace GameServer
             string[] args = Environment.GetCommandLineArgs();
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + ((args.Length > 1 ? int.Parse(args[1]) : 8443) + 1) + "/admin-module/");
-            listener.Start();
+            try
+            {
+                listener.Start();
+            }
+            catch (HttpListenerException e)
+            {
+                Console.WriteLine("Admin module not started : " + e.Message);
+                return null;
+            }
             Thread thread = new Thread(() =>
             {
                 while (true)
