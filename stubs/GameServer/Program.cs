@@ -377,7 +377,15 @@ namespace GameServer
             onlineUsers["onlineUserList"] = new JArray(connections.Keys);
             responses.Add(onlineUsers);
 
-            // what the real server pushes at login, area by area
+            JObject game = ((JArray)data["games"]).Cast<JObject>()
+                .FirstOrDefault(g => ((JArray)g["players"]).Any(p => (long)p == playerId));
+            JObject gameInfo = NewMessage(1100011, response);
+            gameInfo["boardId"] = game != null ? game["boardId"] : 0;
+            gameInfo["coachingID"] = 0;
+            responses.Add(gameInfo);
+
+            // what the real server pushes at login, area by area, once CurrentGameInfo has ended the client's login
+            // (until then the client reads only the login's messages)
             responses.AddRange(LobbyAtLogin(connection, player, response));
             responses.AddRange(ChatAtLogin(connection, player, response));
             responses.AddRange(GameAtLogin(connection, player, response));
@@ -385,13 +393,6 @@ namespace GameServer
             responses.AddRange(CourseAtLogin(connection, player, response));
             responses.AddRange(TournamentAtLogin(connection, player, response));
             responses.AddRange(CoachingAtLogin(connection, player, response));
-
-            JObject game = ((JArray)data["games"]).Cast<JObject>()
-                .FirstOrDefault(g => ((JArray)g["players"]).Any(p => (long)p == playerId));
-            JObject gameInfo = NewMessage(1100011, response);
-            gameInfo["boardId"] = game != null ? game["boardId"] : 0;
-            gameInfo["coachingID"] = 0;
-            responses.Add(gameInfo);
 
             return responses;
         }
