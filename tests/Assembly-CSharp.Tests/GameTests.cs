@@ -28,7 +28,71 @@ namespace AssemblyCSharp.Tests
                 Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && Shows("playerName [Text: \"Bob Student\"]")));
                 Assert.Equal((long)start["boardId"], GameTableController.Instance.BoardID);
                 Assert.False(bob.WaitFor(1400002)["isMyColorWhite"].Value<bool>());
+
+                // Bob resigns: the game ends for both
+                bob.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = start["boardId"], ["requestType"] = 2 });
+                Assert.True(RunUntil(() => Object.FindObjectOfType<WinnerPopup>() != null));
             }
+        }
+
+        [Fact]
+        public void PlayWarMovesChatDrawDeclinedAndResignBackToLobby()
+        {
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                CreateWarAgainstBob(bob);
+                long boardId = (long)Received(bob, 1400001)["boardId"];
+                long bobTeam = (long)Received(bob, 1400003)["blackTeamId"];
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && Board.Instance.IsMyTimerRunning));
+
+                // an illegal move is refused by the client: nothing reaches the server
+                MoveOnBoard("e2e5");
+                MoveOnBoard("e2e4");
+                Assert.Equal("e2e4", (string)Received(bob, 1400007)["moveName"]);
+                bob.Send(new JObject { ["messageId"] = 1400006, ["boardId"] = boardId, ["teamId"] = bobTeam, ["moveName"] = "e7e5" });
+                Assert.True(RunUntil(() => SquareNamed("e5").CurrentPawn != null && Board.Instance.IsMyTimerRunning));
+                Assert.Contains("notationText [Text: \"1. e4 e5  \"]", Host.Program.Show());
+                Assert.DoesNotContain(Server.Received.ToArray(), line => line.Contains("\"moveName\":\"e2e5\""));
+
+                Do("click GameBottomBar.OnChatClick");
+                Do("type GameChattingPanel.chatInput Good luck");
+                Do("click GameChattingPanel.OnSendClick");
+                Assert.Equal("Good luck", (string)Received(bob, 1400014)["chatMessage"]);
+
+                Do("click GameBottomBar.OnDrawClick");
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.Equal(1, (int)Received(bob, 1400008)["requestType"]);
+                bob.Send(new JObject { ["messageId"] = 1400009, ["boardId"] = boardId, ["teamId"] = bobTeam, ["acceptType"] = false });
+                Assert.True(RunUntil(() => Shows("Your opponent rejected the draw offer.")));
+                Do("click GameBottomBar.OnDrawClick");
+                Assert.True(RunUntil(() => Shows("Only 1 draw request is allowed per move.")));
+
+                Do("click GameBottomBar.OnResignClick");
+                Do("click ConfirmationPopup.OnYesClick");
+                JObject end = Received(bob, 1400017);
+                Assert.Equal(bobTeam, (long)end["winnerId"]);
+                Assert.True(RunUntil(() => Object.FindObjectOfType<LosePopup>() != null));
+                Do("click GameTableController.OnExitClick");
+                Assert.True(RunUntil(InLobby));
+            }
+        }
+
+        private static Square SquareNamed(string name)
+        {
+            return Object.FindObjectsOfType<Square>().First(s => s.SquareName == name);
+        }
+
+        /// <summary>The player's hand: the piece on the first square (again if that unselected it), then the second square.</summary>
+        private static void MoveOnBoard(string move)
+        {
+            SinglePawn pawn = SquareNamed(move.Substring(0, 2)).CurrentPawn;
+            pawn.MouseDown();
+            if (Board.Instance.SelectedPawn != pawn)
+            {
+                pawn.MouseDown();
+            }
+            SquareNamed(move.Substring(2, 2)).PointerClick();
+            RunUntil(() => false, 1);
         }
 
         /// <summary>The first message of that id (passing the test) that the other player received, the program running meanwhile.</summary>
