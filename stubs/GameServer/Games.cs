@@ -679,15 +679,32 @@ namespace GameServer
 
         #region Computer
 
-        // the computer's side plays a legal move of the position (no strength: the first that the rules allow);
-        // with none, the game ends by checkmate or stalemate
+        // the computer's side plays a legal move of the position (no strength: any that the rules allow) after a
+        // second's thought; with none, the game ends by checkmate or stalemate
         private static void PlayComputer(Board board, JObject request)
         {
-            bool computerToMove = (board.WhiteToMove ? board.White : board.Black).Contains(0L);
-            if (board.End != null || !computerToMove)
+            int moveCount = board.Moves.Count;
+            if (board.End != null || !(board.WhiteToMove ? board.White : board.Black).Contains(0L))
             {
                 return;
             }
+            Timer thinking = null;
+            thinking = new Timer(state =>
+            {
+                lock (dataLock)
+                {
+                    thinking.Dispose();
+                    if (board.End == null && board.Moves.Count == moveCount)
+                    {
+                        PlayComputerMove(board, request);
+                    }
+                }
+            });
+            thinking.Change(1000, Timeout.Infinite);
+        }
+
+        private static void PlayComputerMove(Board board, JObject request)
+        {
             Position position = new Position(board.Moves);
             List<string> moves = position.LegalMoves();
             if (moves.Count == 0)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using CommonLib;
 using Messages;
 using Newtonsoft.Json.Linq;
@@ -75,6 +76,30 @@ namespace AssemblyCSharp.Tests
                 Do("click GameTableController.OnExitClick");
                 Assert.True(RunUntil(InLobby));
             }
+        }
+
+        [Fact]
+        public void ComputerRepliesToEachMove()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&u=carol@example.com&p=carol123");
+            Assert.True(RunUntil(InLobby));
+            Do("click PlayerButtons.OnCreateWarButtonClick");
+            Assert.True(RunUntil(() => Shows("Choose Opponents")));
+            Do("click OpponentsSelectionPanel.FightAComputerClicked");
+            Object.FindObjectsOfType<GroupSelectionRow>().First(r => r.ChatGroup != null && r.ChatGroup.groupName == "Level - 1").OnRowClick();
+            Assert.True(RunUntil(() => Shows("rightText [Text: \"Level - 1\"]")));
+            Do("click CreateWarPopUp.OnPlayButtonClicked");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && Board.Instance.IsMyTimerRunning));
+
+            // the computer's reply shows in the notation after the player's move, and it is the player's turn again
+            MoveOnBoard("e2e4");
+            Assert.True(RunUntil(() => Regex.IsMatch(Host.Program.Show(), "notationText \\[Text: \"1\\. e4 [a-hKQRBNO]\\S+ ") && Board.Instance.IsMyTimerRunning));
+            MoveOnBoard("d2d4");
+            Assert.True(RunUntil(() => Regex.IsMatch(Host.Program.Show(), "2\\. d4 [a-hKQRBNO]\\S+ ") && Board.Instance.IsMyTimerRunning));
+            Do("click GameBottomBar.OnResignClick");
+            Do("click ConfirmationPopup.OnYesClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LosePopup>() != null));
         }
 
         private static Square SquareNamed(string name)
