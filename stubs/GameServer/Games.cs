@@ -11,7 +11,6 @@ namespace GameServer
     {
         private static readonly Dictionary<int, Handler> gameHandlers = new Dictionary<int, Handler>()
         {
-            { 1200017, OnInitiateSingleChat },
             { 1500005, OnNewGameCreationRequest },
             { 1200019, OnBroadCastNewGameRequest },
             { 1500007, OnAcceptGame },
@@ -75,32 +74,6 @@ namespace GameServer
 
         #region Wars
 
-        // the single-user chat group of two players (made if need be), to both of them
-        private static List<JObject> OnInitiateSingleChat(Connection connection, JObject request)
-        {
-            long playerId = (long)request["playerId"];
-            long recepientId = (long)request["recepientId"];
-            JArray groups = (JArray)data["chatGroups"];
-            JObject group = groups.Cast<JObject>().FirstOrDefault(g => (bool)g["isSingleUser"]
-                && ((JArray)g["members"]).Any(m => (long)m == playerId) && ((JArray)g["members"]).Any(m => (long)m == recepientId));
-            if (group == null)
-            {
-                group = new JObject
-                {
-                    ["groupId"] = groups.Cast<JObject>().Select(g => (long)g["groupId"]).DefaultIfEmpty(0).Max() + 1,
-                    ["institutionId"] = request["institutionId"] ?? 0,
-                    ["groupName"] = "",
-                    ["isSingleUser"] = true,
-                    ["members"] = new JArray(playerId, recepientId),
-                    ["adminList"] = new JArray(),
-                };
-                groups.Add(group);
-            }
-            JObject message = ChatGroupMessage(group, request);
-            SendTo(recepientId, message);
-            return One(message);
-        }
-
         private static List<JObject> OnNewGameCreationRequest(Connection connection, JObject request)
         {
             long templateId = nextId++;
@@ -126,7 +99,6 @@ namespace GameServer
             JObject war = new JObject
             {
                 ["gameLinkId"] = nextId++,
-                ["chatId"] = nextId++,
                 ["creatorId"] = playerId,
                 ["template"] = template,
                 ["institutionId"] = creation["institutionId"] ?? 0,
@@ -960,31 +932,28 @@ namespace GameServer
             return response;
         }
 
-        // the war link (SingleChat of the GameLink chat type) to the creator and each member of the chosen groups
+        // the war link: a chat message of the GameLink type in each chosen group, to its members (the creator is one);
+        // a change of the war updates those messages
         private static void SendWarLink(JObject war, JObject request)
         {
-            JArray groupIds = (JArray)war["groupIds"];
-            List<long> recipients = new List<long> { (long)war["creatorId"] };
-            foreach (JObject group in ((JArray)data["chatGroups"]).Cast<JObject>().Where(g => groupIds.Any(id => (long)id == (long)g["groupId"])))
+            JObject link = GameLinkMessage(war, 1200010, request);
+            List<JObject> posted = Chats().Where(c => c["gameLink"] != null && (long)c["gameLink"]["gameLinkId"] == (long)war["gameLinkId"]).ToList();
+            if (posted.Count == 0)
             {
-                recipients.AddRange(((JArray)group["members"]).Select(m => (long)m));
+                foreach (JObject group in ChatGroups().Where(g => ((JArray)war["groupIds"]).Any(id => (long)id == (long)g["groupId"])).ToList())
+                {
+                    PostChat(group, (long)war["creatorId"], 9, "", link);
+                }
+                return;
             }
-            JObject chat = NewMessage(1200001, request);
-            chat["chatId"] = war["chatId"];
-            chat["groupId"] = groupIds.Count > 0 ? groupIds[groupIds.Count - 1] : 0;
-            chat["chatOwner"] = PlayerMessage((long)war["creatorId"], 1200009, request);
-            chat["chatType"] = 9;
-            chat["replyPlayerName"] = "";
-            chat["replyText"] = "";
-            chat["replyChatId"] = 0;
-            chat["gameLink"] = GameLinkMessage(war, 1200010, request);
-            chat["image"] = "";
-            chat["voice"] = "";
-            chat["message"] = "";
-            chat["sentTime"] = war["sentTime"];
-            foreach (long playerId in recipients.Distinct())
+            foreach (JObject chat in posted)
             {
-                SendTo(playerId, chat);
+                chat["gameLink"] = link;
+                JObject group = ChatGroups().First(g => (long)g["groupId"] == (long)chat["groupId"]);
+                foreach (long member in Members(group))
+                {
+                    SendTo(member, SingleChatMessage(chat, request));
+                }
             }
         }
 

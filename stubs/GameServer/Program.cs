@@ -384,8 +384,7 @@ namespace GameServer
             gameInfo["coachingID"] = 0;
             responses.Add(gameInfo);
 
-            // what the real server pushes at login, area by area, once CurrentGameInfo has ended the client's login
-            // (until then the client reads only the login's messages)
+            // what the real server pushes at login, area by area (after CurrentGameInfo: the client drops them while its login runs)
             responses.AddRange(LobbyAtLogin(connection, player, response));
             responses.AddRange(ChatAtLogin(connection, player, response));
             responses.AddRange(GameAtLogin(connection, player, response));

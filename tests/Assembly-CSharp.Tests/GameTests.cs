@@ -24,6 +24,7 @@ namespace AssemblyCSharp.Tests
             {
                 JObject link = CreateWarAgainstBob(bob);
                 Assert.Equal(1, (long)link["teamAPlayers"][0]["playerId"]);
+                Assert.Equal(600000, (long)link["gameTemplate"]["duration"]);
 
                 JObject start = Received(bob, 1400001);
                 Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && Shows("playerName [Text: \"Bob Student\"]")));
@@ -139,6 +140,10 @@ namespace AssemblyCSharp.Tests
             Do("click OpponentsSelectionPanel.FightAFriendClicked");
             Do("click GroupSelectionRow.OnRowClick");
             Assert.True(RunUntil(() => Shows("rightText [Text: \"Bob Student\"]")));
+            // Live Chess, 10 mins
+            Do("click scrollItem(Clone)[1].OnItemSelect");
+            Do("click scrollItem(Clone)[7].OnItemSelect");
+            Assert.True(RunUntil(() => Shows("of Time 10 mins\"]")));
             Do("click CreateWarPopUp.OnPlayButtonClicked");
 
             JObject link = (JObject)Received(bob, 1200001, m => (int)m["chatType"] == 9)["gameLink"];
