@@ -478,13 +478,13 @@ namespace GameServer
             return new List<JObject>();
         }
 
-        // leaving a running game: a player alone resigns; a team member leaves the team
+        // leaving a running game: a player alone resigns (a daily game waits for the next move); a team member leaves the team
         private static List<JObject> OnLobbyRequest(Connection connection, JObject request)
         {
             Board board;
             long playerId = (long)request["playerId"];
             long teamId = boards.TryGetValue((long)request["boardId"], out board) ? board.TeamOf(playerId) : 0;
-            if (teamId != 0 && board.End == null)
+            if (teamId != 0 && board.End == null && (int?)board.Template["gameSubVariation"] != 5)
             {
                 List<long> team = board.Team(teamId);
                 if (team.Count == 1)
@@ -531,10 +531,7 @@ namespace GameServer
                 war["winTeam"] = winState == 2 ? 3 : (winnerTeamId == board.WhiteTeamId) == teamAWhite ? 1 : 2;
                 war["winType"] = winType;
                 war["completedTime"] = Now();
-                if (board.ComputerLevel == 0)
-                {
-                    SendWarLink(war, request);
-                }
+                SendWarLink(war, request);
             }
         }
 

@@ -22,6 +22,7 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
+                StartInLobby("&u=alice@example.com&p=alice123");
                 JObject link = CreateWarAgainstBob(bob);
                 Assert.Equal(1, (long)link["teamAPlayers"][0]["playerId"]);
                 Assert.Equal(600000, (long)link["gameTemplate"]["duration"]);
@@ -42,6 +43,7 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
+                StartInLobby("&u=alice@example.com&p=alice123");
                 CreateWarAgainstBob(bob);
                 long boardId = (long)Received(bob, 1400001)["boardId"];
                 long bobTeam = (long)Received(bob, 1400003)["blackTeamId"];
@@ -82,9 +84,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void ComputerRepliesToEachMove()
         {
-            TestSetup.UseFreshDataFolder();
-            Start("&u=carol@example.com&p=carol123");
-            Assert.True(RunUntil(InLobby));
+            StartInLobby("&u=carol@example.com&p=carol123");
             Do("click PlayerButtons.OnCreateWarButtonClick");
             Assert.True(RunUntil(() => Shows("Choose Opponents")));
             Do("click OpponentsSelectionPanel.FightAComputerClicked");
@@ -101,6 +101,100 @@ namespace AssemblyCSharp.Tests
             Do("click GameBottomBar.OnResignClick");
             Do("click ConfirmationPopup.OnYesClick");
             Assert.True(RunUntil(() => Object.FindObjectOfType<LosePopup>() != null));
+        }
+
+        [Fact]
+        public void MyWarsRunningCompletedWatchCancelAndWithdraw()
+        {
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            using (SocketPlayer carol = new SocketPlayer(Server.Port, "carol@example.com", "carol123"))
+            {
+                // a daily war with Bob runs on while Alice is in the lobby: the running tab lists it
+                StartInLobby("&u=alice@example.com&p=alice123");
+                JObject daily = CreateWarAgainstBob(bob, true);
+                long dailyBoard = (long)Received(bob, 1400001)["boardId"];
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null));
+                Do("click GameTableController.OnExitClick");
+                Assert.True(RunUntil(InLobby));
+                Do("click PlayerButtons.OnWarZoneButtonClick");
+                Assert.True(RunUntil(() => WarShown("Bob Student")));
+
+                // Bob and Carol play a war of the academy's group: Alice watches it and sees Bob's move
+                long boardId = WarBetween(bob, carol, 1);
+                Assert.True(RunUntil(() => SQLConnection.Instance.GetRunningWars().Any(w => w.runningBoardId == boardId)));
+                Do("click WarZonePopup.SelectedWatchWar");
+                Assert.True(RunUntil(() => WarShown("Carol Student")));
+                Object.FindObjectsOfType<GameLinkPrefab>().First(w => w.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == "Carol Student")).OnWatchClick();
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && GameTableController.Instance.BoardID == boardId && Shows("playerName [Text: \"Carol Student\"]")));
+                long bobTeam = (long)bob.WaitFor(1400003, m => (long)m["boardId"] == boardId)["whiteTeamId"];
+                bob.Send(new JObject { ["messageId"] = 1400006, ["boardId"] = boardId, ["teamId"] = bobTeam, ["moveName"] = "e2e4" });
+                Assert.True(RunUntil(() => Shows("notationText [Text: \"1. e4")));
+                Do("click GameTableController.OnExitClick");
+                Assert.True(RunUntil(() => InLobby() && Object.FindObjectOfType<WarZonePopup>() != null));
+                Assert.Contains(Server.Received.ToArray(), line => line.Contains("\"messageId\":1400023"));
+                carol.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = boardId, ["requestType"] = 2 });
+
+                // Bob resigns the daily war: it is in Alice's completed tab, won
+                bob.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = dailyBoard, ["requestType"] = 2 });
+                Assert.True(RunUntil(() => SQLConnection.Instance.GetCompletedGames().Any(w => w.gameLinkId == (long)daily["gameLinkId"])));
+                Do("click WarZonePopup.SelectedCompletedWar");
+                Assert.True(RunUntil(() => WarShown("Bob Student") && Shows("resultText [Text: \"1 - 0\"]")));
+                Do("click WarZonePopup.hidePopup");
+
+                // Alice cancels a war she created that Bob has not accepted
+                JObject open = CreateWarAgainstBob(bob, false, false);
+                Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() != null));
+                Do("click OpponentsSearchPopup.OnCancelButton");
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() == null));
+                Received(bob, 1200001, m => m["gameLink"] != null && (long)m["gameLink"]["gameLinkId"] == (long)open["gameLinkId"] && (int)m["gameLink"]["linkStatus"] == 6);
+
+                // Alice joins Bob's war against the academy's team, then withdraws before it starts
+                JObject team = CreateWar(bob, 3, 1);
+                Do("click PlayerButtons.OnWarZoneButtonClick");
+                Do("click WarZonePopup.SelectedWarRequest");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerJoinPanel>() != null));
+                Do("click PlayerJoinPanel.OnJoinClick");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() != null));
+                Do("click OpponentsSearchPopup.OnWithdrawButton");
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() == null));
+                Assert.Contains(Server.Received.ToArray(), line => line.StartsWith("-> ") && line.Contains("\"messageId\":1500013") && line.Contains("\"gameLinkId\":" + team["gameLinkId"] + ",\"success\":true"));
+            }
+        }
+
+        /// <summary>A war of that game type that the player creates for the group (10 mins): its link.</summary>
+        private static JObject CreateWar(SocketPlayer creator, int gameType, long groupId)
+        {
+            while (creator.Received.TryDequeue(out _))
+            {
+            }
+            creator.Send(new JObject
+            {
+                ["messageId"] = 1500005,
+                ["gameTemplate"] = new JObject { ["gameType"] = gameType, ["duration"] = 600000, ["incrementTime"] = 0, ["gameVariation"] = 1, ["gameSubVariation"] = 2, ["computerLevel"] = 0 },
+                ["institutionId"] = 1,
+                ["colorPreference"] = 0,
+            });
+            creator.Send(new JObject { ["messageId"] = 1200019, ["templateId"] = creator.WaitFor(1500006)["templateId"], ["groupIds"] = new JArray(groupId) });
+            return (JObject)creator.WaitFor(1200001, m => m["gameLink"] != null)["gameLink"];
+        }
+
+        /// <summary>A 1 vs 1 war that the first player creates for the group and the second accepts: its board.</summary>
+        private static long WarBetween(SocketPlayer creator, SocketPlayer joiner, long groupId)
+        {
+            JObject link = CreateWar(creator, 1, groupId);
+            while (joiner.Received.TryDequeue(out _))
+            {
+            }
+            joiner.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = link["gameLinkId"], ["joinTeamA"] = false });
+            return (long)joiner.WaitFor(1400001)["boardId"];
+        }
+
+        /// <summary>The war zone lists a war whose players' names include that one.</summary>
+        private static bool WarShown(string name)
+        {
+            return Object.FindObjectsOfType<GameLinkPrefab>().Any(w => w.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == name));
         }
 
         private static Square SquareNamed(string name)
@@ -128,26 +222,41 @@ namespace AssemblyCSharp.Tests
             return player.WaitFor(messageId, test);
         }
 
-        /// <summary>Alice (the program) challenges Bob from the lobby's Create War; Bob accepts the war link he receives.</summary>
-        private JObject CreateWarAgainstBob(SocketPlayer bob)
+        /// <summary>The program started anew, the player logged in at once, in the lobby with the chat groups.</summary>
+        private void StartInLobby(string launchData)
         {
             TestSetup.UseFreshDataFolder();
-            Start("&u=alice@example.com&p=alice123");
+            Start(launchData);
             Assert.True(RunUntil(InLobby));
             Assert.True(RunUntil(() => SQLConnection.Instance.GetDefaultChatGroup() != null));
+        }
+
+        /// <summary>Alice (the program, in the lobby) challenges Bob from Create War; Bob accepts the war link he receives.</summary>
+        private JObject CreateWarAgainstBob(SocketPlayer bob, bool daily = false, bool accept = true)
+        {
             Do("click PlayerButtons.OnCreateWarButtonClick");
-            Assert.True(RunUntil(() => Shows("Choose Opponents")));
-            Do("click OpponentsSelectionPanel.FightAFriendClicked");
-            Do("click GroupSelectionRow.OnRowClick");
+            // the opponent is chosen the first time the popup opens; it keeps the choice after
+            Assert.True(RunUntil(() => Shows("Choose Opponents") || Shows("rightText [Text: \"Bob Student\"]")));
+            if (Shows("Choose Opponents"))
+            {
+                Do("click OpponentsSelectionPanel.FightAFriendClicked");
+                Do("click GroupSelectionRow.OnRowClick");
+            }
             Assert.True(RunUntil(() => Shows("rightText [Text: \"Bob Student\"]")));
-            // Live Chess, 10 mins
-            Do("click scrollItem(Clone)[1].OnItemSelect");
-            Do("click scrollItem(Clone)[7].OnItemSelect");
-            Assert.True(RunUntil(() => Shows("of Time 10 mins\"]")));
+            // Live Chess, 10 mins; or Daily Chess, 1 Day
+            Do(daily ? "click scrollItem(Clone)[0].OnItemSelect" : "click scrollItem(Clone)[1].OnItemSelect");
+            Do(daily ? "click scrollItem(Clone)[14].OnItemSelect" : "click scrollItem(Clone)[7].OnItemSelect");
+            Assert.True(RunUntil(() => Shows(daily ? "of Time 1 Day\"]" : "of Time 10 mins\"]")));
+            while (bob.Received.TryDequeue(out _))
+            {
+            }
             Do("click CreateWarPopUp.OnPlayButtonClicked");
 
             JObject link = (JObject)Received(bob, 1200001, m => (int)m["chatType"] == 9)["gameLink"];
-            bob.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = link["gameLinkId"], ["joinTeamA"] = false });
+            if (accept)
+            {
+                bob.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = link["gameLinkId"], ["joinTeamA"] = false });
+            }
             return link;
         }
     }

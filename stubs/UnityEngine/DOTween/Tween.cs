@@ -32,7 +32,8 @@ namespace DG.Tweening
             return !killed;
         }
 
-        public void Kill(bool complete = false)
+        // called as DOTween's extension method Kill (TweenExtensions), which takes a null tween
+        internal void Kill(bool complete = false)
         {
             if (killed)
             {

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): the tween settings (SetEase, SetLoops, OnComplete...) and the DO... shortcuts
+// Stand-in for DOTween (DG.Tweening): the tween settings (SetEase, SetLoops, OnComplete...), Kill and the DO... shortcuts
 // of Transform, Component (DOKill) and Image that the project calls.
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,6 +41,18 @@ namespace DG.Tweening
         {
             t.onKill = action;
             return t;
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Kills the tween; a null one is let be (DOTween logs it).</summary>
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (t != null)
+            {
+                t.Kill(complete);
+            }
         }
     }
 
