@@ -163,6 +163,29 @@ namespace AssemblyCSharp.Tests
             }
         }
 
+        [Fact]
+        public void LoginWhileInGameRejoinsItsBoard()
+        {
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                StartInLobby("&u=alice@example.com&p=alice123");
+                CreateWarAgainstBob(bob);
+                long boardId = (long)Received(bob, 1400001)["boardId"];
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && Board.Instance.IsMyTimerRunning));
+                MoveOnBoard("e2e4");
+                Received(bob, 1400007);
+
+                // the program starts anew and logs in: it joins the game again, the board as it stands
+                Start("&u=alice@example.com&p=alice123");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && GameTableController.Instance.BoardID == boardId
+                    && Shows("notationText [Text: \"1. e4") && SquareNamed("e4").CurrentPawn != null));
+                Assert.Contains(Server.Received.ToArray(), line => line.StartsWith("<- ") && line.Contains("\"boardId\":" + boardId + ",\"playerId\":1,") && line.Contains("\"messageId\":1400018"));
+                Assert.Null(SquareNamed("e2").CurrentPawn);
+                bob.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = boardId, ["requestType"] = 2 });
+                Assert.True(RunUntil(() => Object.FindObjectOfType<WinnerPopup>() != null));
+            }
+        }
+
         /// <summary>A war of that game type that the player creates for the group (10 mins): its link.</summary>
         private static JObject CreateWar(SocketPlayer creator, int gameType, long groupId)
         {
