@@ -164,6 +164,33 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
+        public void CompletedGameReplayShowsItsMoves()
+        {
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                StartInLobby("&u=alice@example.com&p=alice123");
+                JObject link = CreateWarAgainstBob(bob);
+                long boardId = (long)Received(bob, 1400001)["boardId"];
+                long bobTeam = (long)Received(bob, 1400003)["blackTeamId"];
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && Board.Instance.IsMyTimerRunning));
+                MoveOnBoard("d2d4");
+                Received(bob, 1400007);
+                bob.Send(new JObject { ["messageId"] = 1400006, ["boardId"] = boardId, ["teamId"] = bobTeam, ["moveName"] = "d7d5" });
+                Assert.True(RunUntil(() => Board.Instance.IsMyTimerRunning && SquareNamed("d5").CurrentPawn != null));
+                bob.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = boardId, ["requestType"] = 2 });
+                Assert.True(RunUntil(() => Object.FindObjectOfType<WinnerPopup>() != null));
+                Do("click GameTableController.OnExitClick");
+                Assert.True(RunUntil(InLobby));
+
+                Do("click PlayerButtons.OnWarZoneButtonClick");
+                Do("click WarZonePopup.SelectedCompletedWar");
+                Assert.True(RunUntil(() => WarShown("Bob Student")));
+                Object.FindObjectsOfType<GameLinkPrefab>().First(w => w.GameLinkID == (long)link["gameLinkId"]).OnCompletedGameClick();
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && GameTableController.Instance.BoardID == boardId && Shows("notationText [Text: \"1. d4 d5")));
+            }
+        }
+
+        [Fact]
         public void LoginWhileInGameRejoinsItsBoard()
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
