@@ -475,6 +475,12 @@ namespace GameServer
             response["teamId"] = teamId;
             response["acceptType"] = false;
             SendToTeam(board, board.DrawOfferTeam, response);
+            // the clocks ran while the offer waited: both sides get them
+            JObject timeSync = BoardMessage(1400025, board, request);
+            timeSync["isWhiteToPlay"] = board.WhiteToMove;
+            timeSync["whiteTimeRemaining"] = TimeLeft(board, true);
+            timeSync["blackTimeRemaining"] = TimeLeft(board, false);
+            SendToBoard(board, timeSync);
             return new List<JObject>();
         }
 
@@ -634,7 +640,15 @@ namespace GameServer
             {
                 if (teamId == (board.WhiteToMove ? board.WhiteTeamId : board.BlackTeamId))
                 {
-                    PlayMove(board, ((string)chat["moveNames"]).Split(' ')[0], request);
+                    // the move, then its display in the team's chat (which closes the members' move recorders)
+                    JObject display = GameChat(board, request, 7);
+                    display["teamId"] = teamId;
+                    display["moveNames"] = ((string)chat["moveNames"]).Split(' ')[0];
+                    display["moveNotations"] = ((string)chat["moveNotations"] ?? "").Split(' ')[0];
+                    display["startingMoveNumber"] = chat["startingMoveNumber"];
+                    display["isWhiteMove"] = chat["isWhiteMove"];
+                    PlayMove(board, (string)display["moveNames"], request);
+                    AddChat(board, display);
                     PlayComputer(board, request);
                 }
             }

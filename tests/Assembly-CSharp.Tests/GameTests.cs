@@ -191,6 +191,49 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
+        public void TeamGameSuggestionAndVotesDecideTheMoveTeamChatOnlyToTheTeam()
+        {
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            using (SocketPlayer carol = new SocketPlayer(Server.Port, "carol@example.com", "carol123"))
+            {
+                // Bob against the academy's team: Alice (from the war requests) and Carol join it
+                StartInLobby("&u=alice@example.com&p=alice123");
+                JObject link = CreateWar(bob, 3, 1);
+                Do("click PlayerButtons.OnWarZoneButtonClick");
+                Do("click WarZonePopup.SelectedWarRequest");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerJoinPanel>() != null));
+                Do("click PlayerJoinPanel.OnJoinClick");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() != null));
+                carol.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = link["gameLinkId"], ["joinTeamA"] = false });
+                long boardId = (long)Received(bob, 1400001)["boardId"];
+                JObject players = Received(carol, 1400003);
+                Assert.True(RunUntil(() => Object.FindObjectOfType<TeamGameChat>() != null && GameTableController.Instance.MyTeamID == (long)players["blackTeamId"]));
+
+                // team chat: Carol has it, Bob not
+                Do("type TextEnter.chatInput Let us answer e5");
+                Do("click TextEnter.OnSendButtonClick");
+                Assert.Equal("Let us answer e5", (string)Received(carol, 1400014, m => (int)m["chatType"] == 6)["chatMessage"]);
+
+                // Alice's move on the board is recorded and posted as the team's suggestion; Carol's vote makes it the move
+                bob.Send(new JObject { ["messageId"] = 1400006, ["boardId"] = boardId, ["teamId"] = players["whiteTeamId"], ["moveName"] = "e2e4" });
+                Assert.True(RunUntil(() => SquareNamed("e4").CurrentPawn != null && Shows("notationText [Text: \"1. e4")));
+                MoveOnBoard("e7e5");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<MoveRecorder>() != null));
+                Do("click MoveRecorder.OnPostClick");
+                JObject suggestion = Received(carol, 1400014, m => (int)m["chatType"] == 1);
+                Assert.Equal("e7e5", (string)suggestion["moveNames"]);
+                Assert.DoesNotContain(bob.Received, m => (int)m["messageId"] == 1400014 || (int)m["messageId"] == 1400010);
+                carol.Send(new JObject { ["messageId"] = 1400015, ["boardId"] = boardId, ["chatId"] = suggestion["chatId"], ["vote"] = true });
+                Assert.Equal("e7e5", (string)Received(bob, 1400007, m => (string)m["moveName"] != "e2e4")["moveName"]);
+                Assert.True(RunUntil(() => Shows("notationText [Text: \"1. e4 e5") && SquareNamed("e5").CurrentPawn != null));
+                Assert.DoesNotContain(bob.Received, m => (int)m["messageId"] == 1400014 || (int)m["messageId"] == 1400016);
+
+                bob.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = boardId, ["requestType"] = 2 });
+                Assert.True(RunUntil(() => Object.FindObjectOfType<WinnerPopup>() != null));
+            }
+        }
+
+        [Fact]
         public void LoginWhileInGameRejoinsItsBoard()
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))

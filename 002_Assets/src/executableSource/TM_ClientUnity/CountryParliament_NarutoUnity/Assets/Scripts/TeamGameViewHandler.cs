@@ -46,6 +46,9 @@ public class TeamGameViewHandler : BaseGameViewHandler
     public override void CreateOtherPeripherals()
     {
         base.CreateOtherPeripherals();
+        // the game menu's bar, which the team chat's arrow slides open and a recorded move closes
+        if (GameBottomBar.Instance == null)
+            PrefabHandler.Instance.getNewPrefab<GameBottomBar>(layer1.transform);
         if (TeamGameChat.Instance == null)
         {
             PrefabHandler.Instance.getNewPrefab<TeamGameChat>(layer1.transform);
@@ -146,6 +149,12 @@ public class TeamGameViewHandler : BaseGameViewHandler
         moveSuggestion.startingMoveNumber = startingMoveNumber;
         moveSuggestion.isWhiteMove = isWhiteMove;
         MessageHandler.Instance.SendMessage(moveSuggestion, true);
+    }
+
+    // the team's move is suggested and voted on: a move on the board is recorded for a suggestion, not played
+    protected override void enableRecordingAfterMove()
+    {
+        Board.Instance.IsRecording = true;
     }
 
     public override void OnSocketDisconnect()
