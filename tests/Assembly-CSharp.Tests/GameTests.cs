@@ -186,7 +186,8 @@ namespace AssemblyCSharp.Tests
                 Do("click WarZonePopup.SelectedCompletedWar");
                 Assert.True(RunUntil(() => WarShown("Bob Student")));
                 Object.FindObjectsOfType<GameLinkPrefab>().First(w => w.GameLinkID == (long)link["gameLinkId"]).OnCompletedGameClick();
-                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && GameTableController.Instance.BoardID == boardId && Shows("notationText [Text: \"1. d4 d5")));
+                // the game's moves in the replay's list, with the clocks
+                Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && GameTableController.Instance.BoardID == boardId && Shows(">1. d4</link>") && Shows("1... d5")));
             }
         }
 
