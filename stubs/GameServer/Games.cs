@@ -758,10 +758,14 @@ namespace GameServer
                 }
                 squares[tf, tr] = move.Length > 4 ? (IsWhite(piece) ? char.ToUpper(move[4]) : char.ToLower(move[4])) : piece;
                 squares[ff, fr] = '.';
+                // a king or rook that moves (or a rook taken) loses its castling
                 foreach (string square in new[] { move.Substring(0, 2), move.Substring(2, 2) })
                 {
-                    castling = castling.Replace(square == "e1" ? "KQ" : square == "e8" ? "kq" : "-", "")
-                        .Replace(square == "h1" ? "K" : square == "a1" ? "Q" : square == "h8" ? "k" : square == "a8" ? "q" : "-", "");
+                    string lost = square == "e1" ? "KQ" : square == "e8" ? "kq" : square == "h1" ? "K" : square == "a1" ? "Q" : square == "h8" ? "k" : square == "a8" ? "q" : "";
+                    foreach (char right in lost)
+                    {
+                        castling = castling.Replace(right.ToString(), "");
+                    }
                 }
                 enPassantFile = kind == 'p' && Math.Abs(tr - fr) == 2 ? ff : -1;
                 WhiteToMove = !WhiteToMove;
@@ -797,9 +801,18 @@ namespace GameServer
                 return false;
             }
 
+            // a pawn attacks the squares diagonally ahead of it, empty or not; the other pieces where they can move
             private bool Attacked(int file, int rank, bool byWhite)
             {
-                return PseudoMoves(byWhite, false).Any(m => m[2] - 'a' == file && m[3] - '1' == rank);
+                int pawnRank = byWhite ? rank - 1 : rank + 1;
+                foreach (int df in new[] { -1, 1 })
+                {
+                    if (On(file + df, pawnRank) && squares[file + df, pawnRank] == (byWhite ? 'P' : 'p'))
+                    {
+                        return true;
+                    }
+                }
+                return PseudoMoves(byWhite, false).Any(m => char.ToLower(squares[m[0] - 'a', m[1] - '1']) != 'p' && m[2] - 'a' == file && m[3] - '1' == rank);
             }
 
             private static string Square(int f, int r) { return "" + (char)('a' + f) + (char)('1' + r); }
