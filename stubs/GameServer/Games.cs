@@ -31,7 +31,6 @@ namespace GameServer
             { 1400019, OnLobbyRequest },
         };
 
-        private const string START_FEN = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
         // GameLinkStatus: 1 open, 3 game started, 4 running, 5 completed, 6 cancelled
         private const int LINK_OPEN = 1, LINK_RUNNING = 4, LINK_COMPLETED = 5, LINK_CANCELLED = 6;
         // GameEnd.winType

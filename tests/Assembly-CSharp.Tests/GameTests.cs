@@ -160,6 +160,7 @@ namespace AssemblyCSharp.Tests
                 Do("click ConfirmationPopup.OnYesClick");
                 Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() == null));
                 Assert.Contains(Server.Received.ToArray(), line => line.StartsWith("-> ") && line.Contains("\"messageId\":1500013") && line.Contains("\"gameLinkId\":" + team["gameLinkId"] + ",\"success\":true"));
+                bob.Send(new JObject { ["messageId"] = 1500010, ["gameLinkId"] = team["gameLinkId"] });
             }
         }
 
@@ -196,8 +197,9 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             using (SocketPlayer carol = new SocketPlayer(Server.Port, "carol@example.com", "carol123"))
+            using (SocketPlayer dave = new SocketPlayer(Server.Port, "dave@example.com", "dave1234"))
             {
-                // Bob against the academy's team: Alice (from the war requests) and Carol join it
+                // Bob against the academy's team: Alice (from the war requests), Carol and Dave join it
                 StartInLobby("&u=alice@example.com&p=alice123");
                 JObject link = CreateWar(bob, 3, 1);
                 Do("click PlayerButtons.OnWarZoneButtonClick");
@@ -206,6 +208,7 @@ namespace AssemblyCSharp.Tests
                 Do("click PlayerJoinPanel.OnJoinClick");
                 Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() != null));
                 carol.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = link["gameLinkId"], ["joinTeamA"] = false });
+                dave.Send(new JObject { ["messageId"] = 1500007, ["gameLinkId"] = link["gameLinkId"], ["joinTeamA"] = false });
                 long boardId = (long)Received(bob, 1400001)["boardId"];
                 JObject players = Received(carol, 1400003);
                 Assert.True(RunUntil(() => Object.FindObjectOfType<TeamGameChat>() != null && GameTableController.Instance.MyTeamID == (long)players["blackTeamId"]));
@@ -215,7 +218,7 @@ namespace AssemblyCSharp.Tests
                 Do("click TextEnter.OnSendButtonClick");
                 Assert.Equal("Let us answer e5", (string)Received(carol, 1400014, m => (int)m["chatType"] == 6)["chatMessage"]);
 
-                // Alice's move on the board is recorded and posted as the team's suggestion; Carol's vote makes it the move
+                // Alice's move on the board is recorded and posted as the team's suggestion; Carol's vote makes it the move (2 of 3)
                 bob.Send(new JObject { ["messageId"] = 1400006, ["boardId"] = boardId, ["teamId"] = players["whiteTeamId"], ["moveName"] = "e2e4" });
                 Assert.True(RunUntil(() => SquareNamed("e4").CurrentPawn != null && Shows("notationText [Text: \"1. e4")));
                 MoveOnBoard("e7e5");
@@ -334,7 +337,7 @@ namespace AssemblyCSharp.Tests
             if (Shows("Choose Opponents"))
             {
                 Do("click OpponentsSelectionPanel.FightAFriendClicked");
-                Do("click GroupSelectionRow.OnRowClick");
+                Object.FindObjectsOfType<GroupSelectionRow>().First(r => r.Player != null && r.Player.name == "Bob Student").OnRowClick();
             }
             Assert.True(RunUntil(() => Shows("rightText [Text: \"Bob Student\"]")));
             // Live Chess, 10 mins; or Daily Chess, 1 Day
