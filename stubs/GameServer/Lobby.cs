@@ -9,11 +9,19 @@ namespace GameServer
     {
         private static readonly Dictionary<int, Handler> lobbyHandlers = new Dictionary<int, Handler>()
         {
+            { 1100018, OnUserPreferences },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
         private static List<JObject> LobbyAtLogin(Connection connection, JObject player, JObject login)
         {
+            return new List<JObject>();
+        }
+
+        // UserPreferences: kept for the player's next login; no answer
+        private static List<JObject> OnUserPreferences(Connection connection, JObject request)
+        {
+            FindPlayerById(connection.PlayerId)["notification"] = request["notification"];
             return new List<JObject>();
         }
     }

@@ -366,7 +366,7 @@ namespace GameServer
             responses.Add(abFeatures);
 
             JObject preferences = NewMessage(1100018, response);
-            preferences["notification"] = true;
+            preferences["notification"] = player["notification"] ?? true;
             responses.Add(preferences);
 
             JObject season = NewMessage(1100023, response);
