@@ -20,6 +20,14 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(InLobby));
         }
 
+        private static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                UnityEngine.StandIn.RunFrame();
+            }
+        }
+
         private void OpenMenu(string item)
         {
             Do("click MenuBar.OnMenuButtonClick");
@@ -33,13 +41,36 @@ namespace AssemblyCSharp.Tests
             LogInToLobby("carol@example.com", "carol123");
             OpenMenu("OnSettingsClick");
             Assert.True(RunUntil(() => Object.FindObjectOfType<Settings>() != null));
-            RunUntil(() => false, 1);
+            Frames(2);
             Do("click Settings.NotificationClicked");
             Assert.False(LocalStorageUtils.getBooleanValue("notification on/off"));
             Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.Contains("\"notification\":false"))));
 
             LogInToLobby("carol@example.com", "carol123");
             Assert.False(LocalStorageUtils.getBooleanValue("notification on/off"));
+        }
+
+        [Fact]
+        public void TemporaryPasswordMustBeChangedAtLoginAndNewOneLogsIn()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&u=dave@example.com&p=tempo1");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<UpdatePasswordPopup>() != null));
+            Frames(2);
+            Do("type UpdatePasswordPopup.newPassword abc");
+            Do("type UpdatePasswordPopup.confirmPassword abc");
+            Do("click UpdatePasswordPopup.OnUpdateClick");
+            Assert.True(RunUntil(() => Shows(UserMessageConstants.MINIMUM_PASSWORD_LENGTH_ERROR)));
+            Do("click InformationPopup.hidePopup");
+            Do("type UpdatePasswordPopup.newPassword newpass1");
+            Do("type UpdatePasswordPopup.confirmPassword newpass1");
+            Do("click UpdatePasswordPopup.OnUpdateClick");
+            Assert.True(RunUntil(() => Shows("Password changed successfully !!")));
+            Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(InLobby));
+
+            LogInToLobby("dave@example.com", "newpass1");
+            Assert.Null(Object.FindObjectOfType<UpdatePasswordPopup>());
         }
     }
 }
