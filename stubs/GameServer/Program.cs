@@ -355,7 +355,7 @@ namespace GameServer
             response["fbID"] = player["fbId"] ?? 0;
             response["tournamentEnabled"] = true;
             response["courseEnabled"] = true;
-            response["isProfileDataFilled"] = true;
+            response["isProfileDataFilled"] = IsProfileDataFilled(player);
             response["profilePicType"] = player["profilePicType"];
             response["packageType"] = player["packageType"];
             response["institutionIdList"] = new JArray(player["institutionId"]);

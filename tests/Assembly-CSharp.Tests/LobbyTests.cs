@@ -20,6 +20,22 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(InLobby));
         }
 
+        // a new player, whose profile is not filled yet
+        private string RegisterNewPlayer()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start();
+            string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null));
+            Do("click LoginView.OnRegisterButton");
+            Do("type RegistrationView.loginId " + email);
+            Do("type RegistrationView.password secret12");
+            Do("type RegistrationView.confirmPassword secret12");
+            Do("click RegistrationView.OnRegisterButton");
+            Assert.True(RunUntil(InLobby));
+            return email;
+        }
+
         private static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
@@ -71,6 +87,21 @@ namespace AssemblyCSharp.Tests
 
             LogInToLobby("dave@example.com", "newpass1");
             Assert.Null(Object.FindObjectOfType<UpdatePasswordPopup>());
+        }
+
+        [Fact]
+        public void OwnProfileShowsFilledProfileAndUnfilledOneOpensEditForm()
+        {
+            LogInToLobby("alice@example.com", "alice123");
+            OpenMenu("OnProfileClick");
+            Assert.True(RunUntil(() => Shows("userAddress [Text: \"Bengaluru, Karnataka\"]")));
+            Assert.Null(Object.FindObjectOfType<PlayerProfilePopup>());
+            Assert.True(Shows("userAge [Text: \"Age :  "));
+            Assert.True(Shows("vertexText1 [Text: \"Blitz\n(1900)\"]"));
+
+            RegisterNewPlayer();
+            Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() != null));
+            Assert.Null(Object.FindObjectOfType<ProfileViewPopUp>());
         }
     }
 }

@@ -125,6 +125,7 @@ public class LoginHandler {
 
         GlobalData.Instance.SessionID = response.sessionId;
         GlobalData.Instance.TournamentEnabled = response.tournamentEnabled;
+        GlobalData.Instance.UpdatedPlayerData = response.isProfileDataFilled;
         if (response.currentInstitution != null) {
             GlobalData.Instance.CurrentInstitution = response.currentInstitution;
             LocalStorageUtils.storeLocally ("currentInstitution", response.currentInstitution.toJSON ());
