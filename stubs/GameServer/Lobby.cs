@@ -1,4 +1,5 @@
 // Game server stand-in (not rebuilt), the lobby: settings, profiles, progress, academies, leaderboard, season end, rate us, members, support, app update: answers computed from the requests and data.json.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -12,6 +13,7 @@ namespace GameServer
             { 1100018, OnUserPreferences },
             { 1100069, OnStateListRequest },
             { 1100020, OnProfileInfoRequest },
+            { 1100025, OnUpdateProfile },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -71,6 +73,50 @@ namespace GameServer
             return One(response);
         }
 
+        // UpdateProfile: refused when the e-mail or mobile is another player's or the birth date is not valid, else kept
+        private static List<JObject> OnUpdateProfile(Connection connection, JObject request)
+        {
+            JObject update = (JObject)request["profile"];
+            JObject player = FindPlayerById((long)update["playerId"]);
+            JObject other = FindPlayer((string)update["email"], null);
+            JObject otherMobile = FindPlayer(null, (string)update["mobile1"]);
+            DateTime dob;
+            int status = 0;
+            if (other != null && other != player)
+            {
+                status = 1;
+            }
+            else if (otherMobile != null && otherMobile != player)
+            {
+                status = 2;
+            }
+            else if (!string.IsNullOrEmpty((string)update["dob"]) && (!DateTime.TryParse(((string)update["dob"]).Split(' ')[0], out dob) || dob > DateTime.Now))
+            {
+                status = 3;
+            }
+            else
+            {
+                player["name"] = update["name"];
+                player["email"] = update["email"];
+                player["mobile"] = update["mobile1"];
+                player["profilePicType"] = update["profileImageType"];
+                JObject profile = ProfileOf(player);
+                if (profile == null)
+                {
+                    profile = new JObject { ["playerId"] = player["playerId"] };
+                    ((JArray)data["profiles"]).Add(profile);
+                }
+                foreach (string field in new[] { "dob", "gender", "fatherName", "motherName", "mobile2", "country", "countryID", "state", "stateID", "language", "city", "description", "contactMe", "fideID" })
+                {
+                    profile[field] = update[field];
+                }
+            }
+            JObject response = NewMessage(1100026, request);
+            response["status"] = status;
+            response["fideRating"] = ProfileOf(player)?["fideRating"] ?? 0;
+            return One(response);
+        }
+
         private static JObject ProfileOf(JObject player)
         {
             return ((JArray)data["profiles"]).Cast<JObject>().FirstOrDefault(p => (long)p["playerId"] == (long)player["playerId"]);
@@ -80,7 +126,7 @@ namespace GameServer
         private static bool IsProfileDataFilled(JObject player)
         {
             JObject profile = ProfileOf(player);
-            return profile != null && new[] { "dob", "gender", "stateID", "city" }.All(f => !string.IsNullOrEmpty((string)profile[f]));
+            return profile != null && new[] { "dob", "gender", "state", "city" }.All(f => !string.IsNullOrEmpty((string)profile[f]));
         }
 
         // the player's games per game format of ABFeatures' list; none played for a player without a record
@@ -111,9 +157,9 @@ namespace GameServer
             message["gender"] = profile["gender"] ?? "";
             message["fatherName"] = profile["fatherName"] ?? "";
             message["motherName"] = profile["motherName"] ?? "";
-            message["country"] = profile["country"] ?? "India";
-            message["countryID"] = profile["countryID"] ?? "IN";
-            message["state"] = profile["stateID"] ?? "";
+            message["country"] = profile["country"] ?? "IN";
+            message["countryID"] = profile["countryID"] ?? "";
+            message["state"] = profile["state"] ?? "";
             message["stateID"] = profile["stateID"] ?? "";
             message["city"] = profile["city"] ?? "";
             message["description"] = profile["description"] ?? "";

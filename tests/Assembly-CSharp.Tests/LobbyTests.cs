@@ -103,5 +103,28 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() != null));
             Assert.Null(Object.FindObjectOfType<ProfileViewPopUp>());
         }
+
+        [Fact]
+        public void EditedProfileIsSavedAndShownAndGenderIsRequired()
+        {
+            RegisterNewPlayer();
+            Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() != null));
+            Do("type PlayerProfilePopup.DOByear 2011");
+            Do("type PlayerProfilePopup.DOBmonth Mar");
+            Do("type PlayerProfilePopup.DOBday 05");
+            Do("type PlayerProfilePopup.city Mysuru");
+            Do("click PlayerProfilePopup.OnSaveClick");
+            Assert.True(RunUntil(() => Shows("Please select the gender")));
+            Do("click InformationPopup.hidePopup");
+            Do("tick femaleButton");
+            Do("click PlayerProfilePopup.OnStateSelection");
+            Assert.True(RunUntil(() => Shows("Tamil Nadu")));
+            Do("click ListSelectionItem[2].OnSelect");
+            Do("click PlayerProfilePopup.OnSaveClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() == null || !Object.FindObjectOfType<PlayerProfilePopup>().IsOpen));
+
+            OpenMenu("OnProfileClick");
+            Assert.True(RunUntil(() => Shows("userAddress [Text: \"Mysuru, Tamil Nadu\"]")));
+        }
     }
 }
