@@ -1,6 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using CommonLib;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -125,6 +129,46 @@ namespace AssemblyCSharp.Tests
 
             OpenMenu("OnProfileClick");
             Assert.True(RunUntil(() => Shows("userAddress [Text: \"Mysuru, Tamil Nadu\"]")));
+        }
+
+        [Fact]
+        public void GalleryPictureIsCroppedUploadedAndShownAtNextLogin()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "chessera-s3-" + Guid.NewGuid().ToString("N"));
+            string photo = Path.Combine(folder, "photo.png");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(photo, new Texture2D(320, 240).EncodeToPNG());
+            using (LocalS3.LocalS3Server s3 = new LocalS3.LocalS3Server(folder, 0))
+            {
+                s3.Start();
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", s3.Endpoint);
+                UtilsLayer.DialogPath = photo;
+                try
+                {
+                    LogInToLobby("alice@example.com", "alice123");
+                    OpenMenu("OnProfileClick");
+                    Assert.True(RunUntil(() => Object.FindObjectOfType<ProfileViewPopUp>() != null));
+                    Do("click ProfileViewPopUp.OnImageClick");
+                    Do("click PlayerProfilePopup.onProfileImageClicked");
+                    Do("click UploadImagePopUp.onGalleryUploadClicked");
+                    Do("click ImageCropper.OnCropClick");
+                    Do("click PlayerProfilePopup.OnSaveClick");
+                    string stored = Path.Combine(folder, "chessera-images", "ProfilePics", "Uploaded", "1.png");
+                    Assert.True(TestSetup.WaitFor(() => File.Exists(stored), 20000));
+
+                    Start();
+                    Assert.True(RunUntil(InLobby));
+                    Do("click MenuBar.OnMenuButtonClick");
+                    Assert.True(RunUntil(() => Object.FindObjectOfType<MenuPopUp>() != null));
+                    Image picture = (Image)typeof(MenuPopUp).GetField("profilePic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<MenuPopUp>());
+                    Assert.True(RunUntil(() => picture.sprite != null && picture.sprite.texture.width == 200));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", null);
+                    UtilsLayer.DialogPath = null;
+                }
+            }
         }
     }
 }

@@ -191,18 +191,21 @@ public class ImageHandler : MonoBehaviour {
                                     myProfilePic = validatedSprite;
                                 }
                                 imageSprite = validatedSprite;
+                                if (validatedSprite != null) callback?.Invoke(validatedSprite);
                             }, false, false);
                         } else {
                             if (storeMyImage) {
                                 myProfilePic = uploadedSprite;
                             }
                             imageSprite = uploadedSprite;
+                            callback?.Invoke(uploadedSprite);
                         }
                     }, false, false, true);
                 } else {
                     imageURL = "ProfilePics/Validated/" + playerID + ".png";
                     DownloadS3Image(imageURL, (Sprite sprite) => {
                         imageSprite = sprite;
+                        callback?.Invoke(sprite);
                     }, true, hasImageCached("ProfilePicCacheList", playerID));
                 }
                 break;

@@ -294,15 +294,15 @@ public class PlayerProfilePopup : BasePopup {
 		{
 			if (myprofileresponse.gender.Equals(maleText.text))
 			{
-				OnMaleSelected();
+				genderSelected(maleButton);
 			}
 			else if (myprofileresponse.gender.Equals(femaleText.text))
 			{
-				OnFemalSelected();
+				genderSelected(femaleButton);
 			}
 			else
 			{
-				OnMaleSelected();
+				genderSelected(maleButton);
 			}
 		}
 		else
