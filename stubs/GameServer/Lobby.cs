@@ -14,6 +14,7 @@ namespace GameServer
             { 1100069, OnStateListRequest },
             { 1100020, OnProfileInfoRequest },
             { 1100025, OnUpdateProfile },
+            { 1100039, OnGetSinglePlayerProfile },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -115,6 +116,24 @@ namespace GameServer
             response["status"] = status;
             response["fideRating"] = ProfileOf(player)?["fideRating"] ?? 0;
             return One(response);
+        }
+
+        private static List<JObject> OnGetSinglePlayerProfile(Connection connection, JObject request)
+        {
+            return One(SinglePlayerProfileMessage(FindPlayerById((long)request["selectedPlayerId"]), NewMessage(1100040, request), request));
+        }
+
+        // SinglePlayerProfile (as the message or inside another): the player's type, profile, package and institutions
+        private static JObject SinglePlayerProfileMessage(JObject player, JObject message, JObject request)
+        {
+            message["userType"] = player["userType"];
+            message["profile"] = MyProfileMessage(player, request);
+            JObject package = NewMessage(1100022, request);
+            package["packageId"] = player["packageType"];
+            package["packageName"] = (int)player["packageType"] > 0 ? "Premium" : "Free";
+            message["storePackage"] = package;
+            message["institutions"] = new JArray(player["institutionId"]);
+            return message;
         }
 
         private static JObject ProfileOf(JObject player)

@@ -170,5 +170,16 @@ namespace AssemblyCSharp.Tests
                 }
             }
         }
+
+        [Fact]
+        public void CoachViewsMembersProfileFromTheirRow()
+        {
+            LogInToLobby("alice@example.com", "alice123");
+            OpenMenu("OnMembersClick");
+            Assert.True(RunUntil(() => Shows("nameText [Text: \"Bob Student\"]")));
+            Do("click UserLinkPrefab[0].OnClick");
+            Assert.True(RunUntil(() => Shows("playerName [InputField: \"Bob Student\"]")));
+            Assert.True(Shows("city [InputField: \"Pune\"]"));
+        }
     }
 }
