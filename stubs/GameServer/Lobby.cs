@@ -15,6 +15,9 @@ namespace GameServer
             { 1100020, OnProfileInfoRequest },
             { 1100025, OnUpdateProfile },
             { 1100039, OnGetSinglePlayerProfile },
+            { 1100064, OnHomeworkStatisticsRequest },
+            { 1100062, OnGetMyHomeworkDetails },
+            { 1100060, OnUpdateMyHomeworkData },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -190,6 +193,114 @@ namespace GameServer
             message["rapidRating"] = statistics.Count > 2 ? statistics[2]["currentRating"] : player["rating"];
             message["blitzRating"] = statistics.Count > 1 ? statistics[1]["currentRating"] : player["rating"];
             return message;
+        }
+
+        // HomeworkStatisticsResponse: the player's homework from dayEnd days ago to dayStart, in at most seven ranges of
+        // days: time and count summed, the rating as it stood at the range's end
+        private static List<JObject> OnHomeworkStatisticsRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["selectedPlayerId"];
+            int dayStart = (int)request["dayStart"], dayEnd = (int)request["dayEnd"];
+            int step = Math.Max(1, (dayEnd - dayStart + 6) / 7);
+            JArray ranges = new JArray();
+            for (int startDiff = dayEnd - 1; startDiff >= dayStart; startDiff -= step)
+            {
+                int endDiff = Math.Max(dayStart, startDiff - step + 1);
+                List<JObject> items = HomeworkOf(playerId).Where(h => DaysAgo(h) <= startDiff && DaysAgo(h) >= endDiff)
+                    .SelectMany(h => ((JArray)h["offlineItemList"]).Concat((JArray)h["appItemList"])).Cast<JObject>().ToList();
+                JObject range = NewMessage(1100058, request);
+                range["startDate"] = DateText(startDiff);
+                range["endDate"] = DateText(endDiff);
+                range["startDateDiff"] = startDiff;
+                range["endDateDiff"] = endDiff;
+                range["dataList"] = new JArray(HomeworkTypes().Select(type =>
+                {
+                    JObject item = NewMessage(1100057, request);
+                    item["type"] = type;
+                    item["remarks"] = "";
+                    item["timeSpent"] = items.Where(i => (int)i["type"] == type).Sum(i => (long)i["timeSpent"]);
+                    item["count"] = items.Where(i => (int)i["type"] == type).Sum(i => (int)i["count"]);
+                    item["rating"] = HomeworkOf(playerId).Where(h => DaysAgo(h) >= endDiff).OrderBy(h => DaysAgo(h))
+                        .SelectMany(h => ((JArray)h["offlineItemList"]).Concat((JArray)h["appItemList"])).Cast<JObject>()
+                        .Where(i => (int)i["type"] == type && (int)i["rating"] > 0).Select(i => (int)i["rating"]).FirstOrDefault();
+                    return item;
+                }));
+                ranges.Add(range);
+            }
+            JObject response = NewMessage(1100065, request);
+            response["dataList"] = ranges;
+            response["daysDiffType"] = dayEnd - dayStart;
+            return One(response);
+        }
+
+        // MyHomeworkDetailsResponse: the player's homework of the day, every enabled item (none done: zeros)
+        private static List<JObject> OnGetMyHomeworkDetails(Connection connection, JObject request)
+        {
+            int daysAgo = (DateTime.Today - DateTime.Parse(((string)request["date"]).Split(' ')[0])).Days;
+            JObject day = HomeworkOf(connection.PlayerId).FirstOrDefault(h => DaysAgo(h) == daysAgo);
+            JObject response = NewMessage(1100063, request);
+            response["date"] = DateText(daysAgo);
+            response["dateDiff"] = daysAgo;
+            foreach (string list in new[] { "offlineItemList", "appItemList" })
+            {
+                response[list] = new JArray(HomeworkTypes().Select(type =>
+                {
+                    JObject item = NewMessage(1100057, request);
+                    item["type"] = type;
+                    item["remarks"] = "";
+                    item["timeSpent"] = 0;
+                    item["count"] = 0;
+                    item["rating"] = 0;
+                    item.Merge(((JArray)day?[list])?.Cast<JObject>().FirstOrDefault(i => (int)i["type"] == type));
+                    return item;
+                }));
+            }
+            return One(response);
+        }
+
+        // UpdateMyHomeworkData: the day's homework kept, unless the day is older than hwDaysToAdd or to come
+        private static List<JObject> OnUpdateMyHomeworkData(Connection connection, JObject request)
+        {
+            int daysAgo = (DateTime.Today - DateTime.Parse(((string)request["date"]).Split(' ')[0])).Days;
+            bool allowed = daysAgo >= 0 && daysAgo < (int)data["abFeatures"]["hwDaysToAdd"];
+            if (allowed)
+            {
+                JArray homework = (JArray)data["homework"];
+                JObject day = HomeworkOf(connection.PlayerId).FirstOrDefault(h => DaysAgo(h) == daysAgo);
+                if (day != null)
+                {
+                    homework.Remove(day);
+                }
+                homework.Add(new JObject
+                {
+                    ["playerId"] = connection.PlayerId, ["date"] = DateTime.Today.AddDays(-daysAgo).ToString("yyyy-MM-dd"),
+                    ["offlineItemList"] = request["offlineItemList"], ["appItemList"] = request["appItemList"],
+                });
+            }
+            JObject response = NewMessage(1100061, request);
+            response["status"] = allowed ? 0 : 1;
+            response["date"] = request["date"];
+            return One(response);
+        }
+
+        private static IEnumerable<JObject> HomeworkOf(long playerId)
+        {
+            return ((JArray)data["homework"]).Cast<JObject>().Where(h => (long)h["playerId"] == playerId).ToList();
+        }
+
+        private static int DaysAgo(JObject homework)
+        {
+            return homework["date"] != null ? (DateTime.Today - DateTime.Parse((string)homework["date"])).Days : (int)homework["daysAgo"];
+        }
+
+        private static string DateText(int daysAgo)
+        {
+            return DateTime.Today.AddDays(-daysAgo).ToString("yyyy-MM-dd") + " 00:00:00.0";
+        }
+
+        private static IEnumerable<int> HomeworkTypes()
+        {
+            return ((JArray)data["abFeatures"]["homeworkItemList"]).Where(i => (bool)i["isEnabled"]).Select(i => (int)i["type"]);
         }
     }
 }

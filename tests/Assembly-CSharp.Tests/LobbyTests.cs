@@ -181,5 +181,19 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("playerName [InputField: \"Bob Student\"]")));
             Assert.True(Shows("city [InputField: \"Pune\"]"));
         }
+
+        [Fact]
+        public void ProgressShowsHomeworkBarsAndRatingLinesAndAsksAgainForOtherDays()
+        {
+            LogInToLobby("alice@example.com", "alice123");
+            OpenMenu("OnProfileClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<ProfileViewPopUp>() != null));
+            Do("click ProfileViewPopUp.OnProgressClick");
+            Assert.True(RunUntil(() => Shows("barDataTextInside [Text: \"Games : 01h 30m\"]")));
+            Do("click ProgressViewPopup.OnRatingProgressClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<LineChart>() != null && Shows("lineDataText [Text: \"1850\"]")));
+            Do("click ProgressViewPopup.OnDayRangeSelect 1");
+            Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.Contains("\"dayEnd\":30"))));
+        }
     }
 }

@@ -9,6 +9,9 @@ public class ProgressViewPopup : BasePopup
 {
     [SerializeField] private ChartsScrollPanel chartsScrollPanel = null;
 
+    // a panel per graph type: a panel keeps the charts of the type it was first given
+    private Dictionary<ChartsScrollPanel.GraphType, ChartsScrollPanel> chartsPanels = new Dictionary<ChartsScrollPanel.GraphType, ChartsScrollPanel>();
+    private ChartsScrollPanel.GraphType currentGraphType = ChartsScrollPanel.GraphType.TimeTaken;
     private long selectedPlayerID;
     private int selectedDayRange;
     private List<HomeworkDataRange> dataList;
@@ -61,9 +64,15 @@ public class ProgressViewPopup : BasePopup
 
     #endregion
 
+    public void OnAddProgressClick()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        BaseController.Instance.OnAddProgressPopup();
+    }
+
     private void selectGraph(ChartsScrollPanel.GraphType graphType)
     {
-        chartsScrollPanel.CurrentGraphType = graphType;
+        currentGraphType = graphType;
         showChart();
     }
 
@@ -76,12 +85,25 @@ public class ProgressViewPopup : BasePopup
         Dictionary<string, HomeworkStatisticsItemDetails> itemDetails = new Dictionary<string, HomeworkStatisticsItemDetails>();
         foreach (HomeworkStatisticsItemDetails item in GlobalData.Instance.GetStoredSocketMessage<ABFeatures>().homeworkItemList)
         {
-            if (item.isEnabled && !itemDetails.ContainsKey(item.label))
+            if (item.isEnabled && !itemDetails.ContainsKey("" + item.type))
             {
-                itemDetails.Add(item.label, item);
+                itemDetails.Add("" + item.type, item);
             }
         }
-        chartsScrollPanel.SetChart(dataList, itemDetails, null);
+        if (chartsPanels.Count == 0)
+        {
+            chartsPanels.Add(ChartsScrollPanel.GraphType.TimeTaken, chartsScrollPanel);
+        }
+        if (!chartsPanels.ContainsKey(currentGraphType))
+        {
+            chartsPanels.Add(currentGraphType, PrefabHandler.Instance.getNewPrefab<ChartsScrollPanel>(chartsScrollPanel.transform.parent, true));
+        }
+        foreach (KeyValuePair<ChartsScrollPanel.GraphType, ChartsScrollPanel> panel in chartsPanels)
+        {
+            panel.Value.gameObject.SetActive(panel.Key == currentGraphType);
+        }
+        chartsPanels[currentGraphType].CurrentGraphType = currentGraphType;
+        chartsPanels[currentGraphType].SetChart(dataList, itemDetails, null);
     }
 
     private void sendStatisticsRequest()
