@@ -195,5 +195,27 @@ namespace AssemblyCSharp.Tests
             Do("click ProgressViewPopup.OnDayRangeSelect 1");
             Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.Contains("\"dayEnd\":30"))));
         }
+
+        [Fact]
+        public void HomeworkOfTheDayIsUpdatedFromProgressAndUnchangedOneIsRefused()
+        {
+            LogInToLobby("bob@example.com", "bob12345");
+            OpenMenu("OnProfileClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<ProfileViewPopUp>() != null));
+            Do("click ProfileViewPopUp.OnProgressClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<ProgressViewPopup>() != null));
+            Do("click ProgressViewPopup.OnAddProgressClick");
+            Assert.True(RunUntil(() => Shows("itemName [Text: \"Opening study\"]")));
+            Do("click AddProgressPopup.OnUpdateMyDataClick");
+            Assert.True(RunUntil(() => Shows("There are no changes to update.")));
+            Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(() => !Shows("There are no changes to update.")));
+            Do("type HomeworkItemView[0].description Knight forks");
+            Do("click AddProgressPopup.OnUpdateMyDataClick");
+            Assert.True(RunUntil(() => Shows("Your homework has been updated successfully.")));
+
+            Do("click ProgressViewPopup.OnAddProgressClick");
+            Assert.True(RunUntil(() => Shows("description [InputField: \"Knight forks\"]")));
+        }
     }
 }
