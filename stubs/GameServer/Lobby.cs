@@ -26,6 +26,19 @@ namespace GameServer
             return new List<JObject>();
         }
 
+        // the player's institutions: the first one and the others the player has joined
+        private static List<int> InstitutionIds(JObject player)
+        {
+            return new[] { (int)player["institutionId"] }.Concat(((JArray)player["otherInstitutionIds"] ?? new JArray()).Select(i => (int)i)).ToList();
+        }
+
+        // the institution a login goes to: the one asked for (a switch of academy) if the player's, else the first
+        private static int LoginInstitutionId(JObject player, JObject login)
+        {
+            int asked = (int?)login["loginInstitutionID"] ?? 0;
+            return InstitutionIds(player).Contains(asked) ? asked : (int)player["institutionId"];
+        }
+
         // UserPreferences: kept for the player's next login; no answer
         private static List<JObject> OnUserPreferences(Connection connection, JObject request)
         {

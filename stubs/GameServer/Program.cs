@@ -254,7 +254,7 @@ namespace GameServer
             JObject player = FindPlayerById((long)request["playerId"]);
             JObject response = NewMessage(1100007, request);
             response["institutionList"] = new JArray(((JArray)data["institutions"]).Cast<JObject>()
-                .Where(i => player != null && (int)i["institutionId"] == (int)player["institutionId"])
+                .Where(i => player != null && InstitutionIds(player).Contains((int)i["institutionId"]))
                 .Select(i => InstitutionMessage(i, request)));
             return One(response);
         }
@@ -286,7 +286,7 @@ namespace GameServer
             JObject response = NewMessage(1100044, request);
             response["institutionId"] = institutionId;
             response["playerList"] = new JArray(((JArray)data["players"]).Cast<JObject>()
-                .Where(p => institutionId == 0 || (int)p["institutionId"] == institutionId)
+                .Where(p => institutionId == 0 || InstitutionIds(p).Contains(institutionId))
                 .Select(p => PlayerProfile(p, request)));
             return One(response);
         }
@@ -316,7 +316,7 @@ namespace GameServer
             Connection previous;
             connections.TryGetValue(playerId, out previous);
 
-            if (sessionId != null && sessionId == (string)request["sessionId"])
+            if (sessionId != null && sessionId == (string)request["sessionId"] && previous != connection)
             {
                 connection.PlayerId = playerId;
                 connections[playerId] = connection;
@@ -342,7 +342,7 @@ namespace GameServer
             connections[playerId] = connection;
 
             JObject institution = ((JArray)data["institutions"]).Cast<JObject>()
-                .FirstOrDefault(i => (int)i["institutionId"] == (int)player["institutionId"]);
+                .FirstOrDefault(i => (int)i["institutionId"] == LoginInstitutionId(player, request));
 
             JObject response = NewMessage(1100004, request);
             response["playerId"] = playerId;
@@ -358,7 +358,7 @@ namespace GameServer
             response["isProfileDataFilled"] = IsProfileDataFilled(player);
             response["profilePicType"] = player["profilePicType"];
             response["packageType"] = player["packageType"];
-            response["institutionIdList"] = new JArray(player["institutionId"]);
+            response["institutionIdList"] = new JArray(InstitutionIds(player));
             responses.Add(response);
 
             JObject abFeatures = NewMessage(1100012, response);

@@ -217,5 +217,27 @@ namespace AssemblyCSharp.Tests
             Do("click ProgressViewPopup.OnAddProgressClick");
             Assert.True(RunUntil(() => Shows("description [InputField: \"Knight forks\"]")));
         }
+
+        [Fact]
+        public void AcademiesListsBothOfAlicesAndSwitchReloadsLobbyWithTheOther()
+        {
+            LogInToLobby("alice@example.com", "alice123");
+            Assert.True(RunUntil(() => Shows("LogoAndName(Clone)\n      academyName [Text: \"ChessEra Academy\"]")));
+            Assert.True(RunUntil(() => GlobalData.Instance.GetStoredSocketMessage<Messages.MyInstitutionsResponse>() != null));
+            OpenMenu("OnAcademiesClick");
+            Assert.True(RunUntil(() => Shows("academyName [Text: \"Knights Chess Club\"]")));
+            Do("click AcademyView[1].OnSwitchClick");
+            try
+            {
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => InLobby() && Shows("LogoAndName(Clone)\n      academyName [Text: \"Knights Chess Club\"]")));
+                Assert.Equal(2, GlobalData.Instance.CurrentInstitutionID);
+            }
+            finally
+            {
+                // a new process starts with no institution chosen (GlobalData outlives Start here)
+                GlobalData.Instance.CurrentInstitution = null;
+            }
+        }
     }
 }

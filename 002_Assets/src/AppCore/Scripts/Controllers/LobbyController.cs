@@ -38,6 +38,7 @@ public class LobbyController : BaseController
         playButtons = PrefabHandler.Instance.getSingleTonPrefabs<PlayerButtons>(layer2.transform, true);
 
         PrefabHandler.Instance.getNewPrefab<MenuBar>(layer1.transform, true);
+        PrefabHandler.Instance.getNewPrefab<LogoAndName>(layer1.transform, true);
 
         PrefabHandler.Instance.getNewPrefab<CloseButtons>(layer1.transform, true);
 

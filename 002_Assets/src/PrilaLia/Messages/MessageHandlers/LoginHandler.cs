@@ -238,6 +238,7 @@ public class LoginHandler {
             MessageHandler.Instance.SendMessage (coachingJoin, false);
         }
 
+        MessageHandler.Instance.SendMessage (new MyInstitutionsRequest (), false);
         Scene0Controller.SwitchScene ((short) GlobalData.Scenes.SCENE_INDEX_LOBBY);
     }
 
