@@ -15,6 +15,7 @@ namespace GameServer
             { 1100020, OnProfileInfoRequest },
             { 1100025, OnUpdateProfile },
             { 1100039, OnGetSinglePlayerProfile },
+            { 1100031, OnLeaderboardRequest },
             { 1100064, OnHomeworkStatisticsRequest },
             { 1100062, OnGetMyHomeworkDetails },
             { 1100060, OnUpdateMyHomeworkData },
@@ -149,6 +150,35 @@ namespace GameServer
             package["packageName"] = (int)player["packageType"] > 0 ? "Premium" : "Free";
             message["storePackage"] = package;
             message["institutions"] = new JArray(player["institutionId"]);
+            return message;
+        }
+
+        // LeaderboardResponse: the institution's players with their ratings per game format (the client ranks a group's)
+        private static List<JObject> OnLeaderboardRequest(Connection connection, JObject request)
+        {
+            int institutionId = (int)request["institutionId"];
+            JObject response = NewMessage(1100032, request);
+            response["selectedPlayerId"] = request["selectedPlayerId"];
+            response["institutionId"] = institutionId;
+            response["playerList"] = new JArray(((JArray)data["players"]).Cast<JObject>()
+                .Where(p => InstitutionIds(p).Contains(institutionId)).Select(p => LobbyPlayerMessage(p, request)));
+            response["previousSeasonId"] = (long)data["season"]["seasonId"] - 1;
+            return One(response);
+        }
+
+        private static JObject LobbyPlayerMessage(JObject player, JObject request)
+        {
+            JObject message = NewMessage(1100030, request);
+            message["playerId"] = player["playerId"];
+            message["name"] = player["name"];
+            message["rating"] = player["rating"];
+            message["fbId"] = player["fbId"] ?? 0;
+            message["isCoach"] = (int)player["userType"] >= 2;
+            message["profilePicType"] = player["profilePicType"];
+            message["institutionIdList"] = new JArray(InstitutionIds(player));
+            message["packageType"] = player["packageType"];
+            message["allTimeRatingList"] = new JArray(GameFormatStatistics(player).Select(f => f["highestRating"]));
+            message["currentSeasonRatingList"] = new JArray(GameFormatStatistics(player).Select(f => f["currentRating"]));
             return message;
         }
 

@@ -239,5 +239,18 @@ namespace AssemblyCSharp.Tests
                 GlobalData.Instance.CurrentInstitution = null;
             }
         }
+
+        [Fact]
+        public void LeaderboardRanksTheGroupsPlayersByRating()
+        {
+            LogInToLobby("bob@example.com", "bob12345");
+            OpenMenu("OnLeaderboardClick");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Leaderboard\"]")));
+            string screen = Host.Program.Show();
+            Assert.Contains("rankText [Text: \"1.\"]\n              nameText [Text: \"Alice Coach\"]\n              ratingText [Text: \"(1790)\"]", screen);
+            Assert.Contains("rankText [Text: \"2.\"]\n              nameText [Text: \"Carol Student\"]", screen);
+            Assert.Contains("rankText [Text: \"3.\"]\n              nameText [Text: \"Bob Student\"]", screen);
+            Assert.DoesNotContain("Dave Student", screen);
+        }
     }
 }
