@@ -182,6 +182,18 @@ namespace GameServer
             return message;
         }
 
+        // the players of a past season with the ratings they ended it with (the client ranks them)
+        private static JArray SeasonRanking(long seasonId, JObject request)
+        {
+            JObject season = ((JArray)data["pastSeasons"]).Cast<JObject>().FirstOrDefault(s => (long)s["seasonId"] == seasonId);
+            return new JArray(((JArray)season?["ratings"] ?? new JArray()).Cast<JObject>().Select(r =>
+            {
+                JObject player = LobbyPlayerMessage(FindPlayerById((long)r["playerId"]), request);
+                player["currentSeasonRatingList"] = r["ratingList"];
+                return player;
+            }));
+        }
+
         private static JObject ProfileOf(JObject player)
         {
             return ((JArray)data["profiles"]).Cast<JObject>().FirstOrDefault(p => (long)p["playerId"] == (long)player["playerId"]);

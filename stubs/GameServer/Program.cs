@@ -295,7 +295,7 @@ namespace GameServer
         {
             JObject response = NewMessage(1100054, request);
             response["seasonId"] = request["seasonId"];
-            response["playerList"] = new JArray();
+            response["playerList"] = SeasonRanking((long)request["seasonId"], request);
             return One(response);
         }
 

@@ -252,5 +252,16 @@ namespace AssemblyCSharp.Tests
             Assert.Contains("rankText [Text: \"3.\"]\n              nameText [Text: \"Bob Student\"]", screen);
             Assert.DoesNotContain("Dave Student", screen);
         }
+
+        [Fact]
+        public void SeasonEndShowsPreviousSeasonsRankingOnceAndSavesCurrentSeason()
+        {
+            TestSetup.UseFreshDataFolder();
+            LocalStorageUtils.storeLocally("SeasonID", 1L);
+            Start("&u=bob@example.com&p=bob12345");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Season Details\"]")));
+            Assert.Contains("rankText [Text: \"2.\"]\n              nameText [Text: \"Carol Student\"]\n              ratingText [Text: \"(1450)\"]", Host.Program.Show());
+            Assert.Equal(2L, LocalStorageUtils.getLongValue("SeasonID"));
+        }
     }
 }
