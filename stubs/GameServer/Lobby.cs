@@ -16,6 +16,8 @@ namespace GameServer
             { 1100025, OnUpdateProfile },
             { 1100039, OnGetSinglePlayerProfile },
             { 1100031, OnLeaderboardRequest },
+            { 1100071, OnMyRatingRequest },
+            { 1100073, OnAppRatingUpdateRequest },
             { 1100064, OnHomeworkStatisticsRequest },
             { 1100062, OnGetMyHomeworkDetails },
             { 1100060, OnUpdateMyHomeworkData },
@@ -192,6 +194,22 @@ namespace GameServer
                 player["currentSeasonRatingList"] = r["ratingList"];
                 return player;
             }));
+        }
+
+        // MyRatingResponse: the rating the player gave the app (0: none yet) and where to rate it
+        private static List<JObject> OnMyRatingRequest(Connection connection, JObject request)
+        {
+            JObject response = NewMessage(1100072, request);
+            response["myRating"] = FindPlayerById(connection.PlayerId)["appRating"] ?? 0;
+            response["urlToRate"] = data["appStoreUrl"];
+            return One(response);
+        }
+
+        // AppRatingUpdateRequest: kept (its answer, 1100074, is not one the client reads)
+        private static List<JObject> OnAppRatingUpdateRequest(Connection connection, JObject request)
+        {
+            FindPlayerById(connection.PlayerId)["appRating"] = request["myRating"];
+            return new List<JObject>();
         }
 
         private static JObject ProfileOf(JObject player)

@@ -263,5 +263,22 @@ namespace AssemblyCSharp.Tests
             Assert.Contains("rankText [Text: \"2.\"]\n              nameText [Text: \"Carol Student\"]\n              ratingText [Text: \"(1450)\"]", Host.Program.Show());
             Assert.Equal(2L, LocalStorageUtils.getLongValue("SeasonID"));
         }
+
+        [Fact]
+        public void RateUsNeedsStarsAndKeepsTheRatingForNextTime()
+        {
+            LogInToLobby("carol@example.com", "carol123");
+            OpenMenu("OnRateUs");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<RatingPopup>() != null));
+            Frames(2);
+            Do("click RatingPopup.OnSubmitClick");
+            Assert.True(RunUntil(() => Shows("messageText [Text: \"Please choose a rating\"]")));
+            Do("click RatingPopup.OnVeryGoodClick");
+            Do("click RatingPopup.OnSubmitClick");
+            Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.StartsWith("<- ") && l.Contains("\"myRating\":4"))));
+
+            OpenMenu("OnRateUs");
+            Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.StartsWith("-> ") && l.Contains("\"messageId\":1100072,\"myRating\":4"))));
+        }
     }
 }
