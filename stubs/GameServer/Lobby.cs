@@ -17,6 +17,9 @@ namespace GameServer
             { 1100039, OnGetSinglePlayerProfile },
             { 1100031, OnLeaderboardRequest },
             { 1100071, OnMyRatingRequest },
+            { 1100041, OnFetchUserDetailsRequest },
+            { 1100045, OnCreateUserRequest },
+            { 1100047, OnDeleteUserRequest },
             { 1100073, OnAppRatingUpdateRequest },
             { 1100064, OnHomeworkStatisticsRequest },
             { 1100062, OnGetMyHomeworkDetails },
@@ -26,8 +29,12 @@ namespace GameServer
         // pushed to the player at login, before CurrentGameInfo ends the client's login
         private static List<JObject> LobbyAtLogin(Connection connection, JObject player, JObject login)
         {
+            loginInstitutions[(long)player["playerId"]] = (int?)login["currentInstitution"]?["institutionId"] ?? 0;
             return new List<JObject>();
         }
+
+        // the institution each player logged in to, where a coach adds and removes members
+        private static readonly Dictionary<long, int> loginInstitutions = new Dictionary<long, int>();
 
         // the player's institutions: the first one and the others the player has joined
         private static List<int> InstitutionIds(JObject player)
@@ -116,25 +123,115 @@ namespace GameServer
             }
             else
             {
-                player["name"] = update["name"];
-                player["email"] = update["email"];
-                player["mobile"] = update["mobile1"];
-                player["profilePicType"] = update["profileImageType"];
-                JObject profile = ProfileOf(player);
-                if (profile == null)
-                {
-                    profile = new JObject { ["playerId"] = player["playerId"] };
-                    ((JArray)data["profiles"]).Add(profile);
-                }
-                foreach (string field in new[] { "dob", "gender", "fatherName", "motherName", "mobile2", "country", "countryID", "state", "stateID", "language", "city", "description", "contactMe", "fideID" })
-                {
-                    profile[field] = update[field];
-                }
+                SaveProfile(player, update);
             }
             JObject response = NewMessage(1100026, request);
             response["status"] = status;
             response["fideRating"] = ProfileOf(player)?["fideRating"] ?? 0;
             return One(response);
+        }
+
+        private static void SaveProfile(JObject player, JObject update)
+        {
+            player["name"] = update["name"];
+            player["email"] = update["email"];
+            player["mobile"] = update["mobile1"];
+            player["profilePicType"] = update["profileImageType"];
+            JObject profile = ProfileOf(player);
+            if (profile == null)
+            {
+                profile = new JObject { ["playerId"] = player["playerId"] };
+                ((JArray)data["profiles"]).Add(profile);
+            }
+            foreach (string field in new[] { "dob", "gender", "fatherName", "motherName", "mobile2", "country", "countryID", "state", "stateID", "language", "city", "description", "contactMe", "fideID" })
+            {
+                profile[field] = update[field];
+            }
+        }
+
+        // FetchUserResponse: the user of that e-mail or mobile, none if unknown
+        private static List<JObject> OnFetchUserDetailsRequest(Connection connection, JObject request)
+        {
+            JObject player = FindPlayer((string)request["email"], (string)request["mobile"]);
+            JObject response = NewMessage(1100042, request);
+            response["playerProfile"] = player != null ? SinglePlayerProfileMessage(player, NewMessage(1100040, request), request) : null;
+            return One(response);
+        }
+
+        // CreateUserRequest: the coach's institution gets the user (registered anew with a temporary password if
+        // unknown) in its members and its default group, whose members are sent the changed group
+        private static List<JObject> OnCreateUserRequest(Connection connection, JObject request)
+        {
+            JObject profile = (JObject)request["playerProfile"]["profile"];
+            int institutionId = loginInstitutions[connection.PlayerId];
+            JObject player = FindPlayer((string)profile["email"], (string)profile["mobile1"]);
+            if (player == null)
+            {
+                string password = Guid.NewGuid().ToString("N").Substring(0, 8);
+                player = AddPlayer((string)profile["email"], (string)profile["mobile1"], password, (string)profile["name"], 0);
+                player["isTemporaryPassword"] = true;
+                player["institutionId"] = institutionId;
+                foreach (JObject added in ((JArray)data["chatGroups"]).Cast<JObject>())
+                {
+                    ((JArray)added["members"]).FirstOrDefault(m => (long)m == (long)player["playerId"])?.Remove();
+                }
+                Console.WriteLine("Temporary password of " + player["email"] + player["mobile"] + " : " + password);
+            }
+            else if (!InstitutionIds(player).Contains(institutionId))
+            {
+                player["otherInstitutionIds"] = new JArray(((JArray)player["otherInstitutionIds"] ?? new JArray()).Append(institutionId));
+            }
+            player["userType"] = request["playerProfile"]["userType"];
+            SaveProfile(player, profile);
+            JObject group = DefaultGroup(institutionId);
+            ((JArray)group["members"]).Add(player["playerId"]);
+            SendGroupToMembers(group, request);
+
+            JObject response = NewMessage(1100046, request);
+            response["playerProfile"] = SinglePlayerProfileMessage(player, NewMessage(1100040, request), request);
+            return One(response);
+        }
+
+        // DeleteUserRequest: the user leaves the coach's institution and its groups, whose members are sent the changed groups
+        private static List<JObject> OnDeleteUserRequest(Connection connection, JObject request)
+        {
+            int institutionId = loginInstitutions[connection.PlayerId];
+            JObject player = FindPlayerById((long)request["userId"]);
+            bool success = player != null && InstitutionIds(player).Contains(institutionId) && (long)player["playerId"] != connection.PlayerId;
+            if (success)
+            {
+                List<int> others = InstitutionIds(player).Where(i => i != institutionId).ToList();
+                player["institutionId"] = others.DefaultIfEmpty(0).First();
+                player["otherInstitutionIds"] = new JArray(others.Skip(1));
+                foreach (JObject group in ((JArray)data["chatGroups"]).Cast<JObject>().Where(g => (int)g["institutionId"] == institutionId).ToList())
+                {
+                    JToken member = ((JArray)group["members"]).FirstOrDefault(m => (long)m == (long)player["playerId"]);
+                    if (member != null)
+                    {
+                        SendTo((long)player["playerId"], ChatGroupMessage(group, request));
+                        member.Remove();
+                        SendGroupToMembers(group, request);
+                    }
+                }
+            }
+            JObject response = NewMessage(1100048, request);
+            response["userId"] = request["userId"];
+            response["success"] = success;
+            return One(response);
+        }
+
+        private static JObject DefaultGroup(int institutionId)
+        {
+            int groupId = (int)((JArray)data["institutions"]).Cast<JObject>().First(i => (int)i["institutionId"] == institutionId)["defaultGroupId"];
+            return ((JArray)data["chatGroups"]).Cast<JObject>().First(g => (int)g["groupId"] == groupId);
+        }
+
+        private static void SendGroupToMembers(JObject group, JObject request)
+        {
+            foreach (JToken member in (JArray)group["members"])
+            {
+                SendTo((long)member, ChatGroupMessage(group, request));
+            }
         }
 
         private static List<JObject> OnGetSinglePlayerProfile(Connection connection, JObject request)

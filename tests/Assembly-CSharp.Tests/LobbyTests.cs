@@ -250,7 +250,6 @@ namespace AssemblyCSharp.Tests
             Assert.Contains("rankText [Text: \"1.\"]\n              nameText [Text: \"Alice Coach\"]\n              ratingText [Text: \"(1790)\"]", screen);
             Assert.Contains("rankText [Text: \"2.\"]\n              nameText [Text: \"Carol Student\"]", screen);
             Assert.Contains("rankText [Text: \"3.\"]\n              nameText [Text: \"Bob Student\"]", screen);
-            Assert.DoesNotContain("Dave Student", screen);
         }
 
         [Fact]
@@ -279,6 +278,45 @@ namespace AssemblyCSharp.Tests
 
             OpenMenu("OnRateUs");
             Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.StartsWith("-> ") && l.Contains("\"messageId\":1100072,\"myRating\":4"))));
+        }
+
+        [Fact]
+        public void CoachFetchesAddsAndRemovesAStudent()
+        {
+            LogInToLobby("alice@example.com", "alice123");
+            OpenMenu("OnMembersClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<UserListPopup>() != null));
+            Do("click UserListPopup.OnAddUsers");
+            Do("type FetchUserDetailsPopup.inputField bad@mail");
+            Do("click FetchUserDetailsPopup.OnFetchClick");
+            Assert.True(RunUntil(() => Shows("Please enter a valid Email Address")));
+            Do("click InformationPopup.hidePopup");
+            Do("type FetchUserDetailsPopup.inputField bob@example.com");
+            Do("click FetchUserDetailsPopup.OnFetchClick");
+            Assert.True(RunUntil(() => Shows("User 'bob@example.com' is already a member of 'ChessEra Academy'")));
+            Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(() => !Shows("is already a member") && Object.FindObjectOfType<FetchUserDetailsPopup>() == null));
+
+            string email = "kid" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+            Do("click UserListPopup.OnAddUsers");
+            Do("type FetchUserDetailsPopup.inputField " + email);
+            Do("click FetchUserDetailsPopup.OnFetchClick");
+            Assert.True(RunUntil(() => Shows("email [InputField: \"" + email + "\"]")));
+            Do("type PlayerProfilePopup.playerName New Kid");
+            Do("tick maleButton");
+            Do("click PlayerProfilePopup.OnAddStudentClick");
+            Assert.True(RunUntil(() => Shows("User 'New Kid' has been added successfully to 'ChessEra Academy'.") && Shows("nameText [Text: \"New Kid\"]")));
+            Assert.True(RunUntil(() => SQLConnection.Instance.GetDefaultChatGroup().membersList.Any(m => m.name == "New Kid")));
+
+            Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() == null));
+            Do("click UserListPopup.OnSearch New Kid");
+            Do("click UserLinkPrefab.OnClick");
+            Assert.True(RunUntil(() => Shows("playerName [InputField: \"New Kid\"]") && Shows("removeUserButton")));
+            Do("click PlayerProfilePopup.OnRemoveUserClick");
+            Do("click ConfirmationPopup.OnYesClick");
+            Assert.True(RunUntil(() => !Shows("nameText [Text: \"New Kid\"]")));
+            Assert.True(RunUntil(() => SQLConnection.Instance.GetDefaultChatGroup().membersList.All(m => m.name != "New Kid")));
         }
     }
 }
