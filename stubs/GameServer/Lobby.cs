@@ -1,7 +1,10 @@
 // Game server stand-in (not rebuilt), the lobby: settings, profiles, progress, academies, leaderboard, season end, rate us, members, support, app update: answers computed from the requests and data.json.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -31,6 +34,28 @@ namespace GameServer
         {
             loginInstitutions[(long)player["playerId"]] = (int?)login["currentInstitution"]?["institutionId"] ?? 0;
             return new List<JObject>();
+        }
+
+        // the admin module's HTTP posts (the support request), on the port after the game server's: printed and answered
+        private static void StartAdminModule(int port)
+        {
+            HttpListener http = new HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:" + port + "/admin-module/");
+            http.Start();
+            Console.WriteLine("Admin module listening on http://127.0.0.1:" + port + "/admin-module/");
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context = http.GetContext();
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    Console.WriteLine("<- " + context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + body);
+                    byte[] answer = System.Text.Encoding.UTF8.GetBytes("{\"success\":true}");
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
         }
 
         // the institution each player logged in to, where a coach adds and removes members

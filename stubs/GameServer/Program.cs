@@ -57,6 +57,7 @@ namespace GameServer
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Console.WriteLine("GameServer listening on 127.0.0.1:" + port + " (data " + dataFile + ")");
+            StartAdminModule(port + 1);
 
             while (true)
             {

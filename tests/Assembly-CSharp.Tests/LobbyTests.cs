@@ -318,5 +318,26 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => !Shows("nameText [Text: \"New Kid\"]")));
             Assert.True(RunUntil(() => SQLConnection.Instance.GetDefaultChatGroup().membersList.All(m => m.name != "New Kid")));
         }
+
+        [Fact]
+        public void SupportRequestIsPostedToTheAdminModuleOfTheLaunchData()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&adminServer=127.0.0.1:" + (Server.Port + 1) + "&u=bob@example.com&p=bob12345");
+            Assert.True(RunUntil(InLobby));
+            OpenMenu("OnSupportClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<SupportPopup>() != null));
+            Do("type SupportPopup.mobile 9000000002");
+            Do("type SupportPopup.description The clock froze.");
+            Do("click SupportPopup.OnSendClick");
+            Assert.True(RunUntil(() => Shows("Please enter a Subject for the Support.")));
+            Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<InformationPopup>() == null));
+            Do("type SupportPopup.subject Clock problem");
+            Do("click SupportPopup.OnSendClick");
+            Assert.True(RunUntil(() => Shows("Your support request has been submitted successfully.")));
+            Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.StartsWith("<- POST /admin-module/sendSupport")
+                && l.Contains("\"playerID\":2") && l.Contains("\"subject\":\"Clock problem\""))));
+        }
     }
 }

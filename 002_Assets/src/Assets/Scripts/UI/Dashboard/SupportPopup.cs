@@ -66,7 +66,9 @@ public class SupportPopup : BasePopup {
 			dict.Add("subject", subject.text);
 			dict.Add("message", description.text);
 			// sending the request
-			HTTPCall.Instance.MakeHTTPCall(dict, "http://www.evtefen.example:9090/admin-module/sendSupport");
+			// the admin module's address: the launch data's adminServer (host:port) if set
+			string adminServer = GlobalData.Instance.HasConfigValue("adminServer") ? GlobalData.Instance.GetConfigValue("adminServer") : "www.evtefen.example:9090";
+			HTTPCall.Instance.MakeHTTPCall(dict, "http://" + adminServer + "/admin-module/sendSupport");
 			// creating the popup for support message
 			var popup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer2);
 			popup.ShowCloseButton = false;
