@@ -36,6 +36,26 @@ namespace GameServer
             return new List<JObject>();
         }
 
+        // AppUpgrade for a login from an app older than data.json's latest version (forced below its minimum), else null
+        private static JObject AppUpgradeMessage(JObject login)
+        {
+            JObject versions = (JObject)data["appVersions"];
+            Version appVersion;
+            if (!Version.TryParse((string)login["appVersion"] ?? "", out appVersion) || appVersion >= Version.Parse((string)versions["latest"]))
+            {
+                return null;
+            }
+            bool forced = appVersion < Version.Parse((string)versions["minimum"]);
+            JObject upgrade = NewMessage(1100017, login);
+            upgrade["newVersion"] = versions["latest"];
+            upgrade["header"] = "Update Available";
+            upgrade["message"] = "Version " + versions["latest"] + " of Chess Era is available." + (forced ? " Please update to continue." : "");
+            upgrade["buttonText"] = "Update Now";
+            upgrade["forcedUpdate"] = forced;
+            upgrade["appURL"] = data["appStoreUrl"];
+            return upgrade;
+        }
+
         // the admin module's HTTP posts (the support request), on the port after the game server's: printed and answered
         private static void StartAdminModule(int port)
         {

@@ -327,6 +327,17 @@ namespace GameServer
                 return One(validate);
             }
 
+            // an app older than the latest: the update offered first; older than the minimum: only the update
+            JObject upgrade = AppUpgradeMessage(request);
+            if (upgrade != null && (bool)upgrade["forcedUpdate"])
+            {
+                return One(upgrade);
+            }
+            if (upgrade != null)
+            {
+                responses.Add(upgrade);
+            }
+
             if (previous != null && previous != connection)
             {
                 JObject multipleLogin = NewMessage(1000004, request);

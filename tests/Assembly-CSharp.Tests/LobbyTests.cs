@@ -339,5 +339,67 @@ namespace AssemblyCSharp.Tests
             Assert.True(TestSetup.WaitFor(() => Server.Received.Any(l => l.StartsWith("<- POST /admin-module/sendSupport")
                 && l.Contains("\"playerID\":2") && l.Contains("\"subject\":\"Clock problem\""))));
         }
+
+        // a game server stand-in of its own, on data.json with the app versions given
+        private static System.Diagnostics.Process StartServer(string appVersions, out int port)
+        {
+            string dll = typeof(GameServer.Program).Assembly.Location;
+            string dataFile = Path.Combine(Path.GetTempPath(), "chessera-data-" + Guid.NewGuid().ToString("N") + ".json");
+            Newtonsoft.Json.Linq.JObject data = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(dll), "data.json")));
+            data["appVersions"] = Newtonsoft.Json.Linq.JObject.Parse(appVersions);
+            File.WriteAllText(dataFile, data.ToString());
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            System.Diagnostics.Process server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", dll + " " + port + " " + dataFile) { RedirectStandardOutput = true });
+            server.BeginOutputReadLine();
+            int serverPort = port;
+            Assert.True(TestSetup.WaitFor(() => { try { new System.Net.Sockets.TcpClient("127.0.0.1", serverPort).Close(); return true; } catch (Exception) { return false; } }, 20000));
+            return server;
+        }
+
+        [Fact]
+        public void OlderAppGetsTheUpdateForcedOrOptionally()
+        {
+            int port;
+            using (System.Diagnostics.Process optional = StartServer("{ \"latest\": \"1.1\", \"minimum\": \"1.0\" }", out port))
+            {
+                try
+                {
+                    TestSetup.UseFreshDataFolder();
+                    Start("&port=" + port + "&u=bob@example.com&p=bob12345");
+                    Assert.True(RunUntil(() => Object.FindObjectOfType<AppUpdatePopup>() != null));
+                    Assert.True(RunUntil(InLobby));
+                }
+                finally
+                {
+                    optional.Kill();
+                }
+            }
+            using (System.Diagnostics.Process forced = StartServer("{ \"latest\": \"1.1\", \"minimum\": \"1.1\" }", out port))
+            {
+                TextWriter error = Console.Error;
+                StringWriter log = new StringWriter();
+                try
+                {
+                    TestSetup.UseFreshDataFolder();
+                    Start("&port=" + port + "&u=bob@example.com&p=bob12345");
+                    Assert.True(RunUntil(() => Shows("Version 1.1 of Chess Era is available. Please update to continue.")));
+                    Assert.False(RunUntil(InLobby, 2));
+                    Assert.False(LoginHandler.Instance.IsLoginRunning);
+                    Console.SetError(log);
+                    UnityEngine.Debug.unityLogger.logEnabled = true;
+                    Do("click AppUpdatePopup.OnUpdateClick");
+                    Assert.Contains("OpenURL: http://127.0.0.1/chessera/store", log.ToString());
+                }
+                finally
+                {
+                    Console.SetError(error);
+                    UnityEngine.Debug.unityLogger.logEnabled = false;
+                    forced.Kill();
+                }
+            }
+        }
     }
 }
