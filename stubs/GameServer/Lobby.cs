@@ -253,9 +253,9 @@ namespace GameServer
                     JToken member = ((JArray)group["members"]).FirstOrDefault(m => (long)m == (long)player["playerId"]);
                     if (member != null)
                     {
-                        SendTo((long)player["playerId"], ChatGroupMessage(group, request));
                         member.Remove();
                         SendGroupToMembers(group, request);
+                        SendTo((long)player["playerId"], ChatGroupMessage(group, request));
                     }
                 }
             }
