@@ -29,7 +29,7 @@ namespace GameServer
             { 1100060, OnUpdateMyHomeworkData },
         };
 
-        // pushed to the player at login, before CurrentGameInfo ends the client's login
+        // pushed to the player at login, once CurrentGameInfo has ended the client's login (nothing); notes the login's institution
         private static List<JObject> LobbyAtLogin(Connection connection, JObject player, JObject login)
         {
             loginInstitutions[(long)player["playerId"]] = (int?)login["currentInstitution"]?["institutionId"] ?? 0;
@@ -61,7 +61,15 @@ namespace GameServer
         {
             HttpListener http = new HttpListener();
             http.Prefixes.Add("http://127.0.0.1:" + port + "/admin-module/");
-            http.Start();
+            try
+            {
+                http.Start();
+            }
+            catch (HttpListenerException e)
+            {
+                Console.WriteLine("Admin module not started on port " + port + " : " + e.Message);
+                return;
+            }
             Console.WriteLine("Admin module listening on http://127.0.0.1:" + port + "/admin-module/");
             new Thread(() =>
             {
