@@ -25,7 +25,7 @@ namespace AssemblyCSharp.Tests
         }
 
         // a new player, whose profile is not filled yet
-        private string RegisterNewPlayer()
+        private void RegisterNewPlayer()
         {
             TestSetup.UseFreshDataFolder();
             Start();
@@ -37,14 +37,13 @@ namespace AssemblyCSharp.Tests
             Do("type RegistrationView.confirmPassword secret12");
             Do("click RegistrationView.OnRegisterButton");
             Assert.True(RunUntil(InLobby));
-            return email;
         }
 
         private static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
             {
-                UnityEngine.StandIn.RunFrame();
+                StandIn.RunFrame();
             }
         }
 
@@ -82,6 +81,7 @@ namespace AssemblyCSharp.Tests
             Do("click UpdatePasswordPopup.OnUpdateClick");
             Assert.True(RunUntil(() => Shows(UserMessageConstants.MINIMUM_PASSWORD_LENGTH_ERROR)));
             Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<InformationPopup>() == null));
             Do("type UpdatePasswordPopup.newPassword newpass1");
             Do("type UpdatePasswordPopup.confirmPassword newpass1");
             Do("click UpdatePasswordPopup.OnUpdateClick");
@@ -291,6 +291,7 @@ namespace AssemblyCSharp.Tests
             Do("click FetchUserDetailsPopup.OnFetchClick");
             Assert.True(RunUntil(() => Shows("Please enter a valid Email Address")));
             Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<InformationPopup>() == null));
             Do("type FetchUserDetailsPopup.inputField bob@example.com");
             Do("click FetchUserDetailsPopup.OnFetchClick");
             Assert.True(RunUntil(() => Shows("User 'bob@example.com' is already a member of 'ChessEra Academy'")));
