@@ -393,7 +393,7 @@ namespace GameServer
                 .FirstOrDefault(g => ((JArray)g["players"]).Any(p => (long)p == playerId));
             JObject gameInfo = NewMessage(1100011, response);
             gameInfo["boardId"] = game != null ? game["boardId"] : 0;
-            gameInfo["coachingID"] = 0;
+            gameInfo["coachingID"] = RunningCoachingOf(playerId);
             responses.Add(gameInfo);
 
             // what the real server pushes at login, area by area (after CurrentGameInfo: the client drops them while its login runs)

@@ -73,7 +73,7 @@ namespace AssemblyCSharp.Tests
         public void TemporaryPasswordMustBeChangedAtLoginAndNewOneLogsIn()
         {
             TestSetup.UseFreshDataFolder();
-            Start("&u=dave@example.com&p=tempo1");
+            Start("&u=erin@example.com&p=tempo1");
             Assert.True(RunUntil(() => Object.FindObjectOfType<UpdatePasswordPopup>() != null));
             Frames(2);
             Do("type UpdatePasswordPopup.newPassword abc");
@@ -89,7 +89,7 @@ namespace AssemblyCSharp.Tests
             Do("click InformationPopup.hidePopup");
             Assert.True(RunUntil(InLobby));
 
-            LogInToLobby("dave@example.com", "newpass1");
+            LogInToLobby("erin@example.com", "newpass1");
             Assert.Null(Object.FindObjectOfType<UpdatePasswordPopup>());
         }
 
@@ -247,9 +247,10 @@ namespace AssemblyCSharp.Tests
             OpenMenu("OnLeaderboardClick");
             Assert.True(RunUntil(() => Shows("headerText [Text: \"Leaderboard\"]")));
             string screen = Host.Program.Show();
-            Assert.Contains("rankText [Text: \"1.\"]\n              nameText [Text: \"Alice Coach\"]\n              ratingText [Text: \"(1790)\"]", screen);
-            Assert.Contains("rankText [Text: \"2.\"]\n              nameText [Text: \"Carol Student\"]", screen);
-            Assert.Contains("rankText [Text: \"3.\"]\n              nameText [Text: \"Bob Student\"]", screen);
+            Assert.Contains("rankText [Text: \"1.\"]\n              nameText [Text: \"Dave Coach\"]\n              ratingText [Text: \"(1900)\"]", screen);
+            Assert.Contains("rankText [Text: \"2.\"]\n              nameText [Text: \"Alice Coach\"]\n              ratingText [Text: \"(1790)\"]", screen);
+            Assert.Contains("rankText [Text: \"3.\"]\n              nameText [Text: \"Carol Student\"]", screen);
+            Assert.Contains("rankText [Text: \"4.\"]\n              nameText [Text: \"Bob Student\"]", screen);
         }
 
         [Fact]
