@@ -82,7 +82,9 @@ namespace Messages {
         /// Sends the message to the server, connecting the socket first when it is not connected.
         /// </summary>
         public void SendMessage (BaseMessage message, bool showBusyCursor = true) {
-            message.playerId = PlayerInfo.Instance.playerId;
+            if (message.playerId <= 0) {
+                message.playerId = PlayerInfo.Instance.playerId;
+            }
             message.sessionId = GlobalData.Instance.SessionID;
             message.appNo = APP_NO;
 

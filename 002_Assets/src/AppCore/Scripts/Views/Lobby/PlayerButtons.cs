@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using static Messages.MessageDataConstants;
 
 /// <summary>
-/// Play buttons of the Lobby: Courses, Puzzles and War Zone, with their notification counts, and Create War.
+/// Play buttons of the Lobby: Courses, Puzzles and War Zone, with their notification counts, Create War, and Tournaments when enabled.
 /// </summary>
 public class PlayerButtons : MonoBehaviour
 {
@@ -19,9 +19,12 @@ public class PlayerButtons : MonoBehaviour
     private GameObject warZoneNotifIcon;
     [SerializeField]
     private Text warZoneNotifText;
+    [SerializeField]
+    private GameObject tournamentButton;
 
     private void Start()
     {
+        tournamentButton.SetActive(GlobalData.Instance.TournamentEnabled);
         UpdateCourseNotif();
         UpdatePuzzleNotif();
         UpdateWarZoneNotif();
@@ -90,6 +93,12 @@ public class PlayerButtons : MonoBehaviour
     {
         AudioObject.Instance.PlayButtonClick();
         LobbyController.Instance.ShowCreateWarPopup(gameObject);
+    }
+
+    public void OnTournamentButtonClick()
+    {
+        AudioObject.Instance.PlayButtonClick();
+        LobbyController.Instance.TournamentListRequest();
     }
 
     #endregion Button Clicks
