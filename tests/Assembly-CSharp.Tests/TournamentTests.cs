@@ -1,3 +1,4 @@
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -80,6 +81,38 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("Previous Rounds")));
             Do("click MenuPopUp.OnMyWarsClick");
             Assert.True(RunUntil(() => Shows("roundText [Text: \"Round - 1\"]") && Shows("resultText [Text: \"0  -  1\"]")));
+        }
+            [Fact]
+        public void TimeSlotChangeGoesToOpponentWhoseAnswerTheAskerSees()
+        {
+            OpenRunningTournament();
+            using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            {
+                // Alice asks for 10:00 instead of 12:00; Bob declines
+                Do("click PairingLink.OnTimeChangeClick");
+                Assert.True(RunUntil(() => Shows("Choose 2 feasible time slots")));
+                Do("click TimeslotChangeRequestPopup.OnRequestTimeSelect");
+                Assert.True(RunUntil(() => Shows("Please select time slots to request.")));
+                Do("click InformationPopup.hidePopup");
+                Do("click leftTimeSlot.OnTimeSlotSelect");
+                Do("click TimeslotChangeRequestPopup.OnRequestTimeSelect");
+                JObject request = bob.WaitFor(1600019);
+                Assert.Equal(new JArray(0), request["requestedSlotList"]);
+                bob.Send(new JObject { ["messageId"] = 1600020, ["tID"] = 1, ["tableNumber"] = 1, ["currentRound"] = 2, ["categoryID"] = 1,
+                    ["selectedSlot"] = 0, ["respondedPlayerID"] = bob.PlayerId, ["accept"] = false });
+                Assert.True(RunUntil(() => Shows("Open - Change Rejected") && Shows("Your game starts at\n12:00 PM")));
+                Do("click InformationPopup.hidePopup");
+
+                // Bob asks for 10:00; Alice accepts
+                bob.Send(new JObject { ["messageId"] = 1600019, ["tID"] = 1, ["tableNumber"] = 1, ["currentRound"] = 2, ["categoryID"] = 1,
+                    ["requestedSlotList"] = new JArray(0), ["requestedPlayerID"] = bob.PlayerId });
+                Assert.True(RunUntil(() => Shows("Open - Time Change Request")));
+                Do("click TimeslotChangeResponsePopup.OnAcceptTimeSlot");
+                JObject answer = bob.WaitFor(1600020);
+                Assert.True((bool)answer["accept"]);
+                Assert.Equal(0, (int)answer["selectedSlot"]);
+                Assert.True(RunUntil(() => Shows("currentTimeSlotText [Text: \"10:00 AM\"]") && !Shows("12:00 PM")));
+            }
         }
     }
 }
