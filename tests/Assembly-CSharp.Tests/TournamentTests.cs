@@ -82,7 +82,8 @@ namespace AssemblyCSharp.Tests
             Do("click MenuPopUp.OnMyWarsClick");
             Assert.True(RunUntil(() => Shows("roundText [Text: \"Round - 1\"]") && Shows("resultText [Text: \"0  -  1\"]")));
         }
-            [Fact]
+
+        [Fact]
         public void TimeSlotChangeGoesToOpponentWhoseAnswerTheAskerSees()
         {
             OpenRunningTournament();
