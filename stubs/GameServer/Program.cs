@@ -355,7 +355,7 @@ namespace GameServer
             response["fbID"] = player["fbId"] ?? 0;
             response["tournamentEnabled"] = true;
             response["courseEnabled"] = true;
-            response["isProfileDataFilled"] = true;
+            response["isProfileDataFilled"] = IsProfileDataFilled(player);
             response["profilePicType"] = player["profilePicType"];
             response["packageType"] = player["packageType"];
             response["institutionIdList"] = new JArray(player["institutionId"]);
@@ -366,7 +366,7 @@ namespace GameServer
             responses.Add(abFeatures);
 
             JObject preferences = NewMessage(1100018, response);
-            preferences["notification"] = true;
+            preferences["notification"] = player["notification"] ?? true;
             responses.Add(preferences);
 
             JObject season = NewMessage(1100023, response);
