@@ -140,7 +140,8 @@ namespace GameServer
             {
                 return new List<JObject>();
             }
-            JObject player = FindPlayerById(selectedId);
+            // the player's profile, where data.json has one
+            JObject player = ((JArray)data["profiles"] ?? new JArray()).Cast<JObject>().FirstOrDefault(p => (long)p["playerId"] == selectedId) ?? new JObject();
             JObject response = NewMessage(1600029, request);
             response["dob"] = player["dob"] ?? "";
             response["city"] = player["city"] ?? "";

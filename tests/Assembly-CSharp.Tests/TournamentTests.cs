@@ -115,5 +115,78 @@ namespace AssemblyCSharp.Tests
                 Assert.True(RunUntil(() => Shows("currentTimeSlotText [Text: \"10:00 AM\"]") && !Shows("12:00 PM")));
             }
         }
+
+        [Fact]
+        public void LeaderboardRowShowsThatPlayersRounds()
+        {
+            OpenRunningTournament();
+            Do("click otherRanks.OnViewProfile");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]") && Shows("Points : <b>1 / 2</b>")
+                && Shows("roundNumberText [Text: \"Round : 1\"]") && Shows("resultText [Text: \"0  -  1\"]")));
+        }
+
+        [Fact]
+        public void ExportsAnotherPlayersGamesAndARoundsGamesIntoTheDialogsFile()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "tournament-" + System.Guid.NewGuid().ToString("N") + ".pgn");
+            UtilsLayer.DialogPath = file;
+            try
+            {
+                OpenRunningTournament();
+                // Carol's games, asked for by Alice
+                Do("click otherRanks.OnViewProfile");
+                Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]")));
+                Do("click ProfileViewPopUp.OnDownloadAllGamesClick");
+                Assert.True(RunUntil(() => Shows("Do you want to export all Carol Student's games to PGN?")));
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => Shows("PGN Exported successfully to\n" + file)));
+                Assert.Contains("[White \"Carol Student\"]", System.IO.File.ReadAllText(file));
+                Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"playerId\":3,") && line.Contains("\"messageId\":1500016"));
+                Do("click InformationPopup.hidePopup");
+                Do("click ProfileViewPopUp.hidePopup");
+
+                // round 1's games into the same file: asked to overwrite it first
+                Do("click MenuBar.OnMenuButtonClick");
+                Assert.True(RunUntil(() => Shows("Previous Rounds")));
+                Do("click MenuPopUp.OnMyWarsClick");
+                Assert.True(RunUntil(() => Shows("roundText [Text: \"Round - 1\"]")));
+                Do("click PairingPopup.OnDownloadGamesClick");
+                Assert.True(RunUntil(() => Shows("Do you want to export all games of the Round 1 to PGN?")));
+                System.IO.File.WriteAllText(file, "");
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => Shows("Overwrite '")));
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => Shows("PGN Exported successfully to\n" + file)));
+                string pgn = System.IO.File.ReadAllText(file);
+                Assert.Contains("[Round \"1\"]", pgn);
+                Assert.Contains("[BoardID \"70101\"]", pgn);
+            }
+            finally
+            {
+                UtilsLayer.DialogPath = null;
+                System.IO.File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void CompletedTournamentShowsResultWinnersAndCertificate()
+        {
+            OpenTournaments("&u=carol@example.com&p=carol123");
+            Assert.True(RunUntil(() => Shows("ChessEra Spring Blitz")));
+            Do("click TournamentListPopup.SelectedCompleted");
+            Assert.True(RunUntil(() => Shows("Check Results")));
+            Do("click evteFenCompletedHolder/TournamentItemView(Clone).OnTournamentItemClick");
+            Assert.True(RunUntil(() => Shows("secondPrizeRow") && Shows("pointsGained [Text: \"Points : 1 / 2\"]")));
+            string screen = Host.Program.Show();
+            Assert.Contains("playerName [Text: \"Alice Coach\"]", screen);
+            Assert.Contains("cashPrize [Text: \"1,000 + \"]", screen);
+
+            Do("click TournamentInfoView.OnDownloadCertificateClick");
+            Assert.True(RunUntil(() => Shows("tournamentCertificateHolder")));
+            screen = Host.Program.Show();
+            Assert.Contains("nameText [TextMeshProUGUI: \"Carol Student\"]", screen);
+            Assert.Contains("score [TextMeshProUGUI: \": 1.5 / 2\"]", screen);
+            Assert.Contains("secondTrophy", screen);
+        }
     }
 }

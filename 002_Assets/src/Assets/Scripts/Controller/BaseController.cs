@@ -519,7 +519,7 @@ public class BaseController : MonoBehaviour {
 		ConfirmationPopup confirmation = PrefabHandler.Instance.getSingleTonPrefabs<ConfirmationPopup> (PopupLayer.Instance.Layer2);
 		confirmation.SetMessage ("Export Games", message);
 		confirmation.SetCallback (delegate {
-			confirmation.hidePopup ();
+			confirmation.hidePopup (true);
 
 			AllMyTmtGamesRequest allMyTmtGames = new AllMyTmtGamesRequest ();
 			allMyTmtGames.playerId = selectedPlayerID;
@@ -534,7 +534,7 @@ public class BaseController : MonoBehaviour {
 		ConfirmationPopup confirmation = PrefabHandler.Instance.getSingleTonPrefabs<ConfirmationPopup> (PopupLayer.Instance.Layer2);
 		confirmation.SetMessage ("Export Games", message);
 		confirmation.SetCallback (delegate {
-			confirmation.hidePopup ();
+			confirmation.hidePopup (true);
 			AllTmtRoundGamesRequest allMyTmtGames = new AllTmtRoundGamesRequest ();
 			allMyTmtGames.tID = tournamentID;
 			allMyTmtGames.round = roundNo;
