@@ -188,5 +188,19 @@ namespace AssemblyCSharp.Tests
             Assert.Contains("score [TextMeshProUGUI: \": 1.5 / 2\"]", screen);
             Assert.Contains("secondTrophy", screen);
         }
+
+        [Fact]
+        public void WatchAllShowsTheRoundsGamesByState()
+        {
+            OpenRunningTournament();
+            Do("click MenuBar.OnMenuButtonClick");
+            Assert.True(RunUntil(() => Shows("Watch All")));
+            Do("click MenuPopUp.OnFriendsClick");
+            Assert.True(RunUntil(() => Shows("runningViewList") && Shows("Please wait for the Round 2 Pairing.")));
+            Do("click TournamentWatchAllPlayersPopup.SelectedScheduledTab");
+            Assert.True(RunUntil(() => Shows("scheduledViewList") && Shows("roundNumberText [Text: \"Category : Open\"]")));
+            Do("click TournamentWatchAllPlayersPopup.SelectedCompletedTab");
+            Assert.True(RunUntil(() => Shows("completedViewList") && !Shows("scheduledViewList")));
+        }
     }
 }
