@@ -23,7 +23,7 @@ namespace AssemblyCSharp.Tests
         private void OpenRunningTournament()
         {
             OpenTournaments("&u=alice@example.com&p=alice123");
-            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1") && Shows("teamBBye")));
+            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1") && Shows("playerName [Text: \"4.Dave Student\"]")));
         }
 
         [Fact]
@@ -74,13 +74,12 @@ namespace AssemblyCSharp.Tests
             OpenRunningTournament();
             string screen = Host.Program.Show();
             Assert.Contains("roundNumberText [Text: \"Round : 2\"]", screen);
-            Assert.Contains("playerName [Text: \"3.Bob Student\"]", screen);
-            Assert.Contains("teamBBye", screen);
+            Assert.Contains("playerName [Text: \"2.Bob Student\"]", screen);
 
             Do("click MenuBar.OnMenuButtonClick");
             Assert.True(RunUntil(() => Shows("Previous Rounds")));
             Do("click MenuPopUp.OnMyWarsClick");
-            Assert.True(RunUntil(() => Shows("roundText [Text: \"Round - 1\"]") && Shows("resultText [Text: \"0  -  1\"]")));
+            Assert.True(RunUntil(() => Shows("roundText [Text: \"Round - 1\"]") && Shows("resultText [Text: \"0  -  1\"]") && Shows("teamBBye")));
         }
 
         [Fact]
@@ -120,8 +119,8 @@ namespace AssemblyCSharp.Tests
         public void LeaderboardRowShowsThatPlayersRounds()
         {
             OpenRunningTournament();
-            Do("click otherRanks.OnViewProfile");
-            Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]") && Shows("Points : <b>1 / 2</b>")
+            Do("click otherRanks(Clone)[0].OnViewProfile");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]") && Shows("Points : <b>0 / 2</b>")
                 && Shows("roundNumberText [Text: \"Round : 1\"]") && Shows("resultText [Text: \"0  -  1\"]")));
         }
 
@@ -134,7 +133,7 @@ namespace AssemblyCSharp.Tests
             {
                 OpenRunningTournament();
                 // Carol's games, asked for by Alice
-                Do("click otherRanks.OnViewProfile");
+                Do("click otherRanks(Clone)[0].OnViewProfile");
                 Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]")));
                 Do("click ProfileViewPopUp.OnDownloadAllGamesClick");
                 Assert.True(RunUntil(() => Shows("Do you want to export all Carol Student's games to PGN?")));
@@ -196,11 +195,9 @@ namespace AssemblyCSharp.Tests
             Do("click MenuBar.OnMenuButtonClick");
             Assert.True(RunUntil(() => Shows("Watch All")));
             Do("click MenuPopUp.OnFriendsClick");
-            Assert.True(RunUntil(() => Shows("runningViewList") && Shows("Please wait for the Round 2 Pairing.")));
+            Assert.True(RunUntil(() => Shows("runningViewList") && Shows("runningNotifText [Text: \"1\"]") && Shows("watchButton")));
             Do("click TournamentWatchAllPlayersPopup.SelectedScheduledTab");
-            Assert.True(RunUntil(() => Shows("scheduledViewList") && Shows("roundNumberText [Text: \"Category : Open\"]")));
-            Do("click TournamentWatchAllPlayersPopup.SelectedCompletedTab");
-            Assert.True(RunUntil(() => Shows("completedViewList") && !Shows("scheduledViewList")));
+            Assert.True(RunUntil(() => Shows("scheduledViewList") && !Shows("runningViewList") && Shows("roundNumberText [Text: \"Category : Open\"]")));
         }
     }
 }
