@@ -516,6 +516,10 @@ namespace GameServer
             end["moveTimeList"] = new JArray(board.MoveTimes);
             board.End = end;
             SendToBoard(board, end);
+            if (board.TournamentGameInfo != null)
+            {
+                TournamentGameEnded(board, end, request);
+            }
 
             JArray games = (JArray)data["games"];
             foreach (JToken game in games.Where(g => (long)g["boardId"] == board.BoardId).ToList())

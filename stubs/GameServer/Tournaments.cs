@@ -192,6 +192,70 @@ namespace GameServer
             return One(response);
         }
 
+        #region Round games
+
+        // a round game under way has its live board (team A white), with the tournament's info for the game table;
+        // the players join it from the pairing
+        private static void RoundBoard(JObject tournament, int round, JObject pairing, JObject request)
+        {
+            long boardId = (long)pairing["boardId"];
+            if (boards.ContainsKey(boardId))
+            {
+                return;
+            }
+            JObject template = (JObject)tournament["template"];
+            JObject gameInfo = NewMessage(1400024, request);
+            gameInfo["tID"] = tournament["tID"];
+            gameInfo["name"] = tournament["name"];
+            gameInfo["roundNo"] = round;
+            gameInfo["tableNo"] = pairing["tableNumber"];
+            gameInfo["categoryName"] = ((JArray)tournament["categoryList"]).First(c => (int)c["categoryID"] == (int)pairing["categoryID"])["categoryName"];
+            gameInfo["totalRounds"] = tournament["totalRounds"];
+            gameInfo["startDate"] = Day((int)tournament["startDay"]).ToString("yyyy-MM-dd HH:mm:ss");
+            gameInfo["videoEnabled"] = false;
+            boards[boardId] = new Board
+            {
+                BoardId = boardId,
+                WhiteTeamId = boardId * 10 + 1,
+                BlackTeamId = boardId * 10 + 2,
+                GameType = (int)template["gameType"],
+                Template = template,
+                White = ((JArray)pairing["teamA"]).Select(p => (long)p).ToList(),
+                Black = ((JArray)pairing["teamB"]).Select(p => (long)p).ToList(),
+                WhiteTime = (long)template["duration"],
+                BlackTime = (long)template["duration"],
+                Increment = (long)template["incrementTime"],
+                TournamentGameInfo = gameInfo,
+            };
+        }
+
+        // the end of a round game: its result on the pairing, sent to the tournament's players (TournamentResultUpdate)
+        private static void TournamentGameEnded(Board board, JObject end, JObject request)
+        {
+            JObject tournament = FindTournament((long)board.TournamentGameInfo["tID"]);
+            int round = (int)board.TournamentGameInfo["roundNo"];
+            JObject pairing = RoundPairings(tournament, round).FirstOrDefault(p => (long)p["boardId"] == board.BoardId);
+            if (pairing == null)
+            {
+                return;
+            }
+            pairing["gameStatus"] = (int)end["winState"] == 2 ? 4 : (long)end["winnerId"] == board.WhiteTeamId ? 2 : 3;
+            pairing["winType"] = (int)pairing["gameStatus"] == 4 ? 3 : (int)pairing["gameStatus"] == 2 ? 1 : 2;
+            pairing["moveList"] = string.Join(" ", board.Moves);
+            JObject update = NewMessage(1600031, request);
+            update["tID"] = tournament["tID"];
+            JObject roundPairing = NewMessage(1600027, request);
+            roundPairing["round"] = round;
+            roundPairing["pairingItem"] = PairingItem(tournament, round, pairing, request);
+            update["pairing"] = roundPairing;
+            foreach (JObject player in ((JArray)tournament["players"]).Cast<JObject>())
+            {
+                SendTo((long)player["playerId"], update);
+            }
+        }
+
+        #endregion
+
         #region Tournament data
 
         private static IEnumerable<JObject> Tournaments()
@@ -363,6 +427,10 @@ namespace GameServer
             item["gameStartsIn"] = round == (int)tournament["currentRound"] && (int)pairing["gameStatus"] == 0
                 ? (long)Math.Max(0, (RoundStart(tournament).AddMinutes((int)pairing["selectedTimeSlot"]) - DateTime.Now).TotalMilliseconds) : 0;
             item["requestedTimeSlotList"] = pairing["requestedTimeSlotList"] ?? new JArray();
+            if ((int)pairing["gameStatus"] == 1)
+            {
+                RoundBoard(tournament, round, pairing, request);
+            }
             item["gameStatus"] = pairing["gameStatus"];
             item["winType"] = pairing["winType"];
             item["categoryID"] = pairing["categoryID"];

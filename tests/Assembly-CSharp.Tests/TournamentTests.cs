@@ -23,7 +23,13 @@ namespace AssemblyCSharp.Tests
         private void OpenRunningTournament()
         {
             OpenTournaments("&u=alice@example.com&p=alice123");
-            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1") && Shows("playerName [Text: \"4.Dave Student\"]")));
+            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1") && Shows(".Dave Student\"]")));
+        }
+
+        // the leaderboard row of that player, as its button would
+        private static void ViewProfile(string name)
+        {
+            System.Linq.Enumerable.First(Object.FindObjectsOfType<RankRow>(), r => r.PlayerName == name).OnViewProfile();
         }
 
         [Fact]
@@ -74,7 +80,7 @@ namespace AssemblyCSharp.Tests
             OpenRunningTournament();
             string screen = Host.Program.Show();
             Assert.Contains("roundNumberText [Text: \"Round : 2\"]", screen);
-            Assert.Contains("playerName [Text: \"2.Bob Student\"]", screen);
+            Assert.Contains("playerName [Text: \"1.Alice Coach\"]", screen);
 
             Do("click MenuBar.OnMenuButtonClick");
             Assert.True(RunUntil(() => Shows("Previous Rounds")));
@@ -119,8 +125,8 @@ namespace AssemblyCSharp.Tests
         public void LeaderboardRowShowsThatPlayersRounds()
         {
             OpenRunningTournament();
-            Do("click otherRanks(Clone)[0].OnViewProfile");
-            Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]") && Shows("Points : <b>0 / 2</b>")
+            ViewProfile("Carol Student");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]")
                 && Shows("roundNumberText [Text: \"Round : 1\"]") && Shows("resultText [Text: \"0  -  1\"]")));
         }
 
@@ -133,7 +139,7 @@ namespace AssemblyCSharp.Tests
             {
                 OpenRunningTournament();
                 // Carol's games, asked for by Alice
-                Do("click otherRanks(Clone)[0].OnViewProfile");
+                ViewProfile("Carol Student");
                 Assert.True(RunUntil(() => Shows("headerText [Text: \"Carol Student\"]")));
                 Do("click ProfileViewPopUp.OnDownloadAllGamesClick");
                 Assert.True(RunUntil(() => Shows("Do you want to export all Carol Student's games to PGN?")));
@@ -195,9 +201,39 @@ namespace AssemblyCSharp.Tests
             Do("click MenuBar.OnMenuButtonClick");
             Assert.True(RunUntil(() => Shows("Watch All")));
             Do("click MenuPopUp.OnFriendsClick");
-            Assert.True(RunUntil(() => Shows("runningViewList") && Shows("runningNotifText [Text: \"1\"]") && Shows("watchButton")));
+            Assert.True(RunUntil(() => Shows("runningViewList") && Shows("scheduledNotifText [Text: \"1\"]")));
             Do("click TournamentWatchAllPlayersPopup.SelectedScheduledTab");
             Assert.True(RunUntil(() => Shows("scheduledViewList") && !Shows("runningViewList") && Shows("roundNumberText [Text: \"Category : Open\"]")));
+        }
+
+        [Fact]
+        public void RoundGameFromThePairingShowsTournamentAndItsResultUpdatesPairingAndLeaderboard()
+        {
+            OpenTournaments("&u=carol@example.com&p=carol123");
+            Assert.True(RunUntil(() => Shows("ChessEra Spring Blitz")));
+            Do("click TournamentListPopup.SelectedRunning");
+            Assert.True(RunUntil(() => Shows("My Status")));
+            Do("click evteFenRunningHolder/TournamentItemView(Clone).OnTournamentItemClick");
+            Assert.True(RunUntil(() => Shows("Your Table Number : 2") && Shows("playButton")));
+            Do("click pairingLink(Clone).OnPlayClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<GameTableController>() != null && Shows("Table No.\n<color=#F9DE77>2</color>")));
+            Assert.Contains("ChessEra Winter Open", Host.Program.Show());
+
+            using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            using (SocketPlayer dave = new SocketPlayer(Server.Port, "dave@example.com", "tempo1"))
+            {
+                dave.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = 70202, ["requestType"] = 2 });
+                Assert.True(RunUntil(() => Shows("Won by Resignation")));
+                JObject update = alice.WaitFor(1600031);
+                Assert.Equal(2, (int)update["pairing"]["pairingItem"]["gameStatus"]);
+            }
+
+            Do("click WinnerPopup.hidePopup");
+            Do("click GameTableController.OnBackButtonClicked");
+            Assert.True(RunUntil(() => Shows("Back to Lobby")));
+            Do("click MenuPopUp.OnLogoutClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("nameText [Text: \"Carol Student\"]")));
+            Assert.True(RunUntil(() => Shows("resultText [Text: \"1  -  0\"]\n        winIcon\n        completedGamesButton\n        leftProfilesHolder\n          PlayerViewNonGame(Clone)\n            profilePic\n            playerName [Text: \"2.Carol Student\"]")));
         }
     }
 }

@@ -345,10 +345,10 @@ public class TournamentLobbyController : BaseController {
             }
 
             pairing.OnResultUpdate(resultUpdate, infoView.SearchString);
-            if (PrefabHandler.Instance.getSingleTonPrefabs<ProfileViewPopUp>().IsOpen) {
+            if (PrefabHandler.Instance.IsOpen<ProfileViewPopUp>()) {
                 PrefabHandler.Instance.getSingleTonPrefabs<ProfileViewPopUp>().OnTournamentResultUpdate(resultUpdate);
             }
-            if (PrefabHandler.Instance.getSingleTonPrefabs<TournamentWatchAllPlayersPopup>().IsOpen) {
+            if (PrefabHandler.Instance.IsOpen<TournamentWatchAllPlayersPopup>()) {
                 PrefabHandler.Instance.getSingleTonPrefabs<TournamentWatchAllPlayersPopup>().OnTournamentResultUpdate(resultUpdate);
             }
         }
