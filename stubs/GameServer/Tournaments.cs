@@ -241,6 +241,7 @@ namespace GameServer
             }
             pairing["gameStatus"] = (int)end["winState"] == 2 ? 4 : (long)end["winnerId"] == board.WhiteTeamId ? 2 : 3;
             pairing["winType"] = (int)pairing["gameStatus"] == 4 ? 3 : (int)pairing["gameStatus"] == 2 ? 1 : 2;
+            pairing["endType"] = end["winType"];
             pairing["moveList"] = string.Join(" ", board.Moves);
             JObject update = NewMessage(1600031, request);
             update["tID"] = tournament["tID"];
@@ -487,7 +488,7 @@ namespace GameServer
             game["isMyColorWhite"] = ((JArray)pairing["teamA"]).Any(p => (long)p == (long)request["playerId"]);
             game["winnerId"] = status == 2 ? whiteTeamId : status == 3 ? blackTeamId : 0;
             game["winState"] = status == 4 ? 2 : 1;
-            game["winType"] = pairing["winType"];
+            game["winType"] = pairing["endType"];
             game["tID"] = tournament["tID"];
             game["tName"] = tournament["name"];
             game["tRoundNo"] = round;
