@@ -101,7 +101,7 @@ namespace GameServer
         private static List<JObject> OnTimeSlotChangeRequest(Connection connection, JObject request)
         {
             JObject pairing = FindPairing(request);
-            if (pairing != null)
+            if (pairing != null && Players(pairing).Contains(connection.PlayerId))
             {
                 pairing["requestedTimeSlotList"] = request["requestedSlotList"];
                 pairing["requestedPlayerID"] = connection.PlayerId;
