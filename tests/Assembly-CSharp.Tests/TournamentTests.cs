@@ -23,7 +23,7 @@ namespace AssemblyCSharp.Tests
         private void OpenRunningTournament()
         {
             OpenTournaments("&u=alice@example.com&p=alice123");
-            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1") && Shows(".Dave Student\"]")));
+            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1") && Shows("Table Number : 2")));
         }
 
         // the leaderboard row of that player, as its button would
@@ -80,7 +80,7 @@ namespace AssemblyCSharp.Tests
             OpenRunningTournament();
             string screen = Host.Program.Show();
             Assert.Contains("roundNumberText [Text: \"Round : 2\"]", screen);
-            Assert.Contains("playerName [Text: \"1.Alice Coach\"]", screen);
+            Assert.Contains("Bob Student\"]", screen);
 
             Do("click MenuBar.OnMenuButtonClick");
             Assert.True(RunUntil(() => Shows("Previous Rounds")));
@@ -219,21 +219,20 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Object.FindObjectOfType<GameTableController>() != null && Shows("Table No.\n<color=#F9DE77>2</color>")));
             Assert.Contains("ChessEra Winter Open", Host.Program.Show());
 
+            // Carol resigns: her opponent wins, the tournament's players are told
             using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
-            using (SocketPlayer dave = new SocketPlayer(Server.Port, "dave@example.com", "tempo1"))
             {
-                dave.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = 70202, ["requestType"] = 2 });
-                Assert.True(RunUntil(() => Shows("Won by Resignation")));
+                Do("click GameBottomBar.OnResignClick");
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<LosePopup>() != null));
                 JObject update = alice.WaitFor(1600031);
-                Assert.Equal(2, (int)update["pairing"]["pairingItem"]["gameStatus"]);
+                Assert.Equal(3, (int)update["pairing"]["pairingItem"]["gameStatus"]);
             }
 
-            Do("click WinnerPopup.hidePopup");
-            Do("click GameTableController.OnBackButtonClicked");
-            Assert.True(RunUntil(() => Shows("Back to Lobby")));
-            Do("click MenuPopUp.OnLogoutClick");
-            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("nameText [Text: \"Carol Student\"]")));
-            Assert.True(RunUntil(() => Shows("resultText [Text: \"1  -  0\"]\n        winIcon\n        completedGamesButton\n        leftProfilesHolder\n          PlayerViewNonGame(Clone)\n            profilePic\n            playerName [Text: \"2.Carol Student\"]")));
+            // back in the tournament lobby: the pairing's result, Carol last on the leaderboard
+            Do("click GameTableController.OnExitClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("resultText [Text: \"0  -  1\"]")
+                && Shows("rankText [Text: \"4.\"]\n        nameText [Text: \"Carol Student\"]")));
         }
     }
 }
