@@ -23,7 +23,6 @@ namespace GameServer
             { 1800056, OnCoachingTable }, { 1800057, OnCoachingTable }, { 1800058, OnCoachingTable },
         };
 
-        private const string START_FEN = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
         private const string JAVA_DATE = "yyyy-MM-dd HH:mm:ss.0";
         // a PGN as the client sends it, LZMA-compressed in the SDK helper's layout (5 property bytes, the length, the data): the empty one
         private static readonly string EMPTY_PGN = Convert.ToBase64String(new byte[] { 0x5D, 0, 0, 0x10, 0, 0, 0, 0, 0, 0, 0, 0, 0 });
