@@ -31,6 +31,7 @@ namespace GameServer
             { 1400019, OnLobbyRequest },
         };
 
+        private const string START_FEN = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
         // GameLinkStatus: 1 open, 3 game started, 4 running, 5 completed, 6 cancelled
         private const int LINK_OPEN = 1, LINK_RUNNING = 4, LINK_COMPLETED = 5, LINK_CANCELLED = 6;
         // GameEnd.winType
@@ -521,6 +522,10 @@ namespace GameServer
             end["moveTimeList"] = new JArray(board.MoveTimes);
             board.End = end;
             SendToBoard(board, end);
+            if (board.TournamentGameInfo != null)
+            {
+                TournamentGameEnded(board, end, request);
+            }
 
             JArray games = (JArray)data["games"];
             foreach (JToken game in games.Where(g => (long)g["boardId"] == board.BoardId).ToList())
