@@ -17,6 +17,7 @@ namespace AssemblyCSharp.Tests
     public abstract class JobTests : IClassFixture<GameServerFixture>
     {
         protected readonly GameServerFixture Server;
+        private static LocalS3.LocalS3Server s3;
 
         protected JobTests(GameServerFixture server)
         {
@@ -26,6 +27,16 @@ namespace AssemblyCSharp.Tests
         /// <summary>Starts the program anew, as a new process would: scene 0 with the launch data.</summary>
         protected void Start(string launchData = "")
         {
+            // the S3 bucket's local replacement, as the Host starts it
+            if (Environment.GetEnvironmentVariable("AWS_ENDPOINT_URL_S3") == null)
+            {
+                if (s3 == null)
+                {
+                    s3 = new LocalS3.LocalS3Server(Path.Combine(Path.GetTempPath(), "chessera-tests-s3-" + Guid.NewGuid().ToString("N")), 0);
+                    s3.Start();
+                }
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", s3.Endpoint);
+            }
             SocketConnection.Instance.closeSocket();
             StandIn.Reset();
             PlayerPrefs.Reload();
