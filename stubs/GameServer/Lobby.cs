@@ -78,7 +78,15 @@ namespace GameServer
                     HttpListenerContext context = http.GetContext();
                     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                     Console.WriteLine("<- " + context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + body);
-                    byte[] answer = System.Text.Encoding.UTF8.GetBytes("{\"success\":true}");
+                    string reply = "{\"success\":true}";
+                    if (context.Request.Url.AbsolutePath == "/admin-module/savePuzzle")
+                    {
+                        lock (dataLock)
+                        {
+                            reply = OnSaveSystemPuzzle(JObject.Parse(body));
+                        }
+                    }
+                    byte[] answer = System.Text.Encoding.UTF8.GetBytes(reply);
                     context.Response.ContentType = "application/json";
                     context.Response.OutputStream.Write(answer, 0, answer.Length);
                     context.Response.Close();

@@ -1,11 +1,7 @@
 // Game server stand-in (not rebuilt), puzzles: the list, posting, solving, variations, discussion and its chat: answers computed from the requests and data.json.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -27,50 +23,8 @@ namespace GameServer
             { 1300024, OnEndDiscussionRequest },
         };
 
-        // the admin module's HTTP post of a system puzzle (CreatePuzzleViewHandler, launch data's adminServer): on
-        // 127.0.0.1 at the game server's port + 1; an empty answer is a success, else the answer is the error shown
-        private static readonly Thread adminModule = StartAdminModule();
-
-        private static Thread StartAdminModule()
-        {
-            string[] args = Environment.GetCommandLineArgs();
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + ((args.Length > 1 ? int.Parse(args[1]) : 8443) + 1) + "/admin-module/");
-            try
-            {
-                listener.Start();
-            }
-            catch (HttpListenerException e)
-            {
-                Console.WriteLine("Admin module not started : " + e.Message);
-                return null;
-            }
-            Thread thread = new Thread(() =>
-            {
-                while (true)
-                {
-                    HttpListenerContext context = listener.GetContext();
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    Console.WriteLine("<- HTTP " + context.Request.Url.AbsolutePath + " " + body);
-                    string answer = "Unknown request";
-                    if (context.Request.Url.AbsolutePath == "/admin-module/savePuzzle")
-                    {
-                        lock (dataLock)
-                        {
-                            answer = OnSaveSystemPuzzle(JObject.Parse(body));
-                        }
-                    }
-                    byte[] bytes = Encoding.UTF8.GetBytes(answer);
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                    Console.WriteLine("-> HTTP \"" + answer + "\"");
-                }
-            }) { IsBackground = true };
-            thread.Start();
-            return thread;
-        }
-
-        // a system puzzle, kept while the stand-in runs
+        // the admin module's post of a system puzzle (CreatePuzzleViewHandler), kept while the stand-in runs: an empty
+        // answer is a success, else the answer is the error shown
         private static string OnSaveSystemPuzzle(JObject puzzle)
         {
             if (string.IsNullOrEmpty((string)puzzle["fen"]))

@@ -251,7 +251,7 @@ namespace AssemblyCSharp.Tests
         public void SystemPuzzleUploadReachesTheAdminModuleOfTheLaunchData()
         {
             TestSetup.UseFreshDataFolder();
-            Start("&u=alice@example.com&p=alice123&adminServer=http://127.0.0.1:" + (Server.Port + 1));
+            Start("&u=alice@example.com&p=alice123&adminServer=127.0.0.1:" + (Server.Port + 1));
             Assert.True(RunUntil(InLobby));
             Do("click LobbyBottomButtons.OnPuzzleButtonClick");
             Do("click PuzzlePopup.OnCreatePuzzleClick");
@@ -267,7 +267,7 @@ namespace AssemblyCSharp.Tests
             Do("click PuzzleVariationPanel.OnSaveClick");
             Do("click PuzzleSolver.OnSystemPuzzleClick");
             Assert.True(RunUntil(() => Shows("Puzzle uploaded successfully.")));
-            Assert.Contains(Server.Received, line => line.StartsWith("<- HTTP /admin-module/savePuzzle") && line.Contains("\"fen\":\"7k/8/6K1/8/8/8/8/R7 w") && line.Contains("a1a8"));
+            Assert.Contains(Server.Received, line => line.StartsWith("<- POST /admin-module/savePuzzle") && line.Contains("\"fen\":\"7k/8/6K1/8/8/8/8/R7 w") && line.Contains("a1a8"));
         }
 
         [Fact]

@@ -214,8 +214,8 @@ public class CreatePuzzleViewHandler : BasePuzzleViewHandler
         parameters.Add("difficulty", postPuzzle.puzzle.difficulty);
         parameters.Add("solutions", JsonConvert.SerializeObject(solution));
 
-        string adminServer = GlobalData.Instance.HasConfigValue("adminServer") ? GlobalData.Instance.GetConfigValue("adminServer") : "http://203.0.113.22:9090";
-        HTTPCall.Instance.MakeHTTPCall(parameters, adminServer + "/admin-module/savePuzzle", (result) =>
+        string adminServer = GlobalData.Instance.HasConfigValue("adminServer") ? GlobalData.Instance.GetConfigValue("adminServer") : "203.0.113.22:9090";
+        HTTPCall.Instance.MakeHTTPCall(parameters, "http://" + adminServer + "/admin-module/savePuzzle", (result) =>
         {
             if (result == null || result.ToString().Length == 0)
             {
