@@ -9,6 +9,10 @@ namespace GameServer
     {
         private static readonly Dictionary<int, Handler> courseHandlers = new Dictionary<int, Handler>()
         {
+            { 1700002, OnMyDBStructureRequest },
+            { 1700004, OnAddNewNodeRequest },
+            { 1700006, OnUpdateNodeRequest },
+            { 1700008, OnDeleteNodeRequest },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -16,5 +20,186 @@ namespace GameServer
         {
             return new List<JObject>();
         }
+
+        #region Database tree
+
+        // MyDBStructureResponse: a coach's own nodes ("0" is the course folder); a student's "My Course" ("0") with
+        // the course nodes of the coaches of the student's batches, those with nothing assigned to the student locked
+        private static List<JObject> OnMyDBStructureRequest(Connection connection, JObject request)
+        {
+            return One(DBStructure((long)request["playerId"], request, (bool?)request["isLiveUpdate"] ?? false));
+        }
+
+        private static JObject DBStructure(long playerId, JObject request, bool isLiveUpdate)
+        {
+            JObject response = NewMessage(1700003, request);
+            response["isLiveUpdate"] = isLiveUpdate;
+            JArray fileList = new JArray();
+            if (IsCoach(playerId))
+            {
+                foreach (JObject node in CourseNodes().Where(n => (long)n["ownerId"] == playerId))
+                {
+                    fileList.Add(NodeMessage(node, request, playerId));
+                }
+            }
+            else
+            {
+                JObject myCourse = new JObject { ["fileID"] = 0, ["nodeName"] = "My Course", ["path"] = "0", ["fileType"] = 0 };
+                fileList.Add(NodeMessage(myCourse, request, playerId));
+                List<long> coaches = PlayerBatches(playerId).SelectMany(g => ((JArray)g["adminList"]).Select(a => (long)a)).Distinct().ToList();
+                foreach (JObject node in CourseNodes().Where(n => coaches.Contains((long)n["ownerId"]) && ((string)n["path"]).StartsWith("0") && (string)n["path"] != "0"))
+                {
+                    fileList.Add(NodeMessage(node, request, playerId));
+                }
+            }
+            response["fileList"] = fileList;
+            return response;
+        }
+
+        // FileStructureNode (1700001) as the player sees it
+        private static JObject NodeMessage(JObject node, JObject request, long playerId)
+        {
+            JObject message = NewMessage(1700001, request);
+            message["fileID"] = node["fileID"];
+            message["nodeName"] = node["nodeName"];
+            message["path"] = node["path"];
+            message["fileType"] = node["fileType"];
+            bool coach = IsCoach(playerId);
+            List<JObject> questions = NodeQuestions(node).ToList();
+            List<JObject> assigned = questions.Where(q => coach ? ((JArray)q["sharedGroups"]).Count > 0 : AssignedTo(q, playerId)).ToList();
+            message["childCount"] = CourseNodes().Count(n => (long)n["ownerId"] == (long?)node["ownerId"] && ParentPath((string)n["path"]) == (string)node["path"]);
+            message["editable"] = coach;
+            message["isLocked"] = !coach && (int)node["fileType"] == 0 && (string)node["path"] != "0" && assigned.Count == 0;
+            message["totalQuestions"] = (int)node["fileType"] == 1 ? questions.Count : 0;
+            message["questionsAssigned"] = (int)node["fileType"] == 1 ? assigned.Count : 0;
+            message["questionsSolved"] = (int)node["fileType"] == 1 ? assigned.Count(q => Solution((long)q["qID"], playerId)?["solved"]?.Value<bool>() == true) : 0;
+            // the batches that every question of the file is assigned to
+            message["sharedGroups"] = new JArray(questions.Count == 0 ? new long[0]
+                : questions.Select(q => ((JArray)q["sharedGroups"]).Select(g => (long)g)).Aggregate((a, b) => a.Intersect(b)).ToArray());
+            return message;
+        }
+
+        private static List<JObject> OnAddNewNodeRequest(Connection connection, JObject request)
+        {
+            JObject newNode = (JObject)request["newNode"];
+            JObject node = new JObject
+            {
+                ["fileID"] = CourseNodes().Select(n => (long)n["fileID"]).DefaultIfEmpty(0).Max() + 1,
+                ["ownerId"] = request["playerId"],
+                ["nodeName"] = newNode["nodeName"],
+                ["path"] = newNode["path"],
+                ["fileType"] = newNode["fileType"],
+            };
+            ((JArray)Courses()["nodes"]).Add(node);
+            JObject response = NewMessage(1700005, request);
+            response["newNode"] = NodeMessage(node, request, (long)request["playerId"]);
+            return One(response);
+        }
+
+        private static List<JObject> OnUpdateNodeRequest(Connection connection, JObject request)
+        {
+            JObject node = FindNode((long)request["playerId"], (string)request["node"]["path"]);
+            if (node == null)
+            {
+                return new List<JObject>();
+            }
+            node["nodeName"] = request["node"]["nodeName"];
+            JObject response = NewMessage(1700007, request);
+            response["node"] = NodeMessage(node, request, (long)request["playerId"]);
+            return One(response);
+        }
+
+        // the node with what is under it, their questions and answers
+        private static List<JObject> OnDeleteNodeRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject node = FindNode(playerId, (string)request["node"]["path"]);
+            if (node == null)
+            {
+                return new List<JObject>();
+            }
+            JObject response = NewMessage(1700009, request);
+            response["node"] = NodeMessage(node, request, playerId);
+            string path = (string)node["path"];
+            foreach (JObject gone in CourseNodes().Where(n => (long)n["ownerId"] == playerId && ((string)n["path"]).StartsWith(path)).ToList())
+            {
+                foreach (JObject question in CourseQuestions().Where(q => (long)q["fileID"] == (long)gone["fileID"]).ToList())
+                {
+                    question.Remove();
+                }
+                gone.Remove();
+            }
+            return One(response);
+        }
+
+        #endregion
+
+        #region Course data
+
+        private static JObject Courses()
+        {
+            JObject courses = (JObject)data["courses"];
+            foreach (string list in new[] { "nodes", "questions", "solutions", "chats" })
+            {
+                if (courses[list] == null)
+                {
+                    courses[list] = new JArray();
+                }
+            }
+            return courses;
+        }
+
+        private static IEnumerable<JObject> CourseNodes()
+        {
+            return ((JArray)Courses()["nodes"]).Cast<JObject>();
+        }
+
+        private static IEnumerable<JObject> CourseQuestions()
+        {
+            return ((JArray)Courses()["questions"]).Cast<JObject>();
+        }
+
+        private static JObject FindNode(long ownerId, string path)
+        {
+            return CourseNodes().FirstOrDefault(n => (long)n["ownerId"] == ownerId && (string)n["path"] == path);
+        }
+
+        // the questions of a file, or of every file under a folder
+        private static IEnumerable<JObject> NodeQuestions(JObject node)
+        {
+            List<long> files = CourseNodes().Where(n => (long?)n["ownerId"] == (long?)node["ownerId"] && (int)n["fileType"] == 1
+                && ((string)n["path"]).StartsWith((string)node["path"])).Select(n => (long)n["fileID"]).ToList();
+            return CourseQuestions().Where(q => files.Contains((long)q["fileID"])).OrderBy(q => (int)q["indexValue"]);
+        }
+
+        private static JObject Solution(long qID, long playerId)
+        {
+            return ((JArray)Courses()["solutions"]).Cast<JObject>().FirstOrDefault(s => (long)s["qID"] == qID && (long)s["playerId"] == playerId);
+        }
+
+        private static bool IsCoach(long playerId)
+        {
+            JObject player = FindPlayerById(playerId);
+            return player != null && (int)player["userType"] > 1;
+        }
+
+        // a player's batches: the chat groups with more than one member
+        private static IEnumerable<JObject> PlayerBatches(long playerId)
+        {
+            return ((JArray)data["chatGroups"]).Cast<JObject>()
+                .Where(g => !((bool?)g["isSingleUser"] ?? false) && ((JArray)g["members"]).Any(m => (long)m == playerId));
+        }
+
+        private static bool AssignedTo(JObject question, long playerId)
+        {
+            return PlayerBatches(playerId).Any(g => ((JArray)question["sharedGroups"]).Any(s => (long)s == (long)g["groupId"]));
+        }
+
+        private static string ParentPath(string path)
+        {
+            return path.Length > 0 ? path.Substring(0, path.Length - 1) : "";
+        }
+
+        #endregion
     }
 }

@@ -175,11 +175,11 @@ namespace Messages
             Analysis = 11
         }
 
-        // fileType of a course node: 0 file, 1 folder.
+        // fileType of a course node: 0 folder, 1 file.
         public enum DBFileType
         {
-            File = 0,
-            Folder = 1,
+            Folder = 0,
+            File = 1,
             CourseQuestion = 2
         }
 

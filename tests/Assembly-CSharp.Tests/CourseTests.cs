@@ -1,0 +1,46 @@
+using System;
+using Xunit;
+
+namespace AssemblyCSharp.Tests
+{
+    /// <summary>The course jobs, run from the program's start: the coach's database, questions, batches; the student's course.</summary>
+    public class CourseTests : JobTests
+    {
+        public CourseTests(GameServerFixture server) : base(server)
+        {
+        }
+
+        private void OpenCourses(string launchData)
+        {
+            TestSetup.UseFreshDataFolder();
+            Start(launchData);
+            Assert.True(RunUntil(InLobby));
+            Do("click PlayerButtons.OnCourseButtonClick");
+        }
+
+        [Fact]
+        public void CoachBrowsesAddsRenamesAndDeletesFolders()
+        {
+            OpenCourses("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"My Database\"]") && Shows("[TextMeshProUGUI: \"Courses\"]")));
+            Do("click CourseFolder.ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Courses\"]") && Shows("[TextMeshProUGUI: \"Openings\"]")));
+
+            Do("click CourseListPopup.OnPlusButtonClick");
+            Do("click NewFileMenuPopup.OnNewFolderButton");
+            Do("click InputPopup.OnButtonClick");
+            Assert.True(RunUntil(() => Shows("Toast\n    messageText [Text: \"Enter the New Folder Name\"]")));
+            Do("type InputPopup.input A1 Tactics");
+            Do("click InputPopup.OnButtonClick");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"A1 Tactics\"]")));
+
+            Do("click CourseFolder.OnSettingsClick");
+            Do("type CourseFolderSettings.courseName A2 Tactics");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"A2 Tactics\"]") && !Shows("A1 Tactics")));
+            Do("click CourseFolderSettings.OnDeleteClick");
+            Do("click ConfirmationPopup.OnYesClick");
+            Assert.True(RunUntil(() => !Shows("A2 Tactics") && Shows("[TextMeshProUGUI: \"Openings\"]")));
+            Assert.Contains(Server.Received, line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700009"));
+        }
+    }
+}
