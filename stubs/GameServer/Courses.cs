@@ -13,6 +13,12 @@ namespace GameServer
             { 1700004, OnAddNewNodeRequest },
             { 1700006, OnUpdateNodeRequest },
             { 1700008, OnDeleteNodeRequest },
+            { 1700012, OnCoachCourseQuestionListRequest },
+            { 1700014, OnUpdateCourseQuestionListRequest },
+            { 1700016, OnAppendCourseQuestionRequest },
+            { 1700018, OnEditCourseQuestionRequest },
+            { 1700045, OnAssignCourseQuestionRequest },
+            { 1700047, OnUnassignCourseQuestionRequest },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -129,6 +135,180 @@ namespace GameServer
                 }
                 gone.Remove();
             }
+            return One(response);
+        }
+
+        #endregion
+
+        #region Coach's questions
+
+        // the questions a file had before its list was replaced, for the parts of the new list that come appended
+        private static readonly Dictionary<long, List<JObject>> replacedQuestions = new Dictionary<long, List<JObject>>();
+
+        private static List<JObject> OnCoachCourseQuestionListRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject file = CourseNodes().FirstOrDefault(n => (long)n["fileID"] == (long)request["fileID"]);
+            if (file == null)
+            {
+                return new List<JObject>();
+            }
+            JObject response = NewMessage(1700013, request);
+            response["file"] = NodeMessage(file, request, playerId);
+            response["courseQuestionList"] = new JArray(NodeQuestions(file).Select(q => CoachQuestionMessage(q, request)));
+            return One(response);
+        }
+
+        // the first message of a new list: the file's questions become those sent (the rest come appended)
+        private static List<JObject> OnUpdateCourseQuestionListRequest(Connection connection, JObject request)
+        {
+            long fileID = (long)request["fileID"];
+            List<JObject> old = CourseQuestions().Where(q => (long)q["fileID"] == fileID).ToList();
+            foreach (JObject question in old)
+            {
+                question.Remove();
+            }
+            replacedQuestions[fileID] = old;
+            AddQuestions(fileID, (JArray)request["courseQuestionList"], old);
+            JObject response = NewMessage(1700015, request);
+            response["success"] = CourseNodes().Any(n => (long)n["fileID"] == fileID);
+            return One(response);
+        }
+
+        private static List<JObject> OnAppendCourseQuestionRequest(Connection connection, JObject request)
+        {
+            long fileID = (long)request["fileID"];
+            bool found = CourseNodes().Any(n => (long)n["fileID"] == fileID && (int)n["fileType"] == 1);
+            if (found)
+            {
+                List<JObject> old;
+                replacedQuestions.TryGetValue(fileID, out old);
+                AddQuestions(fileID, (JArray)request["courseQuestionList"], old ?? new List<JObject>());
+            }
+            JObject response = NewMessage(1700017, request);
+            response["success"] = found;
+            return One(response);
+        }
+
+        private static List<JObject> OnEditCourseQuestionRequest(Connection connection, JObject request)
+        {
+            JObject edited = (JObject)request["courseQuestion"];
+            JObject question = CourseQuestions().FirstOrDefault(q => (long)q["qID"] == (long)edited["qID"]);
+            if (question != null)
+            {
+                JObject stored = StoredQuestion(edited, (long)question["fileID"], (long)question["qID"], (int)question["indexValue"]);
+                stored["sharedGroups"] = question["sharedGroups"];
+                question.Replace(stored);
+            }
+            JObject response = NewMessage(1700019, request);
+            response["success"] = question != null;
+            return One(response);
+        }
+
+        // the questions are kept as sent, numbered in the file; a question sent again keeps its id and batches
+        private static void AddQuestions(long fileID, JArray questions, List<JObject> old)
+        {
+            JArray all = (JArray)Courses()["questions"];
+            foreach (JObject sent in questions.Cast<JObject>())
+            {
+                long qID = (long?)sent["qID"] ?? 0;
+                JObject previous = old.FirstOrDefault(q => (long)q["qID"] == qID);
+                if (previous == null || CourseQuestions().Any(q => (long)q["qID"] == qID))
+                {
+                    qID = CourseQuestions().Select(q => (long)q["qID"]).DefaultIfEmpty(0).Max() + 1;
+                }
+                JObject stored = StoredQuestion(sent, fileID, qID, CourseQuestions().Count(q => (long)q["fileID"] == fileID) + 1);
+                if (previous != null)
+                {
+                    stored["sharedGroups"] = previous["sharedGroups"];
+                }
+                all.Add(stored);
+            }
+        }
+
+        private static JObject StoredQuestion(JObject sent, long fileID, long qID, int indexValue)
+        {
+            JObject stored = (JObject)sent.DeepClone();
+            foreach (string field in new[] { "playerId", "appNo", "sessionId", "messageId" })
+            {
+                stored.Remove(field);
+            }
+            stored["qID"] = qID;
+            stored["fileID"] = fileID;
+            stored["indexValue"] = indexValue;
+            stored["sharedGroups"] = new JArray();
+            return stored;
+        }
+
+        // CoachCourseQuestion (1700011)
+        private static JObject CoachQuestionMessage(JObject question, JObject request)
+        {
+            JObject message = NewMessage(1700011, request);
+            message.Merge(question.DeepClone());
+            return message;
+        }
+
+        #endregion
+
+        #region Batches
+
+        private static List<JObject> OnAssignCourseQuestionRequest(Connection connection, JObject request)
+        {
+            return AssignToBatch(request, 1700046, true);
+        }
+
+        private static List<JObject> OnUnassignCourseQuestionRequest(Connection connection, JObject request)
+        {
+            return AssignToBatch(request, 1700048, false);
+        }
+
+        // the questions of a folder (fileType 0), a file (1) or the list (2) given to or taken from a batch; its
+        // students' course lists are brought up to date
+        private static List<JObject> AssignToBatch(JObject request, int responseId, bool assign)
+        {
+            long playerId = (long)request["playerId"];
+            long groupId = (long)request["selectedGroupId"];
+            JObject group = ((JArray)data["chatGroups"]).Cast<JObject>().FirstOrDefault(g => (long)g["groupId"] == groupId);
+            List<JObject> questions;
+            switch ((int)request["fileType"])
+            {
+                case 0:
+                    JObject folder = FindNode(playerId, (string)request["folderPath"]);
+                    questions = folder != null ? NodeQuestions(folder).ToList() : new List<JObject>();
+                    break;
+                case 1:
+                    questions = CourseQuestions().Where(q => (long)q["fileID"] == (long)request["fileID"]).ToList();
+                    break;
+                default:
+                    List<long> ids = ((JArray)request["idList"] ?? new JArray()).Select(i => (long)i).ToList();
+                    questions = CourseQuestions().Where(q => ids.Contains((long)q["qID"])).ToList();
+                    break;
+            }
+            bool success = group != null && questions.Count > 0;
+            if (success)
+            {
+                foreach (JObject question in questions)
+                {
+                    JArray shared = (JArray)question["sharedGroups"];
+                    JToken present = shared.FirstOrDefault(g => (long)g == groupId);
+                    if (assign && present == null)
+                    {
+                        shared.Add(groupId);
+                    }
+                    else if (!assign && present != null)
+                    {
+                        present.Remove();
+                    }
+                }
+                foreach (long member in ((JArray)group["members"]).Select(m => (long)m).Where(m => m != playerId))
+                {
+                    string sessionId;
+                    sessions.TryGetValue(member, out sessionId);
+                    SendTo(member, DBStructure(member, new JObject { ["playerId"] = member, ["appNo"] = request["appNo"], ["sessionId"] = sessionId ?? "" }, true));
+                }
+            }
+            JObject response = NewMessage(responseId, request);
+            response["success"] = success;
             return One(response);
         }
 

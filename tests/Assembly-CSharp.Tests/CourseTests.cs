@@ -42,5 +42,38 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => !Shows("A2 Tactics") && Shows("[TextMeshProUGUI: \"Openings\"]")));
             Assert.Contains(Server.Received, line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700009"));
         }
+
+        [Fact]
+        public void CoachCreatesQuestionAndSavesItInNewFile()
+        {
+            OpenCourses("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
+            Do("click CourseFolder.ClickedOnMe");
+            Do("click CourseListPopup.OnPlusButtonClick");
+            Do("click NewFileMenuPopup.OnNewCourseButton");
+            Assert.True(RunUntil(() => Shows("CourseQuestionTypePopup(Clone)"), 30));
+            Do("click QuestionTypeView.OnSelect");
+            Assert.True(RunUntil(() => Shows("TheoryQuestionWindow(Clone)") && !Shows("CourseQuestionTypePopup(Clone)")));
+
+            Do("click CourseQuestionCreationWindow.OnSaveClicked");
+            Assert.True(RunUntil(() => Shows("Please enter the Question Title.")));
+            Do("click InformationPopup.hidePopup");
+            Assert.True(RunUntil(() => !Shows("InformationPopup(Clone)")));
+            Do("type Board.puzzleDescriptionInput What is a fork?");
+            Do("click CourseQuestionCreationWindow.OnSaveClicked");
+            Assert.True(RunUntil(() => Shows("Please write the subject theory.")));
+            Do("click InformationPopup.hidePopup");
+            Do("type TheoryQuestionWindow.theoryField A fork attacks two pieces at once.");
+            Do("click CourseQuestionCreationWindow.OnSaveClicked");
+            Assert.True(RunUntil(() => Shows("saveHereButton")));
+
+            Do("click CourseListPopup.OnSaveHereClick");
+            Do("click InputPopup.OnButtonClick");
+            Assert.True(RunUntil(() => Shows("Toast\n    messageText [Text: \"Enter the New File Name\"]")));
+            Do("type InputPopup.input Forks");
+            Do("click InputPopup.OnButtonClick");
+            Assert.True(RunUntil(() => Shows("Question Uploaded Successfully.")));
+            Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700016") && line.Contains("What is a fork?"));
+        }
     }
 }
