@@ -75,5 +75,33 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("Question Uploaded Successfully.")));
             Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700016") && line.Contains("What is a fork?"));
         }
+
+        [Fact]
+        public void CoachListsEditsAndReplacesFilesQuestions()
+        {
+            OpenCourses("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
+            Do("click CourseListPopup.ShowFolders 01");
+            Do("click CourseFile.ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("<b>Theory :</b> Rook behind the passed pawn") && Shows("<b>Theory :</b> Cut off the king")));
+
+            Do("click PGNLinkPrefab.OnCompletedGameClick");
+            Assert.True(RunUntil(() => Shows("puzzleDescriptionInput [InputField: \"Rook behind the passed pawn\"]")
+                && Shows("theoryField [InputField: \"Put the rook behind the passed pawn.\"]"), 30));
+            Do("type Board.puzzleDescriptionInput Rook behind the passer");
+            Do("click CourseQuestionCreationWindow.OnSaveClicked");
+            Assert.True(RunUntil(() => Shows("Question Updated Successfully.")));
+            Do("click InformationPopup.OnButtonClick");
+            Assert.True(RunUntil(() => Shows("<b>Theory :</b> Rook behind the passer") && Shows("PGNListPopup(Clone)"), 30));
+
+            // the list saved without its first question
+            Do("click PGNLinkPrefab.OnPGNSelect");
+            Do("click PGNListPopup.OnSaveClick");
+            Assert.True(RunUntil(() => Shows("Replace Data?")));
+            Do("click ConfirmationPopup.OnYesClick");
+            Assert.True(RunUntil(() => !Shows("PGNListPopup(Clone)")));
+            Do("click CourseFile.ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("<b>Theory :</b> Cut off the king") && !Shows("Rook behind the passer")));
+        }
     }
 }
