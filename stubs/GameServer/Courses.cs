@@ -1,4 +1,5 @@
 // Game server stand-in (not rebuilt), courses: the coach's database tree, questions, assignments to batches, answers, scores, discussion, dashboards: answers computed from the requests and data.json.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -19,6 +20,11 @@ namespace GameServer
             { 1700018, OnEditCourseQuestionRequest },
             { 1700045, OnAssignCourseQuestionRequest },
             { 1700047, OnUnassignCourseQuestionRequest },
+            { 1700022, OnStudentCourseQuestionListRequest },
+            { 1700025, OnSolveCourseQuestionRequest },
+            { 1700034, OnTryingCourseAnswerRequest },
+            { 1700032, OnSubmitCourseAnswerRequest },
+            { 1700035, OnGetCourseScoreCalculation },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -294,6 +300,7 @@ namespace GameServer
                     if (assign && present == null)
                     {
                         shared.Add(groupId);
+                        question["assignedTime"] = Now();
                     }
                     else if (!assign && present != null)
                     {
@@ -310,6 +317,298 @@ namespace GameServer
             JObject response = NewMessage(responseId, request);
             response["success"] = success;
             return One(response);
+        }
+
+        #endregion
+
+        #region Student's course
+
+        // the file's questions, those not assigned to the student locked, each with the student's solution
+        private static List<JObject> OnStudentCourseQuestionListRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject file = CourseNodes().FirstOrDefault(n => (long)n["fileID"] == (long)request["fileID"]);
+            if (file == null)
+            {
+                return new List<JObject>();
+            }
+            JObject response = NewMessage(1700023, request);
+            response["file"] = NodeMessage(file, request, playerId);
+            response["questionList"] = new JArray(NodeQuestions(file).Select(q => QuestionListItem(q, playerId, request)));
+            return One(response);
+        }
+
+        // picked: the question with the student's solution, its pick time kept
+        private static List<JObject> OnSolveCourseQuestionRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject question = CourseQuestions().FirstOrDefault(q => (long)q["qID"] == (long)request["qID"]);
+            if (question == null || !AssignedTo(question, playerId))
+            {
+                return new List<JObject>();
+            }
+            JObject solution = MySolution(question, playerId);
+            if ((int)solution["status"] == 0)
+            {
+                solution["status"] = 1;
+                solution["pickTime"] = Now();
+            }
+            JObject response = NewMessage(1700026, request);
+            response["question"] = CourseQuestionMessage(question, playerId, request);
+            return One(response);
+        }
+
+        // an answer being tried: valid when it is (the start of) a right answer; a wrong one counts as a wrong attempt
+        private static List<JObject> OnTryingCourseAnswerRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject question = CourseQuestions().FirstOrDefault(q => (long)q["qID"] == (long)request["qID"]);
+            JObject trying = request["tryingAnswer"] as JObject;
+            if (question == null || trying == null)
+            {
+                return new List<JObject>();
+            }
+            JObject right = RightAnswers(question).FirstOrDefault(a => Matches(question, a, trying, true));
+            if (right == null)
+            {
+                ((JArray)MySolution(question, playerId)["wrongAttempts"]).Add(Variation(trying, request));
+            }
+            JObject response = NewMessage(1700042, request);
+            response["qID"] = question["qID"];
+            response["isValid"] = right != null;
+            string tried = ((string)trying["moveNames"] ?? "").Trim();
+            string[] rest = right == null ? new string[0] : ((string)right["moveNames"] ?? "").Substring(Math.Min(tried.Length, ((string)right["moveNames"] ?? "").Length))
+                .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            response["bestMove"] = rest.Length > 0 ? rest[0] : "";
+            return One(response);
+        }
+
+        // submitted (2): scored when right, else a wrong attempt; saved (1): kept as the student's answer
+        private static List<JObject> OnSubmitCourseAnswerRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject question = CourseQuestions().FirstOrDefault(q => (long)q["qID"] == (long)request["qID"]);
+            JObject response = NewMessage(1700033, request);
+            response["qID"] = request["qID"];
+            response["fileID"] = request["fileID"];
+            response["submitType"] = request["submitType"];
+            response["nextQID"] = 0;
+            if (question == null || !AssignedTo(question, playerId))
+            {
+                response["success"] = false;
+                return One(response);
+            }
+            JObject solution = MySolution(question, playerId);
+            List<JObject> answer = ((request["answer"] as JArray) ?? new JArray()).Cast<JObject>().ToList();
+            bool right = IsRightAnswer(question, answer);
+            if ((int)request["submitType"] == 2 && (int)solution["status"] != 2)
+            {
+                if (right)
+                {
+                    solution["status"] = 2;
+                    solution["submitTime"] = Now();
+                    solution["submittedVariations"] = new JArray(answer.Select(a => Variation(a, request)));
+                    solution["myScore"] = Score(question, solution);
+                }
+                else
+                {
+                    foreach (JObject wrong in answer)
+                    {
+                        ((JArray)solution["wrongAttempts"]).Add(Variation(wrong, request));
+                    }
+                }
+            }
+            else if ((int)request["submitType"] == 1)
+            {
+                solution["submittedVariations"] = new JArray(answer.Select(a => Variation(a, request)));
+            }
+            response["success"] = right || (int)request["submitType"] != 2;
+            JObject next = CourseQuestions().Where(q => (long)q["fileID"] == (long)question["fileID"] && (int)q["indexValue"] > (int)question["indexValue"]
+                && AssignedTo(q, playerId) && (int?)Solution((long)q["qID"], playerId)?["status"] != 2).OrderBy(q => (int)q["indexValue"]).FirstOrDefault();
+            response["nextQID"] = next != null ? next["qID"] : 0;
+            return One(response);
+        }
+
+        private static List<JObject> OnGetCourseScoreCalculation(Connection connection, JObject request)
+        {
+            JObject calculation = (JObject)Courses()["scoreCalculation"];
+            JObject response = NewMessage(1700036, request);
+            response["pickTimeList"] = calculation["pickTimeList"];
+            response["pickTimeBonusList"] = calculation["pickTimeBonusList"];
+            response["scoreCalculationList"] = new JArray(Enumerable.Range(0, 12).Select(type =>
+            {
+                JObject item = NewMessage(1700037, request);
+                item["questionType"] = type;
+                item["scoreCalculation"] = new JArray(((JArray)calculation["difficultyList"]).Cast<JObject>().Select(d =>
+                {
+                    JObject rating = NewMessage(1100055, request);
+                    rating.Merge(d.DeepClone());
+                    return rating;
+                }));
+                return item;
+            }));
+            return One(response);
+        }
+
+        // the score as ScoreCalculationDetailsPopup explains it: right answers, wrong attempts, time taken, pick time
+        private static int Score(JObject question, JObject solution)
+        {
+            JObject calculation = (JObject)Courses()["scoreCalculation"];
+            JObject rating = ((JArray)calculation["difficultyList"]).Cast<JObject>().First(d => (int)d["difficultyLevel"] == Math.Max(1, (int?)question["difficulty"] ?? 1));
+            int score = ((JArray)solution["submittedVariations"]).Count * (int)rating["correctVariation"]
+                + ((JArray)solution["wrongAttempts"]).Count * (int)rating["wrontAttempt"];
+            score += Bonus((JArray)rating["timeList"], (JArray)rating["timeBonusList"], (long)solution["submitTime"] - (long)solution["pickTime"]);
+            score += Bonus((JArray)calculation["pickTimeList"], (JArray)calculation["pickTimeBonusList"], (long)solution["pickTime"] - AssignedTime(question));
+            return score;
+        }
+
+        private static int Bonus(JArray times, JArray bonuses, long time)
+        {
+            for (int i = 0; i < times.Count - 1; i++)
+            {
+                if (time <= (long)times[i])
+                {
+                    return (int)bonuses[i];
+                }
+            }
+            return (int)bonuses[bonuses.Count - 1];
+        }
+
+        // Theory and Video are read or watched; the others are right when each answer given is one of the right ones
+        private static bool IsRightAnswer(JObject question, List<JObject> answer)
+        {
+            int type = (int)question["type"];
+            if (type == 0 || type == 1)
+            {
+                return true;
+            }
+            return answer.Count > 0 && answer.All(a => RightAnswers(question).Any(r => Matches(question, r, a, false)));
+        }
+
+        private static IEnumerable<JObject> RightAnswers(JObject question)
+        {
+            return ((JArray)question["answerList"]).Cast<JObject>().Where(a => (bool?)a["isValid"] ?? false);
+        }
+
+        // the names must agree (moves may be the start of the right line while trying); Identify Chessmen also checks
+        // the value and the notation
+        private static bool Matches(JObject question, JObject right, JObject given, bool trying)
+        {
+            string rightNames = ((string)right["moveNames"] ?? "").Trim();
+            string givenNames = ((string)given["moveNames"] ?? "").Trim();
+            int type = (int)question["type"];
+            bool moves = type == 7 || type == 8 || type == 10;
+            bool names = trying && moves ? givenNames.Length > 0 && rightNames.StartsWith(givenNames) : string.Equals(rightNames, givenNames, StringComparison.OrdinalIgnoreCase);
+            if (type == 6)
+            {
+                names = names && (string)right["moveNotations"] == (string)given["moveNotations"] && (string)right["variationName"] == (string)given["variationName"];
+            }
+            return names;
+        }
+
+        // CourseQuestion (1700030) as the student sees it
+        private static JObject CourseQuestionMessage(JObject question, long playerId, JObject request)
+        {
+            JObject message = NewMessage(1700030, request);
+            foreach (string field in new[] { "title", "hint", "rotateBoard", "selectedSquares", "fen", "puzzleResult", "pgn", "arrowList", "answerList", "courseSelectedSquare" })
+            {
+                message[field] = question[field]?.DeepClone();
+            }
+            message["questionItem"] = QuestionListItem(question, playerId, request);
+            message["sharedBatches"] = new JArray(PlayerBatches(playerId).Select(g => (long)g["groupId"]).Where(g => ((JArray)question["sharedGroups"]).Any(s => (long)s == g)));
+            return message;
+        }
+
+        // CourseQuestionListItem (1700024)
+        private static JObject QuestionListItem(JObject question, long playerId, JObject request)
+        {
+            List<long> participants = Participants(question);
+            JObject item = NewMessage(1700024, request);
+            item["qID"] = question["qID"];
+            item["fileID"] = question["fileID"];
+            item["indexValue"] = question["indexValue"];
+            item["type"] = question["type"];
+            item["difficulty"] = question["difficulty"];
+            item["isLocked"] = !AssignedTo(question, playerId);
+            item["totalParticipants"] = participants.Count;
+            item["solvingParticipants"] = participants.Count(p => Solution((long)question["qID"], p) != null);
+            JObject solution = Solution((long)question["qID"], playerId);
+            item["totalScore"] = solution != null ? solution["myScore"] : 0;
+            item["mySolution"] = PlayerCourseMessage(question, playerId, request);
+            return item;
+        }
+
+        // PlayerCourse (1700031): publishTime is how long the question waited to be picked (till now while unpicked)
+        private static JObject PlayerCourseMessage(JObject question, long playerId, JObject request)
+        {
+            JObject player = FindPlayerById(playerId);
+            JObject solution = Solution((long)question["qID"], playerId);
+            JObject message = NewMessage(1700031, request);
+            message["playerId"] = playerId;
+            message["name"] = player["name"];
+            message["rating"] = player["rating"];
+            message["fbId"] = player["fbId"] ?? 0;
+            message["isCoach"] = (int)player["userType"] > 1;
+            message["profilePicType"] = player["profilePicType"];
+            message["institutionIdList"] = new JArray(player["institutionId"]);
+            message["packageType"] = player["packageType"];
+            int status = solution != null ? (int)solution["status"] : 0;
+            message["status"] = status;
+            message["myScore"] = solution != null ? solution["myScore"] : 0;
+            message["publishTime"] = Math.Max(0, (status > 0 ? (long)solution["pickTime"] : Now()) - AssignedTime(question));
+            message["timeTaken"] = status == 0 ? 0 : (status == 2 ? (long)solution["submitTime"] : Now()) - (long)solution["pickTime"];
+            message["wrongAttempts"] = solution != null ? solution["wrongAttempts"].DeepClone() : new JArray();
+            message["submittedVariations"] = solution != null ? solution["submittedVariations"].DeepClone() : new JArray();
+            return message;
+        }
+
+        // CourseAnswerVariation (1700010)
+        private static JObject Variation(JObject answer, JObject request)
+        {
+            JObject message = NewMessage(1700010, request);
+            foreach (string field in new[] { "moveNames", "moveNotations", "variationName", "isValid" })
+            {
+                message[field] = answer[field];
+            }
+            return message;
+        }
+
+        private static JObject MySolution(JObject question, long playerId)
+        {
+            JObject solution = Solution((long)question["qID"], playerId);
+            if (solution == null)
+            {
+                solution = new JObject
+                {
+                    ["qID"] = question["qID"],
+                    ["playerId"] = playerId,
+                    ["status"] = 0,
+                    ["myScore"] = 0,
+                    ["wrongAttempts"] = new JArray(),
+                    ["submittedVariations"] = new JArray(),
+                };
+                ((JArray)Courses()["solutions"]).Add(solution);
+            }
+            return solution;
+        }
+
+        // the students of the batches the question is assigned to
+        private static List<long> Participants(JObject question)
+        {
+            return ((JArray)data["chatGroups"]).Cast<JObject>().Where(g => ((JArray)question["sharedGroups"]).Any(s => (long)s == (long)g["groupId"]))
+                .SelectMany(g => ((JArray)g["members"]).Select(m => (long)m)).Distinct().Where(m => !IsCoach(m)).ToList();
+        }
+
+        private static readonly long serverStart = Now();
+
+        private static long AssignedTime(JObject question)
+        {
+            return (long?)question["assignedTime"] ?? serverStart;
+        }
+
+        private static long Now()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
 
         #endregion

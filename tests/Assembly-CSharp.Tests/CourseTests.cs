@@ -103,5 +103,20 @@ namespace AssemblyCSharp.Tests
             Do("click CourseFile.ClickedOnMe");
             Assert.True(RunUntil(() => Shows("<b>Theory :</b> Cut off the king") && !Shows("Rook behind the passer")));
         }
+
+        [Fact]
+        public void StudentSeesAssignedQuestionsInMyCourse()
+        {
+            OpenCourses("&u=bob@example.com&p=bob12345");
+            Assert.True(RunUntil(() => Shows("linkText [TextMeshProUGUI: \"/ My Course\"]") && Shows("[TextMeshProUGUI: \"Openings\"]")));
+            Do("click CourseListPopup.ShowFolders 00");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"First Moves\"]") && Shows(" / 2\"]")));
+            Do("click CourseFile.ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"First Moves\"]") && Shows("questionNumber [Text: \"Q3:\"]")));
+            // the third question is not assigned to the student's batches: locked
+            string[] rows = Host.Program.Show().Split("StudentQuestionRow(Clone)");
+            Assert.DoesNotContain("lockState", rows[1]);
+            Assert.Contains("lockState", rows[2]);
+        }
     }
 }
