@@ -84,7 +84,7 @@ namespace GameServer
             message["isLocked"] = !coach && (int)node["fileType"] == 0 && (string)node["path"] != "0" && assigned.Count == 0;
             message["totalQuestions"] = (int)node["fileType"] == 1 ? questions.Count : 0;
             message["questionsAssigned"] = (int)node["fileType"] == 1 ? assigned.Count : 0;
-            message["questionsSolved"] = (int)node["fileType"] == 1 ? assigned.Count(q => Solution((long)q["qID"], playerId)?["solved"]?.Value<bool>() == true) : 0;
+            message["questionsSolved"] = (int)node["fileType"] == 1 ? assigned.Count(q => (int?)Solution((long)q["qID"], playerId)?["status"] == 2) : 0;
             // the batches that every question of the file is assigned to
             message["sharedGroups"] = new JArray(questions.Count == 0 ? new long[0]
                 : questions.Select(q => ((JArray)q["sharedGroups"]).Select(g => (long)g)).Aggregate((a, b) => a.Intersect(b)).ToArray());

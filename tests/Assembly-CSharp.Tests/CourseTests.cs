@@ -118,5 +118,41 @@ namespace AssemblyCSharp.Tests
             Assert.DoesNotContain("lockState", rows[1]);
             Assert.Contains("lockState", rows[2]);
         }
+
+        [Fact]
+        public void StudentAnswersWrongThenRightAndGetsScore()
+        {
+            OpenCourses("&u=bob@example.com&p=bob12345");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Openings\"]")));
+            Do("click CourseListPopup.ShowFolders 00");
+            Do("click CourseFile.ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("questionNumber [Text: \"Q1:\"]")));
+            Do("click StudentQuestionRow.OnSolveClick");
+            Assert.True(RunUntil(() => Shows("YesNoAnswerWindow(Clone)"), 30));
+
+            Do("click YesNoAnswerWindow.OnOptionSelect false");
+            Do("click YesNoAnswerWindow.OnSubmitClick");
+            Assert.True(RunUntil(() => Shows("You have given a wrong answer.")));
+            Do("click InformationPopup.OnButtonClick");
+            Do("click YesNoAnswerWindow.OnOptionSelect true");
+            Do("click YesNoAnswerWindow.OnSubmitClick");
+            Assert.True(RunUntil(() => Shows("Your answer has been submitted.") && Shows("customYesText [Text: \"Solve Next\"]")));
+            Do("click ConfirmationPopup.OnYesClick");
+
+            Assert.True(RunUntil(() => Shows("optionInput [InputField: \"h4\"]"), 30));
+            Do("click answerOption.OnSelectButtonClick");
+            Do("click MultipleChoiceAnswerWindow.OnSubmitClick");
+            Assert.True(RunUntil(() => Shows("You have given a wrong answer.")));
+            Do("click InformationPopup.OnButtonClick");
+            Do("click answerOption(Clone)[0].OnSelectButtonClick");
+            Do("click MultipleChoiceAnswerWindow.OnSubmitClick");
+            Assert.True(RunUntil(() => Shows("Your answer has been submitted.") && Shows("buttonText [Text: \"Finish\"]")));
+            Do("click InformationPopup.OnButtonClick");
+
+            // back in the course: both scored, the file shows them solved
+            Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"2 / 2\"]")
+                && Host.Program.Show().Split("scoreHeader [Text: \"Score\"]").Length == 3, 30));
+            Assert.Contains(Server.Received, line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700042") && line.Contains("\"isValid\":false"));
+        }
     }
 }
