@@ -25,6 +25,9 @@ namespace GameServer
             { 1700034, OnTryingCourseAnswerRequest },
             { 1700032, OnSubmitCourseAnswerRequest },
             { 1700035, OnGetCourseScoreCalculation },
+            { 1700028, OnDiscussCourseQuestionRequest },
+            { 1700040, OnSendCourseChat },
+            { 1700041, OnSendCourseChat },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -408,6 +411,10 @@ namespace GameServer
                     solution["status"] = 2;
                     solution["submitTime"] = Now();
                     solution["submittedVariations"] = new JArray(answer.Select(a => Variation(a, request)));
+                    foreach (JObject variation in (JArray)solution["submittedVariations"])
+                    {
+                        variation["isValid"] = true;
+                    }
                     solution["myScore"] = Score(question, solution);
                 }
                 else
@@ -566,10 +573,11 @@ namespace GameServer
         private static JObject Variation(JObject answer, JObject request)
         {
             JObject message = NewMessage(1700010, request);
-            foreach (string field in new[] { "moveNames", "moveNotations", "variationName", "isValid" })
+            foreach (string field in new[] { "moveNames", "moveNotations", "variationName" })
             {
                 message[field] = answer[field];
             }
+            message["isValid"] = (bool?)answer["isValid"] ?? false;
             return message;
         }
 
@@ -609,6 +617,111 @@ namespace GameServer
         private static long Now()
         {
             return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
+        #endregion
+
+        #region Discussion
+
+        // the players who opened a question's discussion, told of its chats
+        private static readonly Dictionary<long, HashSet<long>> discussing = new Dictionary<long, HashSet<long>>();
+
+        // the question's owner or a student who submitted an answer: the answers submitted, who submitted each, the
+        // participants, then the discussion's chats so far
+        private static List<JObject> OnDiscussCourseQuestionRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject question = CourseQuestions().FirstOrDefault(q => (long)q["qID"] == (long)request["qID"]);
+            JObject file = question == null ? null : CourseNodes().FirstOrDefault(n => (long)n["fileID"] == (long)question["fileID"]);
+            bool owner = file != null && (long)file["ownerId"] == playerId;
+            if (question == null || !(owner || (int?)Solution((long)question["qID"], playerId)?["status"] == 2))
+            {
+                return new List<JObject>();
+            }
+            long qID = (long)question["qID"];
+            if (!discussing.ContainsKey(qID))
+            {
+                discussing[qID] = new HashSet<long>();
+            }
+            discussing[qID].Add(playerId);
+
+            List<JObject> submitted = ((JArray)Courses()["solutions"]).Cast<JObject>().Where(s => (long)s["qID"] == qID && (int)s["status"] == 2).ToList();
+            JObject response = NewMessage(1700029, request);
+            response["question"] = CourseQuestionMessage(question, playerId, request);
+            if (owner)
+            {
+                response["question"]["sharedBatches"] = question["sharedGroups"].DeepClone();
+            }
+            response["submittedAnswers"] = new JArray(submitted.SelectMany(s => ((JArray)s["submittedVariations"]).Cast<JObject>().Select(v => new { v, player = (long)s["playerId"] }))
+                .GroupBy(a => (string)a.v["moveNames"] ?? "").Select(g =>
+                {
+                    JObject answer = NewMessage(1700027, request);
+                    answer["answer"] = g.First().v.DeepClone();
+                    answer["answer"]["isValid"] = true;
+                    answer["submittedPlayers"] = new JArray(g.Select(a => a.player).Distinct());
+                    return answer;
+                }));
+            response["participants"] = new JArray(Participants(question).Select(p => PlayerCourseMessage(question, p, request)));
+            List<JObject> mine = CourseQuestions().Where(q => (long)q["fileID"] == (long)question["fileID"] && (owner || AssignedTo(q, playerId)))
+                .OrderBy(q => (int)q["indexValue"]).ToList();
+            int index = mine.FindIndex(q => (long)q["qID"] == qID);
+            JObject previous = index > 0 ? mine[index - 1] : null;
+            JObject next = index >= 0 && index < mine.Count - 1 ? mine[index + 1] : null;
+            response["prevQuesID"] = previous != null ? previous["qID"] : 0;
+            response["prevQuesSolved"] = previous != null && (owner || (int?)Solution((long)previous["qID"], playerId)?["status"] == 2);
+            response["nextQuesID"] = next != null ? next["qID"] : 0;
+            response["nextQuesSolved"] = next != null && (owner || (int?)Solution((long)next["qID"], playerId)?["status"] == 2);
+
+            JObject chatList = NewMessage(1700039, request);
+            chatList["chatList"] = new JArray(((JArray)Courses()["chats"]).Cast<JObject>().Where(c => (long)c["sourceID"] == qID)
+                .Select(c => CourseChatMessage(c, question, request)));
+            return new List<JObject> { response, chatList };
+        }
+
+        // a chat (1700040) or a variation (1700041) in a question's discussion, to everyone in it
+        private static List<JObject> OnSendCourseChat(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            long qID = (long)request["qID"];
+            JObject question = CourseQuestions().FirstOrDefault(q => (long)q["qID"] == qID);
+            HashSet<long> players;
+            if (question == null || !discussing.TryGetValue(qID, out players) || !players.Contains(playerId))
+            {
+                return new List<JObject>();
+            }
+            JArray chats = (JArray)Courses()["chats"];
+            JObject reply = chats.Cast<JObject>().FirstOrDefault(c => (long)c["chatId"] == ((long?)request["replyChatId"] ?? 0));
+            JObject chat = new JObject
+            {
+                ["chatId"] = chats.Cast<JObject>().Select(c => (long)c["chatId"]).DefaultIfEmpty(0).Max() + 1,
+                ["sourceID"] = qID,
+                ["ownerId"] = playerId,
+                ["chatType"] = request["variation"] != null ? 1 : 2,
+                ["chatMessage"] = request["chatMessage"] ?? "",
+                ["variation"] = request["variation"],
+                ["replyChatId"] = reply != null ? reply["chatId"] : 0,
+                ["replyPlayerName"] = reply != null ? FindPlayerById((long)reply["ownerId"])["name"] : "",
+                ["replyText"] = reply != null ? reply["chatMessage"] : "",
+            };
+            chats.Add(chat);
+            foreach (long other in players.Where(p => p != playerId))
+            {
+                SendTo(other, CourseChatMessage(chat, question, request));
+            }
+            return One(CourseChatMessage(chat, question, request));
+        }
+
+        // CourseChat (1700038)
+        private static JObject CourseChatMessage(JObject chat, JObject question, JObject request)
+        {
+            JObject message = NewMessage(1700038, request);
+            foreach (string field in new[] { "sourceID", "chatId", "chatType", "chatMessage", "replyPlayerName", "replyText", "replyChatId" })
+            {
+                message[field] = chat[field];
+            }
+            message["chatOwner"] = PlayerCourseMessage(question, (long)chat["ownerId"], request);
+            message["variation"] = chat["variation"] is JObject variation ? Variation(variation, request) : null;
+            return message;
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace AssemblyCSharp.Tests
@@ -153,6 +154,33 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"2 / 2\"]")
                 && Host.Program.Show().Split("scoreHeader [Text: \"Score\"]").Length == 3, 30));
             Assert.Contains(Server.Received, line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700042") && line.Contains("\"isValid\":false"));
+        }
+
+        [Fact]
+        public void CoachAndStudentDiscussSubmittedAnswers()
+        {
+            // the student answers and opens the discussion from another client
+            using SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345");
+            bob.Send(new JObject { ["messageId"] = 1700025, ["qID"] = 6 });
+            bob.WaitFor(1700026);
+            bob.Send(new JObject { ["messageId"] = 1700032, ["qID"] = 6, ["fileID"] = 7, ["submitType"] = 2, ["answer"] = new JArray(new JObject { ["moveNames"] = "Y" }) });
+            Assert.True((bool)bob.WaitFor(1700033)["success"]);
+            bob.Send(new JObject { ["messageId"] = 1700028, ["qID"] = 6 });
+            bob.WaitFor(1700039);
+
+            OpenCourses("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
+            Do("click CourseListPopup.ShowFolders 0");
+            Do("click CourseFile.ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("Is the back rank weak without an escape square?")));
+            Do("click PGNLinkPrefab.OnStatisticsClick");
+            Assert.True(RunUntil(() => Shows("TeamGameChat(Clone)") && Shows("fullText [Text: \"Y"), 30));
+
+            bob.Send(new JObject { ["messageId"] = 1700040, ["qID"] = 6, ["chatMessage"] = "Luft saves the king" });
+            Assert.True(RunUntil(() => Shows("message [Text: \"Luft saves the king\"]")));
+            Do("type TextEnter.chatInput Right, play h3 in time");
+            Do("click TextEnter.OnSendButtonClick");
+            Assert.Equal("Alice Coach", (string)bob.WaitFor(1700038, m => (string)m["chatMessage"] == "Right, play h3 in time")["chatOwner"]["name"]);
         }
     }
 }
