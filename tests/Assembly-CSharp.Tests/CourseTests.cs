@@ -103,6 +103,18 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => !Shows("PGNListPopup(Clone)")));
             Do("click CourseFile.ClickedOnMe");
             Assert.True(RunUntil(() => Shows("<b>Theory :</b> Cut off the king") && !Shows("Rook behind the passer")));
+
+            // assigned to Batch A, whose student online gets his course anew; then unassigned
+            using SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345");
+            Do("click PGNLinkPrefab.OnAssignedClick");
+            Assert.True(RunUntil(() => Shows("groupName [Text: \"Batch A\"]")));
+            Do("click GroupSelectionRow(Clone)[1].OnRowClick");
+            Assert.True(RunUntil(() => Shows("messageText [Text: \"Assigned Successfully\"]") && Shows("<b>Assigned to :</b>  Batch A")));
+            JObject course = bob.WaitFor(1700003, m => (bool)m["isLiveUpdate"]);
+            Assert.Contains(course["fileList"], n => (string)n["nodeName"] == "Rook Endings" && (int)n["questionsAssigned"] == 1);
+            Do("click GroupSelectionRow(Clone)[1].OnRowClick");
+            Assert.True(RunUntil(() => Shows("messageText [Text: \"Unassigned from the batch\"]")));
+            Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700047") && line.Contains("\"selectedGroupId\":2"));
         }
 
         [Fact]
