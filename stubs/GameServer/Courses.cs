@@ -28,6 +28,8 @@ namespace GameServer
             { 1700028, OnDiscussCourseQuestionRequest },
             { 1700040, OnSendCourseChat },
             { 1700041, OnSendCourseChat },
+            { 1700052, OnFileDashboardRequest },
+            { 1700054, OnFolderDashboardRequest },
         };
 
         // pushed to the player at login, before CurrentGameInfo ends the client's login
@@ -722,6 +724,76 @@ namespace GameServer
             message["chatOwner"] = PlayerCourseMessage(question, (long)chat["ownerId"], request);
             message["variation"] = chat["variation"] is JObject variation ? Variation(variation, request) : null;
             return message;
+        }
+
+        #endregion
+
+        #region Dashboards
+
+        // each question of the file assigned to the batch, with what each student of the batch did
+        private static List<JObject> OnFileDashboardRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            JObject group = Batch((long)request["batchID"]);
+            List<long> students = BatchStudents(group);
+            JObject response = NewMessage(1700053, request);
+            response["batchID"] = request["batchID"];
+            response["questionList"] = new JArray(CourseQuestions().Where(q => (long)q["fileID"] == (long)request["fileID"] && group != null
+                && ((JArray)q["sharedGroups"]).Any(g => (long)g == (long)group["groupId"])).OrderBy(q => (int)q["indexValue"]).Select(q =>
+                {
+                    JObject question = NewMessage(1700049, request);
+                    question["question"] = CourseQuestionMessage(q, playerId, request);
+                    question["participants"] = new JArray(students.Select(p => PlayerCourseMessage(q, p, request)));
+                    question["submittedAnswers"] = new JArray();
+                    return question;
+                }));
+            return One(response);
+        }
+
+        // each node in the folder with the questions it has assigned to the batch, and each student's solved count and score
+        private static List<JObject> OnFolderDashboardRequest(Connection connection, JObject request)
+        {
+            long playerId = (long)request["playerId"];
+            string folderPath = (string)request["folderPath"] ?? "";
+            JObject group = Batch((long)request["batchID"]);
+            List<long> students = BatchStudents(group);
+            JObject response = NewMessage(1700055, request);
+            response["batchID"] = request["batchID"];
+            response["fileList"] = new JArray(CourseNodes().Where(n => (long)n["ownerId"] == playerId && ParentPath((string)n["path"]) == folderPath && group != null).Select(n =>
+            {
+                List<JObject> assigned = NodeQuestions(n).Where(q => ((JArray)q["sharedGroups"]).Any(g => (long)g == (long)group["groupId"])).ToList();
+                JObject node = NewMessage(1700051, request);
+                node["fileID"] = n["fileID"];
+                node["path"] = n["path"];
+                node["questionsAssigned"] = assigned.Count;
+                node["studentsList"] = new JArray(students.Select(p =>
+                {
+                    List<JObject> solutions = assigned.Select(q => Solution((long)q["qID"], p)).Where(x => x != null).ToList();
+                    JObject student = PlayerCourseMessage(new JObject { ["qID"] = 0 }, p, request);
+                    student["messageId"] = 1700050;
+                    foreach (string field in new[] { "publishTime", "wrongAttempts", "submittedVariations" })
+                    {
+                        student.Remove(field);
+                    }
+                    student["questionsSolved"] = solutions.Count(x => (int)x["status"] == 2);
+                    student["myScore"] = solutions.Sum(x => (int)x["myScore"]);
+                    student["status"] = solutions.Count == 0 ? 0 : solutions.Max(x => (int)x["status"]);
+                    student["timeTaken"] = solutions.Where(x => (int)x["status"] == 2).Sum(x => (long)x["submitTime"] - (long)x["pickTime"]);
+                    return student;
+                }));
+                return node;
+            }));
+            return One(response);
+        }
+
+        private static JObject Batch(long groupId)
+        {
+            return ((JArray)data["chatGroups"]).Cast<JObject>().FirstOrDefault(g => (long)g["groupId"] == groupId);
+        }
+
+        private static List<long> BatchStudents(JObject group)
+        {
+            return group == null ? new List<long>() : ((JArray)group["members"]).Select(m => (long)m).Where(m => !IsCoach(m)).ToList();
         }
 
         #endregion

@@ -194,5 +194,26 @@ namespace AssemblyCSharp.Tests
             Do("click TextEnter.OnSendButtonClick");
             Assert.Equal("Alice Coach", (string)bob.WaitFor(1700038, m => (string)m["chatMessage"] == "Right, play h3 in time")["chatOwner"]["name"]);
         }
+
+        [Fact]
+        public void CoachSeesFolderAndFileDashboardsOfBatch()
+        {
+            OpenCourses("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
+            Do("click CourseListPopup.ShowFolders 00");
+            Do("click CourseListPopup.OnProgressClick");
+            Assert.True(RunUntil(() => Shows("batchText [TextMeshProUGUI: \"Batch : ChessEra Academy\"]") && Shows("studentName [TextMeshProUGUI: \"Carol Student\"]")));
+
+            Do("click QuestionBatchesView.OnQuestionBatchClick");
+            Do("click listItem(Clone).OnSelect");
+            Assert.True(RunUntil(() => Shows("batchText [TextMeshProUGUI: \"Batch : Batch A\"]") && Shows("totalStudentsText [TextMeshProUGUI: \"1\"]")
+                && Shows("studentName [TextMeshProUGUI: \"Bob Student\"]") && !Shows("Carol Student")));
+
+            // the file's questions assigned to the batch, each with the student's progress
+            Do("click CourseFile[1].ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("questionText [TextMeshProUGUI: \"Is 1.e4 a good first move?\"]")
+                && Shows("questionText [TextMeshProUGUI: \"Which pawn move opens lines for the bishop and the queen?\"]") && Shows("DashboardAnswerView(Clone)")));
+            Assert.DoesNotContain("The centre", Host.Program.Show());
+        }
     }
 }
