@@ -11,6 +11,12 @@ namespace AssemblyCSharp.Tests
         {
         }
 
+        // the server's output comes through a pipe, after the client has its answer
+        private bool ServerPrinted(Func<string, bool> line)
+        {
+            return TestSetup.WaitFor(() => Array.Exists(Server.Received.ToArray(), l => line(l)));
+        }
+
         private void OpenCourses(string launchData)
         {
             TestSetup.UseFreshDataFolder();
@@ -41,11 +47,11 @@ namespace AssemblyCSharp.Tests
             Do("click CourseFolderSettings.OnDeleteClick");
             Do("click ConfirmationPopup.OnYesClick");
             Assert.True(RunUntil(() => !Shows("A2 Tactics") && Shows("[TextMeshProUGUI: \"Openings\"]")));
-            Assert.Contains(Server.Received, line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700009"));
+            Assert.True(ServerPrinted(line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700009")));
         }
 
         [Fact]
-        public void CoachCreatesQuestionAndSavesItInNewFile()
+        public void CoachCreatesQuestionsOfEachTypeIntoFile()
         {
             OpenCourses("&u=alice@example.com&p=alice123");
             Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
@@ -61,20 +67,60 @@ namespace AssemblyCSharp.Tests
             Do("click InformationPopup.hidePopup");
             Assert.True(RunUntil(() => !Shows("InformationPopup(Clone)")));
             Do("type Board.puzzleDescriptionInput What is a fork?");
-            Do("click CourseQuestionCreationWindow.OnSaveClicked");
-            Assert.True(RunUntil(() => Shows("Please write the subject theory.")));
-            Do("click InformationPopup.hidePopup");
             Do("type TheoryQuestionWindow.theoryField A fork attacks two pieces at once.");
             Do("click CourseQuestionCreationWindow.OnSaveClicked");
             Assert.True(RunUntil(() => Shows("saveHereButton")));
-
+            // saved into a new file
             Do("click CourseListPopup.OnSaveHereClick");
             Do("click InputPopup.OnButtonClick");
             Assert.True(RunUntil(() => Shows("Toast\n    messageText [Text: \"Enter the New File Name\"]")));
             Do("type InputPopup.input Forks");
             Do("click InputPopup.OnButtonClick");
             Assert.True(RunUntil(() => Shows("Question Uploaded Successfully.")));
-            Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700016") && line.Contains("What is a fork?"));
+            Do("click ConfirmationPopup.OnNoClick");
+
+            // the other types, from the new file's list: each refused without its answer, then saved into the file
+            Assert.True(RunUntil(() => InLobby() && Shows("CourseListPopup(Clone)"), 30));
+            Do("click CourseListPopup.ShowFolders 0");
+            Assert.True(RunUntil(() => Shows("CourseFile(Clone)\n              nameText [TextMeshProUGUI: \"Forks\"]")));
+            Do("click CourseFile(Clone).ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("PGNListPopup(Clone)") && Shows("headerText [Text: \"Forks\"]")));
+            Do("click PGNListPopup.OnNewQuestionClick");
+            (int type, string title, string refusal, string[] answer)[] questions =
+            {
+                (1, "Watch the opening video", "Please enter a Video URL.", new[] { "type VideoQuestionWindow.urlInput https://youtu.be/dQw4w9WgXcQ" }),
+                (2, "Is castling allowed here?", "Please select an Answer.", new[] { "click YesNoQuestionWindow.OnYesClick" }),
+                (3, "Best first move?", "Please input an option for 'Option 1 - '.", new[] { "type answerOption.optionInput e4",
+                    "click answerOption.OnAddButtonClick", "type answerOption(Clone).optionInput a4", "click answerOption.OnSelectButtonClick" }),
+                (5, "Mark the centre squares", "Please select the answer squares.", new[] { "click MarkSquaresButton.OnButtonClick",
+                    "click Square(Clone)[27].PointerClick", "click Square(Clone)[28].PointerClick" }),
+                (6, null, null, new string[0]),
+                (9, "Count the material", "Please enter White's Value.", new[] { "type RelativeValueQuestionWindow.whiteValue 39",
+                    "type RelativeValueQuestionWindow.blackValue 39" }),
+                (11, "Is this position equal?", "Please select an Answer.", new[] { "click YesNoQuestionWindow.OnNoClick" }),
+            };
+            foreach ((int type, string title, string refusal, string[] answer) in questions)
+            {
+                Assert.True(RunUntil(() => Shows("CourseQuestionTypePopup(Clone)"), 30));
+                Do("click qTypeView(Clone)[" + (type - 1) + "].OnSelect");
+                Assert.True(RunUntil(() => !Shows("CourseQuestionTypePopup(Clone)")));
+                if (refusal != null)
+                {
+                    Do("type Board.puzzleDescriptionInput " + title);
+                    Do("click CourseQuestionCreationWindow.OnSaveClicked");
+                    Assert.True(RunUntil(() => Shows(refusal)));
+                    Do("click InformationPopup.OnButtonClick");
+                    Assert.True(RunUntil(() => !Shows("InformationPopup(Clone)")));
+                }
+                foreach (string command in answer)
+                {
+                    Do(command);
+                }
+                Do("click CourseQuestionCreationWindow.OnSaveClicked");
+                Assert.True(RunUntil(() => Shows("Question Successfully Uploaded to\n'Forks'.")));
+                Assert.True(ServerPrinted(line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700016") && line.Contains("\"type\":" + type + ",")));
+                Do("click ConfirmationPopup.OnYesClick");
+            }
         }
 
         [Fact]
@@ -114,7 +160,7 @@ namespace AssemblyCSharp.Tests
             Assert.Contains(course["fileList"], n => (string)n["nodeName"] == "Rook Endings" && (int)n["questionsAssigned"] == 1);
             Do("click GroupSelectionRow(Clone)[1].OnRowClick");
             Assert.True(RunUntil(() => Shows("messageText [Text: \"Unassigned from the batch\"]")));
-            Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700047") && line.Contains("\"selectedGroupId\":2"));
+            Assert.True(ServerPrinted(line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700047") && line.Contains("\"selectedGroupId\":2")));
         }
 
         [Fact]
@@ -165,7 +211,7 @@ namespace AssemblyCSharp.Tests
             // back in the course: both scored, the file shows them solved
             Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"2 / 2\"]")
                 && Host.Program.Show().Split("scoreHeader [Text: \"Score\"]").Length == 3, 30));
-            Assert.Contains(Server.Received, line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700042") && line.Contains("\"isValid\":false"));
+            Assert.True(ServerPrinted(line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700042") && line.Contains("\"isValid\":false")));
         }
 
         [Fact]
