@@ -382,7 +382,8 @@ namespace GameServer
             response["qID"] = question["qID"];
             response["isValid"] = right != null;
             string tried = ((string)trying["moveNames"] ?? "").Trim();
-            string[] rest = right == null ? new string[0] : ((string)right["moveNames"] ?? "").Substring(Math.Min(tried.Length, ((string)right["moveNames"] ?? "").Length))
+            int type = (int)question["type"];
+            string[] rest = right == null || !(type == 7 || type == 8 || type == 10) ? new string[0] : ((string)right["moveNames"] ?? "").Substring(Math.Min(tried.Length, ((string)right["moveNames"] ?? "").Length))
                 .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             response["bestMove"] = rest.Length > 0 ? rest[0] : "";
             return One(response);
@@ -499,20 +500,30 @@ namespace GameServer
             return ((JArray)question["answerList"]).Cast<JObject>().Where(a => (bool?)a["isValid"] ?? false);
         }
 
-        // the names must agree (moves may be the start of the right line while trying); Identify Chessmen also checks
-        // the value and the notation
+        // moves may be the start of the right line while trying; marked squares are a set (while trying, one of them);
+        // Identify Chessmen and Relative Value compare each part given (all of them when submitted)
         private static bool Matches(JObject question, JObject right, JObject given, bool trying)
         {
             string rightNames = ((string)right["moveNames"] ?? "").Trim();
             string givenNames = ((string)given["moveNames"] ?? "").Trim();
             int type = (int)question["type"];
-            bool moves = type == 7 || type == 8 || type == 10;
-            bool names = trying && moves ? givenNames.Length > 0 && rightNames.StartsWith(givenNames) : string.Equals(rightNames, givenNames, StringComparison.OrdinalIgnoreCase);
-            if (type == 6)
+            if (type == 7 || type == 8 || type == 10)
             {
-                names = names && (string)right["moveNotations"] == (string)given["moveNotations"] && (string)right["variationName"] == (string)given["variationName"];
+                return trying ? givenNames.Length > 0 && rightNames.StartsWith(givenNames) : rightNames == givenNames;
             }
-            return names;
+            if (type == 5)
+            {
+                string[] rightSquares = rightNames.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] givenSquares = givenNames.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                return givenSquares.Length > 0 && givenSquares.All(rightSquares.Contains) && (trying || givenSquares.Length == rightSquares.Length);
+            }
+            if (type == 6 || type == 9)
+            {
+                string[] parts = type == 6 ? new[] { "moveNames", "moveNotations", "variationName" } : new[] { "moveNames", "moveNotations" };
+                return parts.All(part => (trying && string.IsNullOrEmpty((string)given[part]))
+                    || string.Equals(((string)right[part] ?? "").Trim(), ((string)given[part] ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
+            }
+            return string.Equals(rightNames, givenNames, StringComparison.OrdinalIgnoreCase);
         }
 
         // CourseQuestion (1700030) as the student sees it

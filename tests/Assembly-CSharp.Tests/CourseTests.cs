@@ -55,7 +55,7 @@ namespace AssemblyCSharp.Tests
         {
             OpenCourses("&u=alice@example.com&p=alice123");
             Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
-            Do("click CourseFolder.ClickedOnMe");
+            Do("click CourseListPopup.ShowFolders 00");
             Do("click CourseListPopup.OnPlusButtonClick");
             Do("click NewFileMenuPopup.OnNewCourseButton");
             Assert.True(RunUntil(() => Shows("CourseQuestionTypePopup(Clone)"), 30));
@@ -81,7 +81,7 @@ namespace AssemblyCSharp.Tests
 
             // the other types, from the new file's list: each refused without its answer, then saved into the file
             Assert.True(RunUntil(() => InLobby() && Shows("CourseListPopup(Clone)"), 30));
-            Do("click CourseListPopup.ShowFolders 0");
+            Do("click CourseListPopup.ShowFolders 00");
             Assert.True(RunUntil(() => Shows("CourseFile(Clone)\n              nameText [TextMeshProUGUI: \"Forks\"]")));
             Do("click CourseFile(Clone).ClickedOnMe");
             Assert.True(RunUntil(() => Shows("PGNListPopup(Clone)") && Shows("headerText [Text: \"Forks\"]")));
@@ -211,6 +211,52 @@ namespace AssemblyCSharp.Tests
             // back in the course: both scored, the file shows them solved
             Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"2 / 2\"]")
                 && Host.Program.Show().Split("scoreHeader [Text: \"Score\"]").Length == 3, 30));
+
+            // the other types, one after the other: read, marked, identified, counted, watched
+            Do("click CourseListPopup.ShowFolders 0");
+            Assert.True(RunUntil(() => Shows("CourseFile(Clone)\n              nameText [TextMeshProUGUI: \"Practice\"]")));
+            Do("click CourseFile(Clone).ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Practice\"]") && Shows("questionNumber [Text: \"Q5:\"]")));
+            Do("click StudentQuestionRow.OnSolveClick");
+            (string window, string[] wrong, string refusal, string[] right)[] questions =
+            {
+                ("TheoryAnswerWindow", null, null, new string[0]),
+                ("MarkOnTheBoardAnswerWindow", new[] { "click Square(Clone)[0].PointerClick" }, "You have given a wrong answer.",
+                    new[] { "click Square(Clone)[0].PointerClick", "click Square(Clone)[27].PointerClick", "click Square(Clone)[28].PointerClick" }),
+                ("IdentifyChessmenAnswerWindow", new[] { "click pieceNameListHolder/notationButton.OnNotationSelect" }, "Please select the Chessmen Value.",
+                    new[] { "click pieceNameListHolder/notationButton(Clone)[0].OnNotationSelect", "click pieceRepresentationListHolder/notationButton(Clone)[0].OnNotationSelect",
+                        "click pieceValueListHolder/notationButton(Clone)[1].OnNotationSelect" }),
+                ("RelativeValueAnswerWindow", new[] { "type RelativeValueAnswerWindow.whiteValue 40", "type RelativeValueAnswerWindow.blackValue 39" }, "Invalid White's Value.",
+                    new[] { "type RelativeValueAnswerWindow.whiteValue 39" }),
+                ("VideoAnswerWindow", null, null, new string[0]),
+            };
+            foreach ((string window, string[] wrong, string refusal, string[] right) in questions)
+            {
+                Assert.True(RunUntil(() => Shows(window + "(Clone)"), 30));
+                // as a player would, after the board has settled
+                float settled = UnityEngine.Time.time + 0.5f;
+                Assert.True(RunUntil(() => UnityEngine.Time.time >= settled));
+                if (wrong != null)
+                {
+                    foreach (string command in wrong)
+                    {
+                        Do(command);
+                    }
+                    Do("click " + window + ".OnSubmitClick");
+                    Assert.True(RunUntil(() => Shows(refusal)));
+                    Do("click InformationPopup.OnButtonClick");
+                    Assert.True(RunUntil(() => !Shows("InformationPopup(Clone)")));
+                }
+                foreach (string command in right)
+                {
+                    Do(command);
+                }
+                Do("click " + window + ".OnSubmitClick");
+                Assert.True(RunUntil(() => Shows("Your answer has been submitted.")));
+                Do(window == "VideoAnswerWindow" ? "click InformationPopup.OnButtonClick" : "click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => !Shows("Your answer has been submitted.")));
+            }
+            Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"5 / 5\"]"), 30));
             Assert.True(ServerPrinted(line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700042") && line.Contains("\"isValid\":false")));
         }
 
@@ -256,7 +302,7 @@ namespace AssemblyCSharp.Tests
                 && Shows("studentName [TextMeshProUGUI: \"Bob Student\"]") && !Shows("Carol Student")));
 
             // the file's questions assigned to the batch, each with the student's progress
-            Do("click CourseFile[1].ClickedOnMe");
+            Do("click CourseDashboardPopup(Clone)/BasePopupPrefab(Clone)/popupView/CourseFile.ClickedOnMe");
             Assert.True(RunUntil(() => Shows("questionText [TextMeshProUGUI: \"Is 1.e4 a good first move?\"]")
                 && Shows("questionText [TextMeshProUGUI: \"Which pawn move opens lines for the bishop and the queen?\"]") && Shows("DashboardAnswerView(Clone)")));
             Assert.DoesNotContain("The centre", Host.Program.Show());

@@ -35,7 +35,7 @@ public class CourseAnswerViewHandler : BaseGameViewHandler
         Board.Instance.RotateBoard = question.rotateBoard;
         Board.Instance.ShowTimeElapsed(question.questionItem.mySolution.timeTaken, 0, 0);
 
-        if (question.questionItem.type != (int)CourseQuestionType.Analysis)
+        if (question.questionItem.type != (int)CourseQuestionType.Analysis && question.questionItem.type != (int)CourseQuestionType.MarkOnBoard)
         {
             Scene0Controller.Instance.CallAfterDelay(0.1f, delegate
             {
