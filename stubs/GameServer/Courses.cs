@@ -627,11 +627,6 @@ namespace GameServer
             return (long?)question["assignedTime"] ?? serverStart;
         }
 
-        private static long Now()
-        {
-            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-        }
-
         #endregion
 
         #region Discussion

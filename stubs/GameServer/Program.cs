@@ -57,6 +57,7 @@ namespace GameServer
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Console.WriteLine("GameServer listening on 127.0.0.1:" + port + " (data " + dataFile + ")");
+            StartAdminModule(port + 1);
 
             while (true)
             {
@@ -254,7 +255,7 @@ namespace GameServer
             JObject player = FindPlayerById((long)request["playerId"]);
             JObject response = NewMessage(1100007, request);
             response["institutionList"] = new JArray(((JArray)data["institutions"]).Cast<JObject>()
-                .Where(i => player != null && (int)i["institutionId"] == (int)player["institutionId"])
+                .Where(i => player != null && InstitutionIds(player).Contains((int)i["institutionId"]))
                 .Select(i => InstitutionMessage(i, request)));
             return One(response);
         }
@@ -286,7 +287,7 @@ namespace GameServer
             JObject response = NewMessage(1100044, request);
             response["institutionId"] = institutionId;
             response["playerList"] = new JArray(((JArray)data["players"]).Cast<JObject>()
-                .Where(p => institutionId == 0 || (int)p["institutionId"] == institutionId)
+                .Where(p => institutionId == 0 || InstitutionIds(p).Contains(institutionId))
                 .Select(p => PlayerProfile(p, request)));
             return One(response);
         }
@@ -295,7 +296,7 @@ namespace GameServer
         {
             JObject response = NewMessage(1100054, request);
             response["seasonId"] = request["seasonId"];
-            response["playerList"] = new JArray();
+            response["playerList"] = SeasonRanking((long)request["seasonId"], request);
             return One(response);
         }
 
@@ -316,7 +317,7 @@ namespace GameServer
             Connection previous;
             connections.TryGetValue(playerId, out previous);
 
-            if (sessionId != null && sessionId == (string)request["sessionId"])
+            if (sessionId != null && sessionId == (string)request["sessionId"] && previous != connection)
             {
                 connection.PlayerId = playerId;
                 connections[playerId] = connection;
@@ -324,6 +325,17 @@ namespace GameServer
                 validate["playerId"] = playerId;
                 validate["deviceId"] = request["deviceDetails"]?["deviceId"] ?? "";
                 return One(validate);
+            }
+
+            // an app older than the latest: the update offered first; older than the minimum: only the update
+            JObject upgrade = AppUpgradeMessage(request);
+            if (upgrade != null && (bool)upgrade["forcedUpdate"])
+            {
+                return One(upgrade);
+            }
+            if (upgrade != null)
+            {
+                responses.Add(upgrade);
             }
 
             if (previous != null && previous != connection)
@@ -342,7 +354,7 @@ namespace GameServer
             connections[playerId] = connection;
 
             JObject institution = ((JArray)data["institutions"]).Cast<JObject>()
-                .FirstOrDefault(i => (int)i["institutionId"] == (int)player["institutionId"]);
+                .FirstOrDefault(i => (int)i["institutionId"] == LoginInstitutionId(player, request));
 
             JObject response = NewMessage(1100004, request);
             response["playerId"] = playerId;
@@ -355,10 +367,10 @@ namespace GameServer
             response["fbID"] = player["fbId"] ?? 0;
             response["tournamentEnabled"] = true;
             response["courseEnabled"] = true;
-            response["isProfileDataFilled"] = true;
+            response["isProfileDataFilled"] = IsProfileDataFilled(player);
             response["profilePicType"] = player["profilePicType"];
             response["packageType"] = player["packageType"];
-            response["institutionIdList"] = new JArray(player["institutionId"]);
+            response["institutionIdList"] = new JArray(InstitutionIds(player));
             responses.Add(response);
 
             JObject abFeatures = NewMessage(1100012, response);
@@ -366,7 +378,7 @@ namespace GameServer
             responses.Add(abFeatures);
 
             JObject preferences = NewMessage(1100018, response);
-            preferences["notification"] = true;
+            preferences["notification"] = player["notification"] ?? true;
             responses.Add(preferences);
 
             JObject season = NewMessage(1100023, response);
@@ -381,7 +393,7 @@ namespace GameServer
                 .FirstOrDefault(g => ((JArray)g["players"]).Any(p => (long)p == playerId));
             JObject gameInfo = NewMessage(1100011, response);
             gameInfo["boardId"] = game != null ? game["boardId"] : 0;
-            gameInfo["coachingID"] = 0;
+            gameInfo["coachingID"] = RunningCoachingOf(playerId);
             responses.Add(gameInfo);
 
             // what the real server pushes at login, area by area (after CurrentGameInfo: the client drops them while its login runs)
