@@ -92,11 +92,17 @@ namespace AssemblyCSharp.Tests
                 (2, "Is castling allowed here?", "Please select an Answer.", new[] { "click YesNoQuestionWindow.OnYesClick" }),
                 (3, "Best first move?", "Please input an option for 'Option 1 - '.", new[] { "type answerOption.optionInput e4",
                     "click answerOption.OnAddButtonClick", "type answerOption(Clone).optionInput a4", "click answerOption.OnSelectButtonClick" }),
+                (4, "Name the square of the e-pawn after 1.e4", "Please Add Notation Answers", new[] { "click Board.OnFullBoardClick true",
+                    "click WriteBoardNotationWindow.OnAddAnswerClick false", "click Square(Clone)[28].PointerClick" }),
                 (5, "Mark the centre squares", "Please select the answer squares.", new[] { "click MarkSquaresButton.OnButtonClick",
                     "click Square(Clone)[27].PointerClick", "click Square(Clone)[28].PointerClick" }),
                 (6, null, null, new string[0]),
+                (7, "Move the white pieces only", "Please Add Answers", new[] { "click Board.OnFullBoardClick true", "click PuzzleQuestionWindow.OnAddAnswerClick true",
+                    "click pawnsLayer/SinglePawn(Clone)[20].MouseDown", "click Square(Clone)[28].PointerClick" }),
                 (9, "Count the material", "Please enter White's Value.", new[] { "type RelativeValueQuestionWindow.whiteValue 39",
                     "type RelativeValueQuestionWindow.blackValue 39" }),
+                (10, "White to play", "Please Add Answers", new[] { "click Board.OnFullBoardClick true", "click PuzzleQuestionWindow.OnAddAnswerClick true",
+                    "click pawnsLayer/SinglePawn(Clone)[20].MouseDown", "click Square(Clone)[28].PointerClick" }),
                 (11, "Is this position equal?", "Please select an Answer.", new[] { "click YesNoQuestionWindow.OnNoClick" }),
             };
             foreach ((int type, string title, string refusal, string[] answer) in questions)
