@@ -406,6 +406,15 @@ namespace GameServer
             }
             JObject solution = MySolution(question, playerId);
             List<JObject> answer = ((request["answer"] as JArray) ?? new JArray()).Cast<JObject>().ToList();
+            // a puzzle's variations are all taken, the wrong ones as wrong attempts
+            if ((int)question["type"] == 10 && answer.Count > 0)
+            {
+                foreach (JObject wrong in answer.Where(a => !IsRightAnswer(question, new List<JObject> { a })).ToList())
+                {
+                    ((JArray)MySolution(question, playerId)["wrongAttempts"]).Add(Variation(wrong, request));
+                    answer.Remove(wrong);
+                }
+            }
             bool right = IsRightAnswer(question, answer);
             if ((int)request["submitType"] == 2 && (int)solution["status"] != 2)
             {
@@ -510,6 +519,10 @@ namespace GameServer
             if (type == 7 || type == 8 || type == 10)
             {
                 return trying ? givenNames.Length > 0 && rightNames.StartsWith(givenNames) : rightNames == givenNames;
+            }
+            if (type == 4 && trying)
+            {
+                return givenNames.Length > 0 && rightNames.Split(' ').Any(n => n.StartsWith(givenNames));
             }
             if (type == 5)
             {

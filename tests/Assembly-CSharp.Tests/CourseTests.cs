@@ -218,11 +218,11 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"2 / 2\"]")
                 && Host.Program.Show().Split("scoreHeader [Text: \"Score\"]").Length == 3, 30));
 
-            // the other types, one after the other: read, marked, identified, counted, watched
+            // the other types, one after the other: read, marked, identified, counted, written, played, watched
             Do("click CourseListPopup.ShowFolders 0");
             Assert.True(RunUntil(() => Shows("CourseFile(Clone)\n              nameText [TextMeshProUGUI: \"Practice\"]")));
             Do("click CourseFile(Clone).ClickedOnMe");
-            Assert.True(RunUntil(() => Shows("headerText [Text: \"Practice\"]") && Shows("questionNumber [Text: \"Q5:\"]")));
+            Assert.True(RunUntil(() => Shows("headerText [Text: \"Practice\"]") && Shows("questionNumber [Text: \"Q7:\"]")));
             Do("click StudentQuestionRow.OnSolveClick");
             (string window, string[] wrong, string refusal, string[] right)[] questions =
             {
@@ -234,6 +234,11 @@ namespace AssemblyCSharp.Tests
                         "click pieceValueListHolder/notationButton(Clone)[1].OnNotationSelect" }),
                 ("RelativeValueAnswerWindow", new[] { "type RelativeValueAnswerWindow.whiteValue 40", "type RelativeValueAnswerWindow.blackValue 39" }, "Invalid White's Value.",
                     new[] { "type RelativeValueAnswerWindow.whiteValue 39" }),
+                ("WriteBoardNotationAnswerWindow", new[] { "click filesButtonHolder/notationButton(Clone)[2].OnNotationSelect",
+                    "click ranksButtonHolder/notationButton(Clone)[2].OnNotationSelect" }, "You have given a wrong answer.",
+                    new[] { "click notationAnswer.OnBackDeleteClick", "click notationAnswer.OnBackDeleteClick",
+                        "click filesButtonHolder/notationButton(Clone)[3].OnNotationSelect", "click ranksButtonHolder/notationButton(Clone)[2].OnNotationSelect" }),
+                ("PuzzleAnswerWindow", null, null, new[] { "click pawnsLayer/SinglePawn(Clone)[20].MouseDown", "click Square(Clone)[28].PointerClick" }),
                 ("VideoAnswerWindow", null, null, new string[0]),
             };
             foreach ((string window, string[] wrong, string refusal, string[] right) in questions)
@@ -262,7 +267,7 @@ namespace AssemblyCSharp.Tests
                 Do(window == "VideoAnswerWindow" ? "click InformationPopup.OnButtonClick" : "click ConfirmationPopup.OnYesClick");
                 Assert.True(RunUntil(() => !Shows("Your answer has been submitted.")));
             }
-            Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"5 / 5\"]"), 30));
+            Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"7 / 7\"]"), 30));
             Assert.True(ServerPrinted(line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700042") && line.Contains("\"isValid\":false")));
         }
 
