@@ -574,9 +574,23 @@ namespace GameServer
         // PlayerCourse (1700031): publishTime is how long the question waited to be picked (till now while unpicked)
         private static JObject PlayerCourseMessage(JObject question, long playerId, JObject request)
         {
-            JObject player = FindPlayerById(playerId);
             JObject solution = Solution((long)question["qID"], playerId);
-            JObject message = NewMessage(1700031, request);
+            JObject message = PlayerMessage(1700031, playerId, request);
+            int status = solution != null ? (int)solution["status"] : 0;
+            message["status"] = status;
+            message["myScore"] = solution != null ? solution["myScore"] : 0;
+            message["publishTime"] = Math.Max(0, (status > 0 ? (long)solution["pickTime"] : Now()) - AssignedTime(question));
+            message["timeTaken"] = status == 0 ? 0 : (status == 2 ? (long)solution["submitTime"] : Now()) - (long)solution["pickTime"];
+            message["wrongAttempts"] = solution != null ? solution["wrongAttempts"].DeepClone() : new JArray();
+            message["submittedVariations"] = solution != null ? solution["submittedVariations"].DeepClone() : new JArray();
+            return message;
+        }
+
+        // a BasePlayer message of the player
+        private static JObject PlayerMessage(int messageId, long playerId, JObject request)
+        {
+            JObject player = FindPlayerById(playerId);
+            JObject message = NewMessage(messageId, request);
             message["playerId"] = playerId;
             message["name"] = player["name"];
             message["rating"] = player["rating"];
@@ -585,13 +599,6 @@ namespace GameServer
             message["profilePicType"] = player["profilePicType"];
             message["institutionIdList"] = new JArray(player["institutionId"]);
             message["packageType"] = player["packageType"];
-            int status = solution != null ? (int)solution["status"] : 0;
-            message["status"] = status;
-            message["myScore"] = solution != null ? solution["myScore"] : 0;
-            message["publishTime"] = Math.Max(0, (status > 0 ? (long)solution["pickTime"] : Now()) - AssignedTime(question));
-            message["timeTaken"] = status == 0 ? 0 : (status == 2 ? (long)solution["submitTime"] : Now()) - (long)solution["pickTime"];
-            message["wrongAttempts"] = solution != null ? solution["wrongAttempts"].DeepClone() : new JArray();
-            message["submittedVariations"] = solution != null ? solution["submittedVariations"].DeepClone() : new JArray();
             return message;
         }
 
@@ -788,12 +795,7 @@ namespace GameServer
                 node["studentsList"] = new JArray(students.Select(p =>
                 {
                     List<JObject> solutions = assigned.Select(q => Solution((long)q["qID"], p)).Where(x => x != null).ToList();
-                    JObject student = PlayerCourseMessage(new JObject { ["qID"] = 0 }, p, request);
-                    student["messageId"] = 1700050;
-                    foreach (string field in new[] { "publishTime", "wrongAttempts", "submittedVariations" })
-                    {
-                        student.Remove(field);
-                    }
+                    JObject student = PlayerMessage(1700050, p, request);
                     student["questionsSolved"] = solutions.Count(x => (int)x["status"] == 2);
                     student["myScore"] = solutions.Sum(x => (int)x["myScore"]);
                     student["status"] = solutions.Count == 0 ? 0 : solutions.Max(x => (int)x["status"]);
