@@ -333,11 +333,33 @@ namespace AssemblyCSharp.Tests
                 Do("click PGNHolder.OnAnnotationClick");
                 Do("click nagView(Clone)[0].OnClick");
                 Assert.True(RunUntil(() => Shows("2. Nf3 !")));
+                // the coach ends the session (a coach's next login would go back to its table)
+                Do("click GameTableController.OnExitClick");
+                Do("click ConfirmationPopup.OnYesClick");
+                Assert.True(RunUntil(() => Shows("You have ended the coaching session.")));
             }
             finally
             {
                 UtilsLayer.DialogPath = null;
             }
+        }
+
+        [Fact]
+        public void CoachSharesTheGamesOfACourseFileWithABatch()
+        {
+            TestSetup.UseFreshDataFolder();
+            Start("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(InLobby));
+            Do("click PlayerButtons.OnCourseButtonClick");
+            Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
+            Do("click CourseListPopup.ShowFolders 01");
+            Do("click CourseFile.ClickedOnMe");
+            Assert.True(RunUntil(() => Shows("shareButton") && Shows("<b>Theory :</b> Rook behind the passed pawn") && Shows("<b>Theory :</b> Cut off the king")));
+            Do("click PGNListPopup.OnShareClick");
+            Assert.True(RunUntil(() => Shows("groupName [Text: \"Batch A\"]")));
+            Do("click GroupSelectionRow(Clone)[1].OnRowClick");
+            Assert.True(RunUntil(() => Shows("messageText [Text: \"Assigned Successfully\"]")));
+            Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700045") && line.Contains("\"idList\":[4,5]") && line.Contains("\"selectedGroupId\":2"));
         }
     }
 }
