@@ -270,16 +270,7 @@ namespace GameServer
 
         private static JObject PlayerChatMessage(JObject player, JObject request)
         {
-            JObject message = NewMessage(1200009, request);
-            message["playerId"] = player["playerId"];
-            message["name"] = player["name"];
-            message["rating"] = player["rating"];
-            message["fbId"] = player["fbId"] ?? 0;
-            message["isCoach"] = (int)player["userType"] >= 2;
-            message["profilePicType"] = player["profilePicType"];
-            message["institutionIdList"] = new JArray(player["institutionId"]);
-            message["packageType"] = player["packageType"];
-            return message;
+            return PlayerMessage((long)player["playerId"], 1200009, request);
         }
     }
 }

@@ -66,12 +66,6 @@ namespace GameServer
             public IEnumerable<long> Everyone { get { return White.Concat(Black).Concat(Watchers).Where(p => p > 0).Distinct(); } }
         }
 
-        // pushed to the player at login, after CurrentGameInfo
-        private static List<JObject> GameAtLogin(Connection connection, JObject player, JObject login)
-        {
-            return new List<JObject>();
-        }
-
         #region Wars
 
         private static List<JObject> OnNewGameCreationRequest(Connection connection, JObject request)
@@ -1010,22 +1004,6 @@ namespace GameServer
             link["selectedGroupList"] = groupIds.DeepClone();
             link["computerLevel"] = template["computerLevel"] ?? 0;
             return link;
-        }
-
-        // BasePlayer fields of a player (0 is the computer) as the message's type
-        private static JObject PlayerMessage(long playerId, int messageId, JObject request)
-        {
-            JObject player = FindPlayerById(playerId);
-            JObject message = NewMessage(messageId, request);
-            message["playerId"] = playerId;
-            message["name"] = player != null ? player["name"] : "Computer";
-            message["rating"] = player != null ? player["rating"] : 0;
-            message["fbId"] = player?["fbId"] ?? 0;
-            message["isCoach"] = player != null && (int)player["userType"] >= 2;
-            message["profilePicType"] = player != null ? player["profilePicType"] : -1;
-            message["institutionIdList"] = player != null ? new JArray(player["institutionId"]) : new JArray();
-            message["packageType"] = player != null ? player["packageType"] : 0;
-            return message;
         }
 
         private static JObject GamePlayerMessage(long playerId, int messageId, Board board, JObject request)

@@ -328,15 +328,8 @@ namespace GameServer
 
         private static JObject LobbyPlayerMessage(JObject player, JObject request)
         {
-            JObject message = NewMessage(1100030, request);
-            message["playerId"] = player["playerId"];
-            message["name"] = player["name"];
-            message["rating"] = player["rating"];
-            message["fbId"] = player["fbId"] ?? 0;
-            message["isCoach"] = (int)player["userType"] >= 2;
-            message["profilePicType"] = player["profilePicType"];
+            JObject message = PlayerMessage((long)player["playerId"], 1100030, request);
             message["institutionIdList"] = new JArray(InstitutionIds(player));
-            message["packageType"] = player["packageType"];
             message["allTimeRatingList"] = new JArray(GameFormatStatistics(player).Select(f => f["highestRating"]));
             message["currentSeasonRatingList"] = new JArray(GameFormatStatistics(player).Select(f => f["currentRating"]));
             return message;

@@ -304,9 +304,10 @@ namespace GameServer
 
         #region Login
 
-        // LoginResponse, then the data the client keeps (ABFeatures, UserPreferences, SeasonDetails, OnlineUserList),
-        // then CurrentGameInfo, which ends the client's login; a player whose session is still live (a new
-        // connection of the same client) gets ValidateSession instead.
+        // LoginResponse (after the AppUpgrade offered to an older app), then the data the client keeps (ABFeatures,
+        // UserPreferences, SeasonDetails, OnlineUserList), then CurrentGameInfo, which ends the client's login, then
+        // what each area pushes at login; a player whose session is still live (a new connection of the same client)
+        // gets ValidateSession instead, an app older than the minimum only the forced AppUpgrade.
         private static List<JObject> LoginPlayer(Connection connection, JObject player, JObject request)
         {
             long playerId = (long)player["playerId"];
@@ -399,7 +400,6 @@ namespace GameServer
             // what the real server pushes at login, area by area (after CurrentGameInfo: the client drops them while its login runs)
             responses.AddRange(LobbyAtLogin(connection, player, response));
             responses.AddRange(ChatAtLogin(connection, player, response));
-            responses.AddRange(GameAtLogin(connection, player, response));
             responses.AddRange(PuzzleAtLogin(connection, player, response));
             responses.AddRange(CourseAtLogin(connection, player, response));
             responses.AddRange(TournamentAtLogin(connection, player, response));
@@ -522,6 +522,22 @@ namespace GameServer
         private static List<JObject> One(JObject message)
         {
             return new List<JObject> { message };
+        }
+
+        // BasePlayer fields of a player (0 is the computer) as the message's type
+        private static JObject PlayerMessage(long playerId, int messageId, JObject request)
+        {
+            JObject player = FindPlayerById(playerId);
+            JObject message = NewMessage(messageId, request);
+            message["playerId"] = playerId;
+            message["name"] = player != null ? player["name"] : "Computer";
+            message["rating"] = player != null ? player["rating"] : 0;
+            message["fbId"] = player?["fbId"] ?? 0;
+            message["isCoach"] = player != null && (int)player["userType"] >= 2;
+            message["profilePicType"] = player != null ? player["profilePicType"] : -1;
+            message["institutionIdList"] = player != null ? new JArray(player["institutionId"]) : new JArray();
+            message["packageType"] = player != null ? player["packageType"] : 0;
+            return message;
         }
 
         #endregion
