@@ -21,10 +21,9 @@ namespace AssemblyCSharp.Tests
 
         private void OpenChat(string launchData)
         {
-            TestSetup.UseFreshDataFolder();
-            Start(launchData);
+            StartInLobby(launchData);
             // the chats of the login arrive in the lobby: the chat button counts the unread ones
-            Assert.True(RunUntil(() => InLobby() && !Shows("chatNotifText [Text: \"\"]")));
+            Assert.True(RunUntil(() => !Shows("chatNotifText [Text: \"\"]")));
             Do("click LobbyBottomButtons.OnChatButtonClick");
             Assert.True(RunUntil(() => Open() != null));
         }

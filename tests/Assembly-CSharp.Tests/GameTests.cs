@@ -22,7 +22,7 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
-                StartInLobby("&u=alice@example.com&p=alice123");
+                StartInLobbyWithChatGroups("&u=alice@example.com&p=alice123");
                 JObject link = CreateWarAgainstBob(bob);
                 Assert.Equal(1, (long)link["teamAPlayers"][0]["playerId"]);
                 Assert.Equal(600000, (long)link["gameTemplate"]["duration"]);
@@ -43,7 +43,7 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
-                StartInLobby("&u=alice@example.com&p=alice123");
+                StartInLobbyWithChatGroups("&u=alice@example.com&p=alice123");
                 CreateWarAgainstBob(bob);
                 long boardId = (long)Received(bob, 1400001)["boardId"];
                 long bobTeam = (long)Received(bob, 1400003)["blackTeamId"];
@@ -84,7 +84,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void ComputerRepliesToEachMove()
         {
-            StartInLobby("&u=carol@example.com&p=carol123");
+            StartInLobbyWithChatGroups("&u=carol@example.com&p=carol123");
             Do("click PlayerButtons.OnCreateWarButtonClick");
             Assert.True(RunUntil(() => Shows("Choose Opponents")));
             Do("click OpponentsSelectionPanel.FightAComputerClicked");
@@ -110,7 +110,7 @@ namespace AssemblyCSharp.Tests
             using (SocketPlayer carol = new SocketPlayer(Server.Port, "carol@example.com", "carol123"))
             {
                 // a daily war with Bob runs on while Alice is in the lobby: the running tab lists it
-                StartInLobby("&u=alice@example.com&p=alice123");
+                StartInLobbyWithChatGroups("&u=alice@example.com&p=alice123");
                 JObject daily = CreateWarAgainstBob(bob, true);
                 long dailyBoard = (long)Received(bob, 1400001)["boardId"];
                 Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null));
@@ -169,7 +169,7 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
-                StartInLobby("&u=alice@example.com&p=alice123");
+                StartInLobbyWithChatGroups("&u=alice@example.com&p=alice123");
                 JObject link = CreateWarAgainstBob(bob);
                 long boardId = (long)Received(bob, 1400001)["boardId"];
                 long bobTeam = (long)Received(bob, 1400003)["blackTeamId"];
@@ -200,7 +200,7 @@ namespace AssemblyCSharp.Tests
             using (SocketPlayer dave = new SocketPlayer(Server.Port, "dave@example.com", "dave1234"))
             {
                 // Bob against the academy's team: Alice (from the war requests), Carol and Dave join it
-                StartInLobby("&u=alice@example.com&p=alice123");
+                StartInLobbyWithChatGroups("&u=alice@example.com&p=alice123");
                 JObject link = CreateWar(bob, 3, 1);
                 Do("click PlayerButtons.OnWarZoneButtonClick");
                 Do("click WarZonePopup.SelectedWarRequest");
@@ -242,7 +242,7 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
-                StartInLobby("&u=alice@example.com&p=alice123");
+                StartInLobbyWithChatGroups("&u=alice@example.com&p=alice123");
                 CreateWarAgainstBob(bob);
                 long boardId = (long)Received(bob, 1400001)["boardId"];
                 Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && Board.Instance.IsMyTimerRunning));
@@ -320,11 +320,9 @@ namespace AssemblyCSharp.Tests
         }
 
         /// <summary>The program started anew, the player logged in at once, in the lobby with the chat groups.</summary>
-        private void StartInLobby(string launchData)
+        private void StartInLobbyWithChatGroups(string launchData)
         {
-            TestSetup.UseFreshDataFolder();
-            Start(launchData);
-            Assert.True(RunUntil(InLobby));
+            StartInLobby(launchData);
             Assert.True(RunUntil(() => SQLConnection.Instance.GetDefaultChatGroup() != null));
         }
 

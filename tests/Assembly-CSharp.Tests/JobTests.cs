@@ -84,6 +84,26 @@ namespace AssemblyCSharp.Tests
             Do("type LoginView.password " + password);
             Do("click LoginView.OnLoginButton");
         }
+
+        /// <summary>The program started anew with a fresh data folder, the launch data logging the player in at once: in the lobby.</summary>
+        protected void StartInLobby(string launchData)
+        {
+            TestSetup.UseFreshDataFolder();
+            Start(launchData);
+            Assert.True(RunUntil(InLobby));
+        }
+
+        /// <summary>A new player registered from the login view (password secret12): the e-mail.</summary>
+        protected static string Register()
+        {
+            string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+            Do("click LoginView.OnRegisterButton");
+            Do("type RegistrationView.loginId " + email);
+            Do("type RegistrationView.password secret12");
+            Do("type RegistrationView.confirmPassword secret12");
+            Do("click RegistrationView.OnRegisterButton");
+            return email;
+        }
     }
 
     /// <summary>Another player in a job's test: a plain socket client that logs in and speaks the protocol's JSON.</summary>

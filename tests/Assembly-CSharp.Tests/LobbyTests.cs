@@ -19,9 +19,7 @@ namespace AssemblyCSharp.Tests
 
         private void LogInToLobby(string loginId, string password)
         {
-            TestSetup.UseFreshDataFolder();
-            Start("&u=" + loginId + "&p=" + password);
-            Assert.True(RunUntil(InLobby));
+            StartInLobby("&u=" + loginId + "&p=" + password);
         }
 
         // a new player, whose profile is not filled yet
@@ -29,13 +27,8 @@ namespace AssemblyCSharp.Tests
         {
             TestSetup.UseFreshDataFolder();
             Start();
-            string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
             Assert.True(RunUntil(() => Object.FindObjectOfType<LoginView>() != null));
-            Do("click LoginView.OnRegisterButton");
-            Do("type RegistrationView.loginId " + email);
-            Do("type RegistrationView.password secret12");
-            Do("type RegistrationView.confirmPassword secret12");
-            Do("click RegistrationView.OnRegisterButton");
+            Register();
             Assert.True(RunUntil(InLobby));
         }
 
@@ -324,9 +317,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void SupportRequestIsPostedToTheAdminModuleOfTheLaunchData()
         {
-            TestSetup.UseFreshDataFolder();
-            Start("&adminServer=127.0.0.1:" + (Server.Port + 1) + "&u=bob@example.com&p=bob12345");
-            Assert.True(RunUntil(InLobby));
+            StartInLobby("&adminServer=127.0.0.1:" + (Server.Port + 1) + "&u=bob@example.com&p=bob12345");
             OpenMenu("OnSupportClick");
             Assert.True(RunUntil(() => Object.FindObjectOfType<SupportPopup>() != null));
             Do("type SupportPopup.mobile 9000000002");

@@ -119,12 +119,7 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("A temporary password has been sent to\n'carol@example.com'")));
             Do("click InformationPopup.hidePopup");
 
-            string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
-            Do("click LoginView.OnRegisterButton");
-            Do("type RegistrationView.loginId " + email);
-            Do("type RegistrationView.password secret12");
-            Do("type RegistrationView.confirmPassword secret12");
-            Do("click RegistrationView.OnRegisterButton");
+            string email = Register();
             Assert.True(RunUntil(InLobby));
             Assert.Equal(email, PlayerInfo.Instance.email);
             Assert.True(PlayerInfo.Instance.playerId > 3);

@@ -32,12 +32,17 @@ namespace AssemblyCSharp.Tests
             };
         }
 
+        // the puzzle posted by its owner: its id
+        private static long PostPuzzle(SocketPlayer owner, long groupId)
+        {
+            owner.Send(NewPuzzle(groupId));
+            return (long)owner.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+        }
+
         [Fact]
         public void CreatedPuzzleIsValidatedSolvedAndPostedToAGroup()
         {
-            TestSetup.UseFreshDataFolder();
-            Start("&u=alice@example.com&p=alice123");
-            Assert.True(RunUntil(InLobby));
+            StartInLobby("&u=alice@example.com&p=alice123");
             Do("click LobbyBottomButtons.OnPuzzleButtonClick");
             Do("click PuzzlePopup.OnCreatePuzzleClick");
             Assert.True(RunUntil(() => Object.FindObjectOfType<UploadGamesMenuPopup>() != null && Object.FindObjectOfType<PuzzleCreator>() != null));
@@ -88,9 +93,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void ListShowsOwnPuzzlesAndAPostedPuzzleArrivesAsRequestWithBadge()
         {
-            TestSetup.UseFreshDataFolder();
-            Start("&u=alice@example.com&p=alice123");
-            Assert.True(RunUntil(InLobby));
+            StartInLobby("&u=alice@example.com&p=alice123");
             Do("click LobbyBottomButtons.OnPuzzleButtonClick");
             Assert.True(RunUntil(() => Shows("puzzleNumberText [Text: \"Puzzle : 1\"]") && Shows("solveButtonText [Text: \"Discuss\"]")));
 
@@ -98,8 +101,7 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(InLobby));
             using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
             {
-                alice.Send(NewPuzzle(1));
-                long puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+                long puzzleId = PostPuzzle(alice, 1);
                 // the request opens the puzzle popup on its tab, with its badge
                 Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId) && Shows("puzzleRequestsNotifText [Text: \"1\"]")));
                 Assert.True(Shows("solveButtonText [Text: \"Solve\"]"));
@@ -119,6 +121,16 @@ namespace AssemblyCSharp.Tests
             }
         }
 
+        // Alice's program started anew: the puzzle's button in her puzzle popup clicked
+        private void OpenAlicesPuzzle(long puzzleId)
+        {
+            Start("&u=alice@example.com&p=alice123");
+            Assert.True(RunUntil(InLobby));
+            Do("click LobbyBottomButtons.OnPuzzleButtonClick");
+            Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
+            ClickPuzzle(puzzleId);
+        }
+
         [Fact]
         public void SolvedPuzzleIsCheckedMoveByMoveSubmittedAndKeptWhenCompleted()
         {
@@ -126,8 +138,7 @@ namespace AssemblyCSharp.Tests
             long puzzleId;
             using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
             {
-                alice.Send(NewPuzzle(2));
-                puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+                puzzleId = PostPuzzle(alice, 2);
                 Start("&u=bob@example.com&p=bob12345");
                 Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
                 ClickPuzzle(puzzleId);
@@ -171,8 +182,7 @@ namespace AssemblyCSharp.Tests
             long puzzleId;
             using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
             {
-                alice.Send(NewPuzzle(2));
-                puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+                puzzleId = PostPuzzle(alice, 2);
             }
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
@@ -184,11 +194,7 @@ namespace AssemblyCSharp.Tests
                 bob.Send(new JObject { ["messageId"] = 1300016, ["puzzleId"] = puzzleId });
                 bob.WaitFor(1300017);
 
-                Start("&u=alice@example.com&p=alice123");
-                Assert.True(RunUntil(InLobby));
-                Do("click LobbyBottomButtons.OnPuzzleButtonClick");
-                Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
-                ClickPuzzle(puzzleId);
+                OpenAlicesPuzzle(puzzleId);
                 Assert.True(RunUntil(() => Object.FindObjectOfType<TeamGameChat>() != null && Shows("whiteMoves [Text: \"1. Ra8#")));
 
                 Do("type TextEnter.chatInput Nice mate!");
@@ -216,8 +222,7 @@ namespace AssemblyCSharp.Tests
             long puzzleId;
             using (SocketPlayer alice = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
             {
-                alice.Send(NewPuzzle(2));
-                puzzleId = (long)alice.WaitFor(1300013)["puzzleLink"]["puzzle"]["puzzleId"];
+                puzzleId = PostPuzzle(alice, 2);
             }
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
@@ -231,11 +236,7 @@ namespace AssemblyCSharp.Tests
                 bob.WaitFor(1300011);
             }
 
-            Start("&u=alice@example.com&p=alice123");
-            Assert.True(RunUntil(InLobby));
-            Do("click LobbyBottomButtons.OnPuzzleButtonClick");
-            Assert.True(RunUntil(() => Shows("Puzzle : " + puzzleId)));
-            ClickPuzzle(puzzleId);
+            OpenAlicesPuzzle(puzzleId);
             Assert.True(RunUntil(() => Object.FindObjectOfType<ParticipantsButton>() != null));
             Do("click ParticipantsButton.OnClick");
             Assert.True(RunUntil(() => Shows("playerName [Text: \"Bob Student\"]")));
@@ -250,9 +251,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void SystemPuzzleUploadReachesTheAdminModuleOfTheLaunchData()
         {
-            TestSetup.UseFreshDataFolder();
-            Start("&u=alice@example.com&p=alice123&adminServer=127.0.0.1:" + (Server.Port + 1));
-            Assert.True(RunUntil(InLobby));
+            StartInLobby("&u=alice@example.com&p=alice123&adminServer=127.0.0.1:" + (Server.Port + 1));
             Do("click LobbyBottomButtons.OnPuzzleButtonClick");
             Do("click PuzzlePopup.OnCreatePuzzleClick");
             Assert.True(RunUntil(() => Object.FindObjectOfType<UploadGamesMenuPopup>() != null && Object.FindObjectOfType<PuzzleCreator>() != null));
@@ -347,9 +346,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public void CoachSharesTheGamesOfACourseFileWithABatch()
         {
-            TestSetup.UseFreshDataFolder();
-            Start("&u=alice@example.com&p=alice123");
-            Assert.True(RunUntil(InLobby));
+            StartInLobby("&u=alice@example.com&p=alice123");
             Do("click PlayerButtons.OnCourseButtonClick");
             Assert.True(RunUntil(() => Shows("[TextMeshProUGUI: \"Courses\"]")));
             Do("click CourseListPopup.ShowFolders 01");
