@@ -134,9 +134,7 @@ namespace GameServer
             JObject response = NewMessage(1100021, request);
             response["selectedPlayerId"] = request["selectedPlayerId"];
             response["myProfile"] = MyProfileMessage(player, request);
-            JObject package = NewMessage(1100022, request);
-            package["packageId"] = player["packageType"];
-            package["packageName"] = (int)player["packageType"] > 0 ? "Premium" : "Free";
+            JObject package = StorePackageMessage(player, request);
             package["packagePeriod"] = "";
             package["packageExpiryTime"] = 0;
             package["packageItenaries"] = new JArray();
@@ -305,12 +303,18 @@ namespace GameServer
         {
             message["userType"] = player["userType"];
             message["profile"] = MyProfileMessage(player, request);
+            message["storePackage"] = StorePackageMessage(player, request);
+            message["institutions"] = new JArray(player["institutionId"]);
+            return message;
+        }
+
+        // StorePackage: the player's package
+        private static JObject StorePackageMessage(JObject player, JObject request)
+        {
             JObject package = NewMessage(1100022, request);
             package["packageId"] = player["packageType"];
             package["packageName"] = (int)player["packageType"] > 0 ? "Premium" : "Free";
-            message["storePackage"] = package;
-            message["institutions"] = new JArray(player["institutionId"]);
-            return message;
+            return package;
         }
 
         // LeaderboardResponse: the institution's players with their ratings per game format (the client ranks a group's)

@@ -121,6 +121,20 @@ namespace AssemblyCSharp.Tests
             }
         }
 
+        // the solver picks the puzzle (its saved variations come back)
+        private static void PickPuzzle(SocketPlayer solver, long puzzleId)
+        {
+            solver.Send(new JObject { ["messageId"] = 1300008, ["puzzleId"] = puzzleId });
+            solver.WaitFor(1300009);
+        }
+
+        // the solver submits the rook's mate as his variation
+        private static void SubmitMate(SocketPlayer solver, long puzzleId)
+        {
+            solver.Send(new JObject { ["messageId"] = 1300010, ["puzzleId"] = puzzleId, ["submitType"] = 2,
+                ["solutions"] = new JArray(new JObject { ["moveNames"] = "a1a8", ["moveNotations"] = "Ra8#", ["variationName"] = "V-1" }) });
+        }
+
         // Alice's program started anew: the puzzle's button in her puzzle popup clicked
         private void OpenAlicesPuzzle(long puzzleId)
         {
@@ -186,11 +200,9 @@ namespace AssemblyCSharp.Tests
             }
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
-                bob.Send(new JObject { ["messageId"] = 1300008, ["puzzleId"] = puzzleId });
-                bob.WaitFor(1300009);
+                PickPuzzle(bob, puzzleId);
                 System.Threading.Thread.Sleep(50); // the table lists only who took time to solve
-                bob.Send(new JObject { ["messageId"] = 1300010, ["puzzleId"] = puzzleId, ["submitType"] = 2,
-                    ["solutions"] = new JArray(new JObject { ["moveNames"] = "a1a8", ["moveNotations"] = "Ra8#", ["variationName"] = "V-1" }) });
+                SubmitMate(bob, puzzleId);
                 bob.Send(new JObject { ["messageId"] = 1300016, ["puzzleId"] = puzzleId });
                 bob.WaitFor(1300017);
 
@@ -226,13 +238,11 @@ namespace AssemblyCSharp.Tests
             }
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
-                bob.Send(new JObject { ["messageId"] = 1300008, ["puzzleId"] = puzzleId });
-                bob.WaitFor(1300009);
+                PickPuzzle(bob, puzzleId);
                 bob.Send(new JObject { ["messageId"] = 1300026, ["puzzleId"] = puzzleId, ["puzzleVariation"] = new JObject { ["moveNames"] = "g1h1", ["moveNotations"] = "Kh1" } });
                 Assert.False((bool)bob.WaitFor(1300028)["isValid"]);
                 System.Threading.Thread.Sleep(50);
-                bob.Send(new JObject { ["messageId"] = 1300010, ["puzzleId"] = puzzleId, ["submitType"] = 2,
-                    ["solutions"] = new JArray(new JObject { ["moveNames"] = "a1a8", ["moveNotations"] = "Ra8#", ["variationName"] = "V-1" }) });
+                SubmitMate(bob, puzzleId);
                 bob.WaitFor(1300011);
             }
 
