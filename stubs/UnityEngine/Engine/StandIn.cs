@@ -44,6 +44,11 @@ namespace UnityEngine
         /// coroutines, destroys, scene loads; then advances Time. Objects made during the frame are started before the next Update pass.</summary>
         public static void RunFrame()
         {
+            // as Unity's UnitySynchronizationContext: an await on the frame thread goes on there, at the next frame
+            if (!(System.Threading.SynchronizationContext.Current is FrameContext))
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new FrameContext());
+            }
             Input.BeginFrame();
             Lifecycle.RunStarts();
             Action posted;
@@ -88,6 +93,18 @@ namespace UnityEngine
             s_QuitNotified = false;
             s_BuildingScene = false;
             s_ActiveScene = -1;
+        }
+
+        private sealed class FrameContext : System.Threading.SynchronizationContext
+        {
+            public override void Post(System.Threading.SendOrPostCallback d, object state)
+            {
+                StandIn.Post(() =>
+                {
+                    try { d(state); }
+                    catch (Exception e) { Debug.LogException(e); }
+                });
+            }
         }
 
         /// <summary>Runs an action on the frame thread at the start of the next frame.</summary>
