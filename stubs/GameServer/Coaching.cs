@@ -30,12 +30,6 @@ namespace GameServer
         // the running sessions: coachingID -> what the coaching table holds while it runs (members who joined, board, media, chat)
         private static readonly Dictionary<long, JObject> coachingTables = new Dictionary<long, JObject>();
 
-        // pushed to the player at login, before CurrentGameInfo ends the client's login
-        private static List<JObject> CoachingAtLogin(Connection connection, JObject player, JObject login)
-        {
-            return new List<JObject>();
-        }
-
         // the running session that the player had joined, taken back in at login (CurrentGameInfo.coachingID)
         private static long RunningCoachingOf(long playerId)
         {

@@ -403,7 +403,6 @@ namespace GameServer
             responses.AddRange(PuzzleAtLogin(connection, player, response));
             responses.AddRange(CourseAtLogin(connection, player, response));
             responses.AddRange(TournamentAtLogin(connection, player, response));
-            responses.AddRange(CoachingAtLogin(connection, player, response));
 
             return responses;
         }
