@@ -78,8 +78,9 @@ namespace GameServer
             return tournament == null ? new List<JObject>() : One(PairingList(tournament, (int)request["roundNumber"], request));
         }
 
-        // the earliest time (hhmm) a game of the current round can still be moved to: the change must be asked
-        // timeSlotChangeBefore minutes ahead
+        // the earliest free slot (hhmm) the player's game of the current round can be moved to: the change must be asked
+        // timeSlotChangeBefore minutes ahead, and a slot less than a game's length (as the client reckons it) from another
+        // table's game of the category, or from the slots it asked for, is taken; with none free, the time after the last slot
         private static List<JObject> OnAvailableTimeSlotRequest(Connection connection, JObject request)
         {
             JObject tournament = FindTournament((long)request["tID"]);
@@ -88,9 +89,21 @@ namespace GameServer
                 return new List<JObject>();
             }
             int start = (int)tournament["startTime"];
+            int end = (int)tournament["endTime"];
             int slotDifference = (int)tournament["slotDifference"];
             double minutes = (DateTime.Now.AddMinutes((int)tournament["timeSlotChangeBefore"]) - RoundStart(tournament)).TotalMinutes;
             int slot = minutes <= 0 ? 0 : (int)Math.Ceiling(minutes / slotDifference) * slotDifference;
+            int lastSlot = (end / 100 * 60 + end % 100) - (start / 100 * 60 + start % 100) + (end > start ? 0 : 24 * 60);
+            JObject template = (JObject)tournament["template"];
+            long gameLength = (long)template["duration"] / 60000 * ((long)template["incrementTime"] > 0 ? 4 : 2);
+            List<JObject> pairings = RoundPairings(tournament, (int)tournament["currentRound"]).ToList();
+            JObject mine = pairings.FirstOrDefault(p => Players(p).Contains(connection.PlayerId));
+            List<int> taken = pairings.Where(p => mine != null && p != mine && (int)p["categoryID"] == (int)mine["categoryID"] && (int)p["gameStatus"] == 0)
+                .SelectMany(p => new[] { (int)p["selectedTimeSlot"] }.Concat(((JArray)p["requestedTimeSlotList"] ?? new JArray()).Select(s => (int)s))).ToList();
+            while (slot <= lastSlot && ((mine != null && slot == (int)mine["selectedTimeSlot"]) || taken.Any(t => Math.Abs(slot - t) < gameLength)))
+            {
+                slot += slotDifference;
+            }
             int startMinutes = start / 100 * 60 + start % 100 + slot;
             JObject response = NewMessage(1600018, request);
             response["startTime"] = startMinutes / 60 * 100 + startMinutes % 60;

@@ -26,6 +26,15 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1") && Shows("Table Number : 2")));
         }
 
+        // Bob joined the running Winter Open and the Club Rapid, in its first round: the list, then the Club Rapid's lobby
+        private void OpenClubRapid()
+        {
+            OpenTournaments("&u=bob@example.com&p=bob12345");
+            Assert.True(RunUntil(() => Shows("ChessEra Club Rapid")));
+            Do("click evteFenRunningHolder/TournamentItemView(Clone)[1].OnTournamentItemClick");
+            Assert.True(RunUntil(() => Object.FindObjectOfType<TournamentLobbyController>() != null && Shows("Your Table Number : 1")));
+        }
+
         // the leaderboard row of that player, as its button would
         private static void ViewProfile(string name)
         {
@@ -119,6 +128,14 @@ namespace AssemblyCSharp.Tests
                 Assert.Equal(0, (int)answer["selectedSlot"]);
                 Assert.True(RunUntil(() => Shows("currentTimeSlotText [Text: \"10:00 AM\"]") && !Shows("12:00 PM")));
             }
+
+            // the Club Rapid's other table takes the slots after Bob's: none is offered
+            OpenClubRapid();
+            Do("click PairingLink.OnTimeChangeClick");
+            Assert.True(RunUntil(() => Shows("Choose 2 feasible time slots")));
+            Assert.DoesNotContain("leftTimeSlot", Host.Program.Show());
+            Do("click TimeslotChangeRequestPopup.OnRequestTimeSelect");
+            Assert.True(RunUntil(() => Shows("No Time Slots")));
         }
 
         [Fact]
