@@ -360,7 +360,7 @@ namespace GameServer
             organiser.Merge(tournament["organiser"]);
             item["organiser"] = organiser;
             item["sponsorers"] = new JArray();
-            item["showWishingVideo"] = false;
+            item["showWishingVideo"] = tournament["showWishingVideo"] ?? false;
             item["videoEnabled"] = false;
             return item;
         }

@@ -139,6 +139,22 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
+        public void FirstRoundOfAJoinedTournamentOpensWithTheWishingVideo()
+        {
+            System.Environment.SetEnvironmentVariable("UNITY_VIDEO_LENGTH", "3");
+            try
+            {
+                OpenClubRapid();
+                Assert.True(RunUntil(() => Shows("WishingVideoPopup") && Shows("videoTotalTime [Text: \"00:03\"]")));
+                Assert.True(RunUntil(() => Object.FindObjectOfType<WishingVideoPopup>() == null));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("UNITY_VIDEO_LENGTH", null);
+            }
+        }
+
+        [Fact]
         public void LeaderboardRowShowsThatPlayersRounds()
         {
             OpenRunningTournament();
