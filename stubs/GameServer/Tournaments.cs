@@ -361,6 +361,7 @@ namespace GameServer
             item["organiser"] = organiser;
             item["sponsorers"] = new JArray();
             item["showWishingVideo"] = tournament["showWishingVideo"] ?? false;
+            item["isStanyBDay"] = tournament["isStanyBDay"] ?? false;
             item["videoEnabled"] = false;
             return item;
         }

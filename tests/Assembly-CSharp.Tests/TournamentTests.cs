@@ -146,6 +146,10 @@ namespace AssemblyCSharp.Tests
             {
                 OpenClubRapid();
                 Assert.True(RunUntil(() => Shows("WishingVideoPopup") && Shows("videoTotalTime [Text: \"00:03\"]")));
+                // then, on the birthday the tournament names, the thank-you video
+                Assert.True(RunUntil(() => Shows("wishCysafenButton")));
+                Do("click WishingVideoPopup.PlayThankYouVideo");
+                Assert.True(RunUntil(() => Shows("videoHolder")));
                 Assert.True(RunUntil(() => Object.FindObjectOfType<WishingVideoPopup>() == null));
             }
             finally

@@ -121,6 +121,7 @@ public class TournamentLobbyController : BaseController {
             OnTournamentRegisterClick(TournamentItem);
         } else if (TournamentItem.showWishingVideo && TournamentItem.joined && TournamentItem.currentRound == 1 && TournamentItem.startsIn <= 0) {
             if (!LocalStorageUtils.getBooleanValue($"WatchedWishingVideo{TournamentItem.tID}")) {
+                PrefabHandler.Instance.getSingleTonPrefabs<WishingVideoPopup>(PopupLayer.Instance.Layer2).IsCysafenBDay = TournamentItem.isStanyBDay;
                 PrefabHandler.Instance.getSingleTonPrefabs<WishingVideoPopup>(PopupLayer.Instance.Layer2).showPopup();
                 LocalStorageUtils.storeLocally($"WatchedWishingVideo{TournamentItem.tID}", true);
             }
