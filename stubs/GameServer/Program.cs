@@ -402,7 +402,6 @@ namespace GameServer
             responses.AddRange(ChatAtLogin(connection, player, response));
             responses.AddRange(PuzzleAtLogin(connection, player, response));
             responses.AddRange(CourseAtLogin(connection, player, response));
-            responses.AddRange(TournamentAtLogin(connection, player, response));
 
             return responses;
         }

@@ -22,12 +22,6 @@ namespace GameServer
             { 1500018, OnAllTmtRoundGamesRequest },
         };
 
-        // pushed to the player at login, before CurrentGameInfo ends the client's login
-        private static List<JObject> TournamentAtLogin(Connection connection, JObject player, JObject login)
-        {
-            return new List<JObject>();
-        }
-
         private static List<JObject> OnTournamentListRequest(Connection connection, JObject request)
         {
             JObject response = NewMessage(1600002, request);
@@ -369,17 +363,8 @@ namespace GameServer
         // TournamentPlayer: the player with the points of the finished games and byes
         private static JObject TournamentPlayer(JObject tournament, long playerId, JObject request)
         {
-            JObject player = FindPlayerById(playerId);
             JObject entry = ((JArray)tournament["players"]).Cast<JObject>().First(p => (long)p["playerId"] == playerId);
-            JObject message = NewMessage(1600007, request);
-            message["playerId"] = playerId;
-            message["name"] = player["name"];
-            message["rating"] = player["rating"];
-            message["fbId"] = player["fbId"] ?? 0;
-            message["isCoach"] = (int)player["userType"] >= 2;
-            message["profilePicType"] = player["profilePicType"];
-            message["institutionIdList"] = new JArray(player["institutionId"]);
-            message["packageType"] = player["packageType"];
+            JObject message = PlayerMessage(playerId, 1600007, request);
             message["fideRating"] = entry["fideRating"];
             message["points"] = ((JArray)tournament["rounds"]).SelectMany(r => ((JArray)r["pairings"]).Cast<JObject>())
                 .Where(p => Players(p).Contains(playerId)).Sum(p => Points(p, playerId));
