@@ -218,7 +218,7 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"2 / 2\"]")
                 && Host.Program.Show().Split("scoreHeader [Text: \"Score\"]").Length == 3, 30));
 
-            // the other types, one after the other: read, marked, identified, counted, written, played, watched
+            // the other types, one after the other: read, marked, identified, counted, written, played, moved, told apart, watched
             Do("click CourseListPopup.ShowFolders 0");
             Assert.True(RunUntil(() => Shows("CourseFile(Clone)\n              nameText [TextMeshProUGUI: \"Practice\"]")));
             Do("click CourseFile(Clone).ClickedOnMe");
@@ -239,11 +239,19 @@ namespace AssemblyCSharp.Tests
                     new[] { "click notationAnswer.OnBackDeleteClick", "click notationAnswer.OnBackDeleteClick",
                         "click filesButtonHolder/notationButton(Clone)[3].OnNotationSelect", "click ranksButtonHolder/notationButton(Clone)[2].OnNotationSelect" }),
                 ("PuzzleAnswerWindow", null, null, new[] { "click pawnsLayer/SinglePawn(Clone)[20].MouseDown", "click Square(Clone)[28].PointerClick" }),
+                // the white moves: half the line refused (and kept as a variation, deleted), the whole line saved as the window asks
+                ("PuzzleAnswerWindow", new[] { "click pawnsLayer/SinglePawn(Clone)[20].MouseDown", "click Square(Clone)[28].PointerClick" }, "You have given a wrong answer.",
+                    new[] { "click PuzzleVariationPanel(Clone).OnRemoveClick", "click ConfirmationPopup.OnYesClick", "click pawnsLayer/SinglePawn(Clone)[20].MouseDown",
+                        "click Square(Clone)[28].PointerClick", "click pawnsLayer/SinglePawn(Clone)[19].MouseDown", "click Square(Clone)[27].PointerClick",
+                        "click PuzzleVariationPanel(Clone).OnSaveClick" }),
+                ("PuzzleAnswerWindow", new[] { "click boardView.OnRightAnswer true" }, "You have given a wrong answer.", new[] { "click boardView(Clone).OnRightAnswer true" }),
                 ("VideoAnswerWindow", null, null, new string[0]),
             };
+            int number = 0;
             foreach ((string window, string[] wrong, string refusal, string[] right) in questions)
             {
-                Assert.True(RunUntil(() => Shows(window + "(Clone)"), 30));
+                number++;
+                Assert.True(RunUntil(() => Shows(window + "(Clone)") && Shows("puzzleQuestionText [Text: \"" + number + ": "), 30));
                 // as a player would, after the board has settled
                 float settled = UnityEngine.Time.time + 0.5f;
                 Assert.True(RunUntil(() => UnityEngine.Time.time >= settled));
@@ -267,7 +275,7 @@ namespace AssemblyCSharp.Tests
                 Do(window == "VideoAnswerWindow" ? "click InformationPopup.OnButtonClick" : "click ConfirmationPopup.OnYesClick");
                 Assert.True(RunUntil(() => !Shows("Your answer has been submitted.")));
             }
-            Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"7 / 7\"]"), 30));
+            Assert.True(RunUntil(() => Shows("questionCountText [TextMeshProUGUI: \"9 / 9\"]"), 30));
             Assert.True(ServerPrinted(line => line.StartsWith("-> ") && line.Contains("\"messageId\":1700042") && line.Contains("\"isValid\":false")));
         }
 

@@ -97,7 +97,7 @@ public class PuzzleAnswerWindow : CourseBaseAnswerWindow
             }
             else
             {
-                foreach(CourseAnswerVariation answer in answerList)
+                foreach(CourseAnswerVariation answer in answerList.GetRange(1, answerList.Count - 1))
                 {
                     if(answer.isValid)
                     {
