@@ -99,6 +99,8 @@ namespace AssemblyCSharp.Tests
                 (6, null, null, new string[0]),
                 (7, "Move the white pieces only", "Please Add Answers", new[] { "click Board.OnFullBoardClick true", "click PuzzleQuestionWindow.OnAddAnswerClick true",
                     "click pawnsLayer/SinglePawn(Clone)[20].MouseDown", "click Square(Clone)[28].PointerClick" }),
+                (8, "Which board comes after 1.e4?", "Please add Correct Answer Board View", new[] { "click Board.OnFullBoardClick true", "click PuzzleQuestionWindow.OnAddAnswerClick true",
+                    "click pawnsLayer/SinglePawn(Clone)[20].MouseDown", "click Square(Clone)[28].PointerClick", "click PuzzleSolver.OnSubmitClick" }),
                 (9, "Count the material", "Please enter White's Value.", new[] { "type RelativeValueQuestionWindow.whiteValue 39",
                     "type RelativeValueQuestionWindow.blackValue 39" }),
                 (10, "White to play", "Please Add Answers", new[] { "click Board.OnFullBoardClick true", "click PuzzleQuestionWindow.OnAddAnswerClick true",
