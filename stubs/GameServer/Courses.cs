@@ -32,12 +32,6 @@ namespace GameServer
             { 1700054, OnFolderDashboardRequest },
         };
 
-        // pushed to the player at login, before CurrentGameInfo ends the client's login
-        private static List<JObject> CourseAtLogin(Connection connection, JObject player, JObject login)
-        {
-            return new List<JObject>();
-        }
-
         #region Database tree
 
         // MyDBStructureResponse: a coach's own nodes ("0" is the course folder); a student's "My Course" ("0") with
@@ -575,7 +569,7 @@ namespace GameServer
         private static JObject PlayerCourseMessage(JObject question, long playerId, JObject request)
         {
             JObject solution = Solution((long)question["qID"], playerId);
-            JObject message = PlayerMessage(1700031, playerId, request);
+            JObject message = PlayerMessage(playerId, 1700031, request);
             int status = solution != null ? (int)solution["status"] : 0;
             message["status"] = status;
             message["myScore"] = solution != null ? solution["myScore"] : 0;
@@ -583,22 +577,6 @@ namespace GameServer
             message["timeTaken"] = status == 0 ? 0 : (status == 2 ? (long)solution["submitTime"] : Now()) - (long)solution["pickTime"];
             message["wrongAttempts"] = solution != null ? solution["wrongAttempts"].DeepClone() : new JArray();
             message["submittedVariations"] = solution != null ? solution["submittedVariations"].DeepClone() : new JArray();
-            return message;
-        }
-
-        // a BasePlayer message of the player
-        private static JObject PlayerMessage(int messageId, long playerId, JObject request)
-        {
-            JObject player = FindPlayerById(playerId);
-            JObject message = NewMessage(messageId, request);
-            message["playerId"] = playerId;
-            message["name"] = player["name"];
-            message["rating"] = player["rating"];
-            message["fbId"] = player["fbId"] ?? 0;
-            message["isCoach"] = (int)player["userType"] > 1;
-            message["profilePicType"] = player["profilePicType"];
-            message["institutionIdList"] = new JArray(player["institutionId"]);
-            message["packageType"] = player["packageType"];
             return message;
         }
 
@@ -795,7 +773,7 @@ namespace GameServer
                 node["studentsList"] = new JArray(students.Select(p =>
                 {
                     List<JObject> solutions = assigned.Select(q => Solution((long)q["qID"], p)).Where(x => x != null).ToList();
-                    JObject student = PlayerMessage(1700050, p, request);
+                    JObject student = PlayerMessage(p, 1700050, request);
                     student["questionsSolved"] = solutions.Count(x => (int)x["status"] == 2);
                     student["myScore"] = solutions.Sum(x => (int)x["myScore"]);
                     student["status"] = solutions.Count == 0 ? 0 : solutions.Max(x => (int)x["status"]);

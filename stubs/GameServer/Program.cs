@@ -401,7 +401,6 @@ namespace GameServer
             responses.AddRange(LobbyAtLogin(connection, player, response));
             responses.AddRange(ChatAtLogin(connection, player, response));
             responses.AddRange(PuzzleAtLogin(connection, player, response));
-            responses.AddRange(CourseAtLogin(connection, player, response));
 
             return responses;
         }
