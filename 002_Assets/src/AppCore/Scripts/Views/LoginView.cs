@@ -22,18 +22,9 @@ public class LoginView : MonoBehaviour
     public void OnLoginButton()
     {
         AudioObject.Instance.PlayButtonClick();
-        string error = "";
-        // trimming the mobile number, generally error starts with "Error"
         string loginIdResult = Utilities.ValidateLoginId(loginId.text);
-        if (loginIdResult.Length == 0)
-        {
-            error = UserMessageConstants.INVALID_EMAIL_MOBILE;
-        }
-        else if (loginIdResult.StartsWith("Error"))
-        {
-            error = loginIdResult.Substring("Error".Length);
-        }
-        else if (password.text.Length < ValueConstants.MINIMUM_PASSWORD_LENGTH)
+        string error = LoginIdError(loginIdResult);
+        if (error.Length == 0 && password.text.Length < ValueConstants.MINIMUM_PASSWORD_LENGTH)
         {
             error = UserMessageConstants.IMPROPER_PASSWORD;
         }
@@ -73,6 +64,19 @@ public class LoginView : MonoBehaviour
     }
 
     #endregion Button Clicks
+
+    /// <summary>
+    /// The message for an e-mail address or mobile number that Utilities.ValidateLoginId refused, else "".
+    /// </summary>
+    public static string LoginIdError(string loginIdResult)
+    {
+        if (loginIdResult.Length == 0)
+        {
+            return UserMessageConstants.INVALID_EMAIL_MOBILE;
+        }
+        // trimming the mobile number, generally error starts with "Error"
+        return loginIdResult.StartsWith("Error") ? loginIdResult.Substring("Error".Length) : "";
+    }
 
     /// <summary>
     /// Stores the login details in PlayerInfo and starts the login (or, for REGISTER, the registration).

@@ -24,26 +24,17 @@ public class RegistrationView : MonoBehaviour
     public void OnRegisterButton()
     {
         AudioObject.Instance.PlayButtonClick();
-        string error = "";
-        // trimming the mobile number, generally error starts with "Error"
         string loginIdResult = Utilities.ValidateLoginId(loginId.text);
-        if (loginIdResult.Length == 0)
-        {
-            error = UserMessageConstants.INVALID_EMAIL_MOBILE;
-        }
-        else if (loginIdResult.StartsWith("Error"))
-        {
-            error = loginIdResult.Substring("Error".Length);
-        }
-        else if (password.text.Length < ValueConstants.MINIMUM_PASSWORD_LENGTH)
+        string error = LoginView.LoginIdError(loginIdResult);
+        if (error.Length == 0 && password.text.Length < ValueConstants.MINIMUM_PASSWORD_LENGTH)
         {
             error = UserMessageConstants.MINIMUM_PASSWORD_LENGTH_ERROR;
         }
-        else if (!Utilities.ValidatePassword(password.text))
+        else if (error.Length == 0 && !Utilities.ValidatePassword(password.text))
         {
             error = UserMessageConstants.PASSWORD_RULES;
         }
-        else if (!password.text.Equals(confirmPassword.text))
+        else if (error.Length == 0 && !password.text.Equals(confirmPassword.text))
         {
             error = UserMessageConstants.PASSWORD_MISMATCH;
         }
