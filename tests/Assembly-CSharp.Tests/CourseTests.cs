@@ -12,11 +12,6 @@ namespace AssemblyCSharp.Tests
         }
 
         // the server's output comes through a pipe, after the client has its answer
-        private bool ServerPrinted(Func<string, bool> line)
-        {
-            return TestSetup.WaitFor(() => Array.Exists(Server.Received.ToArray(), l => line(l)));
-        }
-
         private void OpenCourses(string launchData)
         {
             TestSetup.UseFreshDataFolder();

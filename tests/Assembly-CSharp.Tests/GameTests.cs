@@ -131,7 +131,7 @@ namespace AssemblyCSharp.Tests
                 Assert.True(RunUntil(() => Shows("notationText [Text: \"1. e4")));
                 Do("click GameTableController.OnExitClick");
                 Assert.True(RunUntil(() => InLobby() && Object.FindObjectOfType<WarZonePopup>() != null));
-                Assert.Contains(Server.Received.ToArray(), line => line.Contains("\"messageId\":1400023"));
+                Assert.True(ServerPrinted(line => line.Contains("\"messageId\":1400023")));
                 carol.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = boardId, ["requestType"] = 2 });
 
                 // Bob resigns the daily war: it is in Alice's completed tab, won
@@ -159,7 +159,7 @@ namespace AssemblyCSharp.Tests
                 Do("click OpponentsSearchPopup.OnWithdrawButton");
                 Do("click ConfirmationPopup.OnYesClick");
                 Assert.True(RunUntil(() => Object.FindObjectOfType<OpponentsSearchPopup>() == null));
-                Assert.Contains(Server.Received.ToArray(), line => line.StartsWith("-> ") && line.Contains("\"messageId\":1500013") && line.Contains("\"gameLinkId\":" + team["gameLinkId"] + ",\"success\":true"));
+                Assert.True(ServerPrinted(line => line.StartsWith("-> ") && line.Contains("\"messageId\":1500013") && line.Contains("\"gameLinkId\":" + team["gameLinkId"] + ",\"success\":true")));
                 bob.Send(new JObject { ["messageId"] = 1500010, ["gameLinkId"] = team["gameLinkId"] });
             }
         }
@@ -253,7 +253,7 @@ namespace AssemblyCSharp.Tests
                 Start("&u=alice@example.com&p=alice123");
                 Assert.True(RunUntil(() => Object.FindObjectOfType<Board>() != null && GameTableController.Instance.BoardID == boardId
                     && Shows("notationText [Text: \"1. e4") && SquareNamed("e4").CurrentPawn != null));
-                Assert.Contains(Server.Received.ToArray(), line => line.StartsWith("<- ") && line.Contains("\"boardId\":" + boardId + ",\"playerId\":1,") && line.Contains("\"messageId\":1400018"));
+                Assert.True(ServerPrinted(line => line.StartsWith("<- ") && line.Contains("\"boardId\":" + boardId + ",\"playerId\":1,") && line.Contains("\"messageId\":1400018")));
                 Assert.Null(SquareNamed("e2").CurrentPawn);
                 bob.Send(new JObject { ["messageId"] = 1400008, ["boardId"] = boardId, ["requestType"] = 2 });
                 Assert.True(RunUntil(() => Object.FindObjectOfType<WinnerPopup>() != null));

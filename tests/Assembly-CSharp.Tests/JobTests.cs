@@ -62,6 +62,12 @@ namespace AssemblyCSharp.Tests
             return true;
         }
 
+        /// <summary>Whether the game server stand-in printed such a line (its output reaches the test a little later).</summary>
+        protected bool ServerPrinted(Func<string, bool> line)
+        {
+            return TestSetup.WaitFor(() => Array.Exists(Server.Received.ToArray(), l => line(l)));
+        }
+
         protected static void Do(string command)
         {
             Host.Program.Run(command, TextWriter.Null);

@@ -276,7 +276,7 @@ namespace AssemblyCSharp.Tests
             Do("click PuzzleVariationPanel.OnSaveClick");
             Do("click PuzzleSolver.OnSystemPuzzleClick");
             Assert.True(RunUntil(() => Shows("Puzzle uploaded successfully.")));
-            Assert.Contains(Server.Received, line => line.StartsWith("<- POST /admin-module/savePuzzle") && line.Contains("\"fen\":\"7k/8/6K1/8/8/8/8/R7 w") && line.Contains("a1a8"));
+            Assert.True(ServerPrinted(line => line.StartsWith("<- POST /admin-module/savePuzzle") && line.Contains("\"fen\":\"7k/8/6K1/8/8/8/8/R7 w") && line.Contains("a1a8")));
         }
 
         [Fact]
@@ -366,7 +366,7 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("groupName [Text: \"Batch A\"]")));
             Do("click GroupSelectionRow(Clone)[1].OnRowClick");
             Assert.True(RunUntil(() => Shows("messageText [Text: \"Assigned Successfully\"]")));
-            Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700045") && line.Contains("\"idList\":[4,5]") && line.Contains("\"selectedGroupId\":2"));
+            Assert.True(ServerPrinted(line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700045") && line.Contains("\"idList\":[4,5]") && line.Contains("\"selectedGroupId\":2")));
         }
     }
 }

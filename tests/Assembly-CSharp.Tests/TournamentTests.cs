@@ -183,7 +183,7 @@ namespace AssemblyCSharp.Tests
                 Do("click ConfirmationPopup.OnYesClick");
                 Assert.True(RunUntil(() => Shows("PGN Exported successfully to\n" + file)));
                 Assert.Contains("[White \"Carol Student\"]", System.IO.File.ReadAllText(file));
-                Assert.Contains(Server.Received, line => line.StartsWith("<- ") && line.Contains("\"playerId\":3,") && line.Contains("\"messageId\":1500016"));
+                Assert.True(ServerPrinted(line => line.StartsWith("<- ") && line.Contains("\"playerId\":3,") && line.Contains("\"messageId\":1500016")));
                 Do("click InformationPopup.hidePopup");
                 Do("click ProfileViewPopUp.hidePopup");
 
