@@ -195,7 +195,7 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void VideoPlaysPausesAndEndsThenWishingVideoThenThankYouVideo()
+        public void VideoPlaysPausesAndEnds()
         {
             Environment.SetEnvironmentVariable("UNITY_VIDEO_LENGTH", "3");
             try
@@ -223,16 +223,6 @@ namespace AssemblyCSharp.Tests
                     Do("click InformationPopup.OnButtonClick");
                     Until(InLobby);
                 }
-
-                // the tournament lobby's wishing video, then its thank-you video
-                WishingVideoPopup wishing = PrefabHandler.Instance.getSingleTonPrefabs<WishingVideoPopup>(PopupLayer.Instance.Layer2);
-                wishing.IsCysafenBDay = true;
-                wishing.showPopup();
-                Until(() => Shows("videoTimeDisplay [Text: \"00:01\"]"));
-                Until(() => Shows("wishCysafenButton") && !Shows("customVideo"));
-                Do("click WishingVideoPopup.PlayThankYouVideo");
-                Until(() => Shows("videoHolder"));
-                Until(() => Object.FindObjectOfType<WishingVideoPopup>() == null);
             }
             finally
             {

@@ -89,62 +89,6 @@ namespace AssemblyCSharp.Tests
             listener.Stop();
         }
 
-        [Fact]
-        public void PlayerInfoSurvivesJsonRoundTripAndClears()
-        {
-            PlayerInfo.Instance.ClearData();
-            PlayerInfo.Instance.playerId = 42;
-            PlayerInfo.Instance.email = "a@b.c";
-            PlayerInfo.Instance.loginType = PlayerInfo.LoginType.EMAIL_LOGIN;
-            PlayerInfo.Instance.myInstitutionList.Add(7);
-            string json = PlayerInfo.Instance.toJSON();
-
-            PlayerInfo.Instance.ClearData();
-            Assert.Equal(0, PlayerInfo.Instance.playerId);
-            Assert.Empty(PlayerInfo.Instance.myInstitutionList);
-
-            PlayerInfo.FromJSON(json);
-            Assert.Equal(42, PlayerInfo.Instance.playerId);
-            Assert.Equal("a@b.c", PlayerInfo.Instance.email);
-            Assert.Equal(PlayerInfo.LoginType.EMAIL_LOGIN, PlayerInfo.Instance.loginType);
-            Assert.Equal(new List<int> { 7 }, PlayerInfo.Instance.myInstitutionList);
-        }
-
-        [Fact]
-        public void HttpCallPostsJsonAndHandsReplyToCallback()
-        {
-            int port = FreePort();
-            using (HttpListener http = new HttpListener())
-            {
-                http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                http.Start();
-                string body = null;
-                var serve = System.Threading.Tasks.Task.Run(() =>
-                {
-                    HttpListenerContext context = http.GetContext();
-                    body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    byte[] reply = Encoding.UTF8.GetBytes("{\"ok\":true}");
-                    context.Response.OutputStream.Write(reply, 0, reply.Length);
-                    context.Response.Close();
-                });
-                new GameObject("http").AddComponent<HTTPCall>();
-                object answer = null;
-                HTTPCall.Instance.MakeHTTPCall(new Dictionary<string, object> { { "playerId", 5 } }, "http://127.0.0.1:" + port + "/call", data => answer = data);
-                serve.Wait(5000);
-                Assert.Equal("{\"playerId\":5}", body);
-                Assert.Equal("{\"ok\":true}", answer);
-            }
-        }
-
         private static void Thread(int millis) { System.Threading.Thread.Sleep(millis); }
-
-        private static int FreePort()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
     }
 }

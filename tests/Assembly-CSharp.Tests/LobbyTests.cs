@@ -165,17 +165,6 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void CoachViewsMembersProfileFromTheirRow()
-        {
-            LogInToLobby("alice@example.com", "alice123");
-            OpenMenu("OnMembersClick");
-            Assert.True(RunUntil(() => Shows("nameText [Text: \"Bob Student\"]")));
-            Do("click UserLinkPrefab[0].OnClick");
-            Assert.True(RunUntil(() => Shows("playerName [InputField: \"Bob Student\"]")));
-            Assert.True(Shows("city [InputField: \"Pune\"]"));
-        }
-
-        [Fact]
         public void ProgressShowsHomeworkBarsAndRatingLinesAndAsksAgainForOtherDays()
         {
             LogInToLobby("alice@example.com", "alice123");

@@ -147,7 +147,7 @@ namespace AssemblyCSharp.Tests
                 OpenClubRapid();
                 Assert.True(RunUntil(() => Shows("WishingVideoPopup") && Shows("videoTotalTime [Text: \"00:03\"]")));
                 // then, on the birthday the tournament names, the thank-you video
-                Assert.True(RunUntil(() => Shows("wishCysafenButton")));
+                Assert.True(RunUntil(() => Shows("wishCysafenButton") && !Shows("customVideo")));
                 Do("click WishingVideoPopup.PlayThankYouVideo");
                 Assert.True(RunUntil(() => Shows("videoHolder")));
                 Assert.True(RunUntil(() => Object.FindObjectOfType<WishingVideoPopup>() == null));

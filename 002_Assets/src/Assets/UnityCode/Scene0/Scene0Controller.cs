@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.XR;
 using static CommonLib.CommonUtils;
 using static CommonLib.PlayerInfo;
 using VoxelBusters.NativePlugins;
