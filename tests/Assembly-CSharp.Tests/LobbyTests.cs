@@ -363,6 +363,9 @@ namespace AssemblyCSharp.Tests
                     TestSetup.UseFreshDataFolder();
                     Start("&port=" + port + "&u=bob@example.com&p=bob12345");
                     Assert.True(RunUntil(() => Object.FindObjectOfType<AppUpdatePopup>() != null));
+                    Assert.False(RunUntil(InLobby, 2));
+                    Assert.True(Shows("Version 1.1 of Chess Era is available."));
+                    Do("click AppUpdatePopup.OnLaterClick");
                     Assert.True(RunUntil(InLobby));
                 }
                 finally

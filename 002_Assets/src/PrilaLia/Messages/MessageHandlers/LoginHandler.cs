@@ -84,16 +84,18 @@ public class LoginHandler {
 
     #region Login Responses
     /// <summary>
-    /// A newer version of the app: shows the update popup; a forced update stops the login.
+    /// A newer version of the app: shows the update popup; a forced update stops the login, an optional one
+    /// holds the login's further messages until the popup continues (Later, or Update Now).
     /// </summary>
     public void OnAppUpgrade (AppUpgrade appUpgrade) {
         AppUpdatePopup appUpdatePopup = PrefabHandler.Instance.getSingleTonPrefabs<AppUpdatePopup> (PopupLayer.Instance.Layer2);
-        appUpdatePopup.SetData (appUpgrade, appUpdatePopup.hidePopup, false);
+        appUpdatePopup.SetData (appUpgrade, () => { appUpdatePopup.hidePopup (); SocketMessageParser.Instance.SceneChangeUnderProcess = false; }, false);
         appUpdatePopup.showPopup ();
+        SocketMessageParser.Instance.SceneChangeUnderProcess = !appUpgrade.forcedUpdate;
+        PopupLayer.Instance.HideBusyCursor ();
 
         if (appUpgrade.forcedUpdate) {
             isLoginRunning = false;
-            PopupLayer.Instance.HideBusyCursor ();
         }
     }
 
