@@ -51,28 +51,28 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("Please enter a valid FEN.")));
             Do("click InformationPopup.OnButtonClick");
 
-            // no black king: refused; then the black king placed by hand
-            Do("type FenUploadPopup.inputField 8/8/6K1/8/8/8/8/R7 w - - 0 1");
+            // Black to move, no black king: refused; then the black king placed by hand
+            Do("type FenUploadPopup.inputField 3r4/8/8/8/8/8/5PPP/6K1 b - - 0 1");
             Do("click FenUploadPopup.OnUpdateClick");
-            Assert.True(RunUntil(() => Object.FindObjectsOfType<SinglePawn>().Length == 8));
+            Assert.True(RunUntil(() => Object.FindObjectsOfType<SinglePawn>().Length == 11));
             Do("click PuzzleCreator.OnSolveClick");
             Assert.True(RunUntil(() => Shows("A Puzzle should contain\na Black King")));
             Do("click InformationPopup.OnButtonClick");
             Do("click Board.OnPickPawnClick");
-            Do("click SinglePawn(Clone)[2].MouseDown");
-            Do("click SinglePawn(Clone)[2].MouseUp");
-            Do("click Square(Clone)[63].PointerClick");
+            Do("click SinglePawn(Clone)[5].MouseDown");
+            Do("click SinglePawn(Clone)[5].MouseUp");
+            Do("click Square(Clone)[62].PointerClick");
             // Mate, 1 Move, Easy
             Do("click scrollItem(Clone)[1].OnItemSelect");
             Do("click scrollItem(Clone)[4].OnItemSelect");
             Do("click scrollItem(Clone)[12].OnItemSelect");
-            Assert.True(RunUntil(() => Shows("White to Play and Mate in 1 Move with Easy Difficulty.")));
+            Assert.True(RunUntil(() => Shows("Black to Play and Mate in 1 Move with Easy Difficulty.")));
             Do("click PuzzleCreator.OnSolveClick");
             Assert.True(RunUntil(() => Object.FindObjectOfType<PuzzleSolver>() != null && Shows("Challenge Friends")));
 
-            Do("click SinglePawn(Clone)[2].MouseDown");
-            Do("click Square(Clone)[56].PointerClick");
-            Assert.True(RunUntil(() => Shows("1. Ra8#")));
+            Do("click SinglePawn(Clone)[0].MouseDown");
+            Do("click Square(Clone)[3].PointerClick");
+            Assert.True(RunUntil(() => Shows("1. Rd1#")));
             Do("click PuzzleVariationPanel.OnSaveClick");
             Do("click PuzzleSolver.OnSubmitClick");
             Assert.True(RunUntil(() => Shows("groupName [Text: \"Batch A\"]")));
@@ -84,7 +84,7 @@ namespace AssemblyCSharp.Tests
                 Do("click GroupSelectionRow[1].OnRowClick");
                 Do("click PuzzleParticipantsSelectionPopup.OnPostPuzzleClick");
                 JObject link = bob.WaitFor(1300003);
-                Assert.Equal("7k/8/6K1/8/8/8/8/R7 w - - 0 1 - - -", (string)link["puzzle"]["fen"]);
+                Assert.Equal("3r2k1/8/8/8/8/8/5PPP/6K1 b - - 0 1 - - -", (string)link["puzzle"]["fen"]);
                 Assert.Equal(1, (int)link["status"]);
                 Assert.True(RunUntil(() => InLobby() && Shows("puzzleNumberText [Text: \"Puzzle : " + link["puzzle"]["puzzleId"] + "\"]")));
             }

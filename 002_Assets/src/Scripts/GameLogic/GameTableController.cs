@@ -883,6 +883,7 @@ public class GameTableController : BaseController
             bool whiteToPlay = strArray.Length <= 1 || "w".Equals(strArray[1]);
             
             string message = Board.Instance.SetupInitialBoard(fen, whiteToPlay, 0, true, true);
+            Board.Instance.MoveColorChangedCallback?.Invoke();
 
             if (!IsOnlineCoaching)
                 //enabling allows to make move without valid validation and without referring to chess moves in future 
