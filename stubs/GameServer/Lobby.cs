@@ -243,7 +243,10 @@ namespace GameServer
             player["userType"] = request["playerProfile"]["userType"];
             SaveProfile(player, profile);
             JObject group = DefaultGroup(institutionId);
-            ((JArray)group["members"]).Add(player["playerId"]);
+            if (!((JArray)group["members"]).Any(m => (long)m == (long)player["playerId"]))
+            {
+                ((JArray)group["members"]).Add(player["playerId"]);
+            }
             SendGroupToMembers(group, request);
 
             JObject response = NewMessage(1100046, request);
@@ -304,7 +307,7 @@ namespace GameServer
             message["userType"] = player["userType"];
             message["profile"] = MyProfileMessage(player, request);
             message["storePackage"] = StorePackageMessage(player, request);
-            message["institutions"] = new JArray(player["institutionId"]);
+            message["institutions"] = new JArray(InstitutionIds(player));
             return message;
         }
 
@@ -416,7 +419,7 @@ namespace GameServer
             message["contactMe"] = profile["contactMe"] ?? false;
             message["profileImageType"] = player["profilePicType"];
             message["fbID"] = player["fbId"] ?? 0;
-            message["institutionIdList"] = new JArray(player["institutionId"]);
+            message["institutionIdList"] = new JArray(InstitutionIds(player));
             List<JObject> statistics = GameFormatStatistics(player);
             message["rapidRating"] = statistics.Count > 2 ? statistics[2]["currentRating"] : player["rating"];
             message["blitzRating"] = statistics.Count > 1 ? statistics[1]["currentRating"] : player["rating"];

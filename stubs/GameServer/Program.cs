@@ -532,7 +532,7 @@ namespace GameServer
             message["fbId"] = player?["fbId"] ?? 0;
             message["isCoach"] = player != null && (int)player["userType"] >= 2;
             message["profilePicType"] = player != null ? player["profilePicType"] : -1;
-            message["institutionIdList"] = player != null ? new JArray(player["institutionId"]) : new JArray();
+            message["institutionIdList"] = player != null ? new JArray(InstitutionIds(player)) : new JArray();
             message["packageType"] = player != null ? player["packageType"] : 0;
             return message;
         }
