@@ -400,8 +400,8 @@ namespace GameServer
             }
             JObject solution = MySolution(question, playerId);
             List<JObject> answer = ((request["answer"] as JArray) ?? new JArray()).Cast<JObject>().ToList();
-            // a puzzle's variations are all taken, the wrong ones as wrong attempts
-            if ((int)question["type"] == 10 && answer.Count > 0)
+            // a puzzle's variations are all taken when submitted, the wrong ones as wrong attempts
+            if ((int)question["type"] == 10 && answer.Count > 0 && (int)request["submitType"] == 2)
             {
                 foreach (JObject wrong in answer.Where(a => !IsRightAnswer(question, new List<JObject> { a })).ToList())
                 {
