@@ -333,9 +333,9 @@ namespace GameServer
             {
                 item[field] = tournament[field];
             }
-            item["startDate"] = Day((int)tournament["startDay"]).ToString("yyyy-MM-dd HH:mm:ss");
-            item["endDate"] = Day((int)tournament["endDay"]).ToString("yyyy-MM-dd HH:mm:ss");
-            int end = (int)tournament["endTime"];
+            int start = (int)tournament["startTime"], end = (int)tournament["endTime"];
+            item["startDate"] = Day((int)tournament["startDay"]).AddHours(start / 100).AddMinutes(start % 100).ToString("yyyy-MM-dd HH:mm:ss");
+            item["endDate"] = Day((int)tournament["endDay"]).AddHours(end / 100).AddMinutes(end % 100).ToString("yyyy-MM-dd HH:mm:ss");
             item["resultDate"] = Day((int)tournament["endDay"]).AddHours(end / 100).AddMinutes(end % 100).ToString("yyyy-MM-dd HH:mm:ss");
             item["startsIn"] = startsIn;
             item["regCount"] = ((JArray)tournament["players"]).Count;
