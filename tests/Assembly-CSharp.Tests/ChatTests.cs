@@ -73,6 +73,7 @@ namespace AssemblyCSharp.Tests
         public void OneToOneChatWithAGroupMemberSendsAndReceives()
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            using (SocketPlayer dave = new SocketPlayer(Server.Port, "dave@example.com", "dave1234"))
             {
                 OpenChat("&u=alice@example.com&p=alice123");
                 Do("click ChatHeaderSingleChat.OnGroupInfoClicked");
@@ -89,6 +90,16 @@ namespace AssemblyCSharp.Tests
                 bob.WaitFor(1200001, m => (long)m["groupId"] == groupId && (string)m["message"] == "Hi Bob");
                 bob.Send(new JObject { ["messageId"] = 1200002, ["groupId"] = groupId, ["message"] = "Hi coach" });
                 Assert.True(RunUntil(() => Shows("messageText [Text: \"Hi coach\"]")));
+
+                // Dave starts one with Alice: she opens its new row and her reply reaches him
+                dave.Send(new JObject { ["messageId"] = 1200017, ["recepientId"] = 1, ["institutionId"] = 1 });
+                long daveGroupId = (long)dave.WaitFor(1200005, m => (bool)m["isSingleUser"])["groupId"];
+                Assert.True(RunUntil(() => Row("Dave Coach") != ""));
+                Do("click ChatGroupRow(Clone)[0].OnChatGroupClick");
+                Assert.True(RunUntil(() => Open().groupId == daveGroupId));
+                Do("type SingleChatListWindow.chatInput Hi Dave");
+                Do("click SingleChatListWindow.OnSendChatButtonClick");
+                dave.WaitFor(1200001, m => (long)m["groupId"] == daveGroupId && (string)m["message"] == "Hi Dave");
             }
         }
 

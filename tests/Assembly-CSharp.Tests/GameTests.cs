@@ -18,12 +18,14 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void CreateWarAgainstFriendWhoAcceptsOpensBothBoards()
+        public void CreateWarInTheGroupThatAMemberAcceptsOpensBothBoards()
         {
             using (SocketPlayer bob = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
             {
                 StartInLobbyWithChatGroups("&u=alice@example.com&p=alice123");
-                JObject link = CreateWarAgainstBob(bob);
+                JObject link = CreateWarAgainstBob(bob, inGroup: true);
+                Assert.Equal(1, (int)link["gameTemplate"]["gameType"]);
+                Assert.Equal(1, (long)link["selectedGroupList"][0]);
                 Assert.Equal(1, (long)link["teamAPlayers"][0]["playerId"]);
                 Assert.Equal(600000, (long)link["gameTemplate"]["duration"]);
 
@@ -326,18 +328,23 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => SQLConnection.Instance.GetDefaultChatGroup() != null));
         }
 
-        /// <summary>Alice (the program, in the lobby) challenges Bob from Create War; Bob accepts the war link he receives.</summary>
-        private JObject CreateWarAgainstBob(SocketPlayer bob, bool daily = false, bool accept = true)
+        /// <summary>Alice (the program, in the lobby) challenges Bob from Create War (or, one vs one, the academy's group
+        /// that he is in); Bob accepts the war link he receives.</summary>
+        private JObject CreateWarAgainstBob(SocketPlayer bob, bool daily = false, bool accept = true, bool inGroup = false)
         {
             Do("click PlayerButtons.OnCreateWarButtonClick");
             // the opponent is chosen the first time the popup opens; it keeps the choice after
             Assert.True(RunUntil(() => Shows("Choose Opponents") || Shows("rightText [Text: \"Bob Student\"]")));
-            if (Shows("Choose Opponents"))
+            if (inGroup)
+            {
+                Object.FindObjectsOfType<GroupSelectionRow>().First(r => r.ChatGroup != null && r.ChatGroup.groupName == "ChessEra Academy").OnRowClick();
+            }
+            else if (Shows("Choose Opponents"))
             {
                 Do("click OpponentsSelectionPanel.FightAFriendClicked");
                 Object.FindObjectsOfType<GroupSelectionRow>().First(r => r.Player != null && r.Player.name == "Bob Student").OnRowClick();
             }
-            Assert.True(RunUntil(() => Shows("rightText [Text: \"Bob Student\"]")));
+            Assert.True(RunUntil(() => Shows(inGroup ? "rightText [Text: \"ChessEra Academy\"]" : "rightText [Text: \"Bob Student\"]") && !Shows("Choose Opponents")));
             // Live Chess, 10 mins; or Daily Chess, 1 Day
             Do(daily ? "click scrollItem(Clone)[0].OnItemSelect" : "click scrollItem(Clone)[1].OnItemSelect");
             Do(daily ? "click scrollItem(Clone)[14].OnItemSelect" : "click scrollItem(Clone)[7].OnItemSelect");

@@ -169,7 +169,12 @@ namespace AssemblyCSharp.Tests
         {
             LogInToLobby("alice@example.com", "alice123");
             OpenMenu("OnMembersClick");
-            Assert.True(RunUntil(() => Shows("nameText [Text: \"Bob Student\"]")));
+            Assert.True(RunUntil(() => Shows("nameText [Text: \"Bob Student\"]") && Shows("addButtonText [Text: \"ADD\"]")));
+            // the coaches' tab lists the coaches only
+            Do("click UserListPopup.SelectedCoaches");
+            Assert.True(RunUntil(() => Shows("nameText [Text: \"Dave Coach\"]") && !Shows("nameText [Text: \"Bob Student\"]")));
+            Do("click UserListPopup.SelectedMembers");
+            Assert.True(RunUntil(() => !Shows("nameText [Text: \"Dave Coach\"]")));
             Do("click UserLinkPrefab[0].OnClick");
             Assert.True(RunUntil(() => Shows("playerName [InputField: \"Bob Student\"]")));
             Assert.True(Shows("city [InputField: \"Pune\"]"));
