@@ -268,7 +268,12 @@ namespace AssemblyCSharp.Tests
         {
             LogInToLobby("alice@example.com", "alice123");
             OpenMenu("OnMembersClick");
-            Assert.True(RunUntil(() => Object.FindObjectOfType<UserListPopup>() != null));
+            Assert.True(RunUntil(() => Shows("nameText [Text: \"Bob Student\"]") && Shows("addButtonText [Text: \"ADD\"]")));
+            // the coaches' tab lists the coaches only
+            Do("click UserListPopup.SelectedCoaches");
+            Assert.True(RunUntil(() => Shows("nameText [Text: \"Dave Coach\"]") && !Shows("nameText [Text: \"Bob Student\"]")));
+            Do("click UserListPopup.SelectedMembers");
+            Assert.True(RunUntil(() => !Shows("nameText [Text: \"Dave Coach\"]")));
             Do("click UserListPopup.OnAddUsers");
             Do("type FetchUserDetailsPopup.inputField bad@mail");
             Do("click FetchUserDetailsPopup.OnFetchClick");
