@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Video call of a game table, a coaching or a tournament pairing, over the WebRTC asset (Byn.Awrtc): joins the
-/// call's address and shows each member's video in a VideoCallHolder put in the member's BasePlayerView.
+/// call's address and shows each member's video in a VideoCallHolder put in the member's BasePlayerView: each side
+/// sends its player id over the call when the call is accepted, and the video from there goes to that player's view.
 /// A layer given a single player view only tests the local camera (SetCallData with callbacks).
 /// </summary>
 public class VideoCallLayer : MonoBehaviour
@@ -310,7 +311,12 @@ public class VideoCallLayer : MonoBehaviour
                 break;
 
             case CallEventType.CallAccepted:
-                getRemoteVideo(((CallAcceptedEventArgs)args).ConnectionId);
+                call.Send(PlayerInfo.Instance.playerId.ToString(), true, ((CallAcceptedEventArgs)args).ConnectionId);
+                break;
+
+            case CallEventType.Message:
+                MessageEventArgs messageArgs = (MessageEventArgs)args;
+                addRemoteVideo(messageArgs.ConnectionId, long.Parse(messageArgs.Content));
                 break;
 
             case CallEventType.CallEnded:
@@ -321,8 +327,8 @@ public class VideoCallLayer : MonoBehaviour
                 FrameUpdateEventArgs frameArgs = (FrameUpdateEventArgs)args;
                 if (frameArgs.IsRemote)
                 {
-                    VideoCallHolder remoteVideo = getRemoteVideo(frameArgs.ConnectionId);
-                    if (remoteVideo != null)
+                    VideoCallHolder remoteVideo;
+                    if (remoteVideoList.TryGetValue(frameArgs.ConnectionId, out remoteVideo))
                     {
                         remoteVideo.UpdateVideoTexture(frameArgs.Frame, frameArgs.Format);
                     }
@@ -337,41 +343,22 @@ public class VideoCallLayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Holder of a member's video, put in the next player view without video.
+    /// Holder of a member's video, put in the view of the player whose id came over the connection.
     /// </summary>
-    private VideoCallHolder getRemoteVideo(ConnectionId connectionId)
+    private void addRemoteVideo(ConnectionId connectionId, long playerID)
     {
-        VideoCallHolder remoteVideo;
-        if (remoteVideoList.TryGetValue(connectionId, out remoteVideo))
-        {
-            return remoteVideo;
-        }
-        BasePlayerView videoParent = null;
-        for (int i = 0, count = videoParentList.Count; i < count && videoParent == null; i++)
-        {
-            BasePlayerView parent = videoParentList[i];
-            bool hasVideo = !isSpectator && parent.PlayerID == PlayerInfo.Instance.playerId;
-            foreach (VideoCallHolder holder in remoteVideoList.Values)
-            {
-                hasVideo |= holder.VideoPlayerParent == parent;
-            }
-            if (!hasVideo)
-            {
-                videoParent = parent;
-            }
-        }
+        BasePlayerView videoParent = videoParentList.Find(parent => parent.PlayerID == playerID);
         if (videoParent == null)
         {
-            return null;
+            return;
         }
-        remoteVideo = Instantiate(videoCallHolder);
+        VideoCallHolder remoteVideo = Instantiate(videoCallHolder);
         remoteVideo.MyVideoLayer = this;
         remoteVideo.ConnectionId = connectionId;
         remoteVideo.VideoPlayerParent = videoParent;
         remoteVideo.IsRemoteVideo = true;
         remoteVideoList.Add(connectionId, remoteVideo);
         call.SetVolume(volume, connectionId);
-        return remoteVideo;
     }
 
     private void removeRemoteVideo(ConnectionId connectionId)

@@ -1,7 +1,8 @@
-// Game server stand-in (not rebuilt), online coaching: sessions, and the coaching table relayed to its members: answers computed from the requests and data.json.
+// Game server stand-in (not rebuilt), online coaching: sessions (each started at its time), and the coaching table relayed to its members: answers computed from the requests and data.json.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -27,10 +28,12 @@ namespace GameServer
         // a PGN as the client sends it, LZMA-compressed in the SDK helper's layout (5 property bytes, the length, the data): the empty one
         private static readonly string EMPTY_PGN = Convert.ToBase64String(new byte[] { 0x5D, 0, 0, 0x10, 0, 0, 0, 0, 0, 0, 0, 0, 0 });
 
-        // the running sessions: coachingID -> what the coaching table holds while it runs (members who joined, board, media, chat)
+        // the running sessions: coachingID -> what the coaching table holds while it runs (its members, board, media, chat)
         private static readonly Dictionary<long, JObject> coachingTables = new Dictionary<long, JObject>();
+        // a session starts at its time: checked every second
+        private static readonly Timer coachingTimer = new Timer(StartDueCoachings, null, 1000, 1000);
 
-        // the running session that the player had joined, taken back in at login (CurrentGameInfo.coachingID)
+        // the running session that the player is a member of, taken back in at login (CurrentGameInfo.coachingID)
         private static long RunningCoachingOf(long playerId)
         {
             return coachingTables.Where(t => ((JArray)t.Value["members"]).Any(m => (long)m == playerId)).Select(t => t.Key).FirstOrDefault();
@@ -71,10 +74,15 @@ namespace GameServer
         {
             JObject item = NewMessage(1800001, request);
             item.Merge(session);
-            DateTime start;
-            item["timeInMilli"] = DateTime.TryParseExact((string)session["scheduledTime"], JAVA_DATE, null, System.Globalization.DateTimeStyles.None, out start)
-                ? Math.Max(0, (long)(start - DateTime.Now).TotalMilliseconds) : 0;
+            item["timeInMilli"] = Math.Max(0, (long)(CoachingStart(session) - DateTime.Now).TotalMilliseconds);
             return item;
+        }
+
+        // the session's start time (now when it has none)
+        private static DateTime CoachingStart(JObject session)
+        {
+            DateTime start;
+            return DateTime.TryParseExact((string)session["scheduledTime"], JAVA_DATE, null, System.Globalization.DateTimeStyles.None, out start) ? start : DateTime.Now;
         }
 
         // the session's coaches and invited players
@@ -126,6 +134,13 @@ namespace GameServer
             JObject response = NewMessage(1800005, request);
             response["coachingItem"] = CoachingItem(session, request);
             SendToCoachingMembers(CoachingMembers(session), response, playerId, false);
+            if (string.IsNullOrEmpty(scheduledTime))
+            {
+                // Start Now: the session starts after the answer
+                connection.Send(response);
+                StartCoaching(session, request);
+                return new List<JObject>();
+            }
             return One(response);
         }
 
@@ -166,69 +181,83 @@ namespace GameServer
             return One(response);
         }
 
-        // a member joins: the first join starts the session; a member who had joined before (a new login) is taken back in
+        // the sessions whose time has come start
+        private static void StartDueCoachings(object state)
+        {
+            lock (dataLock)
+            {
+                foreach (JObject session in CoachingSessions().Where(s => (int)s["status"] == 0 && !coachingTables.ContainsKey((long)s["coachingID"]) && CoachingStart(s) <= DateTime.Now).ToList())
+                {
+                    StartCoaching(session, new JObject());
+                }
+            }
+        }
+
+        // the session starts: its table is set up for its members, and each member who is online gets StartOnlineCoaching
+        private static void StartCoaching(JObject session, JObject request)
+        {
+            long coachingID = (long)session["coachingID"];
+            JObject table = new JObject
+            {
+                ["members"] = new JArray(CoachingMembers(session)),
+                ["startTime"] = DateTime.Now,
+                ["boardState"] = new JObject
+                {
+                    ["coachingID"] = coachingID,
+                    ["controllingCoachID"] = ((JArray)session["coachList"]).First(),
+                    ["fen"] = START_FEN,
+                    ["topic"] = session["topic"],
+                    ["coachPgnSoFar"] = EMPTY_PGN,
+                    ["studentPgnSoFar"] = EMPTY_PGN,
+                    ["selectedLink"] = "",
+                    ["arrowsList"] = new JArray(),
+                    ["isWhiteAtTheBottom"] = true,
+                    ["selectedSquare"] = null,
+                },
+                ["isLive"] = false,
+                ["muteMembers"] = false,
+                ["switchOffMembersVideo"] = false,
+                ["unmutedPlayers"] = new JArray(),
+                ["mutedCoaches"] = new JArray(),
+                ["videoOffCoaches"] = new JArray(),
+                ["raisedHandList"] = new JArray(),
+                ["chatList"] = new JArray(),
+            };
+            coachingTables[coachingID] = table;
+
+            JObject start = NewMessage(1800013, request);
+            start["coachingItem"] = CoachingItem(session, request);
+            start["boardState"] = NewMessage(1800058, request);
+            ((JObject)start["boardState"]).Merge(table["boardState"]);
+            foreach (long member in CoachingMembers(session))
+            {
+                SendTo(member, start);
+            }
+        }
+
+        // a member of the running session (a new login) is taken back in; before its start time a join starts nothing
         private static List<JObject> OnPlayerCoachingJoin(Connection connection, JObject request)
         {
             long playerId = (long)request["playerId"];
             JObject session = FindCoachingSession((long)request["coachingID"]);
-            if (session == null || !IsCoachingMember(session, playerId) || (int)session["status"] != 0)
+            JObject table;
+            if (session == null || !IsCoachingMember(session, playerId) || !coachingTables.TryGetValue((long)session["coachingID"], out table))
             {
                 return new List<JObject>();
-            }
-            long coachingID = (long)session["coachingID"];
-            JObject table;
-            if (!coachingTables.TryGetValue(coachingID, out table))
-            {
-                table = new JObject
-                {
-                    ["members"] = new JArray(),
-                    ["startTime"] = DateTime.Now,
-                    ["boardState"] = new JObject
-                    {
-                        ["coachingID"] = coachingID,
-                        ["controllingCoachID"] = ((JArray)session["coachList"]).First(),
-                        ["fen"] = START_FEN,
-                        ["topic"] = session["topic"],
-                        ["coachPgnSoFar"] = EMPTY_PGN,
-                        ["studentPgnSoFar"] = EMPTY_PGN,
-                        ["selectedLink"] = "",
-                        ["arrowsList"] = new JArray(),
-                        ["isWhiteAtTheBottom"] = true,
-                        ["selectedSquare"] = null,
-                    },
-                    ["isLive"] = false,
-                    ["muteMembers"] = false,
-                    ["switchOffMembersVideo"] = false,
-                    ["unmutedPlayers"] = new JArray(),
-                    ["mutedCoaches"] = new JArray(),
-                    ["videoOffCoaches"] = new JArray(),
-                    ["raisedHandList"] = new JArray(),
-                    ["chatList"] = new JArray(),
-                };
-                coachingTables[coachingID] = table;
             }
 
             JObject boardState = NewMessage(1800058, request);
             boardState.Merge(table["boardState"]);
-            JArray members = (JArray)table["members"];
-            if (members.Any(m => (long)m == playerId))
+            JObject reconnection = NewMessage(1800059, request);
+            reconnection["coachingItem"] = CoachingItem(session, request);
+            reconnection["boardState"] = boardState;
+            foreach (string field in new[] { "isLive", "muteMembers", "switchOffMembersVideo", "unmutedPlayers", "mutedCoaches", "videoOffCoaches", "raisedHandList", "chatList" })
             {
-                JObject reconnection = NewMessage(1800059, request);
-                reconnection["coachingItem"] = CoachingItem(session, request);
-                reconnection["boardState"] = boardState;
-                foreach (string field in new[] { "isLive", "muteMembers", "switchOffMembersVideo", "unmutedPlayers", "mutedCoaches", "videoOffCoaches", "raisedHandList", "chatList" })
-                {
-                    reconnection[field] = table[field];
-                }
-                reconnection["peepSelectedUserId"] = 0;
-                reconnection["usersPeepingMySession"] = new JArray();
-                return One(reconnection);
+                reconnection[field] = table[field];
             }
-            members.Add(playerId);
-            JObject start = NewMessage(1800013, request);
-            start["coachingItem"] = CoachingItem(session, request);
-            start["boardState"] = boardState;
-            return One(start);
+            reconnection["peepSelectedUserId"] = 0;
+            reconnection["usersPeepingMySession"] = new JArray();
+            return One(reconnection);
         }
 
         // an action on the coaching table: kept in the table's state and passed on to the others at the table as it happens

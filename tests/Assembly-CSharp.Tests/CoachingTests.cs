@@ -94,21 +94,31 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void CoachStartsStudentJoinsAndIsTakenBackInAtLogin()
+        public void CoachStartsSessionNowMembersReachTableAndAreTakenBackInAtLogin()
         {
-            using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
+            using (SocketPlayer student = new SocketPlayer(Server.Port, "bob@example.com", "bob12345"))
+            using (SocketPlayer otherCoach = new SocketPlayer(Server.Port, "dave@example.com", "dave1234"))
             {
-                long coachingID = StartSession(coach);
-                StartAs("bob@example.com", "bob12345");
-                Do("click LobbyController.SendPlayerCoachingJoin " + coachingID);
+                // the coach creates a session for the other coach and Batch A that starts now, while they are online
+                StartAs("alice@example.com", "alice123");
+                Do("click LobbyController.RequestMyOnlineCoachingList");
+                Until(() => Object.FindObjectOfType<CoachingListPopup>() != null);
+                Do("click CoachingListPopup.OnCreateCoachingClick");
+                Until(() => Shows("Batch A (1 Members)") && Shows("startsDateText [Text: \"Start Now\"]"));
+                Do("type CreateCoachingPopup.titleText Live Lesson");
+                Do("click coachListView/player.OnSelect");
+                Do("click batch.OnClick");
+                Do("click CreateCoachingPopup.OnSaveSessionClicked");
+                long coachingID = (long)student.WaitFor(1800013)["coachingItem"]["coachingID"];
+                otherCoach.WaitFor(1800013, m => (long)m["coachingItem"]["coachingID"] == coachingID);
                 Until(() => AtTable(coachingID)
-                    && Shows("playerName [Text: \"Alice Coach\"]") && Shows("liveText [Text: \"OFFLINE\"]"));
+                    && Shows("playerName [Text: \"Bob Student\"]") && Shows("playerName [Text: \"Dave Coach\"]"));
 
-                // a new login during the session takes the student back to the table
-                Start("&u=bob@example.com&p=bob12345");
+                // a new login during the session takes the coach back to the table
+                Start("&u=alice@example.com&p=alice123");
                 Until(() => AtTable(coachingID)
-                    && Shows("playerName [Text: \"Alice Coach\"]"));
-                coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = coachingID, ["coachID"] = coach.PlayerId });
+                    && Shows("playerName [Text: \"Bob Student\"]"));
+                EndSession(otherCoach, coachingID);
             }
         }
 
@@ -117,9 +127,13 @@ namespace AssemblyCSharp.Tests
         {
             using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
             {
-                long id = StartSession(coach);
+                // a session a few seconds ahead: a join before its time starts nothing; at its time Bob is taken to the table
                 StartAs("bob@example.com", "bob12345");
-                Do("click LobbyController.SendPlayerCoachingJoin " + id);
+                long id = CreateSession(coach, DateTime.Now.AddSeconds(3).ToString("yyyy-MM-dd HH:mm:ss.0"));
+                coach.Send(new JObject { ["messageId"] = 1800012, ["coachingID"] = id });
+                coach.Send(new JObject { ["messageId"] = 1800002 });
+                coach.WaitFor(1800003);
+                Assert.DoesNotContain(coach.Received, m => (int)m["messageId"] == 1800013 || (int)m["messageId"] == 1800059);
                 Until(() => AtTable(id) && Shows("liveText [Text: \"OFFLINE\"]"));
                 RunUntil(() => false, 1); // the table sets up its board
 
@@ -158,7 +172,7 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
-        public void VideoCallShowsMembersToEachOtherAndCoachsVideoOffAndMute()
+        public void VideoCallShowsEachMembersVideoInTheirBoxAndCoachsVideoOffAndMute()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -166,31 +180,37 @@ namespace AssemblyCSharp.Tests
             probe.Stop();
             using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
             {
-                long id = StartSession(coach);
+                // a session of Alice, Dave and Bob: Dave and Bob in the call
                 TestSetup.UseFreshDataFolder();
                 Start("&u=bob@example.com&p=bob12345&signaling=" + signaling);
                 Until(InLobby);
+                long id = StartSession(coach, 4);
+                Until(() => AtTable(id));
 
-                // the coach's call, as the coach's video call layer joins it with its camera
-                ICall coachCall = UnityCallFactory.Instance.Create(new NetworkConfig { SignalingUrl = signaling, IsConference = true });
-                bool studentJoined = false;
-                coachCall.CallEvent += (sender, e) => studentJoined |= e.Type == CallEventType.CallAccepted;
-                coachCall.Configure(new MediaConfig { Video = true, IdealWidth = 320, IdealHeight = 240 });
-                coachCall.Update();
-                coachCall.Listen("Coaching-" + id);
-                Do("click LobbyController.SendPlayerCoachingJoin " + id);
-                Func<CoachingPlayerView> coachView = () => Array.Find(Object.FindObjectsOfType<CoachingPlayerView>(), v => v.PlayerID == 1);
-                // the coach's video from the call, in the coach's view
-                Func<bool, VideoCallHolder> coachVideo = all => coachView() == null ? null
-                    : Array.Find(coachView().VideoHolder.GetComponentsInChildren<VideoCallHolder>(all), h => h.name == "videoCallHolder(Clone)");
-                Until(() => { coachCall.Update(); return studentJoined && coachVideo(false)?.GetVideoTexture?.width == 320; });
+                // Dave's call, as his video call layer joins it with his camera and says who he is
+                ICall daveCall = UnityCallFactory.Instance.Create(new NetworkConfig { SignalingUrl = signaling, IsConference = true });
+                string bobSaid = null;
+                daveCall.CallEvent += (sender, e) =>
+                {
+                    if (e is CallAcceptedEventArgs accepted) daveCall.Send("4", true, accepted.ConnectionId);
+                    if (e is MessageEventArgs message) bobSaid = message.Content;
+                };
+                daveCall.Configure(new MediaConfig { Video = true });
+                daveCall.Update();
+                daveCall.Listen("Coaching-" + id);
+                Func<long, CoachingPlayerView> view = playerId => Array.Find(Object.FindObjectsOfType<CoachingPlayerView>(), v => v.PlayerID == playerId);
+                // the video from the call in that member's box
+                Func<long, bool, VideoCallHolder> video = (playerId, all) => view(playerId) == null ? null
+                    : Array.Find(view(playerId).VideoHolder.GetComponentsInChildren<VideoCallHolder>(all), h => h.name == "videoCallHolder(Clone)");
+                Until(() => { daveCall.Update(); return bobSaid == "2" && video(4, false)?.GetVideoTexture != null && video(1, true) == null; });
 
-                coach.Send(new JObject { ["messageId"] = 1800057, ["coachingID"] = id, ["coachID"] = 1, ["isVideoOff"] = true });
-                coach.Send(new JObject { ["messageId"] = 1800056, ["coachingID"] = id, ["coachID"] = 1, ["mute"] = true });
-                Until(() => coachVideo(false) == null && Shows("coach\n            videoOffIcon") && ((GameObject)Get(coachView(), "muteIcon")).activeSelf);
-                coachCall.Dispose();
-                Until(() => coachVideo(true) == null);
-                coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = id, ["coachID"] = coach.PlayerId });
+                coach.Send(new JObject { ["messageId"] = 1800057, ["coachingID"] = id, ["coachID"] = 4, ["isVideoOff"] = true });
+                coach.Send(new JObject { ["messageId"] = 1800056, ["coachingID"] = id, ["coachID"] = 4, ["mute"] = true });
+                Until(() => video(4, false) == null && video(4, true) != null
+                    && ((GameObject)Get(view(4), "videoOffIcon")).activeSelf && ((GameObject)Get(view(4), "muteIcon")).activeSelf);
+                daveCall.Dispose();
+                Until(() => video(4, true) == null);
+                EndSession(coach, id);
             }
         }
 
@@ -259,9 +279,8 @@ namespace AssemblyCSharp.Tests
             using (SocketPlayer coach = new SocketPlayer(Server.Port, "alice@example.com", "alice123"))
             using (SocketPlayer carol = new SocketPlayer(Server.Port, "carol@example.com", "carol123"))
             {
-                long id = StartSession(coach);
                 StartAs("bob@example.com", "bob12345");
-                Do("click LobbyController.SendPlayerCoachingJoin " + id);
+                long id = StartSession(coach);
                 Until(() => AtTable(id));
                 RunUntil(() => false, 1); // the table sets up its board
                 carol.Send(new JObject { ["messageId"] = 1800012, ["coachingID"] = id });
@@ -272,15 +291,28 @@ namespace AssemblyCSharp.Tests
             }
         }
 
-        // the coach creates a session that starts now for Bob, and joins it
-        private static long StartSession(SocketPlayer coach)
+        // the coach creates a session that starts now for Bob (and the other coaches): it starts at once
+        private static long StartSession(SocketPlayer coach, params long[] coaches)
         {
-            coach.Send(new JObject { ["messageId"] = 1800004, ["topic"] = "Live Session", ["scheduledTime"] = "", ["timeDuration"] = 3600000,
-                ["invitedPlayers"] = new JArray(2), ["coachList"] = new JArray() });
-            long coachingID = (long)coach.WaitFor(1800005)["coachingItem"]["coachingID"];
-            coach.Send(new JObject { ["messageId"] = 1800012, ["coachingID"] = coachingID });
+            long coachingID = CreateSession(coach, "", coaches);
             coach.WaitFor(1800013, m => (long)m["coachingItem"]["coachingID"] == coachingID);
             return coachingID;
+        }
+
+        // a coach ends the session and deletes it: Dave has no session again
+        private static void EndSession(SocketPlayer coach, long coachingID)
+        {
+            coach.Send(new JObject { ["messageId"] = 1800049, ["coachingID"] = coachingID, ["coachID"] = coach.PlayerId });
+            coach.Send(new JObject { ["messageId"] = 1800008, ["coachingID"] = coachingID });
+            coach.WaitFor(1800009);
+        }
+
+        // the coach creates a session for Bob (and the other coaches) at the time (empty: now)
+        private static long CreateSession(SocketPlayer coach, string scheduledTime, params long[] coaches)
+        {
+            coach.Send(new JObject { ["messageId"] = 1800004, ["topic"] = "Live Session", ["scheduledTime"] = scheduledTime, ["timeDuration"] = 3600000,
+                ["invitedPlayers"] = new JArray(2), ["coachList"] = new JArray(coaches) });
+            return (long)coach.WaitFor(1800005)["coachingItem"]["coachingID"];
         }
 
         private static bool AtTable(long coachingID)

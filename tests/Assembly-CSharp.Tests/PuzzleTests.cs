@@ -322,10 +322,16 @@ namespace AssemblyCSharp.Tests
             UtilsLayer.DialogPath = pgn;
             try
             {
-                // the coach at the table of data.json's session 1 uploads the PGN file
+                // the coach at the table of a session she starts now uploads the PGN file
                 Start("&u=alice@example.com&p=alice123");
                 Assert.True(RunUntil(InLobby));
-                Do("click LobbyController.SendPlayerCoachingJoin 1");
+                Do("click LobbyController.RequestMyOnlineCoachingList");
+                Assert.True(RunUntil(() => Object.FindObjectOfType<CoachingListPopup>() != null));
+                Do("click CoachingListPopup.OnCreateCoachingClick");
+                Assert.True(RunUntil(() => Shows("Batch A (1 Members)")));
+                Do("click coachListView/player.OnSelect");
+                Do("click batch.OnClick");
+                Do("click CreateCoachingPopup.OnSaveSessionClicked");
                 Assert.True(RunUntil(() => Object.FindObjectOfType<CoachingPanel>() != null));
                 RunUntil(() => false, 1);
                 Do("click CoachingPanel.OnUploadClick");

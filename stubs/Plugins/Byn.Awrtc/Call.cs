@@ -1,7 +1,8 @@
 // Stand-in for the WebRTC Video Chat asset's call API (Byn.Awrtc: ICall, MediaConfig, NetworkConfig, the call events):
 // a device and network stand-in whose local video gives blank frames of a set size; with a signalling url, calls to the
 // same address on this machine reach each other through the local signalling (Signaling.cs), each getting the others'
-// connections and blank frames of their size (no media is sent); without one there is no remote peer.
+// connections, blank frames of their size (no media is sent) and the text messages sent to it; without one there is no
+// remote peer.
 using System;
 using System.Collections.Generic;
 
@@ -49,6 +50,18 @@ namespace Byn.Awrtc
         }
 
         public ConnectionId ConnectionId { get; private set; }
+    }
+
+    public class MessageEventArgs : CallEventArgs
+    {
+        public MessageEventArgs(ConnectionId connectionId, string content) : base(CallEventType.Message)
+        {
+            ConnectionId = connectionId;
+            Content = content;
+        }
+
+        public ConnectionId ConnectionId { get; private set; }
+        public string Content { get; private set; }
     }
 
     public class ErrorEventArgs : CallEventArgs
@@ -120,13 +133,14 @@ namespace Byn.Awrtc
         void SetMute(bool mute);
         bool IsMute();
         void SetVolume(double volume, ConnectionId remoteUserId);
+        void Send(string message, bool reliable, ConnectionId id);
     }
 
     /// <summary>
     /// Events come out of <see cref="Update"/>, as the asset's do: after Configure, ConfigurationComplete and then a blank
     /// local frame each Update while video is on. Without a signalling url, Listen waits for a caller who never comes and
     /// Call fails to connect; with one, both join the address: CallAccepted for each other member, then its blank frames
-    /// each Update while its video is on, and CallEnded when it leaves.
+    /// each Update while its video is on, a Message for each text it sends to this call, and CallEnded when it leaves.
     /// </summary>
     public class StandInCall : ICall
     {
@@ -219,6 +233,10 @@ namespace Byn.Awrtc
                     remotes[connectionId] = width > 0 ? new BufferedFrame(BlankPixels(width, height), width, height, FramePixelFormat.ABGR, 0) : null;
                     pending.Enqueue(new CallAcceptedEventArgs(connectionId));
                 }
+                else if (parts[0] == "message")
+                {
+                    pending.Enqueue(new MessageEventArgs(connectionId, signal.Substring(parts[0].Length + parts[1].Length + 2)));
+                }
                 else if (remotes.Remove(connectionId))
                 {
                     pending.Enqueue(new CallEndedEventArgs(connectionId));
@@ -253,6 +271,15 @@ namespace Byn.Awrtc
 
         public void SetVolume(double volume, ConnectionId remoteUserId)
         {
+        }
+
+        /// <summary>The text goes to that member through the signalling (reliable or not, it arrives).</summary>
+        public void Send(string message, bool reliable, ConnectionId id)
+        {
+            if (signaling != null)
+            {
+                LocalSignaling.Send(signaling, id.id, message);
+            }
         }
 
         public void Dispose()

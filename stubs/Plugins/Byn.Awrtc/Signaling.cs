@@ -1,8 +1,8 @@
 // Stand-in for the WebRTC Video Chat asset's signalling server: the smallest local one, so that calls to the same
 // address on this machine reach each other. The first call to use a NetworkConfig.SignalingUrl (ws://127.0.0.1:port/...)
 // starts it on that port in its own process; every call connects to it and joins its address with its frame size
-// (0 x 0 without video); each member is told of the others ("peer id width height") and of a member who leaves
-// ("gone id"). No media goes through it.
+// (0 x 0 without video); each member is told of the others ("peer id width height"), of a member who leaves
+// ("gone id") and of a text another member sends it ("send id text" in, "message fromId text" out). No media goes through it.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -57,6 +57,12 @@ namespace Byn.Awrtc
             writer.WriteLine("join " + width + " " + height + " " + url.AbsolutePath + address);
             new Thread(() => Read(client, received)) { IsBackground = true }.Start();
             return client;
+        }
+
+        /// <summary>Sends the text to the member of that id at the same address.</summary>
+        public static void Send(TcpClient client, short to, string message)
+        {
+            new StreamWriter(client.GetStream()) { AutoFlush = true }.WriteLine("send " + to + " " + message);
         }
 
         private static void Read(TcpClient client, ConcurrentQueue<string> received)
@@ -123,8 +129,18 @@ namespace Byn.Awrtc
                     }
                     members[id] = me;
                 }
-                while (reader.ReadLine() != null)
+                string line;
+                while ((line = reader.ReadLine()) != null)
                 {
+                    string[] send = line.Split(new[] { ' ' }, 3);
+                    lock (hubLock)
+                    {
+                        Member to;
+                        if (addresses[address].TryGetValue(short.Parse(send[1]), out to))
+                        {
+                            to.Writer.WriteLine("message " + id + " " + send[2]);
+                        }
+                    }
                 }
             }
             catch (Exception)
