@@ -224,7 +224,6 @@ namespace AssemblyCSharp.Tests
                 {
                     long id = StartSession(coach);
                     StartAs("bob@example.com", "bob12345");
-                    Do("click LobbyController.SendPlayerCoachingJoin " + id);
                     Until(() => AtTable(id));
                     RunUntil(() => false, 1); // the table sets up its board
 
