@@ -40,6 +40,9 @@ namespace AssemblyCSharp.Tests
         public void Dispose()
         {
             Server.Kill();
+            Server.WaitForExit();
+            // the client has seen its connection go before the next tests connect anew
+            TestSetup.WaitFor(() => !SocketConnection.Instance.IsConnected);
         }
     }
 
