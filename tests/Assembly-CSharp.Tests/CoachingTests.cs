@@ -118,6 +118,7 @@ namespace AssemblyCSharp.Tests
                 Start("&u=alice@example.com&p=alice123");
                 Until(() => AtTable(coachingID)
                     && Shows("playerName [Text: \"Bob Student\"]"));
+                Assert.False(Shows("videoOffIcon")); // no one's video was switched off
                 EndSession(otherCoach, coachingID);
             }
         }
