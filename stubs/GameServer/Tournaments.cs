@@ -336,7 +336,7 @@ namespace GameServer
             int start = (int)tournament["startTime"], end = (int)tournament["endTime"];
             item["startDate"] = Day((int)tournament["startDay"]).AddHours(start / 100).AddMinutes(start % 100).ToString("yyyy-MM-dd HH:mm:ss");
             item["endDate"] = Day((int)tournament["endDay"]).AddHours(end / 100).AddMinutes(end % 100).ToString("yyyy-MM-dd HH:mm:ss");
-            item["resultDate"] = Day((int)tournament["endDay"]).AddHours(end / 100).AddMinutes(end % 100).ToString("yyyy-MM-dd HH:mm:ss");
+            item["resultDate"] = item["endDate"];
             item["startsIn"] = startsIn;
             item["regCount"] = ((JArray)tournament["players"]).Count;
             item["joined"] = joined;
