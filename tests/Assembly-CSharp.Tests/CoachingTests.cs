@@ -119,6 +119,7 @@ namespace AssemblyCSharp.Tests
                 Until(() => AtTable(coachingID)
                     && Shows("playerName [Text: \"Bob Student\"]"));
                 Assert.False(Shows("videoOffIcon")); // no one's video was switched off
+                Assert.False(Shows("muteIcon")); // and no one was muted
                 EndSession(otherCoach, coachingID);
             }
         }
