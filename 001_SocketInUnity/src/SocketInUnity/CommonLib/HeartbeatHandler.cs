@@ -51,6 +51,7 @@ namespace CommonLib
             }
 
             this.responseCount = responseCount;
+            pingList = new bool[responseCount];
             resetPingList();
 
             heartbeatTimer.Interval = intervalInMiliSeconds;
