@@ -55,7 +55,7 @@ namespace CommonLib
         {
             get
             {
-                return mobile1.Length > 0 ? mobile1 : mobile2;
+                return !string.IsNullOrEmpty(mobile1) ? mobile1 : mobile2;
             }
         }
 
