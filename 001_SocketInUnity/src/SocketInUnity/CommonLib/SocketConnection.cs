@@ -19,6 +19,7 @@ namespace CommonLib
         private MessageUtils.MessageReceiver messageReceiver;
         private readonly List<byte[]> sendingMessageList = new List<byte[]>();
         private bool processingSendMessage = false;
+        private readonly System.Text.Decoder utf8Decoder = System.Text.Encoding.UTF8.GetDecoder();
 
         private string messageData = "";
         private int minFrames = 5;
@@ -158,12 +159,14 @@ namespace CommonLib
                 Debug.Log(this.GetType().Name + " : Sending " + message);
             }
             byte[] data = CommonUtils.stringToByteArray(message+ MessageUtils.Delimiter);
-            sendingMessageList.Add(data);
+            lock (sendingMessageList) { sendingMessageList.Add(data); }
             sendNextMessage();
         }
 
         private void sendNextMessage()
         {
+            lock (sendingMessageList)
+            {
             if (!processingSendMessage)
             {
                 if (sendingMessageList.Count > 0)
@@ -173,6 +176,7 @@ namespace CommonLib
                     sendingMessageList.RemoveAt(0);
                     pushMessage(data);
                 }
+            }
             }
         }
 
@@ -236,6 +240,7 @@ namespace CommonLib
 		private void StartMessageReceiverThread ()
 		{
             messageData = "";
+            utf8Decoder.Reset();
 
             while (connectionStatus == MessageUtils.ConnectionStatus.CONNECTED)
             {
@@ -253,14 +258,17 @@ namespace CommonLib
                     int remainingFrame = socket.Available;
                     byte[] receiveBuff = new byte[minFrameSize + remainingFrame];
                     System.Buffer.BlockCopy(receiveBuf1, 0, receiveBuff, 0, minFrameSize);
+                    int receivedSize = minFrameSize;
                     if (remainingFrame > 0) {
                         byte[] receiveBuf2 = new byte[remainingFrame];
                         //received remaining frames
-                        socket.Receive(receiveBuf2);
-                        System.Buffer.BlockCopy(receiveBuf2, 0, receiveBuff, minFrameSize, remainingFrame);
+                        receivedSize += socket.Receive(receiveBuf2);
+                        System.Buffer.BlockCopy(receiveBuf2, 0, receiveBuff, minFrameSize, receivedSize - minFrameSize);
                     }
 
-                    receivedDataChunk(CommonUtils.byteArrayToString(receiveBuff));
+                    char[] chars = new char[utf8Decoder.GetCharCount(receiveBuff, 0, receivedSize)];
+                    int charCount = utf8Decoder.GetChars(receiveBuff, 0, receivedSize, chars, 0);
+                    receivedDataChunk(new string(chars, 0, charCount));
                 }
                 catch (SocketException e)
                 {
