@@ -35,7 +35,7 @@ namespace CommonLib
                 string encodedData = Newtonsoft.Json.JsonConvert.SerializeObject(data);
                 WebClient wc = new WebClient();
                 wc.Headers.Add("content-type", "application/json");
-                string responseStr = Encoding.ASCII.GetString(wc.UploadData(urlPath, "POST", Encoding.Default.GetBytes(encodedData)));
+                string responseStr = Encoding.UTF8.GetString(wc.UploadData(urlPath, "POST", Encoding.UTF8.GetBytes(encodedData)));
 
                 if (httpCallback != null)
                 {
