@@ -321,7 +321,7 @@ public class BasePopup : MonoBehaviour
             }
             if (popupPrefab)
             {
-                popupPrefab.popupSize = value;
+                popupPrefab.popupSize = popupSize;
             }
         }
     }
