@@ -19,6 +19,7 @@ public class PuzzleParticipantsPopup : BasePopup {
 
 	private List<PlayerCourse> participantsData;
 	private PuzzleRatingCalculation ratingCalculation;
+	private Coroutine rowsCoroutine;
 
 	protected override void Awake() {
 		base.Awake();
@@ -90,13 +91,17 @@ public class PuzzleParticipantsPopup : BasePopup {
 			}
 		}
 
+		if (rowsCoroutine != null) {
+			StopCoroutine(rowsCoroutine);
+		}
+
 		if (questionType == MessageDataConstants.CourseQuestionType.Theory || questionType == MessageDataConstants.CourseQuestionType.Video) {
 			enableVideoTheoryHeader(true);
-			StartCoroutine(SetDataCoroutine(filteredData, ratingCalculation, videoTheoryParticipantList, questionType));
+			rowsCoroutine = StartCoroutine(SetDataCoroutine(filteredData, ratingCalculation, videoTheoryParticipantList, questionType));
 		} else {
 			enableVideoTheoryHeader(false);
 			fourthHeader.text = "Pick-time\nBonus";
-			StartCoroutine(SetDataCoroutine(filteredData, ratingCalculation, courseParticipantList, questionType));
+			rowsCoroutine = StartCoroutine(SetDataCoroutine(filteredData, ratingCalculation, courseParticipantList, questionType));
 		}
 	}
 	
