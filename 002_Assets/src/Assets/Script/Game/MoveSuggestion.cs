@@ -48,6 +48,7 @@ public class MoveSuggestion : MonoBehaviour {
         suggestionChat = suggestion;
         questionType = MessageDataConstants.CourseQuestionType.None;
         showPlayButtons = true;
+        playButton?.gameObject.SetActive(true);
         boardView.SetActive(false);
 
         senderName.text = suggestionChat.chatOwner.name;
@@ -100,6 +101,7 @@ public class MoveSuggestion : MonoBehaviour {
 
         this.questionType = MessageDataConstants.CourseQuestionType.None;
         showPlayButtons = true;
+        playButton?.gameObject.SetActive(true);
         boardView.SetActive(false);
 
         this.isWhiteMove = isWhiteMove;
@@ -217,6 +219,7 @@ public class MoveSuggestion : MonoBehaviour {
 
         questionType = MessageDataConstants.CourseQuestionType.None;
         showPlayButtons = true;
+        playButton?.gameObject.SetActive(true);
 
         if (suggestion is PuzzleChat) {
             PuzzleChat chat = (PuzzleChat)suggestion;
@@ -355,6 +358,10 @@ public class MoveSuggestion : MonoBehaviour {
 
     private void clearAll() {
         BARE_PANEL_HEIGHT = 55;
+        suggestionChat = null;
+        submittedVariation = null;
+        submittedAnswer = null;
+        courseAnswer = null;
         if (senderName != null) {
             senderName.text = "";
         }
@@ -373,7 +380,7 @@ public class MoveSuggestion : MonoBehaviour {
         playButton?.gameObject.SetActive(false);
         stopButton?.gameObject.SetActive(false);
         infoButton?.gameObject.SetActive(false);
-        playImage?.gameObject.SetActive(false);
+        playImage?.gameObject.SetActive(true);
 
         if (validVariation != null) {
             validVariation.SetActive(false);
