@@ -62,7 +62,7 @@ public class ChessMoveUtils
     {
         int[,] currentBoardSetup = new int[GameConstants.TOTAL_ROWS, GameConstants.TOTAL_COLUMNS];
         bool[] boolList = new bool[5];
-        int[] integerList = new int[] { 0, 0, 0, EMPTY_SQUARE, EMPTY_SQUARE, 0, 0 };
+        int[] integerList = new int[] { 0, 0, 0, 0, GameConstants.TOTAL_COLUMNS - 1, 0, 0 };
         int[] whiteKingPos = new int[2];
         int[] blackKingPos = new int[2];
         Dictionary<String, int> boardSetupMap = new Dictionary<String, int> ();
@@ -111,8 +111,8 @@ public class ChessMoveUtils
                             } else if (k == BLACK_KING) {
                                 blackKingPos [0] = i;
                                 blackKingPos [1] = currentColIndex;
-                            } else if (k == BLACK_ROOK) {
-                                if(integerList[BASE_LEFT_ROOK_POS_INDEX] < 0){
+                            } else if (k == BLACK_ROOK && i == GameConstants.TOTAL_ROWS - 1 && individualRow.Contains ("k")) {
+                                if(individualRow.IndexOf('k') > j){
                                     integerList[BASE_LEFT_ROOK_POS_INDEX] = currentColIndex;
                                 }else{
                                     integerList[BASE_RIGHT_ROOK_POS_INDEX] = currentColIndex;
@@ -283,6 +283,14 @@ public class ChessMoveUtils
             if (currentBoardSetup [toRow, toCol] != EMPTY_SQUARE) {
                 integerList [HALF_MOVE_LIST_INDEX] = 0;
                 name += "x";
+                // A rook taken on its base square takes its side's castling with it.
+                if ((currentBoardSetup [toRow, toCol] == WHITE_ROOK && toRow == 0) || (currentBoardSetup [toRow, toCol] == BLACK_ROOK && toRow == GameConstants.TOTAL_ROWS - 1)) {
+                    if (toCol == integerList [BASE_LEFT_ROOK_POS_INDEX]) {
+                        boolList [toRow == 0 ? HAS_W_Q_CASTLE_INDEX : HAS_B_Q_CASTLE_INDEX] = false;
+                    } else if (toCol == integerList [BASE_RIGHT_ROOK_POS_INDEX]) {
+                        boolList [toRow == 0 ? HAS_W_K_CASTLE_INDEX : HAS_B_K_CASTLE_INDEX] = false;
+                    }
+                }
             }
             // Add the current square name
             name += GameConstants.COLUMN_NAMES [toCol] + GameConstants.ROW_NAMES [toRow] + (pawnPromotion ? "=" + CHESSMEN [movePawn].ToUpper() : "");
