@@ -422,6 +422,7 @@ public class CourseQuestionCreationWindow : MonoBehaviour
             InformationPopup infoPopup = PrefabHandler.Instance.getSingleTonPrefabs<InformationPopup>(PopupLayer.Instance.Layer2);
             infoPopup.SetMessage("Failure", "Data is not saved due to some technical issue. Please try after sometime. If the error still persists, write us to support@helpdesk.example");
             infoPopup.showPopup();
+            currentQuestion = null;
         }
     }
 
