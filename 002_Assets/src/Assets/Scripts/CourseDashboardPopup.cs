@@ -341,7 +341,16 @@ public class CourseDashboardPopup : CourseListPopup
                 answerView = Instantiate(answerListView[0], answerListView[0].transform.parent, false);
                 answerListView.Add(answerView);
             }
-            answerView.SetData(questionPlayerDictionary[player.playerId], puzzleRatingCalculation, isWhiteperspective, type);
+            PlayerCourse playerCourse;
+            if (!questionPlayerDictionary.TryGetValue(player.playerId, out playerCourse))
+            {
+                playerCourse = new PlayerCourse()
+                {
+                    playerId = player.playerId,
+                    name = player.name
+                };
+            }
+            answerView.SetData(playerCourse, puzzleRatingCalculation, isWhiteperspective, type);
         }
     }
     public void OnFolderDashboardResponse(FolderDashboardResponse folderDashboard)
