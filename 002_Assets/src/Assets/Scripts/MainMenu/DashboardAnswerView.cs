@@ -187,6 +187,7 @@ public class DashboardAnswerView : MonoBehaviour
             newMoveSuggestion.transform.SetParent(variationViews[0].transform.parent, false);
             newMoveSuggestion.gameObject.SetActive(true);
             newMoveSuggestion.SetVariationData(variationData[i], isWhiteMove, false, questionType, 10);
+            variationViews.Add(newMoveSuggestion);
         }
 
         for (int i = availableCount; i < viewCount; i++)
