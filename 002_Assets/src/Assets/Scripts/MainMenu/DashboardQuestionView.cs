@@ -129,6 +129,7 @@ public class DashboardQuestionView : MonoBehaviour
             newMoveSuggestion.transform.SetParent(variationViews[0].transform.parent, false);
             newMoveSuggestion.gameObject.SetActive(true);
             newMoveSuggestion.SetVariationData(variationData[i], isWhiteMove, false, questionType, 10);
+            variationViews.Add(newMoveSuggestion);
         }
 
         for (int i = availableCount; i < viewCount; i++)
