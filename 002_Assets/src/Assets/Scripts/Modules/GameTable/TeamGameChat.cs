@@ -17,6 +17,7 @@ public class TeamGameChat : MonoBehaviour {
 
     private PuzzleRatingCalculation puzzleRatingCalculation;
     private ChatGroup selectedBatch;
+    private float? theoryPanelBaseTop;
 
     public static TeamGameChat Instance {
         get {
@@ -77,7 +78,10 @@ public class TeamGameChat : MonoBehaviour {
             float questionHeight = questionBatch.transform.GetComponent<RectTransform>().sizeDelta.y;
             topHeight += questionHeight;
             RectTransform recordBoardTransform = (RectTransform)theoryPanel.transform;
-            recordBoardTransform.offsetMax = new Vector2(recordBoardTransform.offsetMax.x, recordBoardTransform.offsetMax.y - questionHeight);
+            if (theoryPanelBaseTop == null) {
+                theoryPanelBaseTop = recordBoardTransform.offsetMax.y;
+            }
+            recordBoardTransform.offsetMax = new Vector2(recordBoardTransform.offsetMax.x, theoryPanelBaseTop.Value - questionHeight);
             membersHeight -= questionHeight;
         }
 
