@@ -386,13 +386,13 @@ public class PGNLinkPrefab : MonoBehaviour {
 
 	private void clearAllPawns () {
 		for (int x = 1, cnt = pawnList.Count; x < cnt; x++) {
-			Destroy (pawnList [x]);
+			Destroy (pawnList [x].gameObject);
 		}
 		pawnList.Clear ();
 		pawnList.Add (pawnImage);
 
 		for (int x = 1, cnt = markSquareList.Count; x < cnt; x++) {
-			Destroy (markSquareList [x]);
+			Destroy (markSquareList [x].gameObject);
 		}
 		markSquareList.Clear ();
 		markSquareList.Add (markSquareImage);
