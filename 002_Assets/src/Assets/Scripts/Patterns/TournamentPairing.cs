@@ -266,7 +266,7 @@ public class TournamentPairing : MonoBehaviour
 
     public PairingLink OnResultUpdate(TournamentResultUpdate resultUpdate, string searchString, bool removeView = false)
     {
-        if (pairingViewList[0].PairingData.categoryID == resultUpdate.pairing.pairingItem.categoryID)
+        if (pairingViewList.Count > 0 && pairingViewList[0].PairingData?.categoryID == resultUpdate.pairing.pairingItem.categoryID)
         {
             foreach (PairingLink pairing in pairingViewList)
             {
