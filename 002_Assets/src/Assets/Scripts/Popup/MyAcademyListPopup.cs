@@ -26,14 +26,18 @@ public class MyAcademyListPopup : BasePopup
         int activeListCount = academyList.Count;
         int toProcess = messageListCount < activeListCount ? messageListCount : activeListCount;
 
+        clearAll();
+
         for (int i = 0; i < toProcess; i++)
         {
+            academyList[i].gameObject.SetActive(true);
             academyList[i].SetData(message.institutionList[i]);
         }
 
         for (int i = activeListCount; i < messageListCount; i++)
         {
             AcademyView academyViewObj = Instantiate(academyView);
+            academyViewObj.gameObject.SetActive(true);
             academyViewObj.SetData(message.institutionList[i]);
             academyViewObj.transform.SetParent(academyView.transform.parent, false);
             academyList.Add(academyViewObj);
