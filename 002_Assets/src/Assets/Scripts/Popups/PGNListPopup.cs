@@ -235,6 +235,7 @@ public class PGNListPopup : BasePopup {
 
 	private void showAssignQuestionPopup(List<PGNLinkData> courseQuestionList) {
 		CourseAssignPopup popup = PrefabHandler.Instance.getSingleTonPrefabs<CourseAssignPopup>(PopupLayer.Instance.Layer2, true);
+		assignQuestionList = courseQuestionList;
 		popup.SetData(storedFile, courseQuestionList, (assignID) => {
 			assignGroupID = (long)assignID;
 		}, (unassignID) => {
@@ -245,15 +246,14 @@ public class PGNListPopup : BasePopup {
 
 	private long assignGroupID;
 	private long unassignGroupID;
+	private List<PGNLinkData> assignQuestionList = new List<PGNLinkData>();
 	public void AssignUnassignResponse(bool success) {
 		if (success) {
-			for (int course = 0; course < totalData; course++) {
-				if (dataList[course].IsSelected) {
-					if (assignGroupID > 0) {
-						dataList[course].SharedGroups.Add(assignGroupID);
-					} else if (unassignGroupID > 0) {
-						dataList[course].SharedGroups.Remove(unassignGroupID);
-					}
+			for (int course = 0; course < assignQuestionList.Count; course++) {
+				if (assignGroupID > 0) {
+					assignQuestionList[course].SharedGroups.Add(assignGroupID);
+				} else if (unassignGroupID > 0) {
+					assignQuestionList[course].SharedGroups.Remove(unassignGroupID);
 				}
 			}
 			uploadedWarsList.RefreshListView(true);
