@@ -163,7 +163,6 @@ public class PuzzlePopup : BasePopup, AcademyGlobalSwitch.SwitchChanged
 			//we need not check for friends in the teaching group
 			BaseController.Instance.ShowCreatePuzzle();
 		}
-		BaseController.Instance.ShowCreatePuzzle();
 	}
 
 	public void UpdatePuzzleRequestNotifIcon()
