@@ -11,6 +11,8 @@ public class PuzzleScrollPanel : MonoBehaviour
 	[SerializeField] GameObject listHolder;
 	[SerializeField] Text emptyMessage;
 	List<PuzzleLinkPrefab> puzzleList = new List<PuzzleLinkPrefab>();
+	HashSet<PuzzleLinkPrefab> staleCells = new HashSet<PuzzleLinkPrefab>();
+	Coroutine setListCoroutine;
 	bool showAcademyPuzzles = true;
 	bool showGlobalPuzzles = true;
 	MessageDataConstants.PuzzleListType puzzleListType = MessageDataConstants.PuzzleListType.MyPuzzles;
@@ -37,11 +39,14 @@ public class PuzzleScrollPanel : MonoBehaviour
 		for (int i = 0; i < existingCount; i++)
 		{
 			puzzleList[i].gameObject.SetActive(false);
+			staleCells.Add(puzzleList[i]);
 		}
 
 		if (gameObject.activeSelf)
 		{
-			StartCoroutine(SetPuzzleListCoroutine(puzzleDataList));
+			if (setListCoroutine != null)
+				StopCoroutine(setListCoroutine);
+			setListCoroutine = StartCoroutine(SetPuzzleListCoroutine(puzzleDataList));
 		}
 		else
 		{
@@ -58,6 +63,7 @@ public class PuzzleScrollPanel : MonoBehaviour
 				}
 				else
 				{
+					staleCells.Remove(puzzleList[i]);
 					puzzleList[i].SetPuzzleLink(puzzleLink);
 					puzzleList[i].gameObject.SetActive(show);
 				}
@@ -84,6 +90,7 @@ public class PuzzleScrollPanel : MonoBehaviour
 			}
 			else
 			{
+				staleCells.Remove(puzzleList[i]);
 				puzzleList[i].SetPuzzleLink(puzzleLink);
 				puzzleList[i].gameObject.SetActive(show);
 			}
@@ -98,7 +105,7 @@ public class PuzzleScrollPanel : MonoBehaviour
 		int totalData = puzzleList.Count;
 		for (int i = 0; i < totalData; i++)
 		{
-			if (puzzleList[i].gameObject.activeSelf && puzzleList[i].PuzzleID == puzzleLink.puzzle.puzzleId)
+			if (!staleCells.Contains(puzzleList[i]) && puzzleList[i].PuzzleID == puzzleLink.puzzle.puzzleId)
 			{
 				puzzleList[i].SetPuzzleLink(puzzleLink);
 				return;
@@ -107,8 +114,9 @@ public class PuzzleScrollPanel : MonoBehaviour
 
 		for (int i = 0; i < totalData; i++)
 		{
-			if (!puzzleList[i].gameObject.activeSelf)
+			if (show && !puzzleList[i].gameObject.activeSelf && staleCells.Contains(puzzleList[i]))
 			{
+				staleCells.Remove(puzzleList[i]);
 				puzzleList[i].SetPuzzleLink(puzzleLink, true);
 				return;
 			}
@@ -132,8 +140,9 @@ public class PuzzleScrollPanel : MonoBehaviour
 		for (int i = 0; i < totalCount; i++)
 		{
 			PuzzleLinkPrefab prefab = puzzleList[i];
-			if (prefab.gameObject.activeSelf && prefab.PuzzleID == puzzleLink.puzzle.puzzleId)
+			if (!staleCells.Contains(prefab) && prefab.PuzzleID == puzzleLink.puzzle.puzzleId)
 			{
+				staleCells.Add(prefab);
 				prefab.ShrinkMe(false);
 				return;
 			}
@@ -162,7 +171,8 @@ public class PuzzleScrollPanel : MonoBehaviour
 		int count = puzzleList.Count;
 		for (int i = 0; i < count; i++)
 		{
-			appearanceChangeEffect(puzzleList[i], true, true);
+			if (!staleCells.Contains(puzzleList[i]))
+				appearanceChangeEffect(puzzleList[i], true, true);
 		}
 	}
 
@@ -173,7 +183,7 @@ public class PuzzleScrollPanel : MonoBehaviour
 		int count = puzzleList.Count;
 		for (int i = 0; i < count; i++)
 		{
-			appearanceChangeEffect(puzzleList[i], true, !puzzleList[i].isAcademicPuzzle);
+			appearanceChangeEffect(puzzleList[i], true, !staleCells.Contains(puzzleList[i]) && !puzzleList[i].isAcademicPuzzle);
 		}
 	}
 
@@ -184,7 +194,7 @@ public class PuzzleScrollPanel : MonoBehaviour
 		int count = puzzleList.Count;
 		for (int i = 0; i < count; i++)
 		{
-			appearanceChangeEffect(puzzleList[i], true, puzzleList[i].isAcademicPuzzle);
+			appearanceChangeEffect(puzzleList[i], true, !staleCells.Contains(puzzleList[i]) && puzzleList[i].isAcademicPuzzle);
 		}
 	}
 
