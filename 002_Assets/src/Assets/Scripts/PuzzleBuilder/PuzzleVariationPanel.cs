@@ -345,8 +345,8 @@ public class PuzzleVariationPanel : MonoBehaviour
         if(GameTableController.Instance.IsPuzzleSolving)
         {
             int count = moveList.Count;
-            if ((Board.Instance.AmIWhite && moveList[count - 1][1] == null) ||
-                       (!Board.Instance.AmIWhite && moveList[count - 1][1] != null))
+            if (count > 0 && ((Board.Instance.AmIWhite && moveList[count - 1][1] == null) ||
+                       (!Board.Instance.AmIWhite && moveList[count - 1][1] != null)))
             {
                 newBoard = removeLastMove();
             }
