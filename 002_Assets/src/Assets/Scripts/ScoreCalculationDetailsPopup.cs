@@ -193,6 +193,7 @@ public class ScoreCalculationDetailsPopup : BasePopup
             baseItem.transform.SetParent(variationViews[0].transform.parent, false);
             baseItem.gameObject.SetActive(true);
             baseItem.SetVariationData(variationData[i], isWhiteMove);
+            variationViews.Add(baseItem);
             fillInData.Add(variationData[i]);
         }
 
