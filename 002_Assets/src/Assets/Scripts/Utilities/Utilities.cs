@@ -798,6 +798,13 @@ class Utilities
 		if (boardSetup[toArrayRowPos, toArrayColPos].Length > 0)
 		{
 			halfMoveCounter = 0;
+			string capturedPiece = boardSetup[toArrayRowPos, toArrayColPos];
+			if ((toArrayColPos == 0 || toArrayColPos == GameConstants.TOTAL_COLUMNS - 1)
+				&& (("R".Equals(capturedPiece) && toArrayRowPos == 0) || ("r".Equals(capturedPiece) && toArrayRowPos == GameConstants.TOTAL_ROWS - 1)))
+			{
+				string lostRight = toArrayColPos == 0 ? "Q" : "K";
+				castlingAvailability = castlingAvailability.Replace("R".Equals(capturedPiece) ? lostRight : lostRight.ToLower(), "");
+			}
 		}
 		boardSetup[toArrayRowPos, toArrayColPos] = promotedPawn;
 		boardSetup[fromArrayRowPos, fromArrayColPos] = "";
@@ -1040,7 +1047,7 @@ class Utilities
 			//Remove +
 			mobileNumber = mobileNumber.Replace("+", "");
 			//Get the last 10 digit number
-			mobileNumber = mobileNumber.Substring(mobileNumber.Length - 10);
+			mobileNumber = mobileNumber.Length >= 10 ? mobileNumber.Substring(mobileNumber.Length - 10) : mobileNumber;
 			if (Regex.Match(mobileNumber, @"^[6789]\d{9}$").Success)
 			{
 				parsedInfo = mobileNumber;
