@@ -20,14 +20,17 @@ public class UserSubscriptionInfo : MonoBehaviour {
 			}
 		} else if(myStorePackage.packageName == "Silver") {
 			if (!silverSubscription.activeSelf) {
+				disableAll ();
 				silverSubscription.SetActive (true);
 			}
 		} else if(myStorePackage.packageName == "Bronze") {
 			if (!bronzeSubscription.activeSelf) {
+				disableAll ();
 				bronzeSubscription.SetActive (true);
 			}
 		} else if (myStorePackage.packageName == "Free") {
 		    if (!freeSubscription.activeSelf) {
+		        disableAll ();
 		        freeSubscription.SetActive(true);
 		    }
 		}
