@@ -39,18 +39,23 @@ public class CourseCertificatePopup : TournamentCertificatePopup {
 		{
 			player = playerList[index];
 			downloadedProfilePic = false;
+			bool advanced = false;
 			((CourseCertificateHolder)certificateHolder).UpdateName(player.name);
 			ImageHandler.Instance.DownloadProfilePic(player.playerId, player.fbId, player.profilePicType, (Sprite sprite) =>
 			{
+				if(advanced) return;
 				certificateHolder.UpdateImage(sprite);
+				if(sprite == CommonSprites.Instance.SingleProfilePicBig) return;
+				advanced = true;
 				downloadedProfilePic = true;
 				StartCoroutine(takeScreenShot(path, () => {
 					saveNextCertificate(index + 1, path);
 				}));
 			}, true, true);
 			Scene0Controller.Instance.CallAfterDelay(1, () => {
-				if(!downloadedProfilePic)
+				if(!advanced)
 				{
+					advanced = true;
 					StartCoroutine(takeScreenShot(path, () => {
 						saveNextCertificate(index + 1, path);
 					}));
