@@ -29,6 +29,7 @@ public class OtherOptionsPanel : MonoBehaviour
 	OnOffSwitch	ratingOnOffSwitch;
 
 	List<String> gameVariationList = new List<string>();
+	List<int> gameVariationIds = new List<int>();
 
 	const int WITHOUT_RATING_HEIGHT = 226, WITH_RATING_HEIGHT = 264;
 
@@ -56,9 +57,11 @@ public class OtherOptionsPanel : MonoBehaviour
 		this.gameVariationChangeCallback = variationChangeCallback;
 
 		gameVariationList.Clear();
+		gameVariationIds.Clear();
 
 		for (int i = 0; i < gameVariations.Count; i++) {
 			gameVariationList.Add(ValueConstants.GAME_VARIATIONS_LIST[gameVariations[i] - 1]);
+			gameVariationIds.Add(gameVariations[i]);
 		}
 		
 		this.IsRatedView = false;
@@ -246,7 +249,7 @@ public class OtherOptionsPanel : MonoBehaviour
 
 	private void setGameVariation (string variationString) {
 		this.gameTypeText1.text = this.gameTypeText2.text = variationString;
-		this.gameCreationRequest.gameTemplate.gameVariation = gameVariationList.IndexOf(variationString) + 1;
+		this.gameCreationRequest.gameTemplate.gameVariation = gameVariationIds[gameVariationList.IndexOf(variationString)];
 		if (gameVariationChangeCallback != null) {
 			gameVariationChangeCallback(variationString);
 		}
