@@ -97,9 +97,9 @@ public class BoardViewScroller : MonoBehaviour
                 i--;
                 listSize--;
 
-                if (wasEditable && i >= 0 && i < listSize)
+                if (wasEditable && listSize > 0 && i < listSize)
                 {
-                    boardList[i].OnEditBoard(false);
+                    boardList[Mathf.Max(i, 0)].OnEditBoard(false);
                 }
 
             }
