@@ -102,7 +102,7 @@ public class CourseAssignPopup : BasePopup
             var prefabsList = PrefabHandler.Instance.getPrefabList<GroupSelectionRow>(newRowsCount, groupHolder);
             for (i = rowCount; i < groupCount; i++)
             {
-                var row = prefabsList[i];
+                var row = prefabsList[i - rowCount];
                 row.transform.SetParent(groupHolder, false);
                 row.SetData(allGroupsList[i], onRowSelection, GroupSelectionRow.OnlineCheckboxDisplay.CHECKBOX, selectGroupByDefault(allGroupsList[i].groupId, isQuestionList));
                 ViewUtils.SetWidth(row.transform, 620f);
