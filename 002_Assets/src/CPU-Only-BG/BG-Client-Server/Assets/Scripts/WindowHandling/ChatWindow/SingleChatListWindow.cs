@@ -77,6 +77,7 @@ public class SingleChatListWindow : MonoBehaviour {
 			addGroupInfoView(singleChat);
 			break;
 		case MessageDataConstants.SingleChatType.GameLink:
+		case MessageDataConstants.SingleChatType.GameDeleteLink:
 			addGameLink(singleChat);
 			break;
 		case MessageDataConstants.SingleChatType.SimpleChat:
@@ -189,7 +190,7 @@ public class SingleChatListWindow : MonoBehaviour {
 		{
 			if(gameLinkPrefabList[i].gameObject.activeSelf)
 			{
-				if(gameLinkPrefabList[i].GameLinkID != singleChat.gameLink.gameLinkId)
+				if(gameLinkPrefabList[i].GameLinkID != singleChat.gameLink?.gameLinkId)
 				{
 					continue;
 				}
