@@ -192,6 +192,9 @@ public class PGNLinkData
     public void SetData(string gameData, long qID, long fileID)
     {
         clearAll();
+        MovesList.Add(new List<object>()); //Tag
+        MovesList.Add(new List<object>()); //Value
+        MovesList.Add(new List<object>()); //Is Visited
 
         createdFromCourseQuestion = false;
         FileID = fileID;
@@ -568,7 +571,7 @@ public class PGNLinkData
                                         break;
                                     else
                                     {
-                                        generateMovesListRecursivelyFromCourse(answerVariation, moveIndex, (string)moveList[1][latestMatchingIndex], false, subMoveList, initialVisitState);
+                                        generateMovesListRecursivelyFromCourse(answerVariation, moveIndex, latestMatchingIndex >= 0 ? (string)moveList[1][latestMatchingIndex] : moveFen, false, subMoveList, initialVisitState);
                                         return;
                                     }
                                 }
@@ -691,7 +694,7 @@ public class PGNLinkData
         while (i < length)
         {
             failCount++;
-            if (failCount > 100) break;
+            if (failCount > length) break;
             int bracketStartIndex = rawMovesData.IndexOf("{", i);
             int bracketEndIndex = rawMovesData.IndexOf("(", i);
             if (!isMainVariation)
@@ -1417,13 +1420,13 @@ public class PGNLinkData
             {
                 ((CourseQuestion)(object)question).arrowList = getArrowList<CourseArrow>();
                 ((CourseQuestion)(object)question).answerList = getAnswerList<CourseAnswerVariation>();
-                ((CourseQuestion)(object)question).courseSelectedSquare = new CourseSelectedSquares { squareNameList = SelectedSquares.squareNameList, markColorList = SelectedSquares.markColorList };
+                ((CourseQuestion)(object)question).courseSelectedSquare = SelectedSquares == null ? null : new CourseSelectedSquares { squareNameList = SelectedSquares.squareNameList, markColorList = SelectedSquares.markColorList };
             }
             else if (question is OnlineCoachingQuestion)
             {
                 ((OnlineCoachingQuestion)(object)question).arrowList = getArrowList<CoachingArrow>();
                 ((OnlineCoachingQuestion)(object)question).answerList = getAnswerList<CoachingAnswerVariation>();
-                ((OnlineCoachingQuestion)(object)question).coachingSelectedSquare = new CoachingSelectedSquares { squareNameList = SelectedSquares.squareNameList, markColorList = SelectedSquares.markColorList };
+                ((OnlineCoachingQuestion)(object)question).coachingSelectedSquare = SelectedSquares == null ? null : new CoachingSelectedSquares { squareNameList = SelectedSquares.squareNameList, markColorList = SelectedSquares.markColorList };
             }
 
             if (IsMate) question.puzzleResult = 2;// 1->Won, 2->Mate, 3->Draw, 4-> Lost
