@@ -624,7 +624,7 @@ public class CourseListPopup : BasePopup
             {
                 Messages.FileStructureNode node = (Messages.FileStructureNode) data.Value;
                 
-                if (node != null)
+                if (node != null && !ReferenceEquals(node, data.Key))
                     node.path = newPath + node.path.Substring(originalPath.Length);
             }
         }
@@ -716,7 +716,13 @@ public class CourseListPopup : BasePopup
     private void renameCallback(CourseBaseFile courseBaseFile, string newName)
     {
         Messages.FileStructureNode node = courseBaseFile.Data;
+        object value = null;
+        bool keyed = displayLevel != null && displayLevel.TryGetValue(node, out value) && displayLevel.Remove(node);
         node.nodeName = newName;
+        if (keyed)
+        {
+            displayLevel[node] = value;
+        }
         
         UpdateNodeRequest renameNodeRequest = new UpdateNodeRequest();
         renameNodeRequest.node = node;
