@@ -167,7 +167,7 @@ public class PlayerProfilePopup : BasePopup {
 
 			for (int i = 0; i < selectableObjects.Count; i++)
 			{
-				int index = (i + currentIndex) % selectableObjects.Count;
+				int index = (i + currentIndex + selectableObjects.Count) % selectableObjects.Count;
 				if (canSelect(selectableObjects[index]))
 				{
 					next = selectableObjects[index];
@@ -190,7 +190,7 @@ public class PlayerProfilePopup : BasePopup {
 			}
 		}
 
-		if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) {
+		if ((Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) && saveButton.activeSelf) {
 			OnSaveClick();
 		}
 	}
@@ -879,7 +879,6 @@ public class PlayerProfilePopup : BasePopup {
 
 		if (validateInputs())
 		{
-			createNewProfile();
 			if (userType > 1)
             {
 				string message = "Do you want to add '<0>' as a Coach?";
@@ -903,6 +902,7 @@ public class PlayerProfilePopup : BasePopup {
 	}
 	private void continueUserAdd(int userType)
     {
+		createNewProfile();
 		singlePlayerProfile.userType = userType;
 		singlePlayerProfile.profile = NewProfile;
 
