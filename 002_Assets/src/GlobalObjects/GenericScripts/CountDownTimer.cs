@@ -57,7 +57,7 @@ internal class CountDownTimer : MonoBehaviour {
 				LocalStorageUtils.storeLocally("timeInPause", System.DateTime.Now.Ticks);
 			} else {
 				long timeInPause = Utilities.GetTimeDifference("timeInPause");
-				countdownTimeInMilli -= timeInPause;
+				countdownTimeInMilli += countDown ? -timeInPause : timeInPause;
 			}
 		}
 	}
