@@ -177,6 +177,7 @@ public class ImageHandler : MonoBehaviour {
                             myProfilePic = sprite;
                         }
                         imageSprite = sprite;
+                        callback?.Invoke(sprite);
                     }));
                 }
                 break;
@@ -206,7 +207,7 @@ public class ImageHandler : MonoBehaviour {
                     DownloadS3Image(imageURL, (Sprite sprite) => {
                         imageSprite = sprite;
                         callback?.Invoke(sprite);
-                    }, true, hasImageCached("ProfilePicCacheList", playerID));
+                    }, true, hasImageCached("ProfilePicCacheList", playerID), false, true);
                 }
                 break;
             default:
@@ -216,7 +217,8 @@ public class ImageHandler : MonoBehaviour {
                         myProfilePic = sprite;
                     }
                     imageSprite = sprite;
-                }, true, hasImageCached("ProfilePicCacheList", playerID));
+                    callback?.Invoke(sprite);
+                }, true, hasImageCached("ProfilePicCacheList", playerID), false, true);
                 break;
         }
 
