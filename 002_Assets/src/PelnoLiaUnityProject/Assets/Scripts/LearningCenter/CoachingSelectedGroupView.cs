@@ -58,6 +58,7 @@ public class CoachingSelectedGroupView : MonoBehaviour
         {
             bool selectNow = userList[i].playerId == PlayerInfo.Instance.playerId;
 
+            playersList[i].gameObject.SetActive(true);
             playersList[i].SetData(userList[i], selectNow && selectMe);
             if (selectNow)
             {
@@ -118,6 +119,7 @@ public class CoachingSelectedGroupView : MonoBehaviour
 
         for (int i = 0; i < totalCount; i++)
         {
+            playersList[i].gameObject.SetActive(true);
             playersList[i].SetData(actualDataList[i], actualDataList[i].playerId == PlayerInfo.Instance.playerId, this.playerSelectionChangeCallback);
         }
 
@@ -217,8 +219,12 @@ public class CoachingSelectedGroupView : MonoBehaviour
         int counter = 0;
         foreach (var user in playersList)
         {
-            playerIdArr[counter++] = user.ID;
+            if (user.gameObject.activeSelf)
+            {
+                playerIdArr[counter++] = user.ID;
+            }
         }
+        System.Array.Resize(ref playerIdArr, counter);
         playerSelectionChangeCallback?.Invoke(isSelect, playerIdArr);
         halfSelectionMark.SetActive(false);
         selectAllRightMark.SetActive(isSelect);
