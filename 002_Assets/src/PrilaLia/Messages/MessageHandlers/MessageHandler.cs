@@ -189,6 +189,7 @@ namespace Messages {
         }
 
         private void onSocketDisconnected (bool connectionLost) {
+            bool attemptFailed = connecting;
             connecting = false;
 
             if (SocketMessageParser.Instance != null) {
@@ -198,6 +199,9 @@ namespace Messages {
             if (connectionLost && SocketUtils.AutoReconnect && (PlayerInfo.Instance.playerId > 0 || pendingMessageList.Count > 0)) {
                 // the lost socket may still be open (heartbeat): close it before connecting again
                 SocketConnection.Instance.closeSocket ();
+                if (attemptFailed) {
+                    reconnecting = false;
+                }
                 reconnect ();
             }
         }
