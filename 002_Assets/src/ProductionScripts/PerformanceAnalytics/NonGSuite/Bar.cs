@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,11 +20,11 @@ public class Bar : MonoBehaviour
         barDataTextOutside.text = barDataTextInside.text;
         barDataTextInside.color = isTextWhite ? Color.white : Color.black;
 
-        float barWidthPercentage = currentValue * 1f / maxValue;
+        float barWidthPercentage = maxValue == 0 ? 0f : currentValue * 1f / maxValue;
         ViewUtils.SetWidth(barImage.transform, barWidthPercentage * BAR_MAX_WIDTH);
         ViewUtils.SetXPos(barDataTextInside.transform, 10);
         ViewUtils.SetXPos(barDataTextOutside.transform, 10);
         string[] colorArr = color.Split(':');
-        barImage.color = new Color(float.Parse(colorArr[0]), float.Parse(colorArr[1]), float.Parse(colorArr[2]));
+        barImage.color = new Color(float.Parse(colorArr[0], CultureInfo.InvariantCulture), float.Parse(colorArr[1], CultureInfo.InvariantCulture), float.Parse(colorArr[2], CultureInfo.InvariantCulture));
     }
 }
