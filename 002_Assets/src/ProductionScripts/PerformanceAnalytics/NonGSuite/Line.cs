@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,7 +30,7 @@ public class Line : MonoBehaviour
         lineImage.transform.localRotation = Quaternion.Euler(0, 0, rotationZ);
 
         string[] colorArr = color.Split(':');
-        Color fullColor = new Color(float.Parse(colorArr[0]), float.Parse(colorArr[1]), float.Parse(colorArr[2]));
+        Color fullColor = new Color(float.Parse(colorArr[0], CultureInfo.InvariantCulture), float.Parse(colorArr[1], CultureInfo.InvariantCulture), float.Parse(colorArr[2], CultureInfo.InvariantCulture));
 
         lineImage.color = fullColor;
         lineDot.color = fullColor;
