@@ -1,6 +1,7 @@
 using CommonLib;
 using Messages;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -53,8 +54,8 @@ public class LineChart : BaseChart
         chartHeaderText.color = statisticsItemDetails.isTextWhite ? Color.white : Color.black;
 
         string[] colors = statisticsItemDetails.color.Split(':');
-        topBG.color = new Color(float.Parse(colors[0]), float.Parse(colors[1]), float.Parse(colors[2]));
-        bottomBG.color = new Color(float.Parse(colors[0]), float.Parse(colors[1]), float.Parse(colors[2]));
+        topBG.color = new Color(float.Parse(colors[0], CultureInfo.InvariantCulture), float.Parse(colors[1], CultureInfo.InvariantCulture), float.Parse(colors[2], CultureInfo.InvariantCulture));
+        bottomBG.color = new Color(float.Parse(colors[0], CultureInfo.InvariantCulture), float.Parse(colors[1], CultureInfo.InvariantCulture), float.Parse(colors[2], CultureInfo.InvariantCulture));
 
         int activeViewCount = columnCount < varCount ? columnCount : varCount;
 
