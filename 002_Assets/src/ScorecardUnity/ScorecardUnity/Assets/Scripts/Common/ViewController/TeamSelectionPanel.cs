@@ -387,5 +387,6 @@ public class TeamSelectionPanel : MonoBehaviour
             groupRowList[i].gameObject.SetActive(false);
         }
         isSinglePlayerList = false;
+        selectedGroup = null;
     }
 }
