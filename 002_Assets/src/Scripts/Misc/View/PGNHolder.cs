@@ -443,7 +443,10 @@ public class PGNHolder : MonoBehaviour
 					int insertIndex = (isLeftText ? (text.Length > 0 ? i - 1 : i) : i + 1);
 					if (moveAnnotation != null)
 					{
-						addAnnotationText(text, moveAnnotation.text, moveList, insertIndex, linkID, PGNLinkData.NodeVisitState.NotVisited);
+						if (text.Length > 0 || moveAnnotation.text.Length > 0)
+						{
+							addAnnotationText(text, moveAnnotation.text, moveList, insertIndex, linkID, PGNLinkData.NodeVisitState.NotVisited);
+						}
 						this.moveAnnotation = null;
 					}
 					else
@@ -468,7 +471,7 @@ public class PGNHolder : MonoBehaviour
 								this.addAnnotationText(text, newText, moveList, insertIndex, linkID, (PGNLinkData.NodeVisitState)moveList[2][i]);
 								this.updateCoachPGN();
 							}
-							else
+							else if (text.Length > 0)
 							{
 								moveList[2][insertIndex] = moveList[2][i];
 							}
