@@ -253,10 +253,15 @@ public class TournamentWatchAllPlayersPopup : BasePopup {
 			rangeToText.text = "0";
 			return true;
 		}
+		if (rangeTo == 0) {
+			rangeFromText.text = "1";
+			rangeToText.text = Math.Min (15, maxTableNumber) + "";
+			return true;
+		}
 		if (rangeTo > maxTableNumber) {
 			rangeToText.text = maxTableNumber + "";
-			if (rangeFrom >= rangeTo) {
-				rangeFromText.text = (rangeTo - 1) + "";
+			if (rangeFrom >= maxTableNumber) {
+				rangeFromText.text = Math.Max (1, maxTableNumber - 1) + "";
 			} else if (updateRangeFrom) {
 				rangeFromText.text = rangeFrom + "";
 			}
