@@ -124,7 +124,10 @@ public class CourseAnswerViewHandler : BaseGameViewHandler
 
     public override void RecordMove(List<string[]> recordList)
     {
-        window.RecordMove(recordList);
+        if (window != null)
+        {
+            window.RecordMove(recordList);
+        }
     }
 
     public override void AutoCallRemoveLastMove()
