@@ -2345,7 +2345,7 @@ public class Board : MonoBehaviour
     {
         if (FreeMovement)
         {
-            if (Input.GetMouseButton(1))
+            if (Input.GetMouseButtonDown(1))
             {
                 OnPickPawnClick();
             }
