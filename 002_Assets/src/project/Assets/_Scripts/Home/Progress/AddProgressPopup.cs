@@ -34,16 +34,7 @@ public class AddProgressPopup : BasePopup
     protected override void Awake()
     {
         base.Awake();
-        if (DateTime.Now.ToShortDateString().Contains("/"))
-        {
-            string[] dateArray = DateTime.Now.ToShortDateString().Split('/');
-            setDateText(dateArray[1], ValueConstants.MONTH_LIST[int.Parse(dateArray[0]) - 1], dateArray[2]);
-        }
-        else
-        {
-            string[] dateArray = DateTime.Now.ToShortDateString().Split('-');
-            setDateText(dateArray[0], ValueConstants.MONTH_LIST[int.Parse(dateArray[1]) - 1], dateArray[2]);
-        }
+        setDateText(DateTime.Now.ToString("dd"), ValueConstants.MONTH_LIST[DateTime.Now.Month - 1], DateTime.Now.Year.ToString());
         
         otherHomeworkItemViewList.Add(otherHomeworkItemView);
         chessEraHomeworkItemViewList.Add(chessEraHomeworkItemView);
@@ -188,6 +179,8 @@ public class AddProgressPopup : BasePopup
 
         int dateLimit = GlobalData.Instance.GetStoredSocketMessage<ABFeatures>().hwDaysToAdd;
 
+        if (myHomeworkDetails == null) return;
+
         if (myHomeworkDetails.dateDiff >= dateLimit)
         {
             InformationPopup informationPopup =
@@ -239,8 +232,9 @@ public class AddProgressPopup : BasePopup
     public override void hidePopup()
     {
         base.hidePopup();
-        if (!hasChanges(chessEraHomeworkItemViewList, myHomeworkDetails.appItemList) &&
-            !hasChanges(otherHomeworkItemViewList, myHomeworkDetails.offlineItemList))
+        if (myHomeworkDetails == null ||
+            (!hasChanges(chessEraHomeworkItemViewList, myHomeworkDetails.appItemList) &&
+             !hasChanges(otherHomeworkItemViewList, myHomeworkDetails.offlineItemList)))
         {
             Destroy(gameObject);
         }
