@@ -207,9 +207,15 @@ public class HomeworkItemView : MonoBehaviour
             type = itemType,
             remarks = description.text,
             timeSpent = getTimeSpent(timeSpent.text),
-            rating = int.Parse(ratingProgress.text),
-            count = int.Parse(playCount.text)
+            rating = parseIntOrZero(ratingProgress.text),
+            count = parseIntOrZero(playCount.text)
         };
+
+    private static int parseIntOrZero(string text)
+    {
+        int value;
+        return int.TryParse(text, out value) ? value : 0;
+    }
 
     private long getTimeSpent(string timeText)
     {
