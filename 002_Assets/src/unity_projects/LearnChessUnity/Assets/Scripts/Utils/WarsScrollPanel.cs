@@ -24,6 +24,7 @@ public class WarsScrollPanel : MonoBehaviour
     
     private List<GameLinkPrefab> warList = new List<GameLinkPrefab>();
     private List<PGNLinkPrefab> pgnWarList = new List<PGNLinkPrefab>();
+    private HashSet<GameLinkPrefab> usedLinks = new HashSet<GameLinkPrefab>();
     private bool showAcademyWars = true, showGlobalWars = true;
     private MessageDataConstants.WarsListType warsListType;
 
@@ -168,15 +169,18 @@ public class WarsScrollPanel : MonoBehaviour
                     {
                         warList[i].ExpandMe(true);
                         warList[i].transform.SetAsFirstSibling();
+                        usedLinks.Add(warList[i]);
                     }
                     else
                     {
                         warList[i].ShrinkMe(true);
+                        usedLinks.Remove(warList[i]);
                     }
                 }
                 else
                 {
                     warList[i].ShrinkMe(true);
+                    usedLinks.Remove(warList[i]);
                 }
 
                 foundMatch = true;
@@ -215,6 +219,7 @@ public class WarsScrollPanel : MonoBehaviour
             warList[i].gameObject.SetActive(false);
         }
 
+        usedLinks.Clear();
         emptyListHolder.gameObject.SetActive(warDataList.Count <= 0);
         
         StartCoroutine(prepareWarsList(totalWars, warDataList));
@@ -245,7 +250,7 @@ public class WarsScrollPanel : MonoBehaviour
 
             for (int i = 0; i < length; i++)
             {
-                if (!warList[i].gameObject.activeSelf)
+                if (!usedLinks.Contains(warList[i]))
                 {
                     if (gameLink == null)
                     {
@@ -275,6 +280,7 @@ public class WarsScrollPanel : MonoBehaviour
                 warList.Add(gameLink);
             }
 
+            usedLinks.Add(gameLink);
             gameLink.gameObject.SetActive(setActive);
 
             if (setAsFirstSibling)
@@ -285,6 +291,7 @@ public class WarsScrollPanel : MonoBehaviour
             if (!gameLink.SetGameLink(baseGameLink) && warsListType == MessageDataConstants.WarsListType.WarRequests)
             {
                 gameLink.ShrinkMe(false);
+                usedLinks.Remove(gameLink);
                 isShowable = false;
             }
         }
@@ -324,7 +331,7 @@ public class WarsScrollPanel : MonoBehaviour
         int length = warList.Count;
         for (int i = 0; i < length; i++)
         {
-            appearanceChangeEffect(warList[i], true, true);
+            appearanceChangeEffect(warList[i], true, usedLinks.Contains(warList[i]));
         }
     }
 
@@ -335,7 +342,7 @@ public class WarsScrollPanel : MonoBehaviour
         int length = warList.Count;
         for (int i = 0; i < length; i++)
         {
-            appearanceChangeEffect(warList[i], true, !warList[i].isAcademicWar);
+            appearanceChangeEffect(warList[i], true, usedLinks.Contains(warList[i]) && !warList[i].isAcademicWar);
         }
     }
 
@@ -346,7 +353,7 @@ public class WarsScrollPanel : MonoBehaviour
         int length = warList.Count;
         for (int i = 0; i < length; i++)
         {
-            appearanceChangeEffect(warList[i], true, warList[i].isAcademicWar);
+            appearanceChangeEffect(warList[i], true, usedLinks.Contains(warList[i]) && warList[i].isAcademicWar);
         }
     }
 
