@@ -52,6 +52,14 @@ namespace AssemblyCSharp.Tests
                 server.Send(Encoding.UTF8.GetBytes("&&{\"a\":2}&&&&{\"b\":3}&&&&"));
                 Assert.True(TestSetup.WaitFor(() => received.Count == 3));
                 Assert.Equal(new[] { "{\"first\":1}", "{\"a\":2}", "{\"b\":3}" }, received.ToArray());
+
+                // a name whose é comes in two reads
+                byte[] name = Encoding.UTF8.GetBytes("{\"name\":\"José\"}&&&&");
+                server.Send(name, 0, 13, SocketFlags.None);
+                Thread(100);
+                server.Send(name, 13, name.Length - 13, SocketFlags.None);
+                Assert.True(TestSetup.WaitFor(() => received.Count == 4));
+                Assert.Equal("{\"name\":\"José\"}", received.ToArray()[3]);
             }
             SocketConnection.Instance.closeSocket();
             listener.Stop();

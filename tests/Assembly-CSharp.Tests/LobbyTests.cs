@@ -117,6 +117,11 @@ namespace AssemblyCSharp.Tests
             Do("click PlayerProfilePopup.OnStateSelection");
             Assert.True(RunUntil(() => Shows("Tamil Nadu")));
             Do("click ListSelectionItem[2].OnSelect");
+            Do("type PlayerProfilePopup.mobile1 900-000-00");
+            Do("click PlayerProfilePopup.OnSaveClick");
+            Assert.True(RunUntil(() => Shows("Please enter a valid Mobile Number")));
+            Do("click InformationPopup.hidePopup");
+            Do("type PlayerProfilePopup.mobile1 9876543210");
             Do("click PlayerProfilePopup.OnSaveClick");
             Assert.True(RunUntil(() => Object.FindObjectOfType<PlayerProfilePopup>() == null || !Object.FindObjectOfType<PlayerProfilePopup>().IsOpen));
 
@@ -192,6 +197,7 @@ namespace AssemblyCSharp.Tests
             Assert.True(RunUntil(() => Shows("There are no changes to update.")));
             Do("click InformationPopup.hidePopup");
             Assert.True(RunUntil(() => !Shows("There are no changes to update.")));
+            Do("type HomeworkItemView[0].playCount");
             Do("type HomeworkItemView[0].description Knight forks");
             Do("click AddProgressPopup.OnUpdateMyDataClick");
             Assert.True(RunUntil(() => Shows("Your homework has been updated successfully.")));

@@ -373,6 +373,13 @@ namespace AssemblyCSharp.Tests
             Do("click GroupSelectionRow(Clone)[1].OnRowClick");
             Assert.True(RunUntil(() => Shows("messageText [Text: \"Assigned Successfully\"]")));
             Assert.True(ServerPrinted(line => line.StartsWith("<- ") && line.Contains("\"messageId\":1700045") && line.Contains("\"idList\":[4,5]") && line.Contains("\"selectedGroupId\":2")));
+
+            // one question taken back from the batch: the other stays assigned
+            Do("click PGNLinkPrefab[0].OnAssignedClick");
+            Assert.True(RunUntil(() => Shows("selectedGroupName [Text: \"Batch A\"]")));
+            Do("click GroupSelectionRow(Clone)[1].OnRowClick");
+            Assert.True(RunUntil(() => Shows("messageText [Text: \"Unassigned from the batch\"]")));
+            Assert.Equal(2, Host.Program.Show().Split("<b>Assigned to :</b>  Batch A").Length);
         }
     }
 }

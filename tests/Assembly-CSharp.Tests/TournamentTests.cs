@@ -202,6 +202,10 @@ namespace AssemblyCSharp.Tests
                 string pgn = System.IO.File.ReadAllText(file);
                 Assert.Contains("[Round \"1\"]", pgn);
                 Assert.Contains("[BoardID \"70101\"]", pgn);
+
+                // the move records it is made of: castling beside a lone black rook, and a rook taken on its corner
+                Assert.StartsWith("4k2r/8/8/8/8/8/8/2KR3R w k ", ChessMoveUtils.GetFenList("4k2r/8/8/8/8/8/8/R3K2R w KQk - 0 1", "e1c1", false)[0]);
+                Assert.StartsWith("R3k2r/8/8/8/8/8/8/4K2R w Kk ", ChessMoveUtils.GetFenList("r3k2r/8/8/8/8/8/8/R3K2R w KQkq - 0 1", "a1a8", false)[0]);
             }
             finally
             {
