@@ -16,21 +16,21 @@ public class CourseQuestionTypePopup : BasePopup
 
     protected override void Awake()
     {
-        ABFeatures wallabyFeatures = GlobalData.Instance.GetStoredSocketMessage<ABFeatures>();
+        ABFeatures abFeatures = GlobalData.Instance.GetStoredSocketMessage<ABFeatures>();
         
-        difficultyScroller.SetData(wallabyFeatures.puzzleDifficultyLevel,(selectedItem, selectedIndex) =>
+        difficultyScroller.SetData(abFeatures.puzzleDifficultyLevel,(selectedItem, selectedIndex) =>
         {
             SelectedDifficulty = selectedItem;
         }, null, 200);
         
-        qTypeView.SetData(wallabyFeatures.courseQuestionType[0], MessageDataConstants.CourseQuestionType.Theory, onQuestionTypeSelect);
+        qTypeView.SetData(abFeatures.courseQuestionType[0], MessageDataConstants.CourseQuestionType.Theory, onQuestionTypeSelect);
         selectedQuestionView = qTypeView;
-        int questionsMax = wallabyFeatures.courseQuestionType.Count;
+        int questionsMax = abFeatures.courseQuestionType.Count;
         for (int i = 1; i < questionsMax; i++)
         {
             QuestionTypeView temp = Instantiate(qTypeView);
             temp.transform.SetParent(qTypeView.transform.parent, false);
-            temp.SetData(wallabyFeatures.courseQuestionType[i], (MessageDataConstants.CourseQuestionType) i, onQuestionTypeSelect);
+            temp.SetData(abFeatures.courseQuestionType[i], (MessageDataConstants.CourseQuestionType) i, onQuestionTypeSelect);
         }
 
         int height = BASE_HEIGHT + questionsMax * INCREMENT;
