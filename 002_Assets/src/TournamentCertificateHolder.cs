@@ -40,7 +40,7 @@ public class TournamentCertificateHolder : BaseCertificateHolder
             TournamentOrganiser organiser = tournamentItem.organiser;
             categoryName = prizeCategoryName;
 
-            if (organiser.id == 0) {
+            if (organiser.id == ValueConstants.EVTEFEN_ORGANISER_ID) {
                 setChessEraOrganiser(organiser);
             }
             else {

@@ -285,7 +285,7 @@ public class TournamentListPopup : BasePopup
             }
             else
             {
-                if (tournamentItem.organiser.id == 0)   //evtefen tournament
+                if (tournamentItem.organiser.id == ValueConstants.EVTEFEN_ORGANISER_ID)   //evtefen tournament
                 {
                     tournamentEvteFen = addTournamentItem(evteFenTournamensList, tournamentItem, tournamentEvteFen);
                 }
