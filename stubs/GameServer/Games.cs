@@ -127,8 +127,7 @@ namespace GameServer
             JObject war = FindWar((long)request["gameLinkId"]);
             if (war == null || (int)war["linkStatus"] != LINK_OPEN || WarPlayers(war).Contains(playerId))
             {
-                JObject refused = AcceptGameResponse(war, request);
-                return One(refused);
+                return One(AcceptGameResponse(war, request));
             }
             JArray team = (bool)request["joinTeamA"] && TeamSize(war, true) > ((JArray)war["teamA"]).Count ? (JArray)war["teamA"] : (JArray)war["teamB"];
             team.Add(playerId);
