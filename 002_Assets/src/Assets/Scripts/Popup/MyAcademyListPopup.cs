@@ -37,7 +37,6 @@ public class MyAcademyListPopup : BasePopup
         for (int i = activeListCount; i < messageListCount; i++)
         {
             AcademyView academyViewObj = Instantiate(academyView);
-            academyViewObj.gameObject.SetActive(true);
             academyViewObj.SetData(message.institutionList[i]);
             academyViewObj.transform.SetParent(academyView.transform.parent, false);
             academyList.Add(academyViewObj);

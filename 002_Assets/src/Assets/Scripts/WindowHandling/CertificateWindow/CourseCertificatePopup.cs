@@ -23,7 +23,6 @@ public class CourseCertificatePopup : TournamentCertificatePopup {
 		}
 		((CourseCertificateHolder)certificateHolder).SetData(playerList.Count > 0 ? playerList[0].name : "");
 	}
-	private bool downloadedProfilePic = false;
 
 	public override void DownloadCertificate()
 	{
@@ -38,7 +37,6 @@ public class CourseCertificatePopup : TournamentCertificatePopup {
 		if(index < playerList.Count)
 		{
 			player = playerList[index];
-			downloadedProfilePic = false;
 			bool advanced = false;
 			((CourseCertificateHolder)certificateHolder).UpdateName(player.name);
 			ImageHandler.Instance.DownloadProfilePic(player.playerId, player.fbId, player.profilePicType, (Sprite sprite) =>
@@ -47,7 +45,6 @@ public class CourseCertificatePopup : TournamentCertificatePopup {
 				certificateHolder.UpdateImage(sprite);
 				if(sprite == CommonSprites.Instance.SingleProfilePicBig) return;
 				advanced = true;
-				downloadedProfilePic = true;
 				StartCoroutine(takeScreenShot(path, () => {
 					saveNextCertificate(index + 1, path);
 				}));
