@@ -235,6 +235,7 @@ public class PairingLink : MonoBehaviour
                     yPositions = SIX_TEXTS;
                     requestedTime.gameObject.SetActive(true);
                     requestedTimeSlotText.gameObject.SetActive(true);
+                    requestedTimeSlotText.text = string.Join(", ", PairingData.requestedTimeSlotList.ConvertAll(slot => startTime.AddMinutes(slot).ToString("hh:mm tt")));
                     requiredToPositioned.Add(requestedTime);
                     requiredToPositioned.Add(requestedTimeSlotText.transform);
                 }

@@ -113,6 +113,7 @@ namespace AssemblyCSharp.Tests
                 Do("click TimeslotChangeRequestPopup.OnRequestTimeSelect");
                 JObject request = bob.WaitFor(1600019);
                 Assert.Equal(new JArray(0), request["requestedSlotList"]);
+                Assert.True(RunUntil(() => Shows("requestedTimeSlotText [Text: \"10:00 AM\"]")));
                 bob.Send(new JObject { ["messageId"] = 1600020, ["tID"] = 1, ["tableNumber"] = 1, ["currentRound"] = 2, ["categoryID"] = 1,
                     ["selectedSlot"] = 0, ["respondedPlayerID"] = bob.PlayerId, ["accept"] = false });
                 Assert.True(RunUntil(() => Shows("Open - Change Rejected") && Shows("Your game starts at\n12:00 PM")));
