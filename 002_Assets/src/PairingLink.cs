@@ -386,9 +386,9 @@ public class PairingLink : MonoBehaviour
                 player.transform.localPosition = new Vector3(xPos, yPos);
                 player.transform.SetWidth(width);
 
+                xPos = -xPos;
                 if (i == 1) {
                     yPos = -yPos;
-                    xPos = -xPos;
                 }
             }
         }
