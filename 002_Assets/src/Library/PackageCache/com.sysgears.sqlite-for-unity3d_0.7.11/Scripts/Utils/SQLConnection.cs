@@ -242,7 +242,7 @@ public class SQLConnection : MonoBehaviour {
     }
 
     public BasePlayer GetPlayer (long playerID) {
-        foreach (var player in GetDefaultChatGroup().membersList)
+        foreach (var player in GetDefaultChatGroup()?.membersList ?? new List<PlayerChat>())
         {
             if (player.playerId == playerID)
             {
