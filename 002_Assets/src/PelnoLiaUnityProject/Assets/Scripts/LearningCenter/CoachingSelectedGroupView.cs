@@ -151,9 +151,9 @@ public class CoachingSelectedGroupView : MonoBehaviour
     {
         foreach (var user in playersList)
         {
-            if (user.gameObject.activeSelf && selectedUserList.Contains(user.ID))
+            if (user.gameObject.activeSelf)
             {
-                user.SelectView(true);
+                user.SelectView(selectedUserList.Contains(user.ID));
             }
         }
 
