@@ -245,7 +245,7 @@ public class PairingLink : MonoBehaviour
 
                 startsIn.gameObject.SetActive(true);
                 startsInTimer.gameObject.SetActive(true);
-                startsInTimer.CountdownTimeInMilli = PairingData.gameStartsIn;
+                startsInTimer.CountdownTimeInMilli = PairingData.gameStartsIn - (DateTime.Now.Ticks - TournamentLobbyController.Instance.PairingReceivedTime) / TimeSpan.TicksPerMillisecond;
                 startsInTimer.StartCountdown();
 
                 if (AmIPartOfGame) {
