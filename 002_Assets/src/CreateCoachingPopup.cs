@@ -137,6 +137,11 @@ public class CreateCoachingPopup : BasePopup
         setCurrentStartDate("");
         setDuration(ValueConstants.ONE_HOUR_MILLI);
 
+        coachListView.SelectUsers(new List<long>());
+        foreach (CoachingSelectedGroupView item in attendantsListView)
+        {
+            item.SelectUsers(new List<long>());
+        }
         clearOptoutList();
         cancelButton.SetActive(false);
         saveButtonText.text = "Create Session";

@@ -83,11 +83,16 @@ namespace AssemblyCSharp.Tests
             Do("click CreateCoachingPopup.OnSaveSessionClicked");
             Until(() => Shows("title [Text: \"Endgame Mastery\"]") && Object.FindObjectOfType<CreateCoachingPopup>() == null);
 
-            // another session's edit ticks only its own coaches
+            // another session's edit ticks only its own coaches, and a new session starts with nobody ticked
             RunUntil(() => false, 1);
             Array.Find(Object.FindObjectsOfType<CoachingItem>(), i => i.CoachingData.topic == "Opening Principles").OnClick();
             Until(() => Shows("titleText [InputField: \"Opening Principles\"]"));
             Assert.False(Array.Find(Object.FindObjectsOfType<CoachingSelectingUserView>(), p => p.ID == 4).IsSelected);
+            Do("click CreateCoachingPopup.hidePopup");
+            RunUntil(() => false, 1);
+            Do("click CoachingListPopup.OnCreateCoachingClick");
+            Until(() => Shows("saveButtonText [Text: \"Create Session\"]"));
+            Assert.All(Object.FindObjectsOfType<CoachingSelectingUserView>(), p => Assert.False(p.IsSelected));
             Do("click CreateCoachingPopup.hidePopup");
 
             // still the creator's to edit; delete asks first
